@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AppActionItem : StoreItem
+{
+	public string appActionURL;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class BackButton : MonoBehaviour {
+	
+	public void GoBack() {
+		MenuManager.Instance.GoBack();
+	}
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class CardEdgeColliderControl : MonoBehaviour
+{
+
+		public Collider leftCollider;
+		public Collider rightCollider;
+		
+		void Awake ()
+		{
+				SetCollidersActive (false, false);
+		}
+		
+		public void SetCollidersActive (bool LCollider, bool RCollider)
+		{
+				if (leftCollider) {
+						leftCollider.enabled = false;
+				}
+				if (rightCollider) {
+						rightCollider.enabled = false;
+				}
+		}
+}

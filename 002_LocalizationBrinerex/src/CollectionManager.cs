@@ -1,0 +1,7 @@
+using UnityEngine;
+using PlayerPrefs = PlayerPrefsWrapper.Inst;
+
+
+public class CollectionManager : MonoBehaviour
+{
+}

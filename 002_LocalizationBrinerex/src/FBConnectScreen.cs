@@ -1,0 +1,9 @@
+/*
+ * MonoBehaviour screen component with no fields or behaviour of its own.
+ */
+using UnityEngine;
+
+public class FBConnectScreen : MonoBehaviour
+{
+		
+}

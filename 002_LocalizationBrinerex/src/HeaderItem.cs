@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class HeaderItem : MonoBehaviour {
+	public UILabel headerText;
+}

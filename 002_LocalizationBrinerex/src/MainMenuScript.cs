@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+using BrisaTorUnity;
+using FLU;
+
+public class MainMenuScript : MonoBehaviour
+{
+
+}

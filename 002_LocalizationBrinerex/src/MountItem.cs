@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MountItem : ConsumableItem
+{
+    public UpgradeItem mountUpgrade;
+	public PowerupManager.PowerupType mountType;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+public class OfferwallDialog : MonoBehaviour {
+}

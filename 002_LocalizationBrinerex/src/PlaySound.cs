@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class PlaySound : MonoBehaviour {
+	public AudioClip soundToPlay;
+
+	void Start () {
+	
+	}
+	
+	void OnCollisionEnter(Collision collider){
+	}
+}

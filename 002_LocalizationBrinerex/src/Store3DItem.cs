@@ -1,0 +1,4 @@
+public abstract class Store3DItem : EquipableItem
+{
+    public string objectName;
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class AchievementListItem : MonoBehaviour
+{
+	
+}
+
+public class CollectionListItem : MonoBehaviour
+{
+
+}
+
+public class FBLeaderboardListItem : MonoBehaviour
+{
+
+}
+
+public class StoreListItem : MonoBehaviour
+{
+    
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class VSRoundTimer : MonoBehaviour {
+	public RoundTimerDisplay opponentTimerDisplay;
+	public RoundTimerDisplay userTimerDisplay;
+}

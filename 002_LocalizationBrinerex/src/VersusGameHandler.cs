@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class VersusGameHandler : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
