@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.GameObject.
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		public Transform transform;
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Transform.
+namespace UnityEngine
+{
+	public class Transform : Component
+	{
+	}
+}
