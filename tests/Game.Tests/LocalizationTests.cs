@@ -1,0 +1,63 @@
+using System.IO;
+using LocalizationBrinerex;
+using Xunit;
+
+public class LocalizationTests
+{
+	[Fact]
+	public void BundledTablesAnswerAndFallBackToEnglish()
+	{
+		Directory.CreateDirectory(Translator.DownloadedPath());
+		foreach (string f in Directory.GetFiles(Translator.DownloadedPath())) File.Delete(f);
+		Translator.Instance.Reload();
+		string s;
+		Assert.True(Translator.Instance.TryGetString("Play", "French", out s));
+		Assert.Equal("Jouer", s);
+		// French lacks "Forge" and there is no Klingon table: both come from English.
+		Assert.False(Translator.Instance.TryGetString("Forge", "French", out s));
+		Assert.True(Translator.Instance.TryGetString("Forge", out s));
+		Assert.Equal("Forge", s);
+		Assert.False(Translator.Instance.TryGetString("NoSuchKey", out s));
+		Assert.Throws<System.Exception>(() => Translator.Instance.GetString("NoSuchKey"));
+	}
+
+	[Fact]
+	public void DownloadedTableTakesTheBundledOnesPlaceKeyByKey()
+	{
+		Directory.CreateDirectory(Translator.DownloadedPath());
+		File.WriteAllText(Translator.DownloadedPath() + "English.txt", "{\"Store\": {\"text\": \"Shop\"}, \"New\": {\"text\": \"Fresh\"}}");
+		try
+		{
+			Translator.Instance.Reload();
+			string s;
+			Assert.True(Translator.Instance.TryGetString("Store", "English", out s));
+			Assert.Equal("Shop", s);
+			Assert.True(Translator.Instance.TryGetString("New", "English", out s));
+			Assert.True(Translator.Instance.TryGetString("Deck", "English", out s));
+			Assert.Equal("Deck", s);
+		}
+		finally
+		{
+			File.Delete(Translator.DownloadedPath() + "English.txt");
+			Translator.Instance.Reload();
+		}
+	}
+
+	[Fact]
+	public void MutableTableRoundTripsAndImportsAnotherTablesKeys()
+	{
+		var a = new MutableTable("{\"a\": {\"text\": \"A\", \"sound\": \"s\"}, \"b\": {\"text\": \"B\"}, \"skip\": \"plain\"}");
+		a.AddOrUpdate("n", null, "only-sound");
+		var back = new MutableTable(a.ToJSON());
+		Assert.Equal(new[] { "a", "b", "n" }, back.GetAllKeys());
+		Assert.Equal("s", back.GetSound("a"));
+		Assert.False(back.HasString("n"));
+		Assert.True(back.HasSound("n"));
+
+		back.AddOrUpdate("b", "B2", null);
+		back.ImportOtherTable(new MutableTable("{\"b\": {\"text\": \"other\"}, \"c\": {\"text\": \"C\"}}"));
+		Assert.Equal(new[] { "b", "c" }, back.GetAllKeys());
+		Assert.Equal("B2", back.GetString("b"));
+		Assert.Equal("C", back.GetString("c"));
+	}
+}
