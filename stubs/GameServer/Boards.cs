@@ -20,6 +20,7 @@ namespace StubServers
 				e.Start = startUtc;
 				e.End = endUtc;
 				events.Add(e);
+				Save();
 				return e.Uuid;
 			}
 		}
@@ -29,6 +30,7 @@ namespace StubServers
 			lock (sync)
 			{
 				CloseSeason();
+				Save();
 			}
 		}
 

@@ -70,15 +70,17 @@ namespace StubServers
 		public string HostAndPort { get { return "127.0.0.1:" + Port; } }
 		public string BaseUrl { get { return "http://" + HostAndPort; } }
 
-		GameServer(HttpListener listener, int port, string contentDir)
+		GameServer(HttpListener listener, int port, string contentDir, string stateFile)
 		{
 			this.listener = listener;
 			Port = port;
 			ContentDir = contentDir == null ? null : System.IO.Path.GetFullPath(contentDir);
 			seasonEnd = DateTime.UtcNow + SeasonLength;
+			this.stateFile = stateFile;
+			Load();
 		}
 
-		public static GameServer Start(int port = 0, string contentDir = null)
+		public static GameServer Start(int port = 0, string contentDir = null, string stateFile = null)
 		{
 			for (int attempt = 0; ; attempt++)
 			{
@@ -106,7 +108,7 @@ namespace StubServers
 					}
 					continue;
 				}
-				GameServer server = new GameServer(l, p, contentDir);
+				GameServer server = new GameServer(l, p, contentDir, stateFile);
 				Thread thread = new Thread(server.Loop);
 				thread.IsBackground = true;
 				thread.Name = "GameServer";
@@ -168,17 +170,25 @@ namespace StubServers
 					}
 				}
 				List<string> segs = new List<string>();
-				foreach (string s in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+				foreach (string s in path.TrimEnd('/').Split('/'))
 				{
 					segs.Add(Unescape(s));
 				}
+				segs.RemoveAt(0);
 				call.Path = segs.ToArray();
 				if (!ServeFile(call))
 				{
 					ReadBody(call);
 					lock (sync)
 					{
-						Route(call);
+						try
+						{
+							Route(call);
+						}
+						finally
+						{
+							Save();
+						}
 					}
 				}
 			}
@@ -233,7 +243,7 @@ namespace StubServers
 
 		bool ServeFile(Call call)
 		{
-			if (ContentDir == null || (call.Method != "GET" && call.Method != "HEAD") || call.Path.Length == 0)
+			if (ContentDir == null || (call.Method != "GET" && call.Method != "HEAD") || call.Path.Length == 0 || Array.IndexOf(call.Path, string.Empty) >= 0)
 			{
 				return false;
 			}
