@@ -252,7 +252,7 @@ namespace StubServers
 		void NotifyGame(Call call, User u, Game g)
 		{
 			string other = g.Other(u.Uuid);
-			Need(Running(g) && other != null && g.UuidTurn == other, 400, "It is your turn");
+			Need(Running(g) && other != null && g.UuidTurn == other, 400, "Cannot notify this game");
 			Need(g.NudgedAt != g.Moves, 400, "Already notified");
 			g.NudgedAt = g.Moves;
 			Reply(call, GameJson(call, g, u));
