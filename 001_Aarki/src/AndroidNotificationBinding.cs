@@ -6,8 +6,7 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using FLIP;
-using FLIP.MiniJSON;
+using MiniJSON;
 
 public class AndroidNotificationBinding {
 
@@ -35,7 +34,7 @@ public class AndroidNotificationBinding {
     /// </summary>
     public static void CommitNotifications() {
 
-        string notifsToCommit = FLIP.MiniJSON.Json.Serialize (androidNotifications);
+        string notifsToCommit = MiniJSON.Json.Serialize (androidNotifications);
 
         Debug.Log ("AndroidNotificationBinding - call notifications over YerdyUnity...");
 

@@ -19,7 +19,7 @@ public class AdColonyVideoWall : VideoProvider {
 	}
 	
 	public override void Initialize() {
-		AdColony.Configure(FLU.Platform.getAppVersion(),
+		AdColony.Configure(TelmeTra.TelmeTraPlatform.getAppVersion(),
 		                   APP_ID,
 		                   ZONE_ID);
 		AdColony.OnV4VCResult += OnV4VCResult;	}

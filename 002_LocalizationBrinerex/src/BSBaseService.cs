@@ -14,13 +14,13 @@ public abstract class BSBaseService : MonoBehaviour
     public delegate void NetworkFailureOccurred(BSBaseService service, BSError error, NetworkFailureResponse responseCallback);
     public static NetworkFailureOccurred OnNetworkFailureOccurred = null;
 
-    public const string SERVICE_HOST = "service.example";
+    public static readonly string SERVICE_HOST = Environment.GetEnvironmentVariable("GAME_SERVICE_HOST") ?? "service.example";
 
     public const int SERVICE_PORT = 80;
 
     public static string SERVICE_APPNAME()
     {
-        return FLU.Platform.getAppID();
+        return TelmeTra.TelmeTraPlatform.getAppID();
     }
 
     public const string SERVICE_SUBPATH = "";
@@ -461,7 +461,7 @@ public abstract class BSBaseService : MonoBehaviour
             request.headers.Set("X-Secret", BSUserManager.Instance.CurrentUserSecret);
         }
         
-        request.headers.Set("X-Client-Version", FLU.Platform.getAppVersion());
+        request.headers.Set("X-Client-Version", TelmeTra.TelmeTraPlatform.getAppVersion());
     }
     
     protected string GetRequestURL(string subpath)

@@ -30,7 +30,7 @@ public abstract class FetchService : MonoBehaviour{
 			usedDefault = false;
 		}
 		
-		return "https://content.gamecdn.example/" + 
+		return (Environment.GetEnvironmentVariable("GAME_CONTENT_URL") ?? "https://content.gamecdn.example/") + 
 			GameConstants.bucketFolder + "/" +
 				GameConstants.app_platform_path + "/" +
 				GameConstants.versionNumber + "/" +

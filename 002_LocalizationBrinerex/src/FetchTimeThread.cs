@@ -10,6 +10,7 @@ public class FetchTimeThread
 {
 	object locker = new object();
 	string ntpServer;
+	int ntpPort = 123;
 
 	// The storage for the result. 
 	// Access this from outside the thread! (because it's thread-safe!)
@@ -30,7 +31,12 @@ public class FetchTimeThread
 	
 	public FetchTimeThread(string address)
 	{
-		ntpServer = address;
+		ntpServer = Environment.GetEnvironmentVariable("GAME_NTP_SERVER") ?? address;
+		if (ntpServer.Contains(":"))
+		{
+			ntpPort = int.Parse(ntpServer.Substring(ntpServer.IndexOf(':') + 1));
+			ntpServer = ntpServer.Substring(0, ntpServer.IndexOf(':'));
+		}
 	}
 
 	public void Run()
@@ -75,7 +81,7 @@ public class FetchTimeThread
 			return;
 		}
 
-		IPEndPoint ipEndPoint = new IPEndPoint(addressList[0], 123);
+		IPEndPoint ipEndPoint = new IPEndPoint(addressList[0], ntpPort);
 
 		Socket s = new Socket (AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 

@@ -7,7 +7,7 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using TelmeTraMiniJSON;
+using MiniJSON;
 using System;
 
 public class ParseAdsService : FetchAdsService {
@@ -55,8 +55,8 @@ public class ParseAdsService : FetchAdsService {
 	}
 
 	protected override void Parse(string contents) {
-		downloadedJson = TelmeTraMiniJSON.Json.Deserialize(contents) as Dictionary<string, object>;
-		Debug.Log(TelmeTraMiniJSON.Json.Serialize(downloadedJson));
+		downloadedJson = MiniJSON.Json.Deserialize(contents) as Dictionary<string, object>;
+		Debug.Log(MiniJSON.Json.Serialize(downloadedJson));
 		SettingsChangedEvent();
 	}
 

@@ -193,7 +193,7 @@ public class S3CloudSave : MonoBehaviour
 				if (addSecret) {
 						request.headers.Set ("X-Secret", BSUserManager.Instance.CurrentUserSecret);
 				}
-				request.headers.Set ("X-Client-Version", FLU.Platform.getAppVersion ());
+				request.headers.Set ("X-Client-Version", TelmeTra.TelmeTraPlatform.getAppVersion ());
 		}
 
 		private BSError GetRequestError ()

@@ -33,7 +33,7 @@ public class StarterBundleTimeTracker : MonoBehaviour
 			KeychainPrefs.SetFloat(INSTALL_DATE_KEY, UtilScript.CurrentUnixTime());
 		}
 		if (!KeychainPrefs.HasKey(LAST_VERSION_KEY)) {
-			KeychainPrefs.SetString(LAST_VERSION_KEY, FLU.Platform.getAppVersion());
+			KeychainPrefs.SetString(LAST_VERSION_KEY, TelmeTra.TelmeTraPlatform.getAppVersion());
 		}
         FetchSettings.SettingsChangedEvent += Refresh;
 		Refresh();
@@ -46,7 +46,7 @@ public class StarterBundleTimeTracker : MonoBehaviour
 		
         bool track = FetchSettings.GetInstance.GetSetting<bool>(false, SETTINGS_OBJECT, SETTINGS_BUNDLE_PER_VERSION);
 		if (track) {
-			string currentVersion = FLU.Platform.getAppVersion();
+			string currentVersion = TelmeTra.TelmeTraPlatform.getAppVersion();
 			string oldVersion = KeychainPrefs.GetString(LAST_VERSION_KEY);
 			if(currentVersion != oldVersion) {
 				KeychainPrefs.SetString(LAST_VERSION_KEY, currentVersion);

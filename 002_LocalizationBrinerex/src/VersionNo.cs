@@ -15,11 +15,11 @@ public class VersionNo : MonoBehaviour
 	private void Awake()
 	{
 		myInstance = this;	
-		GetComponent<UILabel>().text = "v" + FLU.Platform.getAppVersion();
+		GetComponent<UILabel>().text = "v" + TelmeTra.TelmeTraPlatform.getAppVersion();
 	}
 
 	public void SetText()
 	{
-		string VersionLabeLText = "v" + FLU.Platform.getAppVersion();
+		string VersionLabeLText = "v" + TelmeTra.TelmeTraPlatform.getAppVersion();
 	}
 }
