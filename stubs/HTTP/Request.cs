@@ -21,6 +21,7 @@ namespace HTTP
 		public Exception exception;
 
 		volatile bool done;
+		volatile int generation;
 		float progress;
 
 		public Request(string method, string uri)
@@ -45,10 +46,12 @@ namespace HTTP
 			progress = 0f;
 			response = null;
 			exception = null;
-			Task.Run(Run);
+			int sent = ++generation;
+			Task.Run(() => Run(sent));
 		}
 
-		async Task Run()
+		// A resend replaces the earlier attempt, whose late answer is dropped.
+		async Task Run(int sent)
 		{
 			try
 			{
@@ -99,22 +102,31 @@ namespace HTTP
 							while ((n = await body.ReadAsync(buffer, 0, buffer.Length)) > 0)
 							{
 								ms.Write(buffer, 0, n);
-								if (length.HasValue && length.Value > 0)
+								if (length.HasValue && length.Value > 0 && sent == generation)
 								{
 									progress = (float)ms.Length / length.Value;
 								}
 							}
 							r.Bytes = ms.ToArray();
 						}
-						response = r;
+						if (sent == generation)
+						{
+							response = r;
+						}
 					}
 				}
 			}
 			catch (Exception e)
 			{
-				exception = e;
+				if (sent == generation)
+				{
+					exception = e;
+				}
 			}
-			done = true;
+			if (sent == generation)
+			{
+				done = true;
+			}
 		}
 	}
 }
