@@ -109,7 +109,7 @@ public class NewPanelParent : MonoBehaviour {
         }
     }
 
-    public void Hide()
+    public virtual void Hide()
     {
         if(!isShowing)
         {
