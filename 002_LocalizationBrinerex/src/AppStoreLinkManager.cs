@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using P31RestKit;
-using PlayerPrefs = PlayerPrefsWrapper.Inst;
+using PlayerPrefs = KeychainPrefs;
 
 public class AppStoreLinkManager : MonoBehaviour 
 {

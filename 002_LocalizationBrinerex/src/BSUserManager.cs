@@ -599,7 +599,7 @@ public class BSUserManager : MonoBehaviour
 		updateUserService.OnUpdateUserSuccess += (updatedUser, ignoreMe3, ignoreMe4) => {
 			Debug.Log ("Succeeded updating user, uuid: " + updatedUser.Uuid + ", fb id: " + updatedUser.UserId + ", email: " + updatedUser.Email);
 			if (updatedUser.UserId.HasValue) {
-				PlayerPrefs.SetInt(LOGIN_TYPE_PLAYER_PREFS_KEY, LOGIN_TYPE_USER_ID);
+				KeychainPrefs.SetInt(LOGIN_TYPE_PLAYER_PREFS_KEY, LOGIN_TYPE_USER_ID);
 			}
 			Debug.Log("Succeeded updating user, call OnCurrentUserUpdate()");
 			OnCurrentUserUpdated(true, updatedUser, false);

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PlayerPrefs = PlayerPrefsWrapper.Inst;
+using PlayerPrefs = KeychainPrefs;
 
 
 public class CollectionManager : MonoBehaviour

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PlayerPrefs = PlayerPrefsWrapper.Inst;
+using PlayerPrefs = KeychainPrefs;
 using System.Security.Cryptography;
 using System.IO;
 

@@ -26,17 +26,17 @@ public class EventNewDialog : MonoBehaviour {
 
 	public void CheckEvents()
 	{
-		if (PlayerPrefs.GetInt(DataKeys.TUTORIAL_MAIN_STEP, 0) < 1)
+		if (KeychainPrefs.GetInt(DataKeys.TUTORIAL_MAIN_STEP, 0) < 1)
 		{
 			Debug.LogError("[EventNewDialog] tutorial not done, don't show event splash");
 			return;
 		}
-		Debug.LogError("[EventNewDialog] showing since tutorial step at: "+PlayerPrefs.GetInt(DataKeys.TUTORIAL_MAIN_STEP, 0));
+		Debug.LogError("[EventNewDialog] showing since tutorial step at: "+KeychainPrefs.GetInt(DataKeys.TUTORIAL_MAIN_STEP, 0));
 
 		Debug.LogError("[EventNewDialog] CheckEvents");
 		BSEvent ev = EventsManager.instance.GetRelevantEvent(null);
 
-		if (ev == null || ev.status != BSEvent.Status.Active || KeychainPrefs.GetInt(HAS_SEEN_KEY_PREFIX+ev.eventUuid, 0) != 0)
+		if (ev == null || ev.status != EventStatus.Active || KeychainPrefs.GetInt(HAS_SEEN_KEY_PREFIX+ev.eventUuid, 0) != 0)
 		{
 			Debug.LogError("[EventNewDialog] no new event to show");
 		}

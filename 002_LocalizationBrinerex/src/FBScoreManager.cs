@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Text;
-using PlayerPrefs = PlayerPrefsWrapper.Inst;
+using PlayerPrefs = KeychainPrefs;
 using P31RestKit;
 
 public class FBScoreManager : MonoBehaviour

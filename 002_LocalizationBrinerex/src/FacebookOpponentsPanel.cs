@@ -144,9 +144,9 @@ public class FacebookOpponentsPanel : NewPanelParent {
 		else
 		{
 			//do challenge
-			BSUser user = BSUser.PartialUser(facebookName: fbUserClicked.FacebookName, facebookId: fbUserClicked.FacebookId);
+			BSUser user = BSUser.PartialUser(null, fbUserClicked.FacebookName, null, fbUserClicked.FacebookId);
 			GameState.ResetForInvite(user);
-			StartCoroutine(NewAsyncGameMenu.instance.StartChallenge(turnWebHook: false));
+			StartCoroutine(NewAsyncGameMenu.instance.StartChallenge(false));
 		}
 	}
 	

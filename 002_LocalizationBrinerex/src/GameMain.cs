@@ -133,7 +133,7 @@ public class GameMain : MonoBehaviour
         return (currGameType == GameType.Practice);
     }
     
-    public void StartPracticeGame(bool isContinuedGame) {
+    public void StartPracticeGame(bool isContinuedGame = false) {
         isPlaying = true;
         gameFinished = false;
         currGameType = GameType.Practice;
@@ -356,7 +356,7 @@ public class GameMain : MonoBehaviour
         if(IsArena() || IsAdventure()) {
             dialog.ShowYesNo("Leave Game?", "Are you sure? Leaving will forfeit the match!", "Yes", "No", BackMainFromInGame, null);
         }
-        else if(IsChallenge() && GameState.multiplayerSession != null && GameState.multiplayerSession.SessionState == MultiplayerMatchStatus.LocalPlayerTurn && VersusGameMode.instance.newMultiSessionUUID == null) {
+        else if(IsChallenge() && GameState.multiplayerSession != null && GameState.multiplayerSession.SessionState == MultiplayerSession.State.Inviting && VersusGameMode.instance.newMultiSessionUUID == null) {
             dialog.ShowYesNo("Cancel Game?", "Would you like to cancel this current game?", "Yes", "No", BackMainFromInGame, null);
         }
         else {   

@@ -141,7 +141,7 @@ public class InviteListMenuHandler : MonoBehaviour, IMenuHandler
     
     private string GetErrorMessage(BSError error)
     {
-        if(error.Type == BSError.ErrorType.Networking)
+        if(error.Type == BSError.ErrorType.Connection)
         {
             return "Unable to connect to server, please check your connection and try again.";
         }

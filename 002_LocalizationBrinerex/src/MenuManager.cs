@@ -620,7 +620,7 @@ public class MenuManager : MonoBehaviour, ISocialManagerObserver
             Debug.Log("Starting AI game");
             GameMain.instance.StartPracticeGame(false);
         }
-        else if(GameState.multiplayerSession.SessionState == BSMultiplayerService.SessionStates.INVITE)
+        else if(GameState.multiplayerSession.SessionState == MultiplayerSession.State.Inviting)
         {
             Debug.Log("Starting a versus INVITE  game");
             GameMain.instance.StartChallengeGame(false);

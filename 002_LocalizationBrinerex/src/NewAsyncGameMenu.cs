@@ -353,7 +353,7 @@ public class NewAsyncGameMenu : NewPanelParent
 			if (foundAllSuggestedUsers)
 			{
 				suggestedUserType = requestedFbData ? 
-					NewGameList.SuggestedUsersType.OldGame : 
+					NewGameList.SuggestedUsersType.Invite : 
 					NewGameList.SuggestedUsersType.NewGame;
                 Debug.LogError("Loaded suggested users, type is "+suggestedUserType);
 			}

@@ -169,7 +169,7 @@ public class NewEmailInvitePanel : NewPanelParent
 
 	string GetErrorMessage(BSError error)
 	{
-		if (error.Type == BSError.ErrorType.Connectivity)
+		if (error.Type == BSError.ErrorType.Connection)
 		{
 			return "Unable to connect to server, please check your connection and try again.";
 		}

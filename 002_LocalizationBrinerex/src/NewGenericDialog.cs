@@ -209,7 +209,7 @@ public class NewGenericDialog : NewPanelParent
         blocker.SetActive(false);
     }
 
-    public void ShowYesNo(string title, string body, string yes, string no, OnYesClickedDel yesDelegate, OnNoClickedDel noDelegate)
+    public void ShowYesNo(string title, string body, string yes, string no, OnYesClickedDel yesDelegate, OnNoClickedDel noDelegate = null)
     {
         if (BackButtonManager.Instance != null)
         {

@@ -476,6 +476,10 @@ public class NewMainMenu : NewPanelParent {
 		Hide();
 	}
 
+	private void ShowClouds() {
+		ToggleClouds(true);
+	}
+
 	private void ToggleClouds(bool shouldShow) {
 		if (shouldShow) {
 			PersistentParticlePanel.instance.Show(PersistentParticlePanel.ParticleDensity.MED);

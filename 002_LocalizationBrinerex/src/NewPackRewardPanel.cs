@@ -109,7 +109,7 @@ public class NewPackRewardPanel : NewPanelParent
             basicPackTexture.SetActive(false);
             rarePackTexture.SetActive(false);
         }
-        else if (cardPackType == CardPackGenerator.PackType.BasicPack_3)
+        else if (cardPackType == CardPackGenerator.PackType.BasicPack_4)
         {
             singlePackTexture.SetActive(false);
             basicPackTexture.SetActive(true);
@@ -360,7 +360,7 @@ Debug.LogError("Show card awarded");
 
     #region Range Analytics Card Packs
 
-    public void GiveAndShowRewardPacks(CardPackGenerator.PackType packType, int count, System.Action onComplete)
+    public void GiveAndShowRewardPacks(CardPackGenerator.PackType packType, int count, System.Action onComplete = null)
     {
         StartCoroutine(ShowAndRewardRoutine(packType, count, onComplete));
     }

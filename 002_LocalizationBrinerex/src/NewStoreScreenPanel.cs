@@ -693,7 +693,7 @@ public class NewStoreScreenPanel : NewPanelParent {
 	{
 		for (int i=0; i<storeItemButtons.Length; i++)
 		{
-			if (storeItemButtons[i].buttonItem.awardType == StoreItemAwardType.Bundle && PlayerPrefs.GetInt(DataKeys.BUNDLE_PURCHASED, 0) == 1)
+			if (storeItemButtons[i].buttonItem.awardType == StoreItemAwardType.Bundle && KeychainPrefs.GetInt(DataKeys.BUNDLE_PURCHASED, 0) == 1)
 			{
 				storeItemButtons[i].itemPrice.text = "BOUGHT!";
 				storeItemButtons[i].timerObject.SetActive(false);

@@ -69,7 +69,7 @@ public class ParseAdsService : FetchAdsService {
 		if (downloadedJson == null || keyPath == null || keyPath.Length == 0) {
 			return defaultValue;
 		}
-		bool isNumeric =TelmeTraNumberConverter.IsNumeric(typeof(T));
+		bool isNumeric =NumberConverter.IsNumeric(typeof(T));
 
 		Dictionary<string, object> d = downloadedJson;
 		for (int i = 0; i < keyPath.Length; i++) {
@@ -84,7 +84,7 @@ public class ParseAdsService : FetchAdsService {
 					// Try to convert the number to the appropriate type (aka parse). MiniJSON
 					// will always convert JSON numbers to int64 or double.
 					if (o is long || o is double) {
-						object result = TelmeTraNumberConverter.Convert(o, typeof(T));
+						object result = NumberConverter.Convert(o, typeof(T));
 						if (result != null) {
 							return (T)result;
 						}
@@ -105,7 +105,7 @@ public class ParseAdsService : FetchAdsService {
 		if (d == null)
 			return defaultValue;
 		
-		bool isNumeric =TelmeTraNumberConverter.IsNumeric(typeof(T));
+		bool isNumeric =NumberConverter.IsNumeric(typeof(T));
 
 		Dictionary<string, T> result = new Dictionary<string, T>(d.Count);
 		// All-or-nothing: if any single value is null or fails to convert, the whole default is
@@ -119,7 +119,7 @@ public class ParseAdsService : FetchAdsService {
 				// Try to convert the number to the appropriate type (aka parse). MiniJSON
 				// will always convert JSON numbers to int64 or double.
 				if (o is long || o is double) {
-					object convResult = TelmeTraNumberConverter.Convert(o, typeof(T));
+					object convResult = NumberConverter.Convert(o, typeof(T));
 					if (convResult != null) {
 						value = (T)convResult;
 					}
@@ -143,7 +143,7 @@ public class ParseAdsService : FetchAdsService {
 			return defaultValue;
 		}
 
-		bool isNumeric = TelmeTraNumberConverter.IsNumeric(typeof(T));
+		bool isNumeric = NumberConverter.IsNumeric(typeof(T));
 
 		List<T> result = new List<T>(l.Count);
 		foreach (object o in l) {
@@ -154,7 +154,7 @@ public class ParseAdsService : FetchAdsService {
 				// Try to convert the number to the appropriate type (aka parse). MiniJSON
 				// will always convert JSON numbers to int64 or double.
 				if (o is long || o is double) {
-					object convResult = TelmeTraNumberConverter.Convert(o, typeof(T));
+					object convResult = NumberConverter.Convert(o, typeof(T));
 					if (convResult != null) {
 						value = (T)convResult;
 					}

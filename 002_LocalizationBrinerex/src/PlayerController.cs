@@ -1327,7 +1327,7 @@ public class PlayerController : MonoBehaviour
     {
         InputHandler.InputEvent currentInputEvent = inputHandler.GetInputEvent();
 
-        if(currentInputEvent == InputHandler.InputEvent.Tap || currentInputEvent == InputHandler.InputEvent.SwipeRight)
+        if(currentInputEvent == InputHandler.InputEvent.SwipeLeft || currentInputEvent == InputHandler.InputEvent.SwipeRight)
         {
             if(boosting)
                 return;
@@ -1385,7 +1385,7 @@ public class PlayerController : MonoBehaviour
         lastYAccel = Input.acceleration.x;
 
         //Swipe Left
-        if(inputEvent == InputHandler.InputEvent.Tap) {
+        if(inputEvent == InputHandler.InputEvent.SwipeLeft) {
             if(!tripping && !dying && !usingTiltControls) {
                 //Request a left Turn
                 lastTurn = Action.TurnLeft;

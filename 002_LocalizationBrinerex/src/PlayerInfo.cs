@@ -84,7 +84,7 @@ public class PlayerInfo : MonoBehaviour
     }
     
     //Update magic resource
-    public void UpdateResourceRegeneration(int magic, bool playEffects)
+    public void UpdateResourceRegeneration(int magic, bool playEffects = false)
     {
         if (playEffects)
         {
@@ -108,7 +108,7 @@ public class PlayerInfo : MonoBehaviour
         magicLabel.text = magic.ToString();
     }
 
-    public void UpdateResources(int gems, bool playEffects)
+    public void UpdateResources(int gems, bool playEffects = false)
     {
         //see if there is any affect on the tower and if damage was received or awarded
         if (playEffects)

@@ -51,4 +51,19 @@ public static class SessionMEvents
 	public static void EditDeck()
 	{
 	}
+	
+	
+	public static void CompleteAdventureMatch()
+	{
+	}
+	
+	
+	public static void WinAdventureMatch()
+	{
+	}
+	
+	
+	public static void WinArenaMatch()
+	{
+	}
 }

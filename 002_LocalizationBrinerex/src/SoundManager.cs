@@ -300,7 +300,7 @@ public sealed class SoundManager : MonoBehaviour
 		}
 	}
 
-	public AudioSource PlaySoundNoSource(AudioClip sound, float volume, SoundType soundType, float pitch = 1f, float pan = 0f)
+	public AudioSource PlaySoundNoSource(AudioClip sound, float volume, SoundType soundType = SoundType.GameSounds, float pitch = 1f, float pan = 0f)
 	{
 		if (soundType == SoundType.VO && AlreadyPlayingVO())
 		{

@@ -260,7 +260,7 @@ public class TutorialPanel : NewPanelParent {
                 break;
             case TutorialSequence.Main:
                 currentTutorialStep++;
-                PlayerPrefs.SetInt(DataKeys.TUTORIAL_MAIN_STEP,currentTutorialStep);
+                KeychainPrefs.SetInt(DataKeys.TUTORIAL_MAIN_STEP,currentTutorialStep);
                 if (currentTutorialStep >= mainMessages.Length)
                 {
                     KeychainPrefs.SetInt(DataKeys.TUTORIAL_MAIN_FINISHED,1);
@@ -354,7 +354,7 @@ public class TutorialPanel : NewPanelParent {
         
         else
         {
-            PlayerPrefs.SetInt(DataKeys.TUTORIAL_MAIN_FINISHED,1);
+            KeychainPrefs.SetInt(DataKeys.TUTORIAL_MAIN_FINISHED,1);
         }
     }
 
