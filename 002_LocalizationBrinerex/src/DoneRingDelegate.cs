@@ -1,0 +1,4 @@
+/*
+ * Called by ConsumableRinger when its ring animation has finished.
+ */
+public delegate void DoneRingDelegate();
