@@ -1,5 +1,4 @@
 using UnityEngine;
-using Facebook;
 using P31RestKit;
 
 public class GuiMenuChooseGameType : ChooseGameView 
