@@ -12,8 +12,6 @@ namespace UnityEngine
 
 		public bool isVisible { get { return enabled; } }
 
-		public Bounds bounds { get { return new Bounds(Vector3.zero, Vector3.zero); } }
-
 		public Material sharedMaterial
 		{
 			get { return shared.Length > 0 ? shared[0] : null; }
