@@ -11,43 +11,6 @@ namespace UnityEngine
 		public Color[] colors = new Color[0];
 		public int[] triangles = new int[0];
 
-		public int vertexCount { get { return vertices.Length; } }
-
-		public Bounds bounds
-		{
-			get
-			{
-				if (vertices.Length == 0) return new Bounds();
-				Bounds b = new Bounds(vertices[0], Vector3.zero);
-				foreach (Vector3 v in vertices) b.Encapsulate(v);
-				return b;
-			}
-		}
-
-		public void Clear()
-		{
-			vertices = new Vector3[0];
-			normals = new Vector3[0];
-			uv = new Vector2[0];
-			colors = new Color[0];
-			triangles = new int[0];
-		}
-
-		public void RecalculateBounds() { }
-
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[vertices.Length];
-			for (int i = 0; i + 2 < triangles.Length; i += 3)
-			{
-				int a = triangles[i], b = triangles[i + 1], c = triangles[i + 2];
-				Vector3 f = Vector3.Cross(vertices[b] - vertices[a], vertices[c] - vertices[a]);
-				n[a] += f; n[b] += f; n[c] += f;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			normals = n;
-		}
-
 		public void CombineMeshes(CombineInstance[] combine)
 		{
 			List<Vector3> v = new List<Vector3>(), nm = new List<Vector3>();
@@ -59,9 +22,9 @@ namespace UnityEngine
 				if (ci.mesh == null) continue;
 				int start = v.Count;
 				foreach (Vector3 p in ci.mesh.vertices) v.Add(ci.transform.MultiplyPoint3x4(p));
-				if (ci.mesh.normals.Length == ci.mesh.vertexCount) foreach (Vector3 p in ci.mesh.normals) nm.Add(ci.transform.MultiplyVector(p).normalized);
-				if (ci.mesh.uv.Length == ci.mesh.vertexCount) u.AddRange(ci.mesh.uv);
-				if (ci.mesh.colors.Length == ci.mesh.vertexCount) c.AddRange(ci.mesh.colors);
+				if (ci.mesh.normals.Length == ci.mesh.vertices.Length) foreach (Vector3 p in ci.mesh.normals) nm.Add(ci.transform.MultiplyVector(p).normalized);
+				if (ci.mesh.uv.Length == ci.mesh.vertices.Length) u.AddRange(ci.mesh.uv);
+				if (ci.mesh.colors.Length == ci.mesh.vertices.Length) c.AddRange(ci.mesh.colors);
 				foreach (int i in ci.mesh.triangles) t.Add(start + i);
 			}
 			vertices = v.ToArray();

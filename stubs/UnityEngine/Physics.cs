@@ -6,21 +6,15 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		public bool isKinematic;
 		public bool useGravity = true;
-		public bool detectCollisions = true;
 		public float mass = 1f;
-		public float drag;
-		public float angularDrag = 0.05f;
-		bool sleeping;
 
 		// Forces change the velocity as one fixed step of 0.02 s would; nothing moves the body.
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (isKinematic) return;
-			sleeping = false;
 			switch (mode)
 			{
 				case ForceMode.Force: velocity += force * (0.02f / mass); break;
@@ -29,9 +23,7 @@ namespace UnityEngine
 				default: velocity += force; break;
 			}
 		}
-		public void Sleep() { sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-		public void WakeUp() { sleeping = false; }
-		public bool IsSleeping() { return sleeping; }
+		public void Sleep() { velocity = Vector3.zero; }
 	}
 
 	public class Collider : Component
@@ -44,26 +36,6 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
-	}
-
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-	}
-
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		public float height = 2f;
-		public int direction = 1;
-	}
-
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh;
-		public bool convex;
 	}
 
 	public struct ContactPoint

@@ -7,8 +7,6 @@ namespace UnityEngine
 		bool instanced;
 
 		public bool enabled = true;
-		public bool castShadows = true;
-		public bool receiveShadows = true;
 
 		public bool isVisible { get { return enabled; } }
 

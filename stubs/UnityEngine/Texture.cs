@@ -7,8 +7,8 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
+		public int width { get; protected set; }
+		public int height { get; protected set; }
 	}
 
 	public class Texture2D : Texture
@@ -23,16 +23,13 @@ namespace UnityEngine
 		}
 
 		public TextureFormat format { get; private set; }
-		public override int width { get { return base.width; } set { } }
-		public override int height { get { return base.height; } set { } }
 
-		public bool Resize(int width, int height)
+		void Resize(int width, int height)
 		{
-			base.width = Math.Max(0, width);
-			base.height = Math.Max(0, height);
-			pixels = new Color[base.width * base.height];
+			this.width = Math.Max(0, width);
+			this.height = Math.Max(0, height);
+			pixels = new Color[this.width * this.height];
 			for (int i = 0; i < pixels.Length; i++) pixels[i] = Color.white;
-			return true;
 		}
 
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
@@ -41,20 +38,7 @@ namespace UnityEngine
 			if (colors == null || colors.Length != pixels.Length) throw new ArgumentException("Array size must be at least width*height");
 			Array.Copy(colors, pixels, pixels.Length);
 		}
-		public Color GetPixel(int x, int y)
-		{
-			if (pixels.Length == 0) return Color.clear;
-			x = Mathf.Clamp(x, 0, base.width - 1);
-			y = Mathf.Clamp(y, 0, base.height - 1);
-			return pixels[y * base.width + x];
-		}
-		public void SetPixel(int x, int y, Color c)
-		{
-			if (x >= 0 && y >= 0 && x < base.width && y < base.height) pixels[y * base.width + x] = c;
-		}
-		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		// Reads the image size from a PNG or JPEG header and resizes to it; the pixels are not decoded.
 		public bool LoadImage(byte[] data)
