@@ -133,7 +133,7 @@ public class AiDefaultLevel : AiRules
 								for (int j = 0; j < card.monsterEffects.Count; j++)
 								{
 										// BUILD TOWER
-										if (card.monsterEffects[j].party == Party.player && card.monsterEffects[j].resourceType == ResourceType.Tower && card.monsterEffects[j].action == ActionType.Add)
+										if (card.monsterEffects[j].party == Party.Player && card.monsterEffects[j].resourceType == ResourceType.Tower && card.monsterEffects[j].action == ActionType.Add)
 										{
 												choice = affordableCards[i];
 												if (debugMode)
@@ -156,7 +156,7 @@ public class AiDefaultLevel : AiRules
 								for (int j = 0; j < card.monsterEffects.Count; j++)
 								{
 										// BUILD WALL
-										if (card.monsterEffects[j].party == Party.player && card.monsterEffects[j].resourceType == ResourceType.Wall && card.monsterEffects[j].action == ActionType.Add)
+										if (card.monsterEffects[j].party == Party.Player && card.monsterEffects[j].resourceType == ResourceType.Wall && card.monsterEffects[j].action == ActionType.Add)
 										{
 												choice = affordableCards[i];
 												if (debugMode)
@@ -233,7 +233,7 @@ public class AiDefaultLevel : AiRules
 								Card card = cards[affordableCards[i]];
 								for (int j = 0; j < card.monsterEffects.Count; j++)
 								{
-										if (card.monsterEffects[j].party == Party.player && card.monsterEffects[j].resourceType == ResourceType.Magic && card.monsterEffects[j].action == ActionType.Add && aiPlayer.magic < 6)   
+										if (card.monsterEffects[j].party == Party.Player && card.monsterEffects[j].resourceType == ResourceType.Magic && card.monsterEffects[j].action == ActionType.Add && aiPlayer.magic < 6)   
 										{
 												choice = affordableCards[i];
 
@@ -303,7 +303,7 @@ public class AiDefaultLevel : AiRules
 						{
 								// lets see if it ends up killing us, and give us a new choice!!
 
-								if (card.monsterEffects[j].party == Party.player && card.monsterEffects[j].action == ActionType.Subtract)
+								if (card.monsterEffects[j].party == Party.Player && card.monsterEffects[j].action == ActionType.Subtract)
 								{
 										if (debugMode)
 										{
@@ -337,7 +337,7 @@ public class AiDefaultLevel : AiRules
 								Card card = cards[choice];
 								for (int j = 0; j < card.monsterEffects.Count; j++)
 								{
-										if ((card.monsterEffects[j].party == Party.player && card.monsterEffects[j].resourceType == ResourceType.Tower && card.monsterEffects[j].action == ActionType.Subtract && card.monsterEffects[j].quantity >= aiPlayer.tower) || (card.monsterEffects[j].resourceType == ResourceType.Health && card.monsterEffects[j].action == ActionType.Subtract && card.monsterEffects[j].quantity >= (aiPlayer.tower + aiPlayer.wall)))
+										if ((card.monsterEffects[j].party == Party.Player && card.monsterEffects[j].resourceType == ResourceType.Tower && card.monsterEffects[j].action == ActionType.Subtract && card.monsterEffects[j].quantity >= aiPlayer.tower) || (card.monsterEffects[j].resourceType == ResourceType.Health && card.monsterEffects[j].action == ActionType.Subtract && card.monsterEffects[j].quantity >= (aiPlayer.tower + aiPlayer.wall)))
 										{
 												choice = -1;
 												break;

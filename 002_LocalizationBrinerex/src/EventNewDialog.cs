@@ -36,7 +36,7 @@ public class EventNewDialog : MonoBehaviour {
 		Debug.LogError("[EventNewDialog] CheckEvents");
 		BSEvent ev = EventsManager.instance.GetRelevantEvent(null);
 
-		if (ev == null || ev.status != BSEvent.Status.Active || KeychainPrefs.GetInt(HAS_SEEN_KEY_PREFIX+ev.eventUuid, 0) != 0)
+		if (ev == null || ev.status != EventStatus.Active || KeychainPrefs.GetInt(HAS_SEEN_KEY_PREFIX+ev.eventUuid, 0) != 0)
 		{
 			Debug.LogError("[EventNewDialog] no new event to show");
 		}

@@ -91,7 +91,7 @@ public class EventsManager : MonoBehaviour
 			if (bSEvent.secondsRemaining == -1 && bSEvent.secondsToStart == -1)
 			{
 				Debug.LogError("[EventsManager] -         no seconds remaining or to start, must be finished event");
-				bSEvent.status = (bSEvent.count < bSEvent.target ? EventStatus.EndedFailure : EventStatus.EndedSuccess);
+				bSEvent.status = (bSEvent.count < bSEvent.target ? EventStatus.EndedFailed : EventStatus.EndedSuccess);
 				str = bSEvent.eventUuid;
 				this.lastCompletedEvent = bSEvent;
 			}

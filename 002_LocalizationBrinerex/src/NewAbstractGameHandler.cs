@@ -574,7 +574,7 @@ public abstract class NewAbstractGameHandler : MonoBehaviour
 				actionDirection = -1;
 			}
 			int magnitude = card.monsterEffects[i].quantity * actionDirection;
-			if (card.monsterEffects[i].party == PlayerParty.Self)
+			if (card.monsterEffects[i].party == Party.Player)
 			{
 				switch (card.monsterEffects[i].resourceType)
 				{

@@ -339,7 +339,7 @@ public class NewVisualsCoordinator : MonoBehaviour
         // check if self tower damage was done and play particle respectively
         foreach (Effects effect in cardPlayed.monsterEffects)
         {
-            if (effect.party == Party.self && effect.action == ActionType.Subtract)
+            if (effect.party == Party.Player && effect.action == ActionType.Subtract)
             {
                 if (effect.resourceType == ResourceType.Gems || effect.resourceType == ResourceType.Magic)
                 {
@@ -348,19 +348,19 @@ public class NewVisualsCoordinator : MonoBehaviour
 					StartCoroutine(PlayParticle(selfMineParticles, playerParticleAnchor.position, isRightSide));
                 }
             }
-            if (effect.party == Party.self && effect.action == ActionType.Subtract && effect.resourceType == ResourceType.Tower)
+            if (effect.party == Party.Player && effect.action == ActionType.Subtract && effect.resourceType == ResourceType.Tower)
             {
                 Debug.Log("Self damage tower");
 				selfDamage = true;
                 StartCoroutine(PlayParticle(selfTowerParticles, playerParticleAnchor.position, isRightSide));
             }
-            else if (effect.party == Party.self && effect.action == ActionType.Subtract && effect.resourceType == ResourceType.Wall)
+            else if (effect.party == Party.Player && effect.action == ActionType.Subtract && effect.resourceType == ResourceType.Wall)
             {
                 Debug.Log("Self damage wall");
 				selfDamage = true;
                 StartCoroutine(PlayParticle(selfWallParticles, playerParticleAnchor.position, isRightSide));
             }
-            if (effect.party == Party.self && effect.action == ActionType.Subtract && effect.resourceType == ResourceType.Health)
+            if (effect.party == Party.Player && effect.action == ActionType.Subtract && effect.resourceType == ResourceType.Health)
             {
                 Debug.Log("Self damage health");
 				selfDamage = true;

@@ -207,7 +207,7 @@ public class TestAI : MonoBehaviour {
 				}
 				
 				int actionQuantity = card.monsterEffects[i].quantity * modMulti;
-				if(card.monsterEffects[i].party == Party.YOU) {
+				if(card.monsterEffects[i].party == Party.Player) {
 					switch(card.monsterEffects[i].resourceType) {
 						case ResourceType.Gems:
 							playedBy.gems = Mathf.Clamp(playedBy.gems + actionQuantity, 0, 1000);

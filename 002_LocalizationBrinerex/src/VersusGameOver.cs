@@ -96,7 +96,7 @@ public class VersusGameOver : MonoBehaviour
 			{
 				Debug.Log("HandleExistingGameSubmission - Game is finished, but local player won, submit as unfinished and let other client mark as finished");
 			}
-			Player player = ((!isPlayerOne) ? Player.TWO : Player.ONE);
+			Player player = ((!isPlayerOne) ? Player.Two : Player.One);
 			if (gameFinished)
 			{
 				RecordStats(game);

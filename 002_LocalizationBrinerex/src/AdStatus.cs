@@ -1,0 +1,9 @@
+/*
+ * State of an end-of-game ad while GameOverAdRunner waits on it.
+ */
+public enum AdStatus
+{
+	Running,
+	Success,
+	Failed
+}

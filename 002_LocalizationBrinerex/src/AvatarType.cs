@@ -1,0 +1,9 @@
+/*
+ * What a profile picker button shows.
+ */
+public enum AvatarType
+{
+	Avatar,
+	Castle,
+	Character
+}

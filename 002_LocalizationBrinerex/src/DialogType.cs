@@ -1,0 +1,9 @@
+/*
+ * The dialogs ReallyGenericDialog registers by kind.
+ */
+public enum DialogType
+{
+	EventNew,
+	EventPrize,
+	LeaderboardTutorial
+}

@@ -1,0 +1,9 @@
+/*
+ * An enemy's difficulty.
+ */
+public enum Difficulty
+{
+	Easy,
+	Medium,
+	Hard
+}

@@ -1,0 +1,9 @@
+/*
+ * Where a versus match stands for this device.
+ */
+public enum MultiplayerMatchStatus
+{
+	LocalPlayerTurn,
+	OpponentTurn,
+	Finished
+}

@@ -1,0 +1,9 @@
+/*
+ * How a card pack reached the player.
+ */
+public enum PurchaseMethod
+{
+	Awarded,
+	Bought,
+	Rebought
+}

@@ -1,0 +1,9 @@
+/*
+ * State of one spinner reel.
+ */
+public enum ReelState
+{
+	IDLE,
+	SPINNING,
+	FINISHED
+}

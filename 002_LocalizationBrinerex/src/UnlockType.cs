@@ -1,0 +1,12 @@
+/*
+ * How an avatar or castle is unlocked.
+ */
+public enum UnlockType
+{
+	Starter,
+	Always,
+	Level,
+	Achievement,
+	DefeatedEnemy,
+	Island
+}

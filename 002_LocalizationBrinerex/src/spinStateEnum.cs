@@ -1,0 +1,11 @@
+/*
+ * Phase of a spinning reel's motion.
+ */
+public enum spinStateEnum
+{
+	IDLEING,
+	SPEEDUP,
+	LASTSPIN,
+	SLOWDOWN,
+	BOUNCE
+}
