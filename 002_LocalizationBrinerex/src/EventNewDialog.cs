@@ -26,12 +26,12 @@ public class EventNewDialog : MonoBehaviour {
 
 	public void CheckEvents()
 	{
-		if (PlayerPrefs.GetInt(DataKeys.TUTORIAL_MAIN_STEP, 0) < 1)
+		if (KeychainPrefs.GetInt(DataKeys.TUTORIAL_MAIN_STEP, 0) < 1)
 		{
 			Debug.LogError("[EventNewDialog] tutorial not done, don't show event splash");
 			return;
 		}
-		Debug.LogError("[EventNewDialog] showing since tutorial step at: "+PlayerPrefs.GetInt(DataKeys.TUTORIAL_MAIN_STEP, 0));
+		Debug.LogError("[EventNewDialog] showing since tutorial step at: "+KeychainPrefs.GetInt(DataKeys.TUTORIAL_MAIN_STEP, 0));
 
 		Debug.LogError("[EventNewDialog] CheckEvents");
 		BSEvent ev = EventsManager.instance.GetRelevantEvent(null);

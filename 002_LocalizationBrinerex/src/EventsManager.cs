@@ -199,7 +199,7 @@ public class EventsManager : MonoBehaviour
 		}
 	}
 
-	public BSEvent GetRelevantEvent(string key)
+	public BSEvent GetRelevantEvent(string key = null)
 	{
 		BSEvent activeEvent = null;
 		int num = -1;
