@@ -7,12 +7,8 @@ namespace UnityEngine
 		bool instanced;
 
 		public bool enabled = true;
-		public bool castShadows = true;
-		public bool receiveShadows = true;
 
 		public bool isVisible { get { return enabled; } }
-
-		public Bounds bounds { get { return new Bounds(Vector3.zero, Vector3.zero); } }
 
 		public Material sharedMaterial
 		{
