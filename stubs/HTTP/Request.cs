@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
+using UnityEngine;
 
 namespace HTTP
 {
@@ -28,6 +29,15 @@ namespace HTTP
 		{
 			this.method = method;
 			this.uri = new Uri(uri);
+		}
+
+		public Request(string uri, WWWForm form) : this("POST", uri)
+		{
+			Bytes = form.data;
+			foreach (KeyValuePair<string, string> h in form.headers)
+			{
+				headers.Set(h.Key, h.Value);
+			}
 		}
 
 		public bool isDone
