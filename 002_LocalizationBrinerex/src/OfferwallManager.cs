@@ -85,7 +85,7 @@ public class OfferwallManager : MonoBehaviour {
 			}			
 		}
 		
-		videoProviders = new List<VideoProvider>();
+		this.videoProviders = new List<VideoProvider>();
 		
 		VideoProvider[] videoProviders = GetComponentsInChildren<VideoProvider>();
 		
