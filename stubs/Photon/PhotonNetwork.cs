@@ -1,4 +1,4 @@
-// Stand-in for Photon PUN's PhotonNetwork: an in-process server on this machine whose rooms live in memory; connect, create, join and leave succeed or fail as PUN's would and send PUN's callback messages to every MonoBehaviour on the next frame.
+// Stand-in for Photon PUN's PhotonNetwork and Photon.MonoBehaviour: an in-process server on this machine whose rooms live in memory; connect, create, join and leave succeed or fail as PUN's would and send PUN's callback messages to every MonoBehaviour on the next frame.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -159,6 +159,8 @@ public static class PhotonNetwork
 
 namespace Photon
 {
+	// A networked script sits beside its PhotonView, as in the scenes PUN builds.
+	[UnityEngine.RequireComponent(typeof(PhotonView))]
 	public class MonoBehaviour : UnityEngine.MonoBehaviour
 	{
 	}
