@@ -24,8 +24,6 @@ namespace UnityEngine
 		public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Data"); } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static int targetFrameRate = -1;

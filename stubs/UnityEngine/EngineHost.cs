@@ -109,6 +109,7 @@ namespace UnityEngine
 			Time.time = Time.deltaTime = Time.fixedTime = Time.levelLoadTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
+			Time.fixedDeltaTime = 0.02f;
 			Resources.UnloadUnusedAssets();
 			PlayerPrefs.Reload();
 		}

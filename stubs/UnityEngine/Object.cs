@@ -45,7 +45,6 @@ namespace UnityEngine
 			Object[] all = FindObjectsOfType(type);
 			return all.Length > 0 ? all[0] : null;
 		}
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
 		// Active GameObjects, or the live components of a type on them, as an array of that type.
 		public static Object[] FindObjectsOfType(Type type)
@@ -65,21 +64,14 @@ namespace UnityEngine
 			return (Object[])a;
 		}
 
-		public static Object Instantiate(Object original) { return Clone(original); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object copy = Clone(original);
-			Transform t = copy is GameObject ? ((GameObject)copy).transform : ((Component)copy).transform;
-			t.position = position;
-			t.rotation = rotation;
-			return copy;
-		}
+		public static Object Instantiate(Object original) { return Clone(original, null, null); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
 
 		// A GameObject (or a component's GameObject) is copied with its children and the serialized
 		// field values of its components, references inside the copied tree pointing at the copies;
 		// then its components wake as new ones do. Other objects are copied field by field.
-		static Object Clone(Object original)
+		static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject go = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
@@ -94,8 +86,8 @@ namespace UnityEngine
 			List<Component> made = new List<Component>();
 			GameObject root = CloneTree(go, null, map, made);
 			root.name = go.name + "(Clone)";
-			root.transform.position = go.transform.position;
-			root.transform.rotation = go.transform.rotation;
+			root.transform.position = position ?? go.transform.position;
+			root.transform.rotation = rotation ?? go.transform.rotation;
 			foreach (KeyValuePair<Object, Object> p in map)
 			{
 				if (p.Key is Component && !(p.Key is Transform)) CopyFields(p.Key, p.Value, p.Key.GetType(), map, 0);

@@ -65,9 +65,7 @@ namespace UnityEngine
 
 		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-		public static string GetString(string key) { return Get(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { Values[key] = value; }
 		public static void SetFloat(string key, float value) { Values[key] = value; }
