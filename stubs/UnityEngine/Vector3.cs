@@ -101,6 +101,10 @@ namespace UnityEngine
 			Vector3 dir = na * (Mathf.Sin((1f - t) * omega) / s) + nb * (Mathf.Sin(t * omega) / s);
 			return dir * len;
 		}
+		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
+		{
+			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
+		}
 		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
 		{
 			Vector3 r;
