@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Material and Shader: keeps a material's shader, colours, floats, textures and texture offsets by property name.
+// Stand-in for UnityEngine.Material and Shader: keeps a material's shader, colours, floats, textures and texture offsets and scales by property name.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,6 +14,7 @@ namespace UnityEngine
 		Dictionary<string, float> floats = new Dictionary<string, float>();
 		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
+		Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
 
 		public Shader shader;
 		public int renderQueue = 2000;
@@ -28,6 +29,7 @@ namespace UnityEngine
 			floats = new Dictionary<string, float>(source.floats);
 			textures = new Dictionary<string, Texture>(source.textures);
 			offsets = new Dictionary<string, Vector2>(source.offsets);
+			scales = new Dictionary<string, Vector2>(source.scales);
 		}
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
@@ -42,5 +44,6 @@ namespace UnityEngine
 		public Texture GetTexture(string p) { Texture t; return textures.TryGetValue(p, out t) ? t : null; }
 		public void SetTextureOffset(string p, Vector2 o) { offsets[p] = o; }
 		public Vector2 GetTextureOffset(string p) { Vector2 o; return offsets.TryGetValue(p, out o) ? o : Vector2.zero; }
+		public void SetTextureScale(string p, Vector2 s) { scales[p] = s; }
 	}
 }

@@ -11,6 +11,8 @@ namespace UnityEngine
 		public Color[] colors = new Color[0];
 		public int[] triangles = new int[0];
 
+		public int vertexCount { get { return vertices.Length; } }
+
 		public void CombineMeshes(CombineInstance[] combine)
 		{
 			List<Vector3> v = new List<Vector3>(), nm = new List<Vector3>();
