@@ -32,8 +32,8 @@ namespace UnityEngine
 				float len = clip != null ? clip.length : 0f;
 				if (position >= len)
 				{
-					if (loop && len > 0f) position %= len;
-					else { playing = false; position = 0f; }
+					if (!loop) playing = false;
+					position = loop && len > 0f ? position % len : 0f;
 				}
 			}
 			since = now;
