@@ -66,7 +66,13 @@ public static class Program
 
 	public static void RegisterScenes()
 	{
-		EngineHost.Scenes["LoadGame"] = () => { foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray()); };
+		EngineHost.Scenes["LoadGame"] = () =>
+		{
+			GameObject cam = new GameObject("Main Camera");
+			cam.AddComponent<Camera>();
+			cam.tag = "MainCamera";
+			foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray());
+		};
 		EngineHost.Scenes["GameNew"] = () => { foreach (string name in GameNew) Build(name, name); };
 	}
 
@@ -119,9 +125,10 @@ public static class Program
 					EngineHost.Frame();
 					break;
 				case "frames": EngineHost.Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
+				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
 				case "pause": EngineHost.Pause(w.Length < 2 || w[1] != "false"); EngineHost.Frame(); break;
 				case "quit": EngineHost.Quit(); Servers.Stop(); return 0;
-				default: Console.WriteLine("host: commands are send, add, frames, pause, quit"); break;
+				default: Console.WriteLine("host: commands are send, add, frames, key, pause, quit"); break;
 			}
 		}
 		EngineHost.Frames(300);
