@@ -37,7 +37,15 @@ public static class Yerdy
 	{
 		if (level >= LogLevel.YRDInfo)
 		{
-			Log("started, currencies " + string.Join(", ", new[] { currency1, currency2, currency3, currency4, currency5, currency6 }));
+			List<string> currencies = new List<string>();
+			foreach (string currency in new[] { currency1, currency2, currency3, currency4, currency5, currency6 })
+			{
+				if (!string.IsNullOrEmpty(currency))
+				{
+					currencies.Add(currency);
+				}
+			}
+			Log("started, currencies " + string.Join(", ", currencies));
 		}
 		SdkDispatch.Later(YerdyCallbacks.RaiseConnected);
 	}
