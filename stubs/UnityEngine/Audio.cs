@@ -6,7 +6,7 @@ namespace UnityEngine
 		public float length { get; internal set; }
 	}
 
-	public static class AudioListener
+	public class AudioListener : Behaviour
 	{
 		public static float volume = 1f;
 	}
@@ -50,5 +50,6 @@ namespace UnityEngine
 		}
 		public void Stop() { Advance(); playing = false; paused = false; position = 0f; }
 		public void Pause() { Advance(); if (playing) paused = true; }
+		public void PlayOneShot(AudioClip shot, float volumeScale) { }
 	}
 }

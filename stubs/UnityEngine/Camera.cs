@@ -7,6 +7,7 @@ namespace UnityEngine
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
+		public int cullingMask = -1;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
 		// The first enabled camera on an active object tagged MainCamera.
