@@ -53,7 +53,7 @@ namespace UnityEngine
 			since = now;
 		}
 
-		internal bool enabled
+		public bool enabled
 		{
 			get { Advance(); return on; }
 			set { Advance(); on = value; }
