@@ -21,11 +21,11 @@ public static class Program
 	// their static instance or FindObjectOfType, one object each.
 	static readonly string[] GameNew =
 	{
-		"MenuManager", "UIHandler", "GameMain", "CardGameManager", "CardHandler", "AIHandler", "GameState", "InventoryManager",
-		"BSUserManager", "BSGamesManager", "LoginManager", "SocialManager", "EventsManager", "AchievementsManager", "StatsTracking",
+		"MenuManager", "UIHandler", "GameMain", "CardGameManager", "CardHandler", "AIHandler", "InventoryManager",
+		"GameScenarioManager", "BSUserManager", "BSGamesManager", "LoginManager", "SocialManager", "EventsManager", "AchievementsManager", "StatsTracking",
 		"PlayerLevelManager", "SinglePlayerEnergyManager", "ArenaEnergyManager", "ArenaOpponentsManager", "CardPackGenerator",
 		"BackButtonManager", "NewVisualsCoordinator", "NewGenericDialog", "NewMainMenu", "NewWorldSelectPanel", "NewLevelSelectPanel",
-		"NewArenaPanel", "NewDeckViewer", "NewCatalogueViewer", "CardEnchantPanel", "NewStoreScreenPanel", "NewPackRewardPanel",
+		"NewArenaPanel", "NewDeckViewer", "NewCatalogueViewer", "CardEnchantPanel", "UnibillHelper", "NewStoreScreenPanel", "NewPackRewardPanel",
 		"NewProfilePanel", "NewStatsPanel", "NewOptionsPanel", "NewLoginPanel", "NewPasswordPanel", "NewLoadPanel", "NewAsyncGameMenu",
 		"NewChooseGameTypePanel", "NewMatchMakingHandler", "NewEmailInvitePanel", "NewFacebookHandler", "NewPullMessageHandler",
 		"FacebookOpponentsPanel", "FacebookFriendsManager", "LeaderboardManager", "LeaderboardPanel", "DailyRewardPanel",
