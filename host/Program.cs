@@ -32,10 +32,10 @@ public static class Program
 		"WeeklyRewardPanel", "EventPrizeDialog", "VictoryDefeat", "VersusGameMode", "VersusGameOver", "VSScreenPanel", "TutorialPanel",
 		"ProfileHUDPanel", "UserAvatarSelectionPanel", "UserCastleSelectionPanel", "CardPopupMenu", "CastleSceneController",
 		"GameEffectController", "GemParticleManager", "PracticeMatchSettings", "StarterBundleTimeTracker", "GiftManager",
-		"BrinerexInterstitialManager", "BrinerexVideoManager", "OfferwallManager", "FreeGemButtonControl", "LocalNotificationManagerNew",
+		"BrinerexInterstitialManager", "BrinerexVideoManager", "OfferwallManager", "LocalNotificationManagerNew",
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
-		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "VersionNo",
-		"DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
+		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
+		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
 	};
 
 	static readonly Assembly[] Assemblies = { typeof(InitialLoadScene).Assembly, typeof(GameObject).Assembly };
@@ -73,7 +73,17 @@ public static class Program
 			cam.tag = "MainCamera";
 			foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray());
 		};
-		EngineHost.Scenes["GameNew"] = () => { foreach (string name in GameNew) Build(name, name); };
+		EngineHost.Scenes["GameNew"] = () =>
+		{
+			foreach (string name in GameNew) Build(name, name);
+			Build("VersionNo", "UILabel", "VersionNo");
+			// Objects whose scripts show and hide their first child.
+			foreach (string name in new[] { "FreeGemButtonControl", "GuiMenuOKCancel" })
+			{
+				Build(name, name);
+				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
+			}
+		};
 	}
 
 	static object Argument(string s)

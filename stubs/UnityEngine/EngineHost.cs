@@ -161,7 +161,14 @@ namespace UnityEngine
 				Object live = Object.FindObjectOfType(t);
 				if (live != null || !typeof(Component).IsAssignableFrom(t)) return live ?? Resources.Blank(t, name, false);
 			}
-			if (t != typeof(GameObject) && t != typeof(Transform) && t.IsAbstract) return null;
+			if (t.IsAbstract)
+			{
+				// The scene holds some concrete kind of it: take the first the build has.
+				Type kind = t;
+				t = new[] { kind.Assembly, c.GetType().Assembly }.Distinct().SelectMany(a => a.GetTypes())
+					.Where(x => kind.IsAssignableFrom(x) && !x.IsAbstract).OrderBy(x => x.Name).FirstOrDefault();
+				if (t == null) return null;
+			}
 			GameObject go = new GameObject(name);
 			go.self = false;
 			go.owner = c;
