@@ -68,6 +68,7 @@ public static class Program
 	{
 		EngineHost.Scenes["LoadGame"] = () =>
 		{
+			Console.WriteLine("host: building scene LoadGame");
 			GameObject cam = new GameObject("Main Camera");
 			cam.AddComponent<Camera>();
 			cam.tag = "MainCamera";
@@ -75,6 +76,7 @@ public static class Program
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{
+			Console.WriteLine("host: building scene GameNew");
 			foreach (string name in GameNew) Build(name, name);
 			Build("VersionNo", "UILabel", "VersionNo");
 			// Objects whose scripts show and hide their first child.
