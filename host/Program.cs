@@ -79,6 +79,12 @@ public static class Program
 			Console.WriteLine("host: building scene GameNew");
 			foreach (string name in GameNew) Build(name, name);
 			Build("VersionNo", "UILabel", "VersionNo");
+			Build("SpinnerMenu", "SpinnerManager", "SpinnerHandler", "ConsumableRinger", "ReelSet");
+			// The spinner's reel set holds its three reels.
+			ReelSet reels = GameObject.Find("SpinnerMenu").GetComponent<ReelSet>();
+			reels.leftReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			reels.midReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			reels.rightReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
 			// Objects whose scripts show and hide their first child.
 			foreach (string name in new[] { "FreeGemButtonControl", "GuiMenuOKCancel" })
 			{
@@ -133,7 +139,7 @@ public static class Program
 				case "add":
 					Type t = w.Length > 1 ? Find(w[1]) : null;
 					if (t == null) { Console.WriteLine("host: no component " + (w.Length > 1 ? w[1] : "")); break; }
-					EngineHost.FillReferences(new GameObject(w[1]).AddComponent(t));
+					EngineHost.Build(() => new GameObject(w[1]).AddComponent(t));
 					EngineHost.Frame();
 					break;
 				case "frames": EngineHost.Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;

@@ -71,6 +71,7 @@ public class ConsumableRinger : MonoBehaviour {
 	}
 
 	void Complete(){
+		InventoryManager.instance.AddItemCount(type, totalAwarded, InventoryManager.TransactionType.Earned);
 		if (doneRing != null)
 		{
 			doneRing();

@@ -861,6 +861,7 @@ public class SpinnerManager : MonoBehaviour
     public void Activate(bool slide = true)
     {
         NGUITools.SetActive(this.gameObject, true);
+        isForeground = true;
         InitSpinProduct();
         CalculateConsumables();
 
@@ -869,7 +870,6 @@ public class SpinnerManager : MonoBehaviour
         StartCoroutine(spinToWinLights.Lights());
         StartCoroutine(spinToWinLights.Title());
         reelSet.LoadReels();
-        isForeground = true;
 
         // sounds -- this is here because spins are cross game boundaries
         SoundManager.GetInstance.MuteGameSound();

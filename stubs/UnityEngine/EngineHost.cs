@@ -225,6 +225,16 @@ namespace UnityEngine
 				levelName = name;
 				Time.levelLoadTime = Time.time;
 			}
+			Build(builder);
+			if (!additive)
+			{
+				foreach (Component c in Live()) Message(c, "OnLevelWasLoaded", level);
+			}
+		}
+
+		// Runs a builder as a scene's part: the components it adds get their references filled, then wake.
+		public static void Build(Action builder)
+		{
 			List<Component> mine;
 			building = true;
 			try
@@ -244,10 +254,6 @@ namespace UnityEngine
 			foreach (Component c in mine) FillReferences(c);
 			foreach (Component c in mine) c.held = false;
 			foreach (Component c in mine) c.UpdateState();
-			if (!additive)
-			{
-				foreach (Component c in Live()) Message(c, "OnLevelWasLoaded", level);
-			}
 		}
 
 		static bool Kept(GameObject g)

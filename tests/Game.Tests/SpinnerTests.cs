@@ -1,0 +1,82 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class SpinnerTests
+{
+	static SpinnerTests()
+	{
+		Servers.Start();
+	}
+
+	static SpinnerManager Boot()
+	{
+		TestSetup.FreshEngine();
+		KeychainPrefs.DeleteAll();
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frames(120);
+		// The network time comes from a thread: wait for it as a player would.
+		for (int i = 0; i < 300 && !FetchTime.GetInstance().NtpAvailable(); i++)
+		{
+			EngineHost.Frame();
+			System.Threading.Thread.Sleep(10);
+		}
+		return SpinnerManager.GetInstance;
+	}
+
+	static void OnlyAvailable(SpinnerManager spinner, params string[] tags)
+	{
+		foreach (SpinPrize p in spinner.spinPrizes) p.available = Array.IndexOf(tags, p.prizeTag) >= 0;
+	}
+
+	[Fact]
+	public void OpeningTheSpinnerGivesAFreeSpinWhoseSpinPaysThePrize()
+	{
+		SpinnerManager spinner = Boot();
+		GameObject.Find("MenuManager").SendMessage("OpenSpinner");
+		EngineHost.Frame();
+		Assert.Equal(1, KeychainPrefs.GetInt("Spins"));
+		Assert.True(spinner.HasFreeSpins());
+		OnlyAvailable(spinner, "Coins100");
+		spinner.SendMessage("StartSpin");
+		EngineHost.Frames(400);
+		Assert.Equal(0, KeychainPrefs.GetInt("Spins"));
+		Assert.Equal(1, KeychainPrefs.GetInt("SpinPrize.Coins100"));
+		Assert.Equal(100, InventoryManager.instance.GetItemCount(InventoryManager.ComsumableType.Coins));
+	}
+
+	[Fact]
+	public void PrizesAreDrawnByWeightWithBigWinsBlackedOutAndFreeSpinsFollowTheirSchedule()
+	{
+		SpinnerManager spinner = Boot();
+		MethodInfo draw = typeof(SpinnerManager).GetMethod("DeterminePrize", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null);
+		FieldInfo won = typeof(SpinnerManager).GetField("winningPrize", BindingFlags.NonPublic | BindingFlags.Instance);
+		// Early spins never land big wins (value level 2 and up), whatever their weight.
+		OnlyAvailable(spinner, "Nothing", "Coins100", "Coins1000", "Bucks5");
+		int coins = 0;
+		for (int i = 0; i < 400; i++)
+		{
+			draw.Invoke(spinner, new object[] { true });
+			string tag = ((SpinPrize)won.GetValue(spinner)).prizeTag;
+			Assert.True(tag == "Nothing" || tag == "Coins100", tag);
+			if (tag == "Coins100") coins++;
+		}
+		// Nothing weighs 40 and Coins100 30.
+		Assert.InRange(coins, 120, 220);
+		// After the black-out big wins can land.
+		OnlyAvailable(spinner, "Coins1000");
+		spinner.totalSpins = 25;
+		draw.Invoke(spinner, new object[] { true });
+		Assert.Equal("Coins1000", ((SpinPrize)won.GetValue(spinner)).prizeTag);
+
+		// A free spin comes once freeSpinRate (24 h) has passed since the last one.
+		KeychainPrefs.SetString("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-2).ToString("u"));
+		GameObject.Find("MenuManager").SendMessage("OpenSpinner");
+		Assert.Equal(0, spinner.GetSpinCount());
+		KeychainPrefs.SetString("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-25).ToString("u"));
+		spinner.CalculateConsumables();
+		Assert.Equal(1, spinner.GetSpinCount());
+		Assert.True(SpinnerManager.HasFreeSpinsStatic());
+	}
+}
