@@ -79,7 +79,7 @@ public static class Program
 			Console.WriteLine("host: building scene GameNew");
 			foreach (string name in GameNew) Build(name, name);
 			Build("VersionNo", "UILabel", "VersionNo");
-			Build("SpinnerMenu", "SpinnerManager", "SpinnerHandler", "ConsumableRinger", "ReelSet");
+			Build("SpinnerMenu", "SpinnerManager", "SpinnerHandler", "ConsumableRinger", "ReelSet", "SpinToWinLights");
 			// The spinner's reel set holds its three reels.
 			ReelSet reels = GameObject.Find("SpinnerMenu").GetComponent<ReelSet>();
 			reels.leftReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
