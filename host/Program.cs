@@ -137,10 +137,10 @@ public static class Program
 			{
 				case "send": if (w.Length >= 3) Send(w[1], w[2], w.Length > 3 ? w[3] : null); EngineHost.Frame(); break;
 				case "add":
-					Type t = w.Length > 1 ? Find(w[1]) : null;
-					if (t == null) { Console.WriteLine("host: no component " + (w.Length > 1 ? w[1] : "")); break; }
-					EngineHost.Build(() => new GameObject(w[1]).AddComponent(t));
-					EngineHost.Frame();
+					// One object named after the first type, carrying every type named.
+					string[] types = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+					if (types.Length == 0) break;
+					EngineHost.Build(() => Build(types[0], types));
 					break;
 				case "frames": EngineHost.Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
 				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
