@@ -82,7 +82,6 @@ public class UIButton : UIButtonColor
 public class UIButtonScale : MonoBehaviour
 {
 	public Transform tweenTarget;
-	public Vector3 hover = new Vector3(1.1f, 1.1f, 1.1f);
 	public Vector3 pressed = new Vector3(1.05f, 1.05f, 1.05f);
 	Vector3 mScale;
 	bool mInitDone;
@@ -116,7 +115,6 @@ public class UIButtonScale : MonoBehaviour
 public class UIButtonOffset : MonoBehaviour
 {
 	public Transform tweenTarget;
-	public Vector3 hover = Vector3.zero;
 	public Vector3 pressed = new Vector3(2f, -2f, 0f);
 	Vector3 mPos;
 	bool mInitDone;

@@ -5,10 +5,7 @@ public class UICamera : MonoBehaviour
 {
 	public class MouseOrTouch
 	{
-		public Vector2 pos;
-		public Vector2 delta;
 		public Vector2 totalDelta;
-		public GameObject current;
 	}
 
 	public static Camera currentCamera;

@@ -15,8 +15,6 @@ public class UISpriteAnimation : MonoBehaviour
 	bool mActive = true;
 	List<string> mSpriteNames = new List<string>();
 
-	public bool isPlaying { get { return mActive; } }
-
 	protected void Start()
 	{
 		RebuildSpriteList();
