@@ -21,21 +21,21 @@ public static class Program
 	// their static instance or FindObjectOfType, one object each.
 	static readonly string[] GameNew =
 	{
-		"MenuManager", "UIHandler", "GameMain", "CardGameManager", "CardHandler", "AIHandler", "GameState", "InventoryManager",
-		"BSUserManager", "BSGamesManager", "LoginManager", "SocialManager", "EventsManager", "AchievementsManager", "StatsTracking",
+		"MenuManager", "UIHandler", "GameMain", "CardGameManager", "CardHandler", "AIHandler", "InventoryManager",
+		"GameScenarioManager", "BSUserManager", "BSGamesManager", "LoginManager", "SocialManager", "EventsManager", "AchievementsManager", "StatsTracking",
 		"PlayerLevelManager", "SinglePlayerEnergyManager", "ArenaEnergyManager", "ArenaOpponentsManager", "CardPackGenerator",
 		"BackButtonManager", "NewVisualsCoordinator", "NewGenericDialog", "NewMainMenu", "NewWorldSelectPanel", "NewLevelSelectPanel",
-		"NewArenaPanel", "NewDeckViewer", "NewCatalogueViewer", "CardEnchantPanel", "NewStoreScreenPanel", "NewPackRewardPanel",
+		"NewArenaPanel", "NewDeckViewer", "NewCatalogueViewer", "CardEnchantPanel", "UnibillHelper", "NewStoreScreenPanel", "NewPackRewardPanel",
 		"NewProfilePanel", "NewStatsPanel", "NewOptionsPanel", "NewLoginPanel", "NewPasswordPanel", "NewLoadPanel", "NewAsyncGameMenu",
 		"NewChooseGameTypePanel", "NewMatchMakingHandler", "NewEmailInvitePanel", "NewFacebookHandler", "NewPullMessageHandler",
 		"FacebookOpponentsPanel", "FacebookFriendsManager", "LeaderboardManager", "LeaderboardPanel", "DailyRewardPanel",
 		"WeeklyRewardPanel", "EventPrizeDialog", "VictoryDefeat", "VersusGameMode", "VersusGameOver", "VSScreenPanel", "TutorialPanel",
 		"ProfileHUDPanel", "UserAvatarSelectionPanel", "UserCastleSelectionPanel", "CardPopupMenu", "CastleSceneController",
 		"GameEffectController", "GemParticleManager", "PracticeMatchSettings", "StarterBundleTimeTracker", "GiftManager",
-		"BrinerexInterstitialManager", "BrinerexVideoManager", "OfferwallManager", "FreeGemButtonControl", "LocalNotificationManagerNew",
+		"BrinerexInterstitialManager", "BrinerexVideoManager", "OfferwallManager", "LocalNotificationManagerNew",
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
-		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "VersionNo",
-		"DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
+		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
+		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
 	};
 
 	static readonly Assembly[] Assemblies = { typeof(InitialLoadScene).Assembly, typeof(GameObject).Assembly };
@@ -68,12 +68,24 @@ public static class Program
 	{
 		EngineHost.Scenes["LoadGame"] = () =>
 		{
+			Console.WriteLine("host: building scene LoadGame");
 			GameObject cam = new GameObject("Main Camera");
 			cam.AddComponent<Camera>();
 			cam.tag = "MainCamera";
 			foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray());
 		};
-		EngineHost.Scenes["GameNew"] = () => { foreach (string name in GameNew) Build(name, name); };
+		EngineHost.Scenes["GameNew"] = () =>
+		{
+			Console.WriteLine("host: building scene GameNew");
+			foreach (string name in GameNew) Build(name, name);
+			Build("VersionNo", "UILabel", "VersionNo");
+			// Objects whose scripts show and hide their first child.
+			foreach (string name in new[] { "FreeGemButtonControl", "GuiMenuOKCancel" })
+			{
+				Build(name, name);
+				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
+			}
+		};
 	}
 
 	static object Argument(string s)
