@@ -56,7 +56,7 @@ public static class NGUITools
 	{
 		int mask = 1 << layer;
 		foreach (Camera cam in Object.FindObjectsOfType(typeof(Camera)))
-			return cam;
+			if ((cam.cullingMask & mask) != 0) return cam;
 		return Camera.main;
 	}
 
@@ -73,6 +73,12 @@ public static class NGUITools
 
 	internal static void PlaySound(AudioClip clip, float volume)
 	{
+		if (clip == null || volume <= 0.01f) return;
+		AudioListener listener = Object.FindObjectOfType(typeof(AudioListener)) as AudioListener;
+		if (listener == null) return;
+		AudioSource source = listener.GetComponent<AudioSource>();
+		if (source == null) source = listener.gameObject.AddComponent<AudioSource>();
+		source.PlayOneShot(clip, volume);
 	}
 
 	// Whether a tap reaches this component: NGUI's camera skips disabled components, objects whose collider is off and disabled buttons.
