@@ -286,58 +286,8 @@ namespace StubServers
 			{
 				return;
 			}
-			try
-			{
-				using (JsonDocument doc = JsonDocument.Parse(data))
-				{
-					call.Body = ToObject(doc.RootElement) as Dictionary<string, object> ?? throw new Fail(400, "Body must be a JSON object");
-				}
-			}
-			catch (JsonException)
-			{
-				throw new Fail(400, "Body is not valid JSON");
-			}
-		}
-
-		static object ToObject(JsonElement e)
-		{
-			switch (e.ValueKind)
-			{
-				case JsonValueKind.Object:
-					Dictionary<string, object> d = new Dictionary<string, object>();
-					foreach (JsonProperty p in e.EnumerateObject())
-					{
-						d[p.Name] = ToObject(p.Value);
-					}
-					return d;
-				case JsonValueKind.Array:
-					List<object> l = new List<object>();
-					foreach (JsonElement i in e.EnumerateArray())
-					{
-						l.Add(ToObject(i));
-					}
-					return l;
-				case JsonValueKind.String:
-					return e.GetString();
-				case JsonValueKind.Number:
-					long lv;
-					ulong uv;
-					if (e.TryGetInt64(out lv))
-					{
-						return lv;
-					}
-					if (e.TryGetUInt64(out uv))
-					{
-						return uv;
-					}
-					return e.GetDouble();
-				case JsonValueKind.True:
-					return true;
-				case JsonValueKind.False:
-					return false;
-				default:
-					return null;
-			}
+			// The client's own JSON library reads the body, as the client writes it.
+			call.Body = MiniJSON.Json.Deserialize(Encoding.UTF8.GetString(data)) as Dictionary<string, object> ?? throw new Fail(400, "Body must be a JSON object");
 		}
 
 		static string Time(DateTime utc)

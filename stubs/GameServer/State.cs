@@ -33,7 +33,7 @@ namespace StubServers
 			{
 				if (u.Arena != null)
 				{
-					u.Arena = (Dictionary<string, object>)ToObject(JsonSerializer.SerializeToElement(u.Arena));
+					u.Arena = (Dictionary<string, object>)MiniJSON.Json.Deserialize(JsonSerializer.Serialize(u.Arena));
 				}
 				users.Add(u);
 				usersByUuid[u.Uuid] = u;
