@@ -103,7 +103,7 @@ public class ContentDownloader : IDisposable
 	{
 		String[] fileParts = fileName.Split ('/');
 		
-		String location = baseURL + this.bucket + "/" + GetPlatformName() + "/" + TelmeTra.TelmeTraPlatform.getAppVersion();
+		String location = (Environment.GetEnvironmentVariable("GAME_CONTENT_URL") ?? baseURL) + this.bucket + "/" + GetPlatformName() + "/" + TelmeTra.TelmeTraPlatform.getAppVersion();
 		for (int i = 0; i < fileParts.Length; i ++ )
 		{
 			location = location + "/" + WWW.EscapeURL( fileParts[i] );
