@@ -42,10 +42,10 @@ public static class Program
 
 	static Type Find(string name)
 	{
-		return Assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
+		return Assemblies.Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
 	}
 
-	static void Build(string objectName, params string[] types)
+	static GameObject Build(string objectName, params string[] types)
 	{
 		GameObject go = null;
 		foreach (string name in types)
@@ -62,6 +62,7 @@ public static class Program
 			}
 			go.AddComponent(t);
 		}
+		return go;
 	}
 
 	public static void RegisterScenes()
@@ -92,6 +93,18 @@ public static class Program
 				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
 			}
 		};
+	}
+
+	static void SetField(GameObject go, string name, string value)
+	{
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f == null) continue;
+			f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+			return;
+		}
+		Console.WriteLine("host: no field " + name + " on " + go.name);
 	}
 
 	static object Argument(string s)
@@ -137,10 +150,16 @@ public static class Program
 			{
 				case "send": if (w.Length >= 3) Send(w[1], w[2], w.Length > 3 ? w[3] : null); EngineHost.Frame(); break;
 				case "add":
-					// One object named after the first type, carrying every type named.
-					string[] types = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+					// One object named after the first type, carrying every type named; field=value words
+					// give its components' serialized values, as the scene would.
+					string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+					string[] types = words.Where(x => !x.Contains("=")).ToArray();
 					if (types.Length == 0) break;
-					EngineHost.Build(() => Build(types[0], types));
+					EngineHost.Build(() =>
+					{
+						GameObject made = Build(types[0], types);
+						if (made != null) foreach (string x in words.Where(x => x.Contains("="))) SetField(made, x.Substring(0, x.IndexOf('=')), x.Substring(x.IndexOf('=') + 1));
+					});
 					break;
 				case "frames": EngineHost.Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
 				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
