@@ -1,12 +1,16 @@
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
 public class SpinnerTests
 {
-	static SpinnerTests()
+	// The game's settings read the servers' addresses once: start them before any test runs.
+	[ModuleInitializer]
+	internal static void StartServers()
 	{
+		TestSetup.Init();
 		Servers.Start();
 	}
 
@@ -39,7 +43,7 @@ public class SpinnerTests
 		Assert.Equal(1, KeychainPrefs.GetInt("Spins"));
 		Assert.True(spinner.HasFreeSpins());
 		OnlyAvailable(spinner, "Coins100");
-		spinner.SendMessage("StartSpin");
+		GameObject.Find("spinButton").SendMessage("OnClick");
 		EngineHost.Frames(400);
 		Assert.Equal(0, KeychainPrefs.GetInt("Spins"));
 		Assert.Equal(1, KeychainPrefs.GetInt("SpinPrize.Coins100"));
@@ -69,6 +73,17 @@ public class SpinnerTests
 		spinner.totalSpins = 25;
 		draw.Invoke(spinner, new object[] { true });
 		Assert.Equal("Coins1000", ((SpinPrize)won.GetValue(spinner)).prizeTag);
+
+		// A top prize shows the win dialog; its OK button goes back to the reels.
+		OnlyAvailable(spinner, "Bucks5");
+		GameObject.Find("MenuManager").SendMessage("OpenSpinner");
+		KeychainPrefs.SetInt("Spins", 1);
+		spinner.SendMessage("StartSpin");
+		EngineHost.Frames(400);
+		Assert.Equal(5, InventoryManager.instance.GetItemCount(InventoryManager.ComsumableType.Bucks));
+		Assert.True(spinner.winDialog.activeSelf);
+		GameObject.Find("winAcceptanceButton").SendMessage("OnClick");
+		Assert.False(spinner.winDialog.activeSelf);
 
 		// A free spin comes once freeSpinRate (24 h) has passed since the last one.
 		KeychainPrefs.SetString("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-2).ToString("u"));
