@@ -36,7 +36,98 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
+		"CardBackHolder",
 	};
+
+	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
+	// root "Prefabs"): path, component types. A prefab's unassigned references each get a child of their
+	// own, as the prefab's parts are, so that every copy has its own.
+	static readonly string[][] Parts =
+	{
+		new[] { "Prefabs/Card", "SimpleCardView", "CardButtonControl", "UIDragPanelContents", "SwipeToTransferDetector", "UIButtonMessage", "CardEdgeColliderControl" },
+		new[] { "NewDeckViewer/Deck", "UIGrid", "CardAddControl" },
+		new[] { "NewDeckViewer/Collection", "UIGrid", "CardAddControl" },
+		new[] { "NewDeckViewer/ArrowLeft" },
+		new[] { "NewDeckViewer/ArrowRight" },
+		new[] { "NewGenericDialog/Title", "UILabel" },
+		new[] { "NewGenericDialog/Body", "UILabel" },
+	};
+
+	// Field values that the scene gives its objects where the code's default is not the scene's:
+	// object path, component type, field, value (references: a path above or a Resources path; arrays: comma-separated).
+	static readonly string[][] Values =
+	{
+		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance", "true" },
+		new[] { "NewGenericDialog", "NewGenericDialog", "titleLabel", "NewGenericDialog/Title" },
+		new[] { "NewGenericDialog", "NewGenericDialog", "bodyLabel", "NewGenericDialog/Body" },
+		new[] { "CardBackHolder", "CardBackHolder", "cardBacks", "CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
+		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab", "Prefabs/Card" },
+		new[] { "NewDeckViewer/Collection", "CardAddControl", "cardPrefab", "Prefabs/Card" },
+		new[] { "NewDeckViewer", "NewDeckViewer", "deckAddControl", "NewDeckViewer/Deck" },
+		new[] { "NewDeckViewer", "NewDeckViewer", "collectionAddControl", "NewDeckViewer/Collection" },
+		new[] { "NewDeckViewer", "NewDeckViewer", "deckUIGrid", "NewDeckViewer/Deck" },
+		new[] { "NewDeckViewer", "NewDeckViewer", "collectionUIGrid", "NewDeckViewer/Collection" },
+		new[] { "NewDeckViewer", "NewDeckViewer", "arrows", "NewDeckViewer/ArrowLeft,NewDeckViewer/ArrowRight" },
+	};
+
+	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();
+
+	static GameObject Part(string path)
+	{
+		GameObject go;
+		if (parts.TryGetValue(path, out go) && go) return go;
+		int slash = path.LastIndexOf('/');
+		go = slash < 0 ? GameObject.Find(path) : null;
+		if (go == null)
+		{
+			go = new GameObject(path.Substring(slash + 1));
+			if (slash >= 0) go.transform.parent = Part(path.Substring(0, slash)).transform;
+			if (path == "Prefabs") go.SetActive(false);
+		}
+		return parts[path] = go;
+	}
+
+	static object Value(string s, Type t)
+	{
+		if (t.IsArray)
+		{
+			string[] items = s.Split(',');
+			Array a = Array.CreateInstance(t.GetElementType(), items.Length);
+			for (int i = 0; i < items.Length; i++) a.SetValue(Value(items[i], t.GetElementType()), i);
+			return a;
+		}
+		if (t.IsEnum) return Enum.Parse(t, s);
+		if (!typeof(UnityEngine.Object).IsAssignableFrom(t)) return Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
+		GameObject go = parts.ContainsKey(s) || GameObject.Find(s) != null ? Part(s) : null;
+		if (go == null) return Resources.Load(s, t);
+		return t == typeof(GameObject) ? go : (object)go.GetComponent(t);
+	}
+
+	static void BuildParts()
+	{
+		parts.Clear();
+		foreach (string[] p in Parts)
+		{
+			GameObject go = Part(p[0]);
+			foreach (string name in p.Skip(1))
+			{
+				Component c = go.AddComponent(Find(name));
+				if (!p[0].StartsWith("Prefabs/")) continue;
+				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+				{
+					if (f.GetValue(c) != null || !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(HideInInspector), false) || f.FieldType.IsAbstract) continue;
+					GameObject child = Part(p[0] + "/" + f.Name);
+					f.SetValue(c, f.FieldType == typeof(GameObject) ? child : (object)(child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType)));
+				}
+			}
+		}
+		foreach (string[] v in Values)
+		{
+			Component c = Part(v[0]).GetComponent(Find(v[1]));
+			FieldInfo f = c.GetType().GetField(v[2], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			f.SetValue(c, Value(v[3], f.FieldType));
+		}
+	}
 
 	static readonly Assembly[] Assemblies = { typeof(InitialLoadScene).Assembly, typeof(GameObject).Assembly };
 
@@ -83,6 +174,7 @@ public static class Program
 				Build(name, name);
 				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
 			}
+			BuildParts();
 		};
 	}
 

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Deck editing and the forge, from the program's start with taps sent as the buttons send them.
+public class CollectionTests
+{
+	// A first start of the game for a player at this level, with no saved decks.
+	public static void NewUser(int level)
+	{
+		TestSetup.FreshEngine();
+		KeychainPrefs.DeleteAll();
+		foreach (string f in Directory.GetFiles(TestSetup.DataDir)) File.Delete(f);
+		((Dictionary<string, RawDeck>)typeof(DeckEditor).GetField("_persistantDeckCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		DeckEditor.userDeckEncrypted = DeckEditor.userCollectionEncrypted = false;
+		KeychainPrefs.SetInt(DataKeys.LEVEL_KEY, level);
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frames(120);
+	}
+
+	public static int Count(string deck, string card)
+	{
+		DeckEditor.LoadDeck(deck);
+		return card == null ? DeckEditor.GetCurrentlyLoadedDeckSize() : DeckEditor.GetCountOfCardInCurrentDeck(card);
+	}
+
+	static void Tap(CardAddControl row, string card)
+	{
+		row.transform.Find(card).gameObject.SendMessage("CardHit");
+		EngineHost.Frames(40);
+	}
+
+	static void OpenDeckViewer()
+	{
+		NewMainMenu.instance.SendMessage("DeckViewerPressed");
+		EngineHost.Frames(90);
+	}
+
+	[Fact]
+	public void ACardMovedFromTheCollectionIsInTheNextMatchsDeck()
+	{
+		NewUser(3);
+		OpenDeckViewer();
+		Assert.Equal(30, Count("default", null));
+		NewDeckViewer.Instance.SendMessage("SwitchViewCollection");
+		EngineHost.Frames(40);
+		Tap(NewDeckViewer.Instance.collectionAddControl, "Catapult");
+		Assert.Equal(31, Count("default", null));
+		Assert.Equal(1, Count("default", "Catapult"));
+		Assert.Equal(0, Count("collection", "Catapult"));
+		Assert.NotNull(NewDeckViewer.Instance.deckAddControl.transform.Find("Catapult"));
+		// The match takes the edited deck, and so does the next start (from the saved, encrypted file).
+		Assert.Equal(31, new Deck(GameConstants.MainUserDeckName, false).cardsInDeck.Count);
+		((Dictionary<string, RawDeck>)typeof(DeckEditor).GetField("_persistantDeckCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		Assert.Equal(1, DeckEditor.FetchPersistantDeck(GameConstants.MainUserDeckName).cardsInDeck.Single(c => c.cardName == "Catapult").countInDeck);
+	}
+
+	[Fact]
+	public void TheDeckKeepsThirtyCardsAndThreeCopiesAtMost()
+	{
+		NewUser(3);
+		DeckEditor.LoadDeck("default");
+		DeckEditor.AddCardToDeck("Pickpocket", 3);
+		DeckEditor.SaveDeckChanges();
+		OpenDeckViewer();
+		// 33 cards: three may go back to the collection, the fourth may not.
+		for (int i = 0; i < 3; i++) Tap(NewDeckViewer.Instance.deckAddControl, "Stone Block");
+		Tap(NewDeckViewer.Instance.deckAddControl, "Mortar Mix");
+		Assert.Equal(30, Count("default", null));
+		Assert.Equal(0, Count("default", "Stone Block"));
+		Assert.Equal(3, Count("default", "Mortar Mix"));
+		Assert.Equal(3, Count("collection", "Stone Block"));
+		Assert.Equal("Deck Size", NewGenericDialog.instance.titleLabel.text);
+		NewDeckViewer.Instance.SendMessage("SwitchViewCollection");
+		EngineHost.Frames(40);
+		Tap(NewDeckViewer.Instance.collectionAddControl, "Pickpocket");
+		Assert.Equal("Limit Reached!", NewGenericDialog.instance.titleLabel.text);
+		Assert.Equal(3, Count("default", "Pickpocket"));
+		Assert.Equal(2, Count("collection", "Pickpocket"));
+	}
+}
