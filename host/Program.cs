@@ -44,11 +44,17 @@ public static class Program
 	// own, as the prefab's parts are, so that every copy has its own.
 	static readonly string[][] Parts =
 	{
-		new[] { "Prefabs/Card", "SimpleCardView", "CardButtonControl", "UIDragPanelContents", "SwipeToTransferDetector", "UIButtonMessage", "CardEdgeColliderControl" },
+		new[] { "Prefabs/Card", "SimpleCardView", "CardButtonControl", "UIButtonScale", "UIDragPanelContents", "SwipeToTransferDetector", "UIButtonMessage", "CardEdgeColliderControl" },
 		new[] { "NewDeckViewer/Deck", "UIGrid", "CardAddControl" },
 		new[] { "NewDeckViewer/Collection", "UIGrid", "CardAddControl" },
 		new[] { "NewDeckViewer/ArrowLeft" },
 		new[] { "NewDeckViewer/ArrowRight" },
+		new[] { "NewCatalogueViewer/Deck", "UIGrid", "CardAddControl" },
+		new[] { "NewCatalogueViewer/ArrowLeft" },
+		new[] { "NewCatalogueViewer/ArrowRight" },
+		new[] { "CardEnchantPanel/Card", "CardDisplayAddControl" },
+		new[] { "CardEnchantPanel/Name", "UILabel" },
+		new[] { "CardEnchantPanel/Tween", "TweenScale" },
 		new[] { "NewGenericDialog/Title", "UILabel" },
 		new[] { "NewGenericDialog/Body", "UILabel" },
 	};
@@ -58,6 +64,14 @@ public static class Program
 	static readonly string[][] Values =
 	{
 		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance", "true" },
+		new[] { "NewCatalogueViewer/Deck", "CardAddControl", "cardPrefab", "Prefabs/Card" },
+		new[] { "NewCatalogueViewer", "NewCatalogueViewer", "deckAddControl", "NewCatalogueViewer/Deck" },
+		new[] { "NewCatalogueViewer", "NewCatalogueViewer", "deckUIGrid", "NewCatalogueViewer/Deck" },
+		new[] { "NewCatalogueViewer", "NewCatalogueViewer", "arrows", "NewCatalogueViewer/ArrowLeft,NewCatalogueViewer/ArrowRight" },
+		new[] { "CardEnchantPanel/Card", "CardDisplayAddControl", "cardPrefab", "Prefabs/Card" },
+		new[] { "CardEnchantPanel", "CardEnchantPanel", "cardDisplayAddControl", "CardEnchantPanel/Card" },
+		new[] { "CardEnchantPanel", "CardEnchantPanel", "cardName", "CardEnchantPanel/Name" },
+		new[] { "CardEnchantPanel", "CardEnchantPanel", "tween", "CardEnchantPanel/Tween" },
 		new[] { "NewGenericDialog", "NewGenericDialog", "titleLabel", "NewGenericDialog/Title" },
 		new[] { "NewGenericDialog", "NewGenericDialog", "bodyLabel", "NewGenericDialog/Body" },
 		new[] { "CardBackHolder", "CardBackHolder", "cardBacks", "CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },

@@ -227,6 +227,7 @@ public class NewCatalogueViewer : NewPanelParent {
 				// perform salvage now
 				if(performSalvage)
 				{
+					DeckEditor.LoadDeck(GameConstants.MainUserCollectionName);
 					DeckEditor.RemoveCardsFromDeck(kvp.Key, cardNamesToCounts[kvp.Key] - 3);
 					DeckEditor.SaveDeckChanges();
 					
@@ -290,7 +291,7 @@ public class NewCatalogueViewer : NewPanelParent {
 
     public void AddCardToCollection(string name)
     {
-        DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
+        DeckEditor.LoadDeck(GameConstants.MainUserCollectionName);
         DeckEditor.AddCardToDeck(name, 1, false); // no auto save
         DeckEditor.SaveDeckChanges();
     }

@@ -8,12 +8,13 @@ using Xunit;
 // Deck editing and the forge, from the program's start with taps sent as the buttons send them.
 public class CollectionTests
 {
-	// A first start of the game for a player at this level, with no saved decks.
+	// A first start of the game for a player at this level, with no saved decks or cloud save.
 	public static void NewUser(int level)
 	{
 		TestSetup.FreshEngine();
 		KeychainPrefs.DeleteAll();
-		foreach (string f in Directory.GetFiles(TestSetup.DataDir)) File.Delete(f);
+		Directory.Delete(TestSetup.DataDir, true);
+		Directory.CreateDirectory(TestSetup.DataDir);
 		((Dictionary<string, RawDeck>)typeof(DeckEditor).GetField("_persistantDeckCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		DeckEditor.userDeckEncrypted = DeckEditor.userCollectionEncrypted = false;
 		KeychainPrefs.SetInt(DataKeys.LEVEL_KEY, level);
@@ -80,5 +81,81 @@ public class CollectionTests
 		Assert.Equal("Limit Reached!", NewGenericDialog.instance.titleLabel.text);
 		Assert.Equal(3, Count("default", "Pickpocket"));
 		Assert.Equal(2, Count("collection", "Pickpocket"));
+	}
+
+	static int Dust { get { return InventoryManager.Instance.GetCurrencyCount(CurrencyType.EnchantDust); } }
+
+	static void OpenForgeOn(string card)
+	{
+		NewMainMenu.instance.SendMessage("CatalogueViewerPressed");
+		EngineHost.Frames(90);
+		NewCatalogueViewer.Instance.deckAddControl.transform.Find(card).gameObject.SendMessage("CardHit");
+		EngineHost.Frames(30);
+	}
+
+	[Fact]
+	public void TheForgeSellsACardForDustAndCraftsOneIntoTheCollection()
+	{
+		NewUser(4);
+		OpenForgeOn("Pickpocket");
+		CardEnchantPanel.Instance.SendMessage("SellCard");
+		Assert.Equal(5, Dust);
+		Assert.Equal(1, Count("collection", "Pickpocket"));
+		CardEnchantPanel.Instance.SendMessage("BuyCard");
+		Assert.Equal(5, Dust);
+		Assert.Equal(1, Count("collection", "Pickpocket"));
+		InventoryManager.Instance.AwardCurrency(CurrencyType.EnchantDust, InventoryManager.CurrencyAwardType.Free, 20);
+		CardEnchantPanel.Instance.SendMessage("BuyCard");
+		Assert.Equal(0, Dust);
+		Assert.Equal(2, Count("collection", "Pickpocket"));
+		Assert.Equal(30, Count("default", null));
+	}
+
+	[Fact]
+	public void TheForgeAsksBeforeTheLastCopyKeepsTheDeckAndCraftsBesideAFullDeck()
+	{
+		NewUser(4);
+		OpenForgeOn("Catapult");
+		// The last copy: only once the player says yes.
+		CardEnchantPanel.Instance.SendMessage("SellCard");
+		Assert.Equal("Careful!", NewGenericDialog.instance.titleLabel.text);
+		Assert.Equal(1, Count("collection", "Catapult"));
+		NewGenericDialog.instance.SendMessage("OnYesClicked");
+		Assert.Equal(0, Count("collection", "Catapult"));
+		int dust = CardUtil.GetDustSellValue("Catapult");
+		Assert.Equal(dust, Dust);
+		// Three in a deck of thirty: none may go, and a crafted fourth goes to the collection.
+		CardEnchantPanel.Instance.SendMessage("DoneWithCard");
+		EngineHost.Frames(30);
+		OpenForgeOn("Stone Block");
+		CardEnchantPanel.Instance.SendMessage("SellCard");
+		Assert.Equal("Your Deck is too small!", NewGenericDialog.instance.titleLabel.text);
+		Assert.Equal(dust, Dust);
+		InventoryManager.Instance.AwardCurrency(CurrencyType.EnchantDust, InventoryManager.CurrencyAwardType.Free, 25 - dust);
+		CardEnchantPanel.Instance.SendMessage("BuyCard");
+		Assert.Equal(0, Dust);
+		Assert.Equal(3, Count("default", "Stone Block"));
+		Assert.Equal(1, Count("collection", "Stone Block"));
+	}
+
+	[Fact]
+	public void SalvagingExtrasTakesCopiesAboveThreeFromTheCollection()
+	{
+		NewUser(4);
+		DeckEditor.LoadDeck("collection");
+		DeckEditor.AddCardToDeck("Stone Block", 2, false);
+		DeckEditor.AddCardToDeck("Citadel", 4, false);
+		DeckEditor.SaveDeckChanges();
+		OpenForgeOn("Pickpocket");
+		CardEnchantPanel.Instance.SendMessage("DoneWithCard");
+		EngineHost.Frames(30);
+		NewCatalogueViewer.Instance.SendMessage("SalvageExtra");
+		NewGenericDialog.instance.SendMessage("OnYesClicked");
+		EngineHost.Frames(30);
+		Assert.Equal(2 * CardUtil.GetDustSellValue("Stone Block") + CardUtil.GetDustSellValue("Citadel"), Dust);
+		Assert.Equal(3, Count("default", "Stone Block"));
+		Assert.Equal(30, Count("default", null));
+		Assert.Equal(0, Count("collection", "Stone Block"));
+		Assert.Equal(3, Count("collection", "Citadel"));
 	}
 }
