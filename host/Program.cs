@@ -40,48 +40,29 @@ public static class Program
 	};
 
 	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
-	// root "Prefabs"): path, component types. A prefab's unassigned references each get a child of their
-	// own, as the prefab's parts are, so that every copy has its own.
+	// root "Prefabs"): path, component type, then the field values that the scene gives it where the code's
+	// default is not the scene's ("field=value"; a reference is a path here, made empty if nothing else makes it,
+	// with a component of the field's type, or a Resources path; an array is comma-separated). A prefab's other references each get a child of
+	// their own, as the prefab's parts are, so that every copy has its own.
 	static readonly string[][] Parts =
 	{
-		new[] { "Prefabs/Card", "SimpleCardView", "CardButtonControl", "UIButtonScale", "UIDragPanelContents", "SwipeToTransferDetector", "UIButtonMessage", "CardEdgeColliderControl" },
-		new[] { "NewDeckViewer/Deck", "UIGrid", "CardAddControl" },
-		new[] { "NewDeckViewer/Collection", "UIGrid", "CardAddControl" },
-		new[] { "NewDeckViewer/ArrowLeft" },
-		new[] { "NewDeckViewer/ArrowRight" },
-		new[] { "NewCatalogueViewer/Deck", "UIGrid", "CardAddControl" },
-		new[] { "NewCatalogueViewer/ArrowLeft" },
-		new[] { "NewCatalogueViewer/ArrowRight" },
-		new[] { "CardEnchantPanel/Card", "CardDisplayAddControl" },
-		new[] { "CardEnchantPanel/Name", "UILabel" },
-		new[] { "CardEnchantPanel/Tween", "TweenScale" },
-		new[] { "NewGenericDialog/Title", "UILabel" },
-		new[] { "NewGenericDialog/Body", "UILabel" },
-	};
-
-	// Field values that the scene gives its objects where the code's default is not the scene's:
-	// object path, component type, field, value (references: a path above or a Resources path; arrays: comma-separated).
-	static readonly string[][] Values =
-	{
-		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance", "true" },
-		new[] { "NewCatalogueViewer/Deck", "CardAddControl", "cardPrefab", "Prefabs/Card" },
-		new[] { "NewCatalogueViewer", "NewCatalogueViewer", "deckAddControl", "NewCatalogueViewer/Deck" },
-		new[] { "NewCatalogueViewer", "NewCatalogueViewer", "deckUIGrid", "NewCatalogueViewer/Deck" },
-		new[] { "NewCatalogueViewer", "NewCatalogueViewer", "arrows", "NewCatalogueViewer/ArrowLeft,NewCatalogueViewer/ArrowRight" },
-		new[] { "CardEnchantPanel/Card", "CardDisplayAddControl", "cardPrefab", "Prefabs/Card" },
-		new[] { "CardEnchantPanel", "CardEnchantPanel", "cardDisplayAddControl", "CardEnchantPanel/Card" },
-		new[] { "CardEnchantPanel", "CardEnchantPanel", "cardName", "CardEnchantPanel/Name" },
-		new[] { "CardEnchantPanel", "CardEnchantPanel", "tween", "CardEnchantPanel/Tween" },
-		new[] { "NewGenericDialog", "NewGenericDialog", "titleLabel", "NewGenericDialog/Title" },
-		new[] { "NewGenericDialog", "NewGenericDialog", "bodyLabel", "NewGenericDialog/Body" },
-		new[] { "CardBackHolder", "CardBackHolder", "cardBacks", "CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
-		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab", "Prefabs/Card" },
-		new[] { "NewDeckViewer/Collection", "CardAddControl", "cardPrefab", "Prefabs/Card" },
-		new[] { "NewDeckViewer", "NewDeckViewer", "deckAddControl", "NewDeckViewer/Deck" },
-		new[] { "NewDeckViewer", "NewDeckViewer", "collectionAddControl", "NewDeckViewer/Collection" },
-		new[] { "NewDeckViewer", "NewDeckViewer", "deckUIGrid", "NewDeckViewer/Deck" },
-		new[] { "NewDeckViewer", "NewDeckViewer", "collectionUIGrid", "NewDeckViewer/Collection" },
-		new[] { "NewDeckViewer", "NewDeckViewer", "arrows", "NewDeckViewer/ArrowLeft,NewDeckViewer/ArrowRight" },
+		new[] { "Prefabs/Card", "SimpleCardView" }, new[] { "Prefabs/Card", "CardButtonControl" }, new[] { "Prefabs/Card", "UIButtonScale" },
+		new[] { "Prefabs/Card", "UIButtonOffset" }, new[] { "Prefabs/Card", "UIDragPanelContents" }, new[] { "Prefabs/Card", "SwipeToTransferDetector" },
+		new[] { "Prefabs/Card", "UIButtonMessage" }, new[] { "Prefabs/Card", "CardEdgeColliderControl" },
+		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance=true", "titleLabel=NewGenericDialog/Title", "bodyLabel=NewGenericDialog/Body" },
+		new[] { "CardBackHolder", "CardBackHolder", "cardBacks=CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
+		new[] { "NewDeckViewer/Deck", "UIGrid" },
+		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewDeckViewer/Collection", "UIGrid" },
+		new[] { "NewDeckViewer/Collection", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewDeckViewer", "NewDeckViewer", "deckAddControl=NewDeckViewer/Deck", "collectionAddControl=NewDeckViewer/Collection",
+			"deckUIGrid=NewDeckViewer/Deck", "collectionUIGrid=NewDeckViewer/Collection", "arrows=NewDeckViewer/ArrowLeft,NewDeckViewer/ArrowRight" },
+		new[] { "NewCatalogueViewer/Deck", "UIGrid" },
+		new[] { "NewCatalogueViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewCatalogueViewer", "NewCatalogueViewer", "deckAddControl=NewCatalogueViewer/Deck", "deckUIGrid=NewCatalogueViewer/Deck",
+			"arrows=NewCatalogueViewer/ArrowLeft,NewCatalogueViewer/ArrowRight" },
+		new[] { "CardEnchantPanel/Card", "CardDisplayAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "CardEnchantPanel", "CardEnchantPanel", "cardDisplayAddControl=CardEnchantPanel/Card", "cardName=CardEnchantPanel/Name", "tween=CardEnchantPanel/Tween" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();
@@ -112,9 +93,10 @@ public static class Program
 		}
 		if (t.IsEnum) return Enum.Parse(t, s);
 		if (!typeof(UnityEngine.Object).IsAssignableFrom(t)) return Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
-		GameObject go = parts.ContainsKey(s) || GameObject.Find(s) != null ? Part(s) : null;
+		string root = s.Split('/')[0];
+		GameObject go = parts.ContainsKey(s) || parts.ContainsKey(root) || GameObject.Find(root) != null ? Part(s) : null;
 		if (go == null) return Resources.Load(s, t);
-		return t == typeof(GameObject) ? go : (object)go.GetComponent(t);
+		return t == typeof(GameObject) ? go : (object)(go.GetComponent(t) ?? go.AddComponent(t));
 	}
 
 	static void BuildParts()
@@ -123,23 +105,24 @@ public static class Program
 		foreach (string[] p in Parts)
 		{
 			GameObject go = Part(p[0]);
-			foreach (string name in p.Skip(1))
+			Type t = Find(p[1]);
+			Component c = go.GetComponent(t) ?? go.AddComponent(t);
+			foreach (string v in p.Skip(2))
 			{
-				Component c = go.AddComponent(Find(name));
-				if (!p[0].StartsWith("Prefabs/")) continue;
-				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-				{
-					if (f.GetValue(c) != null || !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(HideInInspector), false) || f.FieldType.IsAbstract) continue;
-					GameObject child = Part(p[0] + "/" + f.Name);
-					f.SetValue(c, f.FieldType == typeof(GameObject) ? child : (object)(child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType)));
-				}
+				int eq = v.IndexOf('=');
+				FieldInfo f = t.GetField(v.Substring(0, eq), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				f.SetValue(c, Value(v.Substring(eq + 1), f.FieldType));
 			}
 		}
-		foreach (string[] v in Values)
+		foreach (string[] p in Parts.Where(p => p[0].StartsWith("Prefabs/")))
 		{
-			Component c = Part(v[0]).GetComponent(Find(v[1]));
-			FieldInfo f = c.GetType().GetField(v[2], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			f.SetValue(c, Value(v[3], f.FieldType));
+			Component c = Part(p[0]).GetComponent(Find(p[1]));
+			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (f.GetValue(c) != null || !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(HideInInspector), false) || f.FieldType.IsAbstract) continue;
+				GameObject child = Part(p[0] + "/" + f.Name);
+				f.SetValue(c, f.FieldType == typeof(GameObject) ? child : (object)(child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType)));
+			}
 		}
 	}
 
