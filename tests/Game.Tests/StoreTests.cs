@@ -1,0 +1,88 @@
+using UnityEngine;
+using Xunit;
+
+// The card game's store, from the program's start with taps sent as the buttons send them.
+public class StoreTests
+{
+	static int Coins { get { return InventoryManager.Instance.GetCurrencyCount(CurrencyType.Coins); } }
+	static int Gems { get { return InventoryManager.Instance.GetCurrencyCount(CurrencyType.Gems); } }
+
+	static void Tap(string button, bool yes = true)
+	{
+		NewStoreScreenPanel.Instance.buttonAddControl.transform.Find(button).gameObject.SendMessage("ButtonHit");
+		EngineHost.Frames(60);
+		if (yes) NewGenericDialog.instance.SendMessage("OnYesClicked");
+		EngineHost.Frames(30);
+	}
+
+	static void OpenStore(int level)
+	{
+		CollectionTests.NewUser(level);
+		NewMainMenu.instance.SendMessage("StoreButtonPressed");
+		EngineHost.Frames(90);
+	}
+
+	[Fact]
+	public void ACardPackBoughtWithCoinsGoesToTheCollectionAndShowsItsCard()
+	{
+		OpenStore(2);
+		Assert.Equal(100, Coins);
+		int before = CollectionTests.Count("collection", null);
+		Tap("Cards", false);
+		Tap("Single");
+		Assert.Equal(50, Coins);
+		Assert.Equal(before + 1, CollectionTests.Count("collection", null));
+		string card = NewPackRewardPanel.Instance.cardViews[0].cardsName;
+		Assert.True(CollectionTests.Count("collection", card) > 0);
+		Assert.True(NewPackRewardPanel.Instance.isShowing);
+		Assert.Contains(card, KeychainPrefs.GetString(DataKeys.NEW_CARDS_KEY));
+	}
+
+	[Fact]
+	public void VirtualPurchasesNeedTheirPriceAndGiveWhatTheySay()
+	{
+		OpenStore(2);
+		Tap("Cards", false);
+		Tap("Basic", false);
+		Assert.Equal("Insufficient Coins", NewGenericDialog.instance.titleLabel.text);
+		Assert.Equal(100, Coins);
+		Tap("Dust", false);
+		Assert.Equal("Insufficient Crystals", NewGenericDialog.instance.titleLabel.text);
+		InventoryManager.Instance.AwardCurrency(CurrencyType.Gems, InventoryManager.CurrencyAwardType.Free, 20);
+		Tap("Dust");
+		Assert.Equal(0, Gems);
+		Assert.Equal(600, InventoryManager.Instance.GetCurrencyCount(CurrencyType.EnchantDust));
+		InventoryManager.Instance.AwardCurrency(CurrencyType.Coins, InventoryManager.CurrencyAwardType.Free, 100);
+		int before = CollectionTests.Count("collection", null);
+		Tap("Basic");
+		Assert.Equal(0, Coins);
+		Assert.Equal(before + 4, CollectionTests.Count("collection", null));
+	}
+
+	[Fact]
+	public void RealMoneyPurchasesGoToTheBillerWhichAnswersUnpaid()
+	{
+		OpenStore(2);
+		// The bundle comes with adventure progress; the billing stand-in refuses every payment.
+		BundleTracker.instance.StartBundleDate();
+		NewStoreScreenPanel.Instance.SendMessage("OnCloseClicked");
+		NewMainMenu.instance.SendMessage("StoreButtonPressed");
+		EngineHost.Frames(90);
+		Tap("NoAds");
+		Assert.Equal("Purchase Incomplete", NewGenericDialog.instance.titleLabel.text);
+		Assert.False(InventoryManager.Instance.IsNoAdsPurchased());
+		Tap("Bundle");
+		Assert.Equal("Purchase Incomplete", NewGenericDialog.instance.titleLabel.text);
+		Assert.False(BundleTracker.instance.BundlePurchased());
+		Assert.Equal(100, Coins);
+		Assert.Equal(10, Gems);
+		// Had the store been paid (as the biller reports it), the bundle and no-ads are given once.
+		UnibillHelper.instance.OnPurchaseSuccess("starterbundle");
+		UnibillHelper.instance.OnPurchaseSuccess("noads");
+		Assert.Equal(1100, Coins);
+		Assert.Equal(200, InventoryManager.Instance.GetCurrencyCount(CurrencyType.EnchantDust));
+		Assert.True(InventoryManager.Instance.IsNoAdsPurchased());
+		Tap("Bundle", false);
+		Assert.Equal("Already Purchased", NewGenericDialog.instance.titleLabel.text);
+	}
+}
