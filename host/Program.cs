@@ -36,7 +36,126 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
+		"CardBackHolder",
 	};
+
+	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
+	// root "Prefabs"): path, component type, then the field values that the scene gives it where the code's
+	// default is not the scene's ("field=value"; a reference is a path here, made empty if nothing else makes it,
+	// with a component of the field's type, or a Resources path; an array is comma-separated). A prefab's other references each get a child of
+	// their own, as the prefab's parts are, so that every copy has its own.
+	static readonly string[][] Parts =
+	{
+		new[] { "Prefabs/Card", "SimpleCardView" }, new[] { "Prefabs/Card", "CardButtonControl" }, new[] { "Prefabs/Card", "UIButtonScale" },
+		new[] { "Prefabs/Card", "UIButtonOffset" }, new[] { "Prefabs/Card", "UIDragPanelContents" }, new[] { "Prefabs/Card", "SwipeToTransferDetector" },
+		new[] { "Prefabs/Card", "UIButtonMessage" }, new[] { "Prefabs/Card", "CardEdgeColliderControl" },
+		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance=true", "titleLabel=NewGenericDialog/Title", "bodyLabel=NewGenericDialog/Body" },
+		new[] { "CardBackHolder", "CardBackHolder", "cardBacks=CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
+		new[] { "NewDeckViewer/Deck", "UIGrid" },
+		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewDeckViewer/Collection", "UIGrid" },
+		new[] { "NewDeckViewer/Collection", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewDeckViewer", "NewDeckViewer", "deckAddControl=NewDeckViewer/Deck", "collectionAddControl=NewDeckViewer/Collection",
+			"deckUIGrid=NewDeckViewer/Deck", "collectionUIGrid=NewDeckViewer/Collection", "arrows=NewDeckViewer/ArrowLeft,NewDeckViewer/ArrowRight" },
+		new[] { "NewCatalogueViewer/Deck", "UIGrid" },
+		new[] { "NewCatalogueViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewCatalogueViewer", "NewCatalogueViewer", "deckAddControl=NewCatalogueViewer/Deck", "deckUIGrid=NewCatalogueViewer/Deck",
+			"arrows=NewCatalogueViewer/ArrowLeft,NewCatalogueViewer/ArrowRight" },
+		new[] { "CardEnchantPanel/Card", "CardDisplayAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "CardEnchantPanel", "CardEnchantPanel", "cardDisplayAddControl=CardEnchantPanel/Card", "cardName=CardEnchantPanel/Name", "tween=CardEnchantPanel/Tween" },
+		new[] { "Prefabs/StoreButton", "SimpleStoreItemButton", "buttonBgs=Prefabs/StoreButton/Default,Prefabs/StoreButton/Sale,Prefabs/StoreButton/Featured" },
+		new[] { "Prefabs/StoreButton", "CardEdgeColliderControl" }, new[] { "Prefabs/StoreButton", "UIDragPanelContents" },
+		new[] { "NewStoreScreenPanel/Buttons", "UIGrid" },
+		new[] { "NewStoreScreenPanel/Buttons", "StoreItemAddControl", "storeButtonPrefab=Prefabs/StoreButton" },
+		new[] { "NewStoreScreenPanel/Items/Cards", "SimpleStoreItem", "itemTitle=Cards", "awardType=Cards" },
+		new[] { "NewStoreScreenPanel/Items/Crystals", "SimpleStoreItem", "itemTitle=Crystals", "awardType=Crystals" },
+		new[] { "NewStoreScreenPanel/Items/NoAds", "SimpleStoreItem", "itemTitle=NoAds", "awardType=No_Ads", "costType=RealMoney", "costAmnt=1.99", "googlePlayId=noads",
+			"purchaseDescription=No more ads between matches" },
+		new[] { "NewStoreScreenPanel/Items/Bundle", "SimpleStoreItem", "itemTitle=Bundle", "awardType=Bundle", "costType=RealMoney", "costAmnt=4.99", "googlePlayId=starterbundle",
+			"buttonBG=Featured", "purchaseDescription=A rare pack, 1000 coins and 200 dust" },
+		new[] { "NewStoreScreenPanel/Items/Single", "SimpleStoreItem", "itemTitle=Single", "awardType=Single_Pack", "costType=Coins", "costAmnt=50", "purchaseDescription=One card" },
+		new[] { "NewStoreScreenPanel/Items/Basic", "SimpleStoreItem", "itemTitle=Basic", "awardType=Basic_Pack", "costType=Coins", "costAmnt=200", "purchaseDescription=Four cards, one of them common" },
+		new[] { "NewStoreScreenPanel/Items/Rare", "SimpleStoreItem", "itemTitle=Rare", "awardType=Rare_Pack", "costType=Gems", "costAmnt=20", "purchaseDescription=Four cards, one of them rare" },
+		new[] { "NewStoreScreenPanel/Items/Dust", "SimpleStoreItem", "itemTitle=Dust", "awardType=Dust_Pack", "costType=Gems", "costAmnt=30", "awardCurrencyType=EnchantDust", "awardAmnt=600",
+			"purchaseDescription=600 dust for the forge" },
+		new[] { "NewStoreScreenPanel/Items/Gems45", "SimpleStoreItem", "itemTitle=Gems45", "awardType=MediumGemPack", "costType=RealMoney", "costAmnt=4.99", "awardCurrencyType=Gems", "awardAmnt=45",
+			"googlePlayId=gems45", "purchaseDescription=45 crystals" },
+		new[] { "NewStoreScreenPanel/Items/Gems100", "SimpleStoreItem", "itemTitle=Gems100", "awardType=LargeGemPack", "costType=RealMoney", "costAmnt=9.99", "awardCurrencyType=Gems", "awardAmnt=100",
+			"googlePlayId=gems100", "purchaseDescription=100 crystals" },
+		new[] { "NewStoreScreenPanel", "NewStoreScreenPanel", "buttonAddControl=NewStoreScreenPanel/Buttons", "buttonUIGrid=NewStoreScreenPanel/Buttons",
+			"arrows=NewStoreScreenPanel/ArrowLeft,NewStoreScreenPanel/ArrowRight", "bundleItem=NewStoreScreenPanel/Items/Bundle",
+			"storeItemsMain=NewStoreScreenPanel/Items/Cards,NewStoreScreenPanel/Items/Crystals,NewStoreScreenPanel/Items/NoAds",
+			"storeItemsCards=NewStoreScreenPanel/Items/Single,NewStoreScreenPanel/Items/Basic,NewStoreScreenPanel/Items/Rare,NewStoreScreenPanel/Items/Dust",
+			"storeItemsGems=NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100",
+			"masterStoreItems=NewStoreScreenPanel/Items/NoAds,NewStoreScreenPanel/Items/Bundle,NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100" },
+		new[] { "NewPackRewardPanel/Card1", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card2", "UIButtonOffset" },
+		new[] { "NewPackRewardPanel/Card3", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card4", "UIButtonOffset" },
+		new[] { "NewPackRewardPanel", "NewPackRewardPanel", "cardViews=NewPackRewardPanel/Card1,NewPackRewardPanel/Card2,NewPackRewardPanel/Card3,NewPackRewardPanel/Card4",
+			"cardPackRewardFinalAnchors=NewPackRewardPanel/Anchor1,NewPackRewardPanel/Anchor2,NewPackRewardPanel/Anchor3,NewPackRewardPanel/Anchor4",
+			"cardCountLabels=NewPackRewardPanel/Count1/Label,NewPackRewardPanel/Count2/Label,NewPackRewardPanel/Count3/Label,NewPackRewardPanel/Count4/Label",
+			"okButton=NewPackRewardPanel/Ok/Button", "rebuyButton=NewPackRewardPanel/Rebuy/Button" },
+	};
+
+	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();
+
+	static GameObject Part(string path)
+	{
+		GameObject go;
+		if (parts.TryGetValue(path, out go) && go) return go;
+		int slash = path.LastIndexOf('/');
+		go = slash < 0 ? GameObject.Find(path) : null;
+		if (go == null)
+		{
+			go = new GameObject(path.Substring(slash + 1));
+			if (slash >= 0) go.transform.parent = Part(path.Substring(0, slash)).transform;
+			if (path == "Prefabs") go.SetActive(false);
+		}
+		return parts[path] = go;
+	}
+
+	static object Value(string s, Type t)
+	{
+		if (t.IsArray)
+		{
+			string[] items = s.Split(',');
+			Array a = Array.CreateInstance(t.GetElementType(), items.Length);
+			for (int i = 0; i < items.Length; i++) a.SetValue(Value(items[i], t.GetElementType()), i);
+			return a;
+		}
+		if (t.IsEnum) return Enum.Parse(t, s);
+		if (!typeof(UnityEngine.Object).IsAssignableFrom(t)) return Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
+		string root = s.Split('/')[0];
+		GameObject go = parts.ContainsKey(s) || parts.ContainsKey(root) || GameObject.Find(root) != null ? Part(s) : null;
+		if (go == null) return Resources.Load(s, t);
+		return t == typeof(GameObject) ? go : (object)(go.GetComponent(t) ?? go.AddComponent(t));
+	}
+
+	static void BuildParts()
+	{
+		parts.Clear();
+		foreach (string[] p in Parts)
+		{
+			GameObject go = Part(p[0]);
+			Type t = Find(p[1]);
+			Component c = go.GetComponent(t) ?? go.AddComponent(t);
+			foreach (string v in p.Skip(2))
+			{
+				int eq = v.IndexOf('=');
+				FieldInfo f = t.GetField(v.Substring(0, eq), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				f.SetValue(c, Value(v.Substring(eq + 1), f.FieldType));
+			}
+		}
+		foreach (string[] p in Parts.Where(p => p[0].StartsWith("Prefabs/")))
+		{
+			Component c = Part(p[0]).GetComponent(Find(p[1]));
+			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (f.GetValue(c) != null || !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(HideInInspector), false) || f.FieldType.IsAbstract) continue;
+				GameObject child = Part(p[0] + "/" + f.Name);
+				f.SetValue(c, f.FieldType == typeof(GameObject) ? child : (object)(child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType)));
+			}
+		}
+	}
 
 	static readonly Assembly[] Assemblies = { typeof(InitialLoadScene).Assembly, typeof(GameObject).Assembly };
 
@@ -85,6 +204,7 @@ public static class Program
 				Build(name, name);
 				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
 			}
+			BuildParts();
 		};
 	}
 
