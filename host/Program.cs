@@ -83,7 +83,42 @@ public static class Program
 				Build(name, name);
 				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
 			}
+			Build("LevelInspector", "SinglePlayerLevelInspector");
+			Build("SelectContainer", "GameObjectAnchorControl");
+			Build("DropdownMenu", "DropdownMenu");
+			AdventureIslands();
+			// The match screen's two player panels.
+			UIHandler ui = GameObject.Find("UIHandler").GetComponent<UIHandler>();
+			ui.player1Info = new GameObject("Player1Info").AddComponent<PlayerInfo>();
+			ui.player2Info = new GameObject("Player2Info").AddComponent<PlayerInfo>();
 		};
+	}
+
+	// The adventure's islands as the level select scene holds them: five worlds of five opponents,
+	// each opponent with three difficulty levels that play the opponent deck the build ships.
+	static void AdventureIslands()
+	{
+		NewLevelSelectPanel panel = GameObject.Find("NewLevelSelectPanel").GetComponent<NewLevelSelectPanel>();
+		panel.worldMarkers = new WorldMarkers[GameConstants.TotalNumberOfSinglePlayerWorlds];
+		for (int w = 0; w < panel.worldMarkers.Length; w++)
+		{
+			WorldMarkers world = new GameObject("World" + w).AddComponent<WorldMarkers>();
+			world.islandNumber = w;
+			world.levelMarkers = new SingleplayerLevelMarker[GameConstants.TotalNumberOfEnemiesPerWorld];
+			for (int l = 0; l < world.levelMarkers.Length; l++)
+			{
+				SingleplayerLevelMarker m = new GameObject("Level" + l).AddComponent<SingleplayerLevelMarker>();
+				m.transform.parent = world.transform;
+				m.opponentName = SinglePlayerConstants.SINGLEPLAYER_AVATAR_KEYS[w * 5 + l].Replace('_', ' ');
+				m.difficultyLevels = new OpponentDifficultyLevel[3];
+				for (int d = 0; d < 3; d++)
+				{
+					m.difficultyLevels[d] = new OpponentDifficultyLevel { opponentDeck = "goblin1", rewardCoins = 10 * (w + 1) * (d + 1), rewardExp = 10 * (w + 1) * (d + 1) };
+				}
+				world.levelMarkers[l] = m;
+			}
+			panel.worldMarkers[w] = world;
+		}
 	}
 
 	static object Argument(string s)
