@@ -50,4 +50,46 @@ public class ProgressionTests
 		EngineHost.Frames(2);
 		Assert.Equal(energy.MaxEnergy, energy.CurrentEnergy);
 	}
+
+	static int CollectionCount(string card)
+	{
+		DeckEditor.LoadDeck(GameConstants.MainUserCollectionName);
+		return DeckEditor.GetCountOfCardInCurrentDeck(card);
+	}
+
+	[Fact]
+	public void ExperienceCarriesOverLevelsUpAndPaysEachLevelsReward()
+	{
+		Boot();
+		EngineHost.Frames(40);
+		PlayerLevelManager p = PlayerLevelManager.Instance;
+		Assert.Equal(1, p.GetCurrentLevel());
+		p.GainExperience(80);
+		Assert.Equal(80, p.GetCurrentXP());
+		// Level 2 gives its named card to the collection; the overflow carries over, the bar grows by 30%.
+		string card = p.GetLevelupRewardData(2).specificCardName;
+		int had = CollectionCount(card);
+		p.GainExperience(50);
+		Assert.Equal(new[] { 2, 30, 130 }, new[] { p.GetCurrentLevel(), p.GetCurrentXP(), p.GetRequiredXPtoLevelUp() });
+		Assert.Equal(card, p.GetLastCardRewardedName());
+		Assert.Equal(had + 1, CollectionCount(card));
+		// Level 4 pays gems, level 10 raises the energy cap; every reward refills energy.
+		int gems = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Gems);
+		KeychainPrefs.SetInt(DataKeys.LEVEL_KEY, 3);
+		p.GainExperience(p.GetRequiredXPtoLevelUp() - 30);
+		Assert.Equal(gems + p.GetLevelupRewardData(4).rewardAmount, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Gems));
+		Assert.Null(p.GetLastCardRewardedName());
+		float max = SinglePlayerEnergyManager.Instance.MaxEnergy;
+		SinglePlayerEnergyManager.Instance.ConsumeEnergy(3);
+		KeychainPrefs.SetInt(DataKeys.LEVEL_KEY, 9);
+		p.GainExperience(1000);
+		Assert.Equal(10, p.GetCurrentLevel());
+		Assert.Equal(max + 2, SinglePlayerEnergyManager.Instance.MaxEnergy);
+		Assert.Equal(max + 2, SinglePlayerEnergyManager.Instance.CurrentEnergy);
+		// At the cap XP stops.
+		KeychainPrefs.SetInt(DataKeys.LEVEL_KEY, 49);
+		p.GainExperience(100000);
+		p.GainExperience(100000);
+		Assert.Equal(new[] { 50, 0, 0 }, new[] { p.GetCurrentLevel(), p.GetCurrentXP(), p.GetRequiredXPtoLevelUp() });
+	}
 }
