@@ -91,6 +91,12 @@ public static class Program
 			UIHandler ui = GameObject.Find("UIHandler").GetComponent<UIHandler>();
 			ui.player1Info = new GameObject("Player1Info").AddComponent<PlayerInfo>();
 			ui.player2Info = new GameObject("Player2Info").AddComponent<PlayerInfo>();
+			// The scene's main dialog is the one reached through NewGenericDialog.instance.
+			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
+			// The daily reward panel's five boxes.
+			DailyRewardPanel daily = GameObject.Find("DailyRewardPanel").GetComponent<DailyRewardPanel>();
+			daily.rewardBoxes = new ToggleButton[5];
+			for (int i = 0; i < daily.rewardBoxes.Length; i++) daily.rewardBoxes[i] = new GameObject("RewardBox" + i).AddComponent<ToggleButton>();
 		};
 	}
 

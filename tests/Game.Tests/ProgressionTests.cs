@@ -92,4 +92,40 @@ public class ProgressionTests
 		p.GainExperience(100000);
 		Assert.Equal(new[] { 50, 0, 0 }, new[] { p.GetCurrentLevel(), p.GetCurrentXP(), p.GetRequiredXPtoLevelUp() });
 	}
+
+	// The panel reads the last collection time when it starts, as on the next launch.
+	static int DailyAfter(double hours, int streak)
+	{
+		KeychainPrefs.SetString(DataKeys.DAILYREWARD_LASTTIMECOLLECTED_KEY, DateTime.Now.AddHours(-hours).ToString());
+		KeychainPrefs.SetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY, streak);
+		Tap("DailyRewardPanel", "Start");
+		int coins = DailyRewardPanel.Instance.CheckIfEarnedDailyReward();
+		EngineHost.Frames(90);
+		return coins;
+	}
+
+	[Fact]
+	public void DailyRewardGrowsEachDayPaysAGemOnTheFifthAndResetsAfterTwoDays()
+	{
+		Boot();
+		int coins = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Coins);
+		int gems = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Gems);
+		Assert.Equal(60, DailyAfter(25, 2));
+		Assert.Equal(3, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
+		Assert.Equal(coins + 60, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Coins));
+		// Too soon: nothing.
+		Assert.Equal(0, DailyAfter(12, 3));
+		Assert.Equal(3, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
+		// The fifth day pays a gem; the day after that starts over at 20 coins.
+		DailyAfter(30, 4);
+		Assert.Equal(gems + 1, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Gems));
+		Assert.Equal(5, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
+		Assert.Equal(20, DailyAfter(24.5, 5));
+		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
+		// More than 48 hours away breaks the streak.
+		coins = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Coins);
+		Assert.Equal(20, DailyAfter(50, 3));
+		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
+		Assert.Equal(coins + 20, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Coins));
+	}
 }
