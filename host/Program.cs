@@ -93,6 +93,18 @@ public static class Program
 			UIHandler ui = GameObject.Find("UIHandler").GetComponent<UIHandler>();
 			ui.player1Info = new GameObject("Player1Info").AddComponent<PlayerInfo>();
 			ui.player2Info = new GameObject("Player2Info").AddComponent<PlayerInfo>();
+			// Each holds the basic castle until the match builds its own.
+			ui.player1Info.towerDisplay = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(ResourceKeys.Prefab_Tower + "Basic"))).GetComponent<TowerDisplay>();
+			ui.player2Info.towerDisplay = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(ResourceKeys.Prefab_Tower + "Basic_Enemy"))).GetComponent<TowerDisplay>();
+			ui.helpText = new GameObject("HelpText").AddComponent<AnimatedText>();
+			ui.helpText.label = ui.helpText.gameObject.AddComponent<UILabel>();
+			CardTable();
+			Build("GameSpeedController", "GameSpeedController");
+			// The turn banner: its background and label on one object.
+			BannerMessage banner = new GameObject("Banner").AddComponent<BannerMessage>();
+			banner.bannerBG = banner.transform;
+			banner.gameObject.AddComponent<UISlicedSprite>();
+			banner.label = banner.gameObject.AddComponent<UILabel>();
 			// The scene's main dialog is the one reached through NewGenericDialog.instance.
 			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
 			// The daily reward panel's five boxes.
@@ -127,6 +139,45 @@ public static class Program
 			}
 			panel.worldMarkers[w] = world;
 		}
+	}
+
+	// The match screen's card table: the card pool with its card prefab, and the places of the
+	// player's five cards and of the AI's.
+	static void CardTable()
+	{
+		CardHandler h = GameObject.Find("CardHandler").GetComponent<CardHandler>();
+		CardPrefabHolder pool = new GameObject("CardPrefabHolder").AddComponent<CardPrefabHolder>();
+		pool.cardPrefab = new GameObject("Card");
+		foreach (Type t in new[] { typeof(BoxCollider), typeof(TweenRotation), typeof(TweenPosition), typeof(TweenScale), typeof(Spin), typeof(CardInfo), typeof(CardEffect), typeof(TriggerCheck) })
+		{
+			pool.cardPrefab.AddComponent(t);
+		}
+		BoxCollider blocker = new GameObject("FannedBlocker").AddComponent<BoxCollider>();
+		blocker.transform.parent = pool.cardPrefab.transform;
+		new GameObject("Shadow").transform.parent = blocker.transform;
+		pool.cardPrefab.GetComponent<TriggerCheck>().fannedBlocker = blocker;
+		pool.cardPrefab.GetComponent<CardInfo>().cardEffect = pool.cardPrefab.GetComponent<CardEffect>();
+		CardBackHolder backs = new GameObject("CardBackHolder").AddComponent<CardBackHolder>();
+		backs.cardBacks = new Texture2D[4];
+		for (int i = 0; i < backs.cardBacks.Length; i++) backs.cardBacks[i] = new Texture2D(4, 4) { name = ((CardRarity)i).ToString() };
+		pool.cardPrefab.SetActive(false);
+		h.playerHandCards = new CardInfo[5];
+		h.playerCardHolders = Places("CardHolder", 5);
+		h.aiVisualCardHolders = Places("AiVisualCardHolder", 5);
+		h.aiCardPlaceholders = Places("AiCardPlaceholder", 5);
+		h.fannedCardPositions = Places("FannedCardPosition", 5);
+	}
+
+	static Transform[] Places(string name, int n)
+	{
+		GameObject parent = new GameObject(name + "s");
+		Transform[] places = new Transform[n];
+		for (int i = 0; i < n; i++)
+		{
+			places[i] = new GameObject(name + i).transform;
+			places[i].parent = parent.transform;
+		}
+		return places;
 	}
 
 	static object Argument(string s)
