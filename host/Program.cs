@@ -96,10 +96,18 @@ public static class Program
 			// Each holds the basic castle until the match builds its own.
 			ui.player1Info.towerDisplay = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(ResourceKeys.Prefab_Tower + "Basic"))).GetComponent<TowerDisplay>();
 			ui.player2Info.towerDisplay = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(ResourceKeys.Prefab_Tower + "Basic_Enemy"))).GetComponent<TowerDisplay>();
-			ui.helpText = new GameObject("HelpText").AddComponent<AnimatedText>();
-			ui.helpText.label = ui.helpText.gameObject.AddComponent<UILabel>();
+			ui.helpText = OwnWidgets(new GameObject("HelpText").AddComponent<AnimatedText>());
+			ui.salvageText = OwnWidgets(new GameObject("SalvageText").AddComponent<MovingText>());
+			ui.salvageText.transform.parent = ui.transform;
+			foreach (PlayerInfo info in new[] { ui.player1Info, ui.player2Info })
+			{
+				OwnWidgets(info);
+				info.gemBookAnim = new GameObject("GemBookAnim").AddComponent<GemsFromBookAnimation>();
+				info.gemBookAnim.transform.parent = info.transform;
+			}
 			CardTable();
 			Build("GameSpeedController", "GameSpeedController");
+			Build("TitleDropdown", "TitleDropdown");
 			// The turn banner: its background and label on one object.
 			BannerMessage banner = new GameObject("Banner").AddComponent<BannerMessage>();
 			banner.bannerBG = banner.transform;
@@ -162,10 +170,24 @@ public static class Program
 		for (int i = 0; i < backs.cardBacks.Length; i++) backs.cardBacks[i] = new Texture2D(4, 4) { name = ((CardRarity)i).ToString() };
 		pool.cardPrefab.SetActive(false);
 		h.playerHandCards = new CardInfo[5];
+		h.aiCardHolder = new GameObject("AiCardHolder").transform;
 		h.playerCardHolders = Places("CardHolder", 5);
 		h.aiVisualCardHolders = Places("AiVisualCardHolder", 5);
 		h.aiCardPlaceholders = Places("AiCardPlaceholder", 5);
 		h.fannedCardPositions = Places("FannedCardPosition", 5);
+	}
+
+	// Each label, sprite and texture of the component its own, on a child, as the scene gives it.
+	static T OwnWidgets<T>(T c) where T : Component
+	{
+		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			if (!typeof(UIWidget).IsAssignableFrom(f.FieldType) || f.GetValue(c) != null) continue;
+			GameObject child = new GameObject(f.Name);
+			child.transform.parent = c.transform;
+			f.SetValue(c, child.AddComponent(f.FieldType));
+		}
+		return c;
 	}
 
 	static Transform[] Places(string name, int n)
@@ -230,9 +252,10 @@ public static class Program
 					break;
 				case "frames": EngineHost.Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
 				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
+				case "wait": System.Threading.Thread.Sleep((int)(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) * 1000)); EngineHost.Frame(); break;
 				case "pause": EngineHost.Pause(w.Length < 2 || w[1] != "false"); EngineHost.Frame(); break;
 				case "quit": EngineHost.Quit(); Servers.Stop(); return 0;
-				default: Console.WriteLine("host: commands are send, add, frames, key, pause, quit"); break;
+				default: Console.WriteLine("host: commands are send, add, frames, wait, key, pause, quit"); break;
 			}
 		}
 		EngineHost.Frames(300);
