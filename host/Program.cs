@@ -104,10 +104,20 @@ public static class Program
 				OwnWidgets(info);
 				info.gemBookAnim = new GameObject("GemBookAnim").AddComponent<GemsFromBookAnimation>();
 				info.gemBookAnim.transform.parent = info.transform;
+				info.gemBookAnim.isLeftPlayer = info == ui.player1Info;
+				info.gemBookAnim.gemParents = new GameObject[6];
+				info.gemBookAnim.miniGems = new UISprite[6];
+				for (int i = 0; i < 6; i++)
+				{
+					info.gemBookAnim.gemParents[i] = new GameObject("GemParent" + i);
+					info.gemBookAnim.gemParents[i].transform.parent = info.gemBookAnim.transform;
+					info.gemBookAnim.miniGems[i] = new GameObject("MiniGem").AddComponent<UISprite>();
+					info.gemBookAnim.miniGems[i].transform.parent = info.gemBookAnim.gemParents[i].transform;
+				}
 			}
 			CardTable();
 			Build("GameSpeedController", "GameSpeedController");
-			Build("TitleDropdown", "TitleDropdown");
+			Build("TitleDropdown", "TweenPosition", "TitleDropdown");
 			// The turn banner: its background and label on one object.
 			BannerMessage banner = new GameObject("Banner").AddComponent<BannerMessage>();
 			banner.bannerBG = banner.transform;
