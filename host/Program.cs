@@ -123,6 +123,12 @@ public static class Program
 			banner.bannerBG = banner.transform;
 			banner.gameObject.AddComponent<UISlicedSprite>();
 			banner.label = banner.gameObject.AddComponent<UILabel>();
+			// The end screen's tweened coin and XP counters.
+			VictoryDefeat end = GameObject.Find("VictoryDefeat").GetComponent<VictoryDefeat>();
+			end.gainedCoinsObject = Tweened("GainedCoins");
+			end.gainedXPObject = Tweened("GainedXP");
+			end.nextLevelReward = OwnWidgets(new GameObject("NextLevelReward").AddComponent<LevelRewardDisplay>());
+			end.justAwardedReward = OwnWidgets(new GameObject("JustAwardedReward").AddComponent<LevelRewardDisplay>());
 			// The scene's main dialog is the one reached through NewGenericDialog.instance.
 			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
 			// The daily reward panel's five boxes.
@@ -198,6 +204,17 @@ public static class Program
 			f.SetValue(c, child.AddComponent(f.FieldType));
 		}
 		return c;
+	}
+
+	// An object and its first child, each with a position tween.
+	static GameObject Tweened(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<TweenPosition>();
+		GameObject child = new GameObject(name + "Label");
+		child.AddComponent<TweenPosition>();
+		child.transform.parent = go.transform;
+		return go;
 	}
 
 	static Transform[] Places(string name, int n)
