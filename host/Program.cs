@@ -204,8 +204,149 @@ public static class Program
 				Build(name, name);
 				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
 			}
+			Build("LevelInspector", "SinglePlayerLevelInspector");
+			Build("SelectContainer", "GameObjectAnchorControl");
+			Build("DropdownMenu", "DropdownMenu");
+			AdventureIslands();
+			// The match screen's two player panels.
+			UIHandler ui = GameObject.Find("UIHandler").GetComponent<UIHandler>();
+			ui.player1Info = new GameObject("Player1Info").AddComponent<PlayerInfo>();
+			ui.player2Info = new GameObject("Player2Info").AddComponent<PlayerInfo>();
+			// Each holds the basic castle until the match builds its own.
+			ui.player1Info.towerDisplay = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(ResourceKeys.Prefab_Tower + "Basic"))).GetComponent<TowerDisplay>();
+			ui.player2Info.towerDisplay = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(ResourceKeys.Prefab_Tower + "Basic_Enemy"))).GetComponent<TowerDisplay>();
+			ui.helpText = OwnWidgets(new GameObject("HelpText").AddComponent<AnimatedText>());
+			ui.salvageText = OwnWidgets(new GameObject("SalvageText").AddComponent<MovingText>());
+			ui.salvageText.transform.parent = ui.transform;
+			foreach (PlayerInfo info in new[] { ui.player1Info, ui.player2Info })
+			{
+				OwnWidgets(info);
+				info.gemBookAnim = new GameObject("GemBookAnim").AddComponent<GemsFromBookAnimation>();
+				info.gemBookAnim.transform.parent = info.transform;
+				info.gemBookAnim.isLeftPlayer = info == ui.player1Info;
+				info.gemBookAnim.gemParents = new GameObject[6];
+				info.gemBookAnim.miniGems = new UISprite[6];
+				for (int i = 0; i < 6; i++)
+				{
+					info.gemBookAnim.gemParents[i] = new GameObject("GemParent" + i);
+					info.gemBookAnim.gemParents[i].transform.parent = info.gemBookAnim.transform;
+					info.gemBookAnim.miniGems[i] = new GameObject("MiniGem").AddComponent<UISprite>();
+					info.gemBookAnim.miniGems[i].transform.parent = info.gemBookAnim.gemParents[i].transform;
+				}
+			}
+			CardTable();
+			Build("GameSpeedController", "GameSpeedController");
+			Build("TitleDropdown", "TweenPosition", "TitleDropdown");
+			// The turn banner: its background and label on one object.
+			BannerMessage banner = new GameObject("Banner").AddComponent<BannerMessage>();
+			banner.bannerBG = banner.transform;
+			banner.gameObject.AddComponent<UISlicedSprite>();
+			banner.label = banner.gameObject.AddComponent<UILabel>();
+			// The end screen's tweened coin and XP counters.
+			VictoryDefeat end = GameObject.Find("VictoryDefeat").GetComponent<VictoryDefeat>();
+			end.gainedCoinsObject = Tweened("GainedCoins");
+			end.gainedXPObject = Tweened("GainedXP");
+			end.nextLevelReward = OwnWidgets(new GameObject("NextLevelReward").AddComponent<LevelRewardDisplay>());
+			end.justAwardedReward = OwnWidgets(new GameObject("JustAwardedReward").AddComponent<LevelRewardDisplay>());
+			// The scene's main dialog is the one reached through NewGenericDialog.instance.
+			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
+			// The daily reward panel's five boxes.
+			DailyRewardPanel daily = GameObject.Find("DailyRewardPanel").GetComponent<DailyRewardPanel>();
+			daily.rewardBoxes = new ToggleButton[5];
+			for (int i = 0; i < daily.rewardBoxes.Length; i++) daily.rewardBoxes[i] = new GameObject("RewardBox" + i).AddComponent<ToggleButton>();
 			BuildParts();
 		};
+	}
+
+	// The adventure's islands as the level select scene holds them: five worlds of five opponents,
+	// each opponent with three difficulty levels that play the opponent deck the build ships.
+	static void AdventureIslands()
+	{
+		NewLevelSelectPanel panel = GameObject.Find("NewLevelSelectPanel").GetComponent<NewLevelSelectPanel>();
+		panel.worldMarkers = new WorldMarkers[GameConstants.TotalNumberOfSinglePlayerWorlds];
+		for (int w = 0; w < panel.worldMarkers.Length; w++)
+		{
+			WorldMarkers world = new GameObject("World" + w).AddComponent<WorldMarkers>();
+			world.islandNumber = w;
+			world.levelMarkers = new SingleplayerLevelMarker[GameConstants.TotalNumberOfEnemiesPerWorld];
+			for (int l = 0; l < world.levelMarkers.Length; l++)
+			{
+				SingleplayerLevelMarker m = new GameObject("Level" + l).AddComponent<SingleplayerLevelMarker>();
+				m.transform.parent = world.transform;
+				m.opponentName = SinglePlayerConstants.SINGLEPLAYER_AVATAR_KEYS[w * 5 + l].Replace('_', ' ');
+				m.difficultyLevels = new OpponentDifficultyLevel[3];
+				for (int d = 0; d < 3; d++)
+				{
+					m.difficultyLevels[d] = new OpponentDifficultyLevel { opponentDeck = "goblin1", rewardCoins = 10 * (w + 1) * (d + 1), rewardExp = 10 * (w + 1) * (d + 1) };
+				}
+				world.levelMarkers[l] = m;
+			}
+			panel.worldMarkers[w] = world;
+		}
+	}
+
+	// The match screen's card table: the card pool with its card prefab, and the places of the
+	// player's five cards and of the AI's.
+	static void CardTable()
+	{
+		CardHandler h = GameObject.Find("CardHandler").GetComponent<CardHandler>();
+		CardPrefabHolder pool = new GameObject("CardPrefabHolder").AddComponent<CardPrefabHolder>();
+		pool.cardPrefab = new GameObject("Card");
+		foreach (Type t in new[] { typeof(BoxCollider), typeof(TweenRotation), typeof(TweenPosition), typeof(TweenScale), typeof(Spin), typeof(CardInfo), typeof(CardEffect), typeof(TriggerCheck) })
+		{
+			pool.cardPrefab.AddComponent(t);
+		}
+		BoxCollider blocker = new GameObject("FannedBlocker").AddComponent<BoxCollider>();
+		blocker.transform.parent = pool.cardPrefab.transform;
+		new GameObject("Shadow").transform.parent = blocker.transform;
+		pool.cardPrefab.GetComponent<TriggerCheck>().fannedBlocker = blocker;
+		pool.cardPrefab.GetComponent<CardInfo>().cardEffect = pool.cardPrefab.GetComponent<CardEffect>();
+		CardBackHolder backs = new GameObject("CardBackHolder").AddComponent<CardBackHolder>();
+		backs.cardBacks = new Texture2D[4];
+		for (int i = 0; i < backs.cardBacks.Length; i++) backs.cardBacks[i] = new Texture2D(4, 4) { name = ((CardRarity)i).ToString() };
+		pool.cardPrefab.SetActive(false);
+		h.playerHandCards = new CardInfo[5];
+		h.aiCardHolder = new GameObject("AiCardHolder").transform;
+		h.playerCardHolders = Places("CardHolder", 5);
+		h.aiVisualCardHolders = Places("AiVisualCardHolder", 5);
+		h.aiCardPlaceholders = Places("AiCardPlaceholder", 5);
+		h.fannedCardPositions = Places("FannedCardPosition", 5);
+	}
+
+	// Each label, sprite and texture of the component its own, on a child, as the scene gives it.
+	static T OwnWidgets<T>(T c) where T : Component
+	{
+		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			if (!typeof(UIWidget).IsAssignableFrom(f.FieldType) || f.GetValue(c) != null) continue;
+			GameObject child = new GameObject(f.Name);
+			child.transform.parent = c.transform;
+			f.SetValue(c, child.AddComponent(f.FieldType));
+		}
+		return c;
+	}
+
+	// An object and its first child, each with a position tween.
+	static GameObject Tweened(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<TweenPosition>();
+		GameObject child = new GameObject(name + "Label");
+		child.AddComponent<TweenPosition>();
+		child.transform.parent = go.transform;
+		return go;
+	}
+
+	static Transform[] Places(string name, int n)
+	{
+		GameObject parent = new GameObject(name + "s");
+		Transform[] places = new Transform[n];
+		for (int i = 0; i < n; i++)
+		{
+			places[i] = new GameObject(name + i).transform;
+			places[i].parent = parent.transform;
+		}
+		return places;
 	}
 
 	static object Argument(string s)
@@ -258,9 +399,10 @@ public static class Program
 					break;
 				case "frames": EngineHost.Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
 				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
+				case "wait": System.Threading.Thread.Sleep((int)(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) * 1000)); EngineHost.Frame(); break;
 				case "pause": EngineHost.Pause(w.Length < 2 || w[1] != "false"); EngineHost.Frame(); break;
 				case "quit": EngineHost.Quit(); Servers.Stop(); return 0;
-				default: Console.WriteLine("host: commands are send, add, frames, key, pause, quit"); break;
+				default: Console.WriteLine("host: commands are send, add, frames, wait, key, pause, quit"); break;
 			}
 		}
 		EngineHost.Frames(300);
