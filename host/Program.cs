@@ -72,6 +72,10 @@ public static class Program
 			cam.AddComponent<Camera>();
 			cam.tag = "MainCamera";
 			foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray());
+			// GameServicesManager's own dialog for the cloud-save question, asked before GameNew (and its
+			// load panel) exists, so it shows without the menus' fade.
+			Build("CloudSaveDialog", "NewGenericDialog");
+			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{

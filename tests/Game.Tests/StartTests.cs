@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -17,11 +18,40 @@ public class StartTests
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MenuManager)));
 		Assert.False(InitialLoadScene.instance.gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void PauseReloadsLoadGameOnlyBeforeGameNewAndSavesKeychainPrefs()
+	{
+		TestSetup.FreshEngine();
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frame();
+		KeychainPrefsAutoSave saver = KeychainPrefsAutoSave.Instance;
+		KeychainPrefs.SetInt("savedOnPause", 42);
+		// No FetchPrices yet: StartInInitScene goes back to LoadGame, whose second set of managers goes.
+		EngineHost.Pause(true);
+		EngineHost.Frames(2);
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(InitialLoadScene)).Length);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(ManagersPersist)));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(TileManagerPersist)));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(GameServicesManager)));
+		Assert.Same(saver, KeychainPrefsAutoSave.Instance);
+		EngineHost.Frames(150);
+		// With FetchPrices there, a pause and resume keeps the scene.
+		NewMainMenu menu = NewMainMenu.instance;
+		Assert.NotNull(FetchPrices.GetInstance);
+		EngineHost.Pause(true);
+		EngineHost.Pause(false);
+		EngineHost.Frames(2);
+		Assert.True(menu);
+		// The pause saved the value that was only set.
+		KeychainPrefsTests.Restart();
+		Assert.Equal(42, KeychainPrefs.GetInt("savedOnPause"));
+	}
 }
 
 public class KeychainPrefsTests
 {
-	static void Restart()
+	public static void Restart()
 	{
 		typeof(KeychainPrefs).GetField("_cache", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		TestSetup.FreshEngine();
@@ -46,5 +76,79 @@ public class KeychainPrefsTests
 		Assert.Equal("Ada", KeychainPrefs.GetString("name"));
 		Assert.True(KeychainPrefs.HasKey("volume"));
 		Assert.Equal(7, KeychainPrefs.GetInt("missing", 7));
+	}
+
+	[Fact]
+	public void DirtyValuesGoToTheCloudAndComeBackWhenLocalDataIsLost()
+	{
+		string saves = Path.Combine(Application.persistentDataPath, "SavedGames");
+		if (Directory.Exists(saves)) Directory.Delete(saves, true);
+		TestSetup.FreshEngine();
+		KeychainPrefs.DeleteAll();
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frames(150);
+		try
+		{
+			KeychainPrefs.SetInt("cloudGems", 77);
+			// Going to the background saves at once, to the cloud as well.
+			EngineHost.Pause(true);
+			EngineHost.Frames(3);
+			Assert.True(File.Exists(Path.Combine(saves, "CastleWarsGameSave.bin")));
+
+			KeychainPrefs.DeleteAll();
+			PlayerPrefs.Save();
+			Restart();
+			EngineHost.LoadScene("LoadGame");
+			EngineHost.Frames(60);
+			// The cloud's play time is longer: loading waits for the question, "Use Server" restores.
+			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(MenuManager)));
+			Assert.Equal(0, KeychainPrefs.GetInt("cloudGems"));
+			GameObject.Find("CloudSaveDialog").SendMessage("OnYesClicked");
+			EngineHost.Frames(3);
+			Assert.Equal(77, KeychainPrefs.GetInt("cloudGems"));
+			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, GameConstants.MainUserDeckName)));
+			EngineHost.Frames(150);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MenuManager)));
+		}
+		finally
+		{
+			// A cloud save left behind would hold up the next start that has lost its local data.
+			Directory.Delete(saves, true);
+		}
+	}
+
+	[Fact]
+	public void StoresWriteAndReadTheirFiles()
+	{
+		RawDeck deck = (RawDeck)SerializationUtil.BinaryDeserializeTextFile("Decks/default");
+		Assert.NotEmpty(deck.cardsInDeck);
+		Assert.Null(SerializationUtil.BinaryDeserializeTextFile("Decks/none"));
+		string path = Path.Combine(Application.persistentDataPath, "storeTest");
+		foreach (bool crypt in new[] { false, true })
+		{
+			StorageConstants.SerializeAndStoreObject(deck, path, crypt);
+			Assert.Equal(crypt, !File.ReadAllText(path).StartsWith("<?xml"));
+			RawDeck back = StorageConstants.DeserializeObjectFromPersistentStore<RawDeck>(path, crypt);
+			Assert.Equal(deck.deckName, back.deckName);
+			Assert.Equal(deck.cardsInDeck.Count, back.cardsInDeck.Count);
+		}
+		File.WriteAllText(path, string.Empty);
+		Assert.Null(StorageConstants.DeserializeObjectFromPersistentStore<RawDeck>(path, true));
+		SerializationUtil.BinarySerialize(deck, path);
+		Assert.Equal(deck.cardsInDeck.Count, ((RawDeck)SerializationUtil.BinaryDeserialize(path)).cardsInDeck.Count);
+
+		// PrefsSerializer keeps typed values in its own binary file.
+		PrefsSerializer.DeleteAll();
+		PrefsSerializer.SetString("name", "Ada");
+		PrefsSerializer.SetInt("level", 3);
+		PrefsSerializer.SetFloat("volume", 0.25f);
+		PrefsSerializer.Save();
+		typeof(PrefsSerializer).GetField("prefsDic", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Assert.Equal("Ada", PrefsSerializer.GetString("name"));
+		Assert.Equal(3, PrefsSerializer.GetInt("level"));
+		Assert.Equal(0.25f, PrefsSerializer.GetFloat("volume"));
+		Assert.Equal(9, PrefsSerializer.GetInt("missing", 9));
+		PrefsSerializer.DeleteKey("level");
+		Assert.False(PrefsSerializer.HasKey("level"));
 	}
 }
