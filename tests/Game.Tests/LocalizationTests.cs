@@ -1,6 +1,18 @@
 using System.IO;
 using LocalizationBrinerex;
+using UnityEngine;
 using Xunit;
+
+// A label that shows what Localizer hands it.
+public class LabelProbe : Localizer
+{
+	public string shown;
+
+	protected override void ApplyString(string str)
+	{
+		shown = str;
+	}
+}
 
 public class LocalizationTests
 {
@@ -59,5 +71,49 @@ public class LocalizationTests
 		Assert.Equal(new[] { "b", "c" }, back.GetAllKeys());
 		Assert.Equal("B2", back.GetString("b"));
 		Assert.Equal("C", back.GetString("c"));
+	}
+
+	[Fact]
+	public void FetchLocalizationsUnpacksTheDownloadedTarAndLabelsFollow()
+	{
+		string dir = Translator.DownloadedPath();
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(dir + "French.txt", "{\"Play\": {\"text\": \"Vieux\"}}");
+		ContentStandIn.Serve("Localizations.txt", "=|=|=\n=|=|=English.txt\n{\"Store\": {\"text\": \"Shop\"}}\n=|=|=../Outside.txt\n{}\n");
+		try
+		{
+			TestSetup.FreshEngine();
+			Translator.Instance.Reload();
+			EngineHost.LoadScene("LoadGame");
+			LabelProbe label = new GameObject("label").AddComponent<LabelProbe>();
+			label.Key = "Store";
+			LabelProbe missing = new GameObject("missing").AddComponent<LabelProbe>();
+			missing.Key = "NoSuchKey";
+			EngineHost.Frame();
+			Assert.Equal("Store", label.shown);
+			Assert.Equal("NULL", missing.shown);
+			Assert.True(ContentStandIn.FramesUntil(() => label.shown == "Shop"));
+			// The old set went, a name outside the folder was not written.
+			Assert.False(File.Exists(dir + "French.txt"));
+			Assert.False(File.Exists(Path.Combine(dir, "..", "Outside.txt")));
+			string s;
+			Assert.True(Translator.Instance.TryGetString("Play", "French", out s));
+			Assert.Equal("Jouer", s);
+
+			// A tar with no files keeps what is there.
+			ContentStandIn.Serve("Localizations.txt", "=|=|=\n");
+			EngineHost.Quit();
+			TestSetup.FreshEngine();
+			PlayerPrefs.DeleteKey("FetchLocalizationsLastDownload");
+			EngineHost.LoadScene("LoadGame");
+			Assert.True(ContentStandIn.FramesUntil(() => PlayerPrefs.GetFloat("FetchLocalizationsLastDownload", 0) > 0));
+			Assert.True(File.Exists(dir + "English.txt"));
+		}
+		finally
+		{
+			ContentStandIn.Clear();
+			foreach (string f in Directory.GetFiles(dir)) File.Delete(f);
+			Translator.Instance.Reload();
+		}
 	}
 }

@@ -46,6 +46,8 @@ public class StartTests
 		// The pause saved the value that was only set.
 		KeychainPrefsTests.Restart();
 		Assert.Equal(42, KeychainPrefs.GetInt("savedOnPause"));
+		string saves = Path.Combine(Application.persistentDataPath, "SavedGames");
+		if (Directory.Exists(saves)) Directory.Delete(saves, true);
 	}
 }
 
