@@ -37,6 +37,7 @@ public static class Program
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
 		"CardBackHolder",
+		"LaunchRewards",
 	};
 
 	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
@@ -192,6 +193,10 @@ public static class Program
 			cam.AddComponent<Camera>();
 			cam.tag = "MainCamera";
 			foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray());
+			// GameServicesManager's own dialog for the cloud-save question, asked before GameNew (and its
+			// load panel) exists, so it shows without the menus' fade.
+			Build("CloudSaveDialog", "NewGenericDialog");
+			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{
