@@ -36,7 +36,127 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
+		"CardBackHolder",
+		"LaunchRewards",
 	};
+
+	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
+	// root "Prefabs"): path, component type, then the field values that the scene gives it where the code's
+	// default is not the scene's ("field=value"; a reference is a path here, made empty if nothing else makes it,
+	// with a component of the field's type, or a Resources path; an array is comma-separated). A prefab's other references each get a child of
+	// their own, as the prefab's parts are, so that every copy has its own.
+	static readonly string[][] Parts =
+	{
+		new[] { "Prefabs/Card", "SimpleCardView" }, new[] { "Prefabs/Card", "CardButtonControl" }, new[] { "Prefabs/Card", "UIButtonScale" },
+		new[] { "Prefabs/Card", "UIButtonOffset" }, new[] { "Prefabs/Card", "UIDragPanelContents" }, new[] { "Prefabs/Card", "SwipeToTransferDetector" },
+		new[] { "Prefabs/Card", "UIButtonMessage" }, new[] { "Prefabs/Card", "CardEdgeColliderControl" },
+		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance=true", "titleLabel=NewGenericDialog/Title", "bodyLabel=NewGenericDialog/Body" },
+		new[] { "CardBackHolder", "CardBackHolder", "cardBacks=CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
+		new[] { "NewDeckViewer/Deck", "UIGrid" },
+		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewDeckViewer/Collection", "UIGrid" },
+		new[] { "NewDeckViewer/Collection", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewDeckViewer", "NewDeckViewer", "deckAddControl=NewDeckViewer/Deck", "collectionAddControl=NewDeckViewer/Collection",
+			"deckUIGrid=NewDeckViewer/Deck", "collectionUIGrid=NewDeckViewer/Collection", "arrows=NewDeckViewer/ArrowLeft,NewDeckViewer/ArrowRight" },
+		new[] { "NewCatalogueViewer/Deck", "UIGrid" },
+		new[] { "NewCatalogueViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewCatalogueViewer", "NewCatalogueViewer", "deckAddControl=NewCatalogueViewer/Deck", "deckUIGrid=NewCatalogueViewer/Deck",
+			"arrows=NewCatalogueViewer/ArrowLeft,NewCatalogueViewer/ArrowRight" },
+		new[] { "CardEnchantPanel/Card", "CardDisplayAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "CardEnchantPanel", "CardEnchantPanel", "cardDisplayAddControl=CardEnchantPanel/Card", "cardName=CardEnchantPanel/Name", "tween=CardEnchantPanel/Tween" },
+		new[] { "Prefabs/StoreButton", "SimpleStoreItemButton", "buttonBgs=Prefabs/StoreButton/Default,Prefabs/StoreButton/Sale,Prefabs/StoreButton/Featured" },
+		new[] { "Prefabs/StoreButton", "CardEdgeColliderControl" }, new[] { "Prefabs/StoreButton", "UIDragPanelContents" },
+		new[] { "NewStoreScreenPanel/Buttons", "UIGrid" },
+		new[] { "NewStoreScreenPanel/Buttons", "StoreItemAddControl", "storeButtonPrefab=Prefabs/StoreButton" },
+		new[] { "NewStoreScreenPanel/Items/Cards", "SimpleStoreItem", "itemTitle=Cards", "awardType=Cards" },
+		new[] { "NewStoreScreenPanel/Items/Crystals", "SimpleStoreItem", "itemTitle=Crystals", "awardType=Crystals" },
+		new[] { "NewStoreScreenPanel/Items/NoAds", "SimpleStoreItem", "itemTitle=NoAds", "awardType=No_Ads", "costType=RealMoney", "costAmnt=1.99", "googlePlayId=noads",
+			"purchaseDescription=No more ads between matches" },
+		new[] { "NewStoreScreenPanel/Items/Bundle", "SimpleStoreItem", "itemTitle=Bundle", "awardType=Bundle", "costType=RealMoney", "costAmnt=4.99", "googlePlayId=starterbundle",
+			"buttonBG=Featured", "purchaseDescription=A rare pack, 1000 coins and 200 dust" },
+		new[] { "NewStoreScreenPanel/Items/Single", "SimpleStoreItem", "itemTitle=Single", "awardType=Single_Pack", "costType=Coins", "costAmnt=50", "purchaseDescription=One card" },
+		new[] { "NewStoreScreenPanel/Items/Basic", "SimpleStoreItem", "itemTitle=Basic", "awardType=Basic_Pack", "costType=Coins", "costAmnt=200", "purchaseDescription=Four cards, one of them common" },
+		new[] { "NewStoreScreenPanel/Items/Rare", "SimpleStoreItem", "itemTitle=Rare", "awardType=Rare_Pack", "costType=Gems", "costAmnt=20", "purchaseDescription=Four cards, one of them rare" },
+		new[] { "NewStoreScreenPanel/Items/Dust", "SimpleStoreItem", "itemTitle=Dust", "awardType=Dust_Pack", "costType=Gems", "costAmnt=30", "awardCurrencyType=EnchantDust", "awardAmnt=600",
+			"purchaseDescription=600 dust for the forge" },
+		new[] { "NewStoreScreenPanel/Items/Gems45", "SimpleStoreItem", "itemTitle=Gems45", "awardType=MediumGemPack", "costType=RealMoney", "costAmnt=4.99", "awardCurrencyType=Gems", "awardAmnt=45",
+			"googlePlayId=gems45", "purchaseDescription=45 crystals" },
+		new[] { "NewStoreScreenPanel/Items/Gems100", "SimpleStoreItem", "itemTitle=Gems100", "awardType=LargeGemPack", "costType=RealMoney", "costAmnt=9.99", "awardCurrencyType=Gems", "awardAmnt=100",
+			"googlePlayId=gems100", "purchaseDescription=100 crystals" },
+		new[] { "NewStoreScreenPanel", "NewStoreScreenPanel", "buttonAddControl=NewStoreScreenPanel/Buttons", "buttonUIGrid=NewStoreScreenPanel/Buttons",
+			"arrows=NewStoreScreenPanel/ArrowLeft,NewStoreScreenPanel/ArrowRight", "bundleItem=NewStoreScreenPanel/Items/Bundle",
+			"storeItemsMain=NewStoreScreenPanel/Items/Cards,NewStoreScreenPanel/Items/Crystals,NewStoreScreenPanel/Items/NoAds",
+			"storeItemsCards=NewStoreScreenPanel/Items/Single,NewStoreScreenPanel/Items/Basic,NewStoreScreenPanel/Items/Rare,NewStoreScreenPanel/Items/Dust",
+			"storeItemsGems=NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100",
+			"masterStoreItems=NewStoreScreenPanel/Items/NoAds,NewStoreScreenPanel/Items/Bundle,NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100" },
+		new[] { "NewPackRewardPanel/Card1", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card2", "UIButtonOffset" },
+		new[] { "NewPackRewardPanel/Card3", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card4", "UIButtonOffset" },
+		new[] { "NewPackRewardPanel", "NewPackRewardPanel", "cardViews=NewPackRewardPanel/Card1,NewPackRewardPanel/Card2,NewPackRewardPanel/Card3,NewPackRewardPanel/Card4",
+			"cardPackRewardFinalAnchors=NewPackRewardPanel/Anchor1,NewPackRewardPanel/Anchor2,NewPackRewardPanel/Anchor3,NewPackRewardPanel/Anchor4",
+			"cardCountLabels=NewPackRewardPanel/Count1/Label,NewPackRewardPanel/Count2/Label,NewPackRewardPanel/Count3/Label,NewPackRewardPanel/Count4/Label",
+			"okButton=NewPackRewardPanel/Ok/Button", "rebuyButton=NewPackRewardPanel/Rebuy/Button" },
+	};
+
+	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();
+
+	static GameObject Part(string path)
+	{
+		GameObject go;
+		if (parts.TryGetValue(path, out go) && go) return go;
+		int slash = path.LastIndexOf('/');
+		go = slash < 0 ? GameObject.Find(path) : null;
+		if (go == null)
+		{
+			go = new GameObject(path.Substring(slash + 1));
+			if (slash >= 0) go.transform.parent = Part(path.Substring(0, slash)).transform;
+			if (path == "Prefabs") go.SetActive(false);
+		}
+		return parts[path] = go;
+	}
+
+	static object Value(string s, Type t)
+	{
+		if (t.IsArray)
+		{
+			string[] items = s.Split(',');
+			Array a = Array.CreateInstance(t.GetElementType(), items.Length);
+			for (int i = 0; i < items.Length; i++) a.SetValue(Value(items[i], t.GetElementType()), i);
+			return a;
+		}
+		if (t.IsEnum) return Enum.Parse(t, s);
+		if (!typeof(UnityEngine.Object).IsAssignableFrom(t)) return Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
+		string root = s.Split('/')[0];
+		GameObject go = parts.ContainsKey(s) || parts.ContainsKey(root) || GameObject.Find(root) != null ? Part(s) : null;
+		if (go == null) return Resources.Load(s, t);
+		return t == typeof(GameObject) ? go : (object)(go.GetComponent(t) ?? go.AddComponent(t));
+	}
+
+	static void BuildParts()
+	{
+		parts.Clear();
+		foreach (string[] p in Parts)
+		{
+			GameObject go = Part(p[0]);
+			Type t = Find(p[1]);
+			Component c = go.GetComponent(t) ?? go.AddComponent(t);
+			foreach (string v in p.Skip(2))
+			{
+				int eq = v.IndexOf('=');
+				FieldInfo f = t.GetField(v.Substring(0, eq), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				f.SetValue(c, Value(v.Substring(eq + 1), f.FieldType));
+			}
+		}
+		foreach (string[] p in Parts.Where(p => p[0].StartsWith("Prefabs/")))
+		{
+			Component c = Part(p[0]).GetComponent(Find(p[1]));
+			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (f.GetValue(c) != null || !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(HideInInspector), false) || f.FieldType.IsAbstract) continue;
+				GameObject child = Part(p[0] + "/" + f.Name);
+				f.SetValue(c, f.FieldType == typeof(GameObject) ? child : (object)(child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType)));
+			}
+		}
+	}
 
 	static readonly Assembly[] Assemblies = { typeof(InitialLoadScene).Assembly, typeof(GameObject).Assembly };
 
@@ -74,6 +194,10 @@ public static class Program
 			cam.AddComponent<Camera>();
 			cam.tag = "MainCamera";
 			foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray());
+			// GameServicesManager's own dialog for the cloud-save question, asked before GameNew (and its
+			// load panel) exists, so it shows without the menus' fade.
+			Build("CloudSaveDialog", "NewGenericDialog");
+			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{
@@ -105,6 +229,57 @@ public static class Program
 				Build(name, name);
 				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
 			}
+			Build("LevelInspector", "SinglePlayerLevelInspector");
+			Build("SelectContainer", "GameObjectAnchorControl");
+			Build("DropdownMenu", "DropdownMenu");
+			AdventureIslands();
+			// The match screen's two player panels.
+			UIHandler ui = GameObject.Find("UIHandler").GetComponent<UIHandler>();
+			ui.player1Info = new GameObject("Player1Info").AddComponent<PlayerInfo>();
+			ui.player2Info = new GameObject("Player2Info").AddComponent<PlayerInfo>();
+			// Each holds the basic castle until the match builds its own.
+			ui.player1Info.towerDisplay = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(ResourceKeys.Prefab_Tower + "Basic"))).GetComponent<TowerDisplay>();
+			ui.player2Info.towerDisplay = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load(ResourceKeys.Prefab_Tower + "Basic_Enemy"))).GetComponent<TowerDisplay>();
+			ui.helpText = OwnWidgets(new GameObject("HelpText").AddComponent<AnimatedText>());
+			ui.salvageText = OwnWidgets(new GameObject("SalvageText").AddComponent<MovingText>());
+			ui.salvageText.transform.parent = ui.transform;
+			foreach (PlayerInfo info in new[] { ui.player1Info, ui.player2Info })
+			{
+				OwnWidgets(info);
+				info.gemBookAnim = new GameObject("GemBookAnim").AddComponent<GemsFromBookAnimation>();
+				info.gemBookAnim.transform.parent = info.transform;
+				info.gemBookAnim.isLeftPlayer = info == ui.player1Info;
+				info.gemBookAnim.gemParents = new GameObject[6];
+				info.gemBookAnim.miniGems = new UISprite[6];
+				for (int i = 0; i < 6; i++)
+				{
+					info.gemBookAnim.gemParents[i] = new GameObject("GemParent" + i);
+					info.gemBookAnim.gemParents[i].transform.parent = info.gemBookAnim.transform;
+					info.gemBookAnim.miniGems[i] = new GameObject("MiniGem").AddComponent<UISprite>();
+					info.gemBookAnim.miniGems[i].transform.parent = info.gemBookAnim.gemParents[i].transform;
+				}
+			}
+			CardTable();
+			Build("GameSpeedController", "GameSpeedController");
+			Build("TitleDropdown", "TweenPosition", "TitleDropdown");
+			// The turn banner: its background and label on one object.
+			BannerMessage banner = new GameObject("Banner").AddComponent<BannerMessage>();
+			banner.bannerBG = banner.transform;
+			banner.gameObject.AddComponent<UISlicedSprite>();
+			banner.label = banner.gameObject.AddComponent<UILabel>();
+			// The end screen's tweened coin and XP counters.
+			VictoryDefeat end = GameObject.Find("VictoryDefeat").GetComponent<VictoryDefeat>();
+			end.gainedCoinsObject = Tweened("GainedCoins");
+			end.gainedXPObject = Tweened("GainedXP");
+			end.nextLevelReward = OwnWidgets(new GameObject("NextLevelReward").AddComponent<LevelRewardDisplay>());
+			end.justAwardedReward = OwnWidgets(new GameObject("JustAwardedReward").AddComponent<LevelRewardDisplay>());
+			// The scene's main dialog is the one reached through NewGenericDialog.instance.
+			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
+			// The daily reward panel's five boxes.
+			DailyRewardPanel daily = GameObject.Find("DailyRewardPanel").GetComponent<DailyRewardPanel>();
+			daily.rewardBoxes = new ToggleButton[5];
+			for (int i = 0; i < daily.rewardBoxes.Length; i++) daily.rewardBoxes[i] = new GameObject("RewardBox" + i).AddComponent<ToggleButton>();
+			BuildParts();
 		};
 	}
 
@@ -118,6 +293,97 @@ public static class Program
 			return;
 		}
 		Console.WriteLine("host: no field " + name + " on " + go.name);
+	}
+
+	// The adventure's islands as the level select scene holds them: five worlds of five opponents,
+	// each opponent with three difficulty levels that play the opponent deck the build ships.
+	static void AdventureIslands()
+	{
+		NewLevelSelectPanel panel = GameObject.Find("NewLevelSelectPanel").GetComponent<NewLevelSelectPanel>();
+		panel.worldMarkers = new WorldMarkers[GameConstants.TotalNumberOfSinglePlayerWorlds];
+		for (int w = 0; w < panel.worldMarkers.Length; w++)
+		{
+			WorldMarkers world = new GameObject("World" + w).AddComponent<WorldMarkers>();
+			world.islandNumber = w;
+			world.levelMarkers = new SingleplayerLevelMarker[GameConstants.TotalNumberOfEnemiesPerWorld];
+			for (int l = 0; l < world.levelMarkers.Length; l++)
+			{
+				SingleplayerLevelMarker m = new GameObject("Level" + l).AddComponent<SingleplayerLevelMarker>();
+				m.transform.parent = world.transform;
+				m.opponentName = SinglePlayerConstants.SINGLEPLAYER_AVATAR_KEYS[w * 5 + l].Replace('_', ' ');
+				m.difficultyLevels = new OpponentDifficultyLevel[3];
+				for (int d = 0; d < 3; d++)
+				{
+					m.difficultyLevels[d] = new OpponentDifficultyLevel { opponentDeck = "goblin1", rewardCoins = 10 * (w + 1) * (d + 1), rewardExp = 10 * (w + 1) * (d + 1) };
+				}
+				world.levelMarkers[l] = m;
+			}
+			panel.worldMarkers[w] = world;
+		}
+	}
+
+	// The match screen's card table: the card pool with its card prefab, and the places of the
+	// player's five cards and of the AI's.
+	static void CardTable()
+	{
+		CardHandler h = GameObject.Find("CardHandler").GetComponent<CardHandler>();
+		CardPrefabHolder pool = new GameObject("CardPrefabHolder").AddComponent<CardPrefabHolder>();
+		pool.cardPrefab = new GameObject("Card");
+		foreach (Type t in new[] { typeof(BoxCollider), typeof(TweenRotation), typeof(TweenPosition), typeof(TweenScale), typeof(Spin), typeof(CardInfo), typeof(CardEffect), typeof(TriggerCheck) })
+		{
+			pool.cardPrefab.AddComponent(t);
+		}
+		BoxCollider blocker = new GameObject("FannedBlocker").AddComponent<BoxCollider>();
+		blocker.transform.parent = pool.cardPrefab.transform;
+		new GameObject("Shadow").transform.parent = blocker.transform;
+		pool.cardPrefab.GetComponent<TriggerCheck>().fannedBlocker = blocker;
+		pool.cardPrefab.GetComponent<CardInfo>().cardEffect = pool.cardPrefab.GetComponent<CardEffect>();
+		CardBackHolder backs = new GameObject("CardBackHolder").AddComponent<CardBackHolder>();
+		backs.cardBacks = new Texture2D[4];
+		for (int i = 0; i < backs.cardBacks.Length; i++) backs.cardBacks[i] = new Texture2D(4, 4) { name = ((CardRarity)i).ToString() };
+		pool.cardPrefab.SetActive(false);
+		h.playerHandCards = new CardInfo[5];
+		h.aiCardHolder = new GameObject("AiCardHolder").transform;
+		h.playerCardHolders = Places("CardHolder", 5);
+		h.aiVisualCardHolders = Places("AiVisualCardHolder", 5);
+		h.aiCardPlaceholders = Places("AiCardPlaceholder", 5);
+		h.fannedCardPositions = Places("FannedCardPosition", 5);
+	}
+
+	// Each label, sprite and texture of the component its own, on a child, as the scene gives it.
+	static T OwnWidgets<T>(T c) where T : Component
+	{
+		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			if (!typeof(UIWidget).IsAssignableFrom(f.FieldType) || f.GetValue(c) != null) continue;
+			GameObject child = new GameObject(f.Name);
+			child.transform.parent = c.transform;
+			f.SetValue(c, child.AddComponent(f.FieldType));
+		}
+		return c;
+	}
+
+	// An object and its first child, each with a position tween.
+	static GameObject Tweened(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<TweenPosition>();
+		GameObject child = new GameObject(name + "Label");
+		child.AddComponent<TweenPosition>();
+		child.transform.parent = go.transform;
+		return go;
+	}
+
+	static Transform[] Places(string name, int n)
+	{
+		GameObject parent = new GameObject(name + "s");
+		Transform[] places = new Transform[n];
+		for (int i = 0; i < n; i++)
+		{
+			places[i] = new GameObject(name + i).transform;
+			places[i].parent = parent.transform;
+		}
+		return places;
 	}
 
 	static object Argument(string s)
@@ -176,9 +442,10 @@ public static class Program
 					break;
 				case "frames": EngineHost.Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
 				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
+				case "wait": System.Threading.Thread.Sleep((int)(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) * 1000)); EngineHost.Frame(); break;
 				case "pause": EngineHost.Pause(w.Length < 2 || w[1] != "false"); EngineHost.Frame(); break;
 				case "quit": EngineHost.Quit(); Servers.Stop(); return 0;
-				default: Console.WriteLine("host: commands are send, add, frames, key, pause, quit"); break;
+				default: Console.WriteLine("host: commands are send, add, frames, wait, key, pause, quit"); break;
 			}
 		}
 		EngineHost.Frames(300);

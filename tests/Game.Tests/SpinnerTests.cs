@@ -1,21 +1,13 @@
 using System;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
 public class SpinnerTests
 {
-	// The game's settings read the servers' addresses once: start them before any test runs.
-	[ModuleInitializer]
-	internal static void StartServers()
-	{
-		TestSetup.Init();
-		Servers.Start();
-	}
-
 	static SpinnerManager Boot()
 	{
+		Environment.SetEnvironmentVariable("GAME_NTP_SERVER", "127.0.0.1:" + NTP.NtpServer.Start(0));
 		TestSetup.FreshEngine();
 		KeychainPrefs.DeleteAll();
 		EngineHost.LoadScene("LoadGame");
@@ -29,6 +21,12 @@ public class SpinnerTests
 		return SpinnerManager.GetInstance;
 	}
 
+	// What the menu's spinner button does (MenuManager.OpenSpinner pushes the handler, which activates it).
+	static void Open()
+	{
+		GameObject.Find("SpinnerMenu").GetComponent<SpinnerHandler>().Activate();
+	}
+
 	static void OnlyAvailable(SpinnerManager spinner, params string[] tags)
 	{
 		foreach (SpinPrize p in spinner.spinPrizes) p.available = Array.IndexOf(tags, p.prizeTag) >= 0;
@@ -38,7 +36,7 @@ public class SpinnerTests
 	public void OpeningTheSpinnerGivesAFreeSpinWhoseSpinPaysThePrize()
 	{
 		SpinnerManager spinner = Boot();
-		GameObject.Find("MenuManager").SendMessage("OpenSpinner");
+		Open();
 		EngineHost.Frame();
 		Assert.Equal(1, KeychainPrefs.GetInt("Spins"));
 		Assert.True(spinner.HasFreeSpins());
@@ -76,7 +74,7 @@ public class SpinnerTests
 
 		// A top prize shows the win dialog; its OK button goes back to the reels.
 		OnlyAvailable(spinner, "Bucks5");
-		GameObject.Find("MenuManager").SendMessage("OpenSpinner");
+		Open();
 		KeychainPrefs.SetInt("Spins", 1);
 		spinner.SendMessage("StartSpin");
 		EngineHost.Frames(400);
@@ -87,7 +85,7 @@ public class SpinnerTests
 
 		// A free spin comes once freeSpinRate (24 h) has passed since the last one.
 		KeychainPrefs.SetString("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-2).ToString("u"));
-		GameObject.Find("MenuManager").SendMessage("OpenSpinner");
+		Open();
 		Assert.Equal(0, spinner.GetSpinCount());
 		KeychainPrefs.SetString("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-25).ToString("u"));
 		spinner.CalculateConsumables();
