@@ -36,6 +36,7 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
+		"ServiceGameObject",
 	};
 
 	static readonly Assembly[] Assemblies = { typeof(InitialLoadScene).Assembly, typeof(GameObject).Assembly };
@@ -84,6 +85,29 @@ public static class Program
 			{
 				Build(name, name);
 				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
+			}
+			// The older menus that MenuManager switches between: one object a menu, with its view (GuiMenuGameList, not the main menu, for the game list).
+			MenuManager menus = GameObject.Find("MenuManager").GetComponent<MenuManager>();
+			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => typeof(IMenuHandler).IsAssignableFrom(f.FieldType) && typeof(Component).IsAssignableFrom(f.FieldType)))
+			{
+				Component menu = new GameObject(f.Name).AddComponent(f.FieldType);
+				f.SetValue(menus, menu);
+				FieldInfo view = f.FieldType.GetField("view");
+				Type kind = view == null ? null : Assemblies[0].GetTypes().Where(t => view.FieldType.IsAssignableFrom(t) && !t.IsAbstract).OrderByDescending(t => t.Name).FirstOrDefault();
+				if (kind != null) view.SetValue(menu, new GameObject(f.Name + "View").AddComponent(kind));
+			}
+			// The scene's one dialog is the static instance.
+			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
+			// Text fields: children named as the panel's fields, typed into by `send <field> OnInput <text>`.
+			foreach (string[] f in new[] { new[] { "NewLoginPanel", "emailInput", "nameInput" }, new[] { "NewPasswordPanel", "passwordInput" } })
+			{
+				Component panel = GameObject.Find(f[0]).GetComponent(f[0]);
+				foreach (string field in f.Skip(1))
+				{
+					GameObject input = new GameObject(field);
+					input.transform.parent = panel.transform;
+					panel.GetType().GetField(field).SetValue(panel, input.AddComponent<UIInput>());
+				}
 			}
 		};
 	}
