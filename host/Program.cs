@@ -98,15 +98,17 @@ public static class Program
 			}
 			// The scene's one dialog is the static instance.
 			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
-			// Text fields: children named as the panel's fields, typed into by `send <field> OnInput <text>`.
-			foreach (string[] f in new[] { new[] { "NewLoginPanel", "emailInput", "nameInput" }, new[] { "NewPasswordPanel", "passwordInput" } })
+			// Text fields and labels of their own: children named as the panel's fields (type into a field
+			// by `send <field> OnInput <text>`).
+			foreach (string[] f in new[] { new[] { "NewLoginPanel", "UIInput", "emailInput", "nameInput" }, new[] { "NewPasswordPanel", "UIInput", "passwordInput" },
+				new[] { "NewGenericDialog", "UILabel", "titleLabel", "bodyLabel" } })
 			{
 				Component panel = GameObject.Find(f[0]).GetComponent(f[0]);
-				foreach (string field in f.Skip(1))
+				foreach (string field in f.Skip(2))
 				{
-					GameObject input = new GameObject(field);
-					input.transform.parent = panel.transform;
-					panel.GetType().GetField(field).SetValue(panel, input.AddComponent<UIInput>());
+					GameObject child = new GameObject(field);
+					child.transform.parent = panel.transform;
+					panel.GetType().GetField(field).SetValue(panel, child.AddComponent(Find(f[1])));
 				}
 			}
 		};

@@ -490,10 +490,12 @@ public class BSUserManager : MonoBehaviour
 	}
 
 	public void Logout() {
-		// Removes the cached uuid, login type and password plus ratings; the last email
-		// credentials stay cached.
+		// Removes the cached uuid, login type and password plus ratings and the current user; the
+		// last email credentials stay cached.
 		WriteCachedUuid(null, LOGIN_TYPE_NONE, null);
 		ResetRating();
+		_CurrentUser = null;
+		_CurrentUserSecret = null;
 		_LastLoginIsRefresh = false;
 		OnCurrentUserUpdated(false, null, _LastLoginIsRefresh);
 	}

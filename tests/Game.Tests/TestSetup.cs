@@ -9,12 +9,16 @@ using Xunit;
 static class TestSetup
 {
 	public static readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+	// The game-server stand-in that every test's BS services call (BSBaseService reads its address once).
+	public static StubServers.GameServer Server;
 
 	[ModuleInitializer]
 	internal static void Init()
 	{
 		Directory.CreateDirectory(DataDir);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+		Server = StubServers.GameServer.Start(0);
+		Environment.SetEnvironmentVariable("GAME_SERVICE_HOST", Server.HostAndPort);
 	}
 
 	// A fresh engine with the host's scenes registered, as the program starts.

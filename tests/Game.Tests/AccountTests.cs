@@ -1,0 +1,88 @@
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class AccountTests
+{
+	// The program's start on this phone: a restart keeps only what KeychainPrefs saved.
+	internal static void Start(bool restart)
+	{
+		if (restart)
+		{
+			typeof(KeychainPrefs).GetField("_cache", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+		TestSetup.FreshEngine();
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frames(150);
+	}
+
+	static void Type(string field, string text)
+	{
+		EngineHost.Frames(60);
+		GameObject.Find(field).SendMessage("OnInput", text);
+	}
+
+	[Fact]
+	public void GuestIsRegisteredThenLoggedBackInFromTheCache()
+	{
+		TestSetup.FreshEngine();
+		KeychainPrefs.DeleteAll();
+		KeychainPrefs.Save();
+		Start(true);
+		BSUser guest = BSUserManager.Instance.CurrentUser;
+		Assert.NotNull(guest);
+		Assert.Null(guest.Email);
+		Assert.True(LoginManager.instance.IsLoggedInGuest());
+		Start(true);
+		Assert.Equal(guest.Uuid, BSUserManager.Instance.CurrentUser.Uuid);
+	}
+
+	[Fact]
+	public void EmailAccountWrongPasswordResetAndFeedback()
+	{
+		string email = "ada" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
+		Start(false);
+		NewLoginPanel.instance.Show();
+		Type("emailInput", email);
+		Type("nameInput", "Ada");
+		NewLoginPanel.instance.OnLoginClicked();
+		EngineHost.Frames(60);
+		Assert.Equal(email, BSUserManager.Instance.CurrentUser.Email);
+		Assert.Equal("Ada", BSUserManager.Instance.CurrentUser.Name);
+		Assert.True(LoginManager.instance.IsLoggedInEmail());
+
+		GuiMenuFeedback feedback = new GameObject("Feedback").AddComponent<GuiMenuFeedback>();
+		EngineHost.FillReferences(feedback);
+		feedback.PostMessage("Lovely cards");
+		EngineHost.Frames(30);
+		Assert.Contains(TestSetup.Server.Feedback, f => f.Uuid == BSUserManager.Instance.CurrentUser.Uuid && f.Message == "Lovely cards");
+
+		NewOptionsPanel.instance.OnLogoutClicked();
+		Assert.False(BSUserManager.Instance.LoggedIn);
+		Assert.False(LoginManager.instance.IsLoggedIn());
+
+		// Another phone: the account exists, so the password panel asks for its password.
+		KeychainPrefs.DeleteAll();
+		Start(true);
+		NewLoginPanel.instance.Show();
+		Type("emailInput", email);
+		NewLoginPanel.instance.OnLoginClicked();
+		EngineHost.Frames(60);
+		Assert.True(NewPasswordPanel.instance.willShow);
+		Assert.Equal(email, NewPasswordPanel.instance.emailAddress);
+		Type("passwordInput", "guess");
+		NewPasswordPanel.instance.OnLoginClicked();
+		EngineHost.Frames(60);
+		Assert.False(BSUserManager.Instance.LoggedIn);
+		Assert.Equal("Incorrect password. Please try again.", NewGenericDialog.instance.bodyLabel.text);
+
+		NewPasswordPanel.instance.OnForgotClicked();
+		EngineHost.Frames(60);
+		string mail = TestSetup.Server.Outbox.FindLast(m => m.To == email).Text;
+		Type("passwordInput", "\b\b\b\b\b" + Regex.Match(mail, "password is (\\w+)").Groups[1].Value);
+		NewPasswordPanel.instance.OnLoginClicked();
+		EngineHost.Frames(60);
+		Assert.Equal(email, BSUserManager.Instance.CurrentUser.UserUniq);
+	}
+}
