@@ -38,6 +38,7 @@ public static class Program
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
 		"CardBackHolder",
 		"LaunchRewards",
+		"ServiceGameObject",
 	};
 
 	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
@@ -253,12 +254,32 @@ public static class Program
 			end.gainedXPObject = Tweened("GainedXP");
 			end.nextLevelReward = OwnWidgets(new GameObject("NextLevelReward").AddComponent<LevelRewardDisplay>());
 			end.justAwardedReward = OwnWidgets(new GameObject("JustAwardedReward").AddComponent<LevelRewardDisplay>());
-			// The scene's main dialog is the one reached through NewGenericDialog.instance.
-			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
 			// The daily reward panel's five boxes.
 			DailyRewardPanel daily = GameObject.Find("DailyRewardPanel").GetComponent<DailyRewardPanel>();
 			daily.rewardBoxes = new ToggleButton[5];
 			for (int i = 0; i < daily.rewardBoxes.Length; i++) daily.rewardBoxes[i] = new GameObject("RewardBox" + i).AddComponent<ToggleButton>();
+			// The older menus that MenuManager switches between: one object a menu, with its view (GuiMenuGameList, not the main menu, for the game list).
+			MenuManager menus = GameObject.Find("MenuManager").GetComponent<MenuManager>();
+			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => typeof(IMenuHandler).IsAssignableFrom(f.FieldType) && typeof(Component).IsAssignableFrom(f.FieldType)))
+			{
+				Component menu = new GameObject(f.Name).AddComponent(f.FieldType);
+				f.SetValue(menus, menu);
+				FieldInfo view = f.FieldType.GetField("view");
+				Type kind = view == null ? null : Assemblies[0].GetTypes().Where(t => view.FieldType.IsAssignableFrom(t) && !t.IsAbstract).OrderByDescending(t => t.Name).FirstOrDefault();
+				if (kind != null) view.SetValue(menu, new GameObject(f.Name + "View").AddComponent(kind));
+			}
+			// Text fields and labels of their own: children named as the panel's fields (type into a field
+			// by `send <field> OnInput <text>`).
+			foreach (string[] f in new[] { new[] { "NewLoginPanel", "UIInput", "emailInput", "nameInput" }, new[] { "NewPasswordPanel", "UIInput", "passwordInput" } })
+			{
+				Component panel = GameObject.Find(f[0]).GetComponent(f[0]);
+				foreach (string field in f.Skip(2))
+				{
+					GameObject child = new GameObject(field);
+					child.transform.parent = panel.transform;
+					panel.GetType().GetField(field).SetValue(panel, child.AddComponent(Find(f[1])));
+				}
+			}
 			BuildParts();
 		};
 	}
