@@ -163,10 +163,10 @@ public static class Program
 
 	static Type Find(string name)
 	{
-		return Assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
+		return Assemblies.Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
 	}
 
-	static void Build(string objectName, params string[] types)
+	static GameObject Build(string objectName, params string[] types)
 	{
 		GameObject go = null;
 		foreach (string name in types)
@@ -183,6 +183,7 @@ public static class Program
 			}
 			go.AddComponent(t);
 		}
+		return go;
 	}
 
 	public static void RegisterScenes()
@@ -204,6 +205,25 @@ public static class Program
 			Console.WriteLine("host: building scene GameNew");
 			foreach (string name in GameNew) Build(name, name);
 			Build("VersionNo", "UILabel", "VersionNo");
+			Build("SpinnerMenu", "SpinnerManager", "SpinnerHandler", "ConsumableRinger", "ReelSet", "SpinToWinLights");
+			// The spinner's reel set holds its three reels.
+			ReelSet reels = GameObject.Find("SpinnerMenu").GetComponent<ReelSet>();
+			reels.leftReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			reels.midReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			reels.rightReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			// The spinner's buttons, each with its label and the handler it calls, and its wild-card symbol.
+			SpinnerManager spinner = reels.GetComponent<SpinnerManager>();
+			foreach (string[] b in new[] { new[] { "spinButton", "StartSpin" }, new[] { "noSpinButton", "StartNoSpin" }, new[] { "leaveButton", "Leave" },
+				new[] { "prizeListingButton", "ViewAvailablePrizes" }, new[] { "winAcceptanceButton", "PrizeBack" } })
+			{
+				GameObject button = Build(b[0], "UIButton", "UIButtonMessage");
+				button.transform.parent = spinner.transform;
+				button.GetComponent<UIButtonMessage>().target = spinner.gameObject;
+				button.GetComponent<UIButtonMessage>().functionName = b[1];
+				new GameObject("Label").AddComponent<UILabel>().transform.parent = button.transform;
+				typeof(SpinnerManager).GetField(b[0]).SetValue(spinner, button.GetComponent<UIButton>());
+			}
+			spinner.wildCard = (ReelSymbol)Resources.Load("Symbols/Wild", typeof(ReelSymbol));
 			// Objects whose scripts show and hide their first child.
 			foreach (string name in new[] { "FreeGemButtonControl", "GuiMenuOKCancel" })
 			{
@@ -375,6 +395,18 @@ public static class Program
 		return places;
 	}
 
+	static void SetField(GameObject go, string name, string value)
+	{
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f == null) continue;
+			f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+			return;
+		}
+		Console.WriteLine("host: no field " + name + " on " + go.name);
+	}
+
 	static object Argument(string s)
 	{
 		if (s == null) return null;
@@ -418,10 +450,16 @@ public static class Program
 			{
 				case "send": if (w.Length >= 3) Send(w[1], w[2], w.Length > 3 ? w[3] : null); EngineHost.Frame(); break;
 				case "add":
-					Type t = w.Length > 1 ? Find(w[1]) : null;
-					if (t == null) { Console.WriteLine("host: no component " + (w.Length > 1 ? w[1] : "")); break; }
-					EngineHost.FillReferences(new GameObject(w[1]).AddComponent(t));
-					EngineHost.Frame();
+					// One object named after the first type, carrying every type named; field=value words
+					// give its components' serialized values, as the scene would.
+					string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+					string[] types = words.Where(x => !x.Contains("=")).ToArray();
+					if (types.Length == 0) break;
+					EngineHost.Build(() =>
+					{
+						GameObject made = Build(types[0], types);
+						if (made != null) foreach (string x in words.Where(x => x.Contains("="))) SetField(made, x.Substring(0, x.IndexOf('=')), x.Substring(x.IndexOf('=') + 1));
+					});
 					break;
 				case "frames": EngineHost.Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
 				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
