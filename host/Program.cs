@@ -211,18 +211,8 @@ public static class Program
 			reels.leftReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
 			reels.midReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
 			reels.rightReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
-			// The spinner's buttons, each with its label and the handler it calls, and its wild-card symbol.
+			// Its wild-card symbol.
 			SpinnerManager spinner = reels.GetComponent<SpinnerManager>();
-			foreach (string[] b in new[] { new[] { "spinButton", "StartSpin" }, new[] { "noSpinButton", "StartNoSpin" }, new[] { "leaveButton", "Leave" },
-				new[] { "prizeListingButton", "ViewAvailablePrizes" }, new[] { "winAcceptanceButton", "PrizeBack" } })
-			{
-				GameObject button = Build(b[0], "UIButton", "UIButtonMessage");
-				button.transform.parent = spinner.transform;
-				button.GetComponent<UIButtonMessage>().target = spinner.gameObject;
-				button.GetComponent<UIButtonMessage>().functionName = b[1];
-				new GameObject("Label").AddComponent<UILabel>().transform.parent = button.transform;
-				typeof(SpinnerManager).GetField(b[0]).SetValue(spinner, button.GetComponent<UIButton>());
-			}
 			spinner.wildCard = (ReelSymbol)Resources.Load("Symbols/Wild", typeof(ReelSymbol));
 			// Objects whose scripts show and hide their first child.
 			foreach (string name in new[] { "FreeGemButtonControl", "GuiMenuOKCancel" })
@@ -288,6 +278,8 @@ public static class Program
 				Type kind = view == null ? null : Assemblies[0].GetTypes().Where(t => view.FieldType.IsAssignableFrom(t) && !t.IsAbstract).OrderByDescending(t => t.Name).FirstOrDefault();
 				if (kind != null) view.SetValue(menu, new GameObject(f.Name + "View").AddComponent(kind));
 			}
+			UnityEngine.Object.Destroy(menus.spinnerMenu.gameObject);
+			menus.spinnerMenu = GameObject.Find("SpinnerMenu").GetComponent<SpinnerHandler>();
 			// Text fields and labels of their own: children named as the panel's fields (type into a field
 			// by `send <field> OnInput <text>`).
 			foreach (string[] f in new[] { new[] { "NewLoginPanel", "UIInput", "emailInput", "nameInput" }, new[] { "NewPasswordPanel", "UIInput", "passwordInput" } })

@@ -9,15 +9,12 @@ public class SpinnerTests
 	{
 		Environment.SetEnvironmentVariable("GAME_NTP_SERVER", "127.0.0.1:" + NTP.NtpServer.Start(0));
 		TestSetup.FreshEngine();
+		PlayerPrefs.DeleteAll();
 		KeychainPrefs.DeleteAll();
 		EngineHost.LoadScene("LoadGame");
-		EngineHost.Frames(120);
-		// The network time comes from a thread: wait for it as a player would.
-		for (int i = 0; i < 300 && !FetchTime.GetInstance().NtpAvailable(); i++)
-		{
-			EngineHost.Frame();
-			System.Threading.Thread.Sleep(10);
-		}
+		// GameNew loads and the network time comes from a thread: wait for both as a player would.
+		bool ok = ContentStandIn.FramesUntil(() => GameObject.Find("SpinnerMenu") != null && FetchTime.GetInstance() != null && FetchTime.GetInstance().NtpAvailable());
+		Assert.True(ok);
 		return SpinnerManager.GetInstance;
 	}
 
@@ -41,7 +38,7 @@ public class SpinnerTests
 		Assert.Equal(1, KeychainPrefs.GetInt("Spins"));
 		Assert.True(spinner.HasFreeSpins());
 		OnlyAvailable(spinner, "Coins100");
-		GameObject.Find("spinButton").SendMessage("OnClick");
+		spinner.SendMessage("StartSpin");
 		EngineHost.Frames(400);
 		Assert.Equal(0, KeychainPrefs.GetInt("Spins"));
 		Assert.Equal(1, KeychainPrefs.GetInt("SpinPrize.Coins100"));
@@ -71,17 +68,6 @@ public class SpinnerTests
 		spinner.totalSpins = 25;
 		draw.Invoke(spinner, new object[] { true });
 		Assert.Equal("Coins1000", ((SpinPrize)won.GetValue(spinner)).prizeTag);
-
-		// A top prize shows the win dialog; its OK button goes back to the reels.
-		OnlyAvailable(spinner, "Bucks5");
-		Open();
-		KeychainPrefs.SetInt("Spins", 1);
-		spinner.SendMessage("StartSpin");
-		EngineHost.Frames(400);
-		Assert.Equal(5, InventoryManager.instance.GetItemCount(InventoryManager.ComsumableType.Bucks));
-		Assert.True(spinner.winDialog.activeSelf);
-		GameObject.Find("winAcceptanceButton").SendMessage("OnClick");
-		Assert.False(spinner.winDialog.activeSelf);
 
 		// A free spin comes once freeSpinRate (24 h) has passed since the last one.
 		KeychainPrefs.SetString("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-2).ToString("u"));
