@@ -88,10 +88,6 @@ public class FetchTime : MonoBehaviour
 			{
 				SetToday(DateTime.MinValue);
 				
-				if(thread.IsAlive)
-				{
-					thread.Abort();
-				}
 				thread.Join();
 				
 				running = false;

@@ -18,22 +18,25 @@ public class NetworkTimeTests
 		Assert.InRange((time.GetNtpUtcTime() - DateTime.UtcNow).Duration(), TimeSpan.Zero, TimeSpan.FromSeconds(2));
 		Assert.InRange((time.GetNtpTime() - DateTime.Now).Duration(), TimeSpan.Zero, TimeSpan.FromSeconds(2));
 
-		// A port where nothing answers: the time is forgotten, callers see MinValue and use the device clock.
-		UdpClient closed = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-		int port = ((IPEndPoint)closed.Client.LocalEndPoint).Port;
-		closed.Close();
-		Environment.SetEnvironmentVariable("GAME_NTP_SERVER", "127.0.0.1:" + port);
+		// A server that does not answer: past the 30 s wait the time is forgotten (callers see MinValue and
+		// use the device clock) and asked for again, which finds the server answering by then.
+		UdpClient silent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+		Environment.SetEnvironmentVariable("GAME_NTP_SERVER", "127.0.0.1:" + ((IPEndPoint)silent.Client.LocalEndPoint).Port);
 		try
 		{
-			// Coming back from the background asks again.
-			EngineHost.Pause(false);
-			Assert.True(ContentStandIn.FramesUntil(() => !time.NtpAvailable()));
-			Assert.Equal(DateTime.MinValue, time.GetNtpTime());
-			Assert.False(time.TimeHasBeenFetched());
+			TestSetup.FreshEngine();
+			time = new GameObject("time").AddComponent<FetchTime>();
+			while (Time.time < 29f) EngineHost.Frame();
 		}
 		finally
 		{
 			Environment.SetEnvironmentVariable("GAME_NTP_SERVER", "127.0.0.1:" + NTP.NtpServer.Start(0));
 		}
+		while (Time.time < 30.3f) EngineHost.Frame();
+		silent.Close();
+		Assert.False(time.NtpAvailable());
+		Assert.Equal(DateTime.MinValue, time.GetNtpTime());
+		Assert.False(time.TimeHasBeenFetched());
+		Assert.True(ContentStandIn.FramesUntil(() => time.NtpAvailable()));
 	}
 }
