@@ -127,6 +127,9 @@ public static class Program
 			VictoryDefeat end = GameObject.Find("VictoryDefeat").GetComponent<VictoryDefeat>();
 			end.gainedCoinsObject = Tweened("GainedCoins");
 			end.gainedXPObject = Tweened("GainedXP");
+			end.experienceSound = new GameObject("ExperienceSound").AddComponent<AudioSource>();
+			end.experienceSound.clip = (AudioClip)Resources.Load("Sounds/Experience", typeof(AudioClip));
+			end.smartDefeat = OwnWidgets(new GameObject("SmartDefeat").AddComponent<SmartDefeatScreen>());
 			end.nextLevelReward = OwnWidgets(new GameObject("NextLevelReward").AddComponent<LevelRewardDisplay>());
 			end.justAwardedReward = OwnWidgets(new GameObject("JustAwardedReward").AddComponent<LevelRewardDisplay>());
 			// The scene's main dialog is the one reached through NewGenericDialog.instance.
