@@ -26,11 +26,7 @@ public class BattleTests
 	[Fact]
 	public void AdventureMatchTakesEnergyPlaysAgainstTheAiAndPaysTheResult()
 	{
-		TestSetup.FreshEngine();
-		KeychainPrefs.DeleteAll();
-		KeychainPrefs.SetInt("FrstPlayed", 1);
-		EngineHost.LoadScene("LoadGame");
-		EngineHost.Frames(150);
+		ProgressionTests.Boot();
 		float energy = SinglePlayerEnergyManager.Instance.CurrentEnergy;
 		int coins = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Coins);
 		// A weak first opponent, so that the match ends within a few turns.
@@ -51,18 +47,72 @@ public class BattleTests
 		Assert.Equal(2, ai.tower);
 		Assert.Equal(5, human.playerDeck.cardsInHand.Count);
 
-		for (int turn = 0; turn < 40 && !GameMain.instance.gameFinished; turn++)
+		// Each turn: an affordable attack if there is one, else any affordable card, else discard the first.
+		for (int turn = 0; turn < 60 && !GameMain.instance.gameFinished; turn++)
 		{
-			TapCard(1, GameMain.instance.CanAffordCard(0) ? "OnPlayClicked" : "OnDiscardClicked");
+			Card[] hand = human.playerDeck.handCards;
+			int slot = -1;
+			for (int i = 0; i < hand.Length; i++)
+			{
+				if (human.CanAfford(hand[i]) && (slot < 0 || hand[i].monsterEffects.Exists(e => e.party == Party.enemy))) slot = i;
+			}
+			TapCard(slot < 0 ? 1 : slot + 1, slot < 0 ? "OnDiscardClicked" : "OnPlayClicked");
 			EngineHost.Frames(250);
 		}
 		Assert.True(GameMain.instance.gameFinished);
 		EngineHost.Frames(300);
-		bool won = ai.tower <= 0 || human.tower >= GameMain.instance.currentGameMode.gameState.winCond.Tower;
+		bool won = ai.tower <= 0;
 		// Energy is never given back; the win pays the level's coins and a star, a loss 5 coins.
 		Assert.Equal(energy - 1, SinglePlayerEnergyManager.Instance.CurrentEnergy, 1);
 		Assert.Equal(coins + (won ? easy.rewardCoins : 5), InventoryManager.Instance.GetCurrencyCount(CurrencyType.Coins));
 		Assert.Equal(won ? 1 : 0, Stars(0, 0));
 		Assert.Equal(won ? easy.rewardExp : 20, PlayerLevelManager.Instance.GetCurrentXP());
+	}
+
+	static Card Make(int cost, CardRarity rarity, params Effects[] effects)
+	{
+		Card c = new Card { name = "Test", quntity = cost, cardRarity = rarity };
+		c.monsterEffects.AddRange(effects);
+		return c;
+	}
+
+	static Effects Fx(Party party, ActionType action, ResourceType type, int n)
+	{
+		return new Effects { party = party, action = action, resourceType = type, quantity = n };
+	}
+
+	[Fact]
+	public void CardEffectsHitWallsBeforeTowersClampAndDecideTheMatch()
+	{
+		ProgressionTests.Boot();
+		GameMain.instance.StartAdventureGame(false);
+		NewAbstractGameHandler game = GameMain.instance.currentGameMode;
+		PlayerEntity me = game.leftPlayer, foe = game.rightPlayer;
+		me.tower = 20; me.wall = 10; me.gems = 5; me.magic = 2;
+		foe.tower = 20; foe.wall = 4; foe.gems = 3; foe.magic = 2;
+		// Damage takes the wall first and the rest from the tower; either way round it is damage.
+		game.ApplyCard(me, foe, Make(0, CardRarity.Common, Fx(Party.enemy, ActionType.Subtract, ResourceType.Health, 6)), false);
+		Assert.Equal(new[] { 0, 18 }, new[] { foe.wall, foe.tower });
+		game.ApplyCard(me, foe, Make(0, CardRarity.Common, Fx(Party.Player, ActionType.Add, ResourceType.Health, 3)), false);
+		Assert.Equal(new[] { 7, 20 }, new[] { me.wall, me.tower });
+		// Building stops at 40; resources don't go below 0; the enemy side hits the opponent.
+		game.ApplyCard(me, foe, Make(0, CardRarity.Common, Fx(Party.Player, ActionType.Add, ResourceType.Tower, 30),
+			Fx(Party.Player, ActionType.Add, ResourceType.Wall, 50), Fx(Party.enemy, ActionType.Subtract, ResourceType.Gems, 9),
+			Fx(Party.enemy, ActionType.Add, ResourceType.Magic, 1)), false);
+		Assert.Equal(new[] { 40, 40, 0, 3 }, new[] { me.tower, me.wall, foe.gems, foe.magic });
+		// Playing costs gems, discarding pays magic by rarity, each turn pays magic in gems.
+		Card rare = Make(5, CardRarity.Rare);
+		Assert.True(me.CanAfford(rare));
+		me.playerDeck.handCards[0] = rare;
+		me.PlayCard(rare, 0);
+		Assert.False(me.CanAfford(rare));
+		me.DiscardCard(me.playerDeck.handCards[1], 1);
+		Assert.True(me.AwardResources());
+		Assert.InRange(me.magic, 3, 6);
+		Assert.Equal(me.magic, me.gems);
+		Assert.Equal(GameOverConditions.NA, game.PlayerWon(me, foe));
+		game.ApplyCard(me, foe, Make(0, CardRarity.Common, Fx(Party.enemy, ActionType.Subtract, ResourceType.Tower, 99)), false);
+		Assert.Equal(GameOverConditions.WIN, game.PlayerWon(me, foe));
+		Assert.Equal(GameOverConditions.LOSE, game.PlayerWon(foe, me));
 	}
 }

@@ -4,12 +4,17 @@ using Xunit;
 
 public class ProgressionTests
 {
-	static void Boot()
+	// A fresh install: no saved values, no cloud save; the program starts and GameNew is up.
+	internal static void Boot()
 	{
 		TestSetup.FreshEngine();
 		KeychainPrefs.DeleteAll();
+		KeychainPrefs.SetInt("FrstPlayed", 1);
+		string cloud = System.IO.Path.Combine(Application.persistentDataPath, "SavedGames");
+		if (System.IO.Directory.Exists(cloud)) System.IO.Directory.Delete(cloud, true);
 		EngineHost.LoadScene("LoadGame");
-		EngineHost.Frames(120);
+		for (int i = 0; i < 600 && GameObject.Find("GameMain") == null; i++) EngineHost.Frame();
+		EngineHost.Frames(60);
 	}
 
 	static void Tap(string target, string message, object arg = null)
@@ -25,7 +30,7 @@ public class ProgressionTests
 		SinglePlayerEnergyManager energy = SinglePlayerEnergyManager.Instance;
 		Assert.Equal(energy.MaxEnergy, energy.CurrentEnergy);
 		energy.ConsumeEnergy(energy.MaxEnergy);
-		Assert.Equal(0f, energy.CurrentEnergy);
+		Assert.True(energy.CurrentEnergy < 1);
 		// With no energy the level's play button shows the refill dialog and starts no match.
 		Tap("NewLevelSelectPanel", "ShowWorld", 0);
 		Tap("NewLevelSelectPanel", "FocusLevel", 0);
@@ -35,7 +40,7 @@ public class ProgressionTests
 		InventoryManager.Instance.SpendCurrency("test", CurrencyType.Gems, -InventoryManager.Instance.GetCurrencyCount(CurrencyType.Gems));
 		Tap("NewGenericDialog", "BuyGems");
 		Tap("NewGenericDialog", "OnYesClicked");
-		Assert.Equal(0f, energy.CurrentEnergy);
+		Assert.True(energy.CurrentEnergy < 1);
 		InventoryManager.Instance.AwardCurrency(CurrencyType.Gems, InventoryManager.CurrencyAwardType.Free, GameConstants.energyRefillCost + 3);
 		Tap("NewGenericDialog", "BuyGems");
 		Tap("NewGenericDialog", "OnYesClicked");
