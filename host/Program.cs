@@ -36,16 +36,137 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
+		"CardBackHolder",
+		"LaunchRewards",
+		"ServiceGameObject",
 	};
+
+	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
+	// root "Prefabs"): path, component type, then the field values that the scene gives it where the code's
+	// default is not the scene's ("field=value"; a reference is a path here, made empty if nothing else makes it,
+	// with a component of the field's type, or a Resources path; an array is comma-separated). A prefab's other references each get a child of
+	// their own, as the prefab's parts are, so that every copy has its own.
+	static readonly string[][] Parts =
+	{
+		new[] { "Prefabs/Card", "SimpleCardView" }, new[] { "Prefabs/Card", "CardButtonControl" }, new[] { "Prefabs/Card", "UIButtonScale" },
+		new[] { "Prefabs/Card", "UIButtonOffset" }, new[] { "Prefabs/Card", "UIDragPanelContents" }, new[] { "Prefabs/Card", "SwipeToTransferDetector" },
+		new[] { "Prefabs/Card", "UIButtonMessage" }, new[] { "Prefabs/Card", "CardEdgeColliderControl" },
+		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance=true", "titleLabel=NewGenericDialog/Title", "bodyLabel=NewGenericDialog/Body" },
+		new[] { "CardBackHolder", "CardBackHolder", "cardBacks=CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
+		new[] { "NewDeckViewer/Deck", "UIGrid" },
+		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewDeckViewer/Collection", "UIGrid" },
+		new[] { "NewDeckViewer/Collection", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewDeckViewer", "NewDeckViewer", "deckAddControl=NewDeckViewer/Deck", "collectionAddControl=NewDeckViewer/Collection",
+			"deckUIGrid=NewDeckViewer/Deck", "collectionUIGrid=NewDeckViewer/Collection", "arrows=NewDeckViewer/ArrowLeft,NewDeckViewer/ArrowRight" },
+		new[] { "NewCatalogueViewer/Deck", "UIGrid" },
+		new[] { "NewCatalogueViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "NewCatalogueViewer", "NewCatalogueViewer", "deckAddControl=NewCatalogueViewer/Deck", "deckUIGrid=NewCatalogueViewer/Deck",
+			"arrows=NewCatalogueViewer/ArrowLeft,NewCatalogueViewer/ArrowRight" },
+		new[] { "CardEnchantPanel/Card", "CardDisplayAddControl", "cardPrefab=Prefabs/Card" },
+		new[] { "CardEnchantPanel", "CardEnchantPanel", "cardDisplayAddControl=CardEnchantPanel/Card", "cardName=CardEnchantPanel/Name", "tween=CardEnchantPanel/Tween" },
+		new[] { "Prefabs/StoreButton", "SimpleStoreItemButton", "buttonBgs=Prefabs/StoreButton/Default,Prefabs/StoreButton/Sale,Prefabs/StoreButton/Featured" },
+		new[] { "Prefabs/StoreButton", "CardEdgeColliderControl" }, new[] { "Prefabs/StoreButton", "UIDragPanelContents" },
+		new[] { "NewStoreScreenPanel/Buttons", "UIGrid" },
+		new[] { "NewStoreScreenPanel/Buttons", "StoreItemAddControl", "storeButtonPrefab=Prefabs/StoreButton" },
+		new[] { "NewStoreScreenPanel/Items/Cards", "SimpleStoreItem", "itemTitle=Cards", "awardType=Cards" },
+		new[] { "NewStoreScreenPanel/Items/Crystals", "SimpleStoreItem", "itemTitle=Crystals", "awardType=Crystals" },
+		new[] { "NewStoreScreenPanel/Items/NoAds", "SimpleStoreItem", "itemTitle=NoAds", "awardType=No_Ads", "costType=RealMoney", "costAmnt=1.99", "googlePlayId=noads",
+			"purchaseDescription=No more ads between matches" },
+		new[] { "NewStoreScreenPanel/Items/Bundle", "SimpleStoreItem", "itemTitle=Bundle", "awardType=Bundle", "costType=RealMoney", "costAmnt=4.99", "googlePlayId=starterbundle",
+			"buttonBG=Featured", "purchaseDescription=A rare pack, 1000 coins and 200 dust" },
+		new[] { "NewStoreScreenPanel/Items/Single", "SimpleStoreItem", "itemTitle=Single", "awardType=Single_Pack", "costType=Coins", "costAmnt=50", "purchaseDescription=One card" },
+		new[] { "NewStoreScreenPanel/Items/Basic", "SimpleStoreItem", "itemTitle=Basic", "awardType=Basic_Pack", "costType=Coins", "costAmnt=200", "purchaseDescription=Four cards, one of them common" },
+		new[] { "NewStoreScreenPanel/Items/Rare", "SimpleStoreItem", "itemTitle=Rare", "awardType=Rare_Pack", "costType=Gems", "costAmnt=20", "purchaseDescription=Four cards, one of them rare" },
+		new[] { "NewStoreScreenPanel/Items/Dust", "SimpleStoreItem", "itemTitle=Dust", "awardType=Dust_Pack", "costType=Gems", "costAmnt=30", "awardCurrencyType=EnchantDust", "awardAmnt=600",
+			"purchaseDescription=600 dust for the forge" },
+		new[] { "NewStoreScreenPanel/Items/Gems45", "SimpleStoreItem", "itemTitle=Gems45", "awardType=MediumGemPack", "costType=RealMoney", "costAmnt=4.99", "awardCurrencyType=Gems", "awardAmnt=45",
+			"googlePlayId=gems45", "purchaseDescription=45 crystals" },
+		new[] { "NewStoreScreenPanel/Items/Gems100", "SimpleStoreItem", "itemTitle=Gems100", "awardType=LargeGemPack", "costType=RealMoney", "costAmnt=9.99", "awardCurrencyType=Gems", "awardAmnt=100",
+			"googlePlayId=gems100", "purchaseDescription=100 crystals" },
+		new[] { "NewStoreScreenPanel", "NewStoreScreenPanel", "buttonAddControl=NewStoreScreenPanel/Buttons", "buttonUIGrid=NewStoreScreenPanel/Buttons",
+			"arrows=NewStoreScreenPanel/ArrowLeft,NewStoreScreenPanel/ArrowRight", "bundleItem=NewStoreScreenPanel/Items/Bundle",
+			"storeItemsMain=NewStoreScreenPanel/Items/Cards,NewStoreScreenPanel/Items/Crystals,NewStoreScreenPanel/Items/NoAds",
+			"storeItemsCards=NewStoreScreenPanel/Items/Single,NewStoreScreenPanel/Items/Basic,NewStoreScreenPanel/Items/Rare,NewStoreScreenPanel/Items/Dust",
+			"storeItemsGems=NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100",
+			"masterStoreItems=NewStoreScreenPanel/Items/NoAds,NewStoreScreenPanel/Items/Bundle,NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100" },
+		new[] { "NewPackRewardPanel/Card1", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card2", "UIButtonOffset" },
+		new[] { "NewPackRewardPanel/Card3", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card4", "UIButtonOffset" },
+		new[] { "NewPackRewardPanel", "NewPackRewardPanel", "cardViews=NewPackRewardPanel/Card1,NewPackRewardPanel/Card2,NewPackRewardPanel/Card3,NewPackRewardPanel/Card4",
+			"cardPackRewardFinalAnchors=NewPackRewardPanel/Anchor1,NewPackRewardPanel/Anchor2,NewPackRewardPanel/Anchor3,NewPackRewardPanel/Anchor4",
+			"cardCountLabels=NewPackRewardPanel/Count1/Label,NewPackRewardPanel/Count2/Label,NewPackRewardPanel/Count3/Label,NewPackRewardPanel/Count4/Label",
+			"okButton=NewPackRewardPanel/Ok/Button", "rebuyButton=NewPackRewardPanel/Rebuy/Button" },
+	};
+
+	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();
+
+	static GameObject Part(string path)
+	{
+		GameObject go;
+		if (parts.TryGetValue(path, out go) && go) return go;
+		int slash = path.LastIndexOf('/');
+		go = slash < 0 ? GameObject.Find(path) : null;
+		if (go == null)
+		{
+			go = new GameObject(path.Substring(slash + 1));
+			if (slash >= 0) go.transform.parent = Part(path.Substring(0, slash)).transform;
+			if (path == "Prefabs") go.SetActive(false);
+		}
+		return parts[path] = go;
+	}
+
+	static object Value(string s, Type t)
+	{
+		if (t.IsArray)
+		{
+			string[] items = s.Split(',');
+			Array a = Array.CreateInstance(t.GetElementType(), items.Length);
+			for (int i = 0; i < items.Length; i++) a.SetValue(Value(items[i], t.GetElementType()), i);
+			return a;
+		}
+		if (t.IsEnum) return Enum.Parse(t, s);
+		if (!typeof(UnityEngine.Object).IsAssignableFrom(t)) return Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
+		string root = s.Split('/')[0];
+		GameObject go = parts.ContainsKey(s) || parts.ContainsKey(root) || GameObject.Find(root) != null ? Part(s) : null;
+		if (go == null) return Resources.Load(s, t);
+		return t == typeof(GameObject) ? go : (object)(go.GetComponent(t) ?? go.AddComponent(t));
+	}
+
+	static void BuildParts()
+	{
+		parts.Clear();
+		foreach (string[] p in Parts)
+		{
+			GameObject go = Part(p[0]);
+			Type t = Find(p[1]);
+			Component c = go.GetComponent(t) ?? go.AddComponent(t);
+			foreach (string v in p.Skip(2))
+			{
+				int eq = v.IndexOf('=');
+				FieldInfo f = t.GetField(v.Substring(0, eq), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				f.SetValue(c, Value(v.Substring(eq + 1), f.FieldType));
+			}
+		}
+		foreach (string[] p in Parts.Where(p => p[0].StartsWith("Prefabs/")))
+		{
+			Component c = Part(p[0]).GetComponent(Find(p[1]));
+			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (f.GetValue(c) != null || !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || f.IsDefined(typeof(HideInInspector), false) || f.FieldType.IsAbstract) continue;
+				GameObject child = Part(p[0] + "/" + f.Name);
+				f.SetValue(c, f.FieldType == typeof(GameObject) ? child : (object)(child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType)));
+			}
+		}
+	}
 
 	static readonly Assembly[] Assemblies = { typeof(InitialLoadScene).Assembly, typeof(GameObject).Assembly };
 
 	static Type Find(string name)
 	{
-		return Assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
+		return Assemblies.Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
 	}
 
-	static void Build(string objectName, params string[] types)
+	static GameObject Build(string objectName, params string[] types)
 	{
 		GameObject go = null;
 		foreach (string name in types)
@@ -62,6 +183,7 @@ public static class Program
 			}
 			go.AddComponent(t);
 		}
+		return go;
 	}
 
 	public static void RegisterScenes()
@@ -73,12 +195,35 @@ public static class Program
 			cam.AddComponent<Camera>();
 			cam.tag = "MainCamera";
 			foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray());
+			// GameServicesManager's own dialog for the cloud-save question, asked before GameNew (and its
+			// load panel) exists, so it shows without the menus' fade.
+			Build("CloudSaveDialog", "NewGenericDialog");
+			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{
 			Console.WriteLine("host: building scene GameNew");
 			foreach (string name in GameNew) Build(name, name);
 			Build("VersionNo", "UILabel", "VersionNo");
+			Build("SpinnerMenu", "SpinnerManager", "SpinnerHandler", "ConsumableRinger", "ReelSet", "SpinToWinLights");
+			// The spinner's reel set holds its three reels.
+			ReelSet reels = GameObject.Find("SpinnerMenu").GetComponent<ReelSet>();
+			reels.leftReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			reels.midReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			reels.rightReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			// The spinner's buttons, each with its label and the handler it calls, and its wild-card symbol.
+			SpinnerManager spinner = reels.GetComponent<SpinnerManager>();
+			foreach (string[] b in new[] { new[] { "spinButton", "StartSpin" }, new[] { "noSpinButton", "StartNoSpin" }, new[] { "leaveButton", "Leave" },
+				new[] { "prizeListingButton", "ViewAvailablePrizes" }, new[] { "winAcceptanceButton", "PrizeBack" } })
+			{
+				GameObject button = Build(b[0], "UIButton", "UIButtonMessage");
+				button.transform.parent = spinner.transform;
+				button.GetComponent<UIButtonMessage>().target = spinner.gameObject;
+				button.GetComponent<UIButtonMessage>().functionName = b[1];
+				new GameObject("Label").AddComponent<UILabel>().transform.parent = button.transform;
+				typeof(SpinnerManager).GetField(b[0]).SetValue(spinner, button.GetComponent<UIButton>());
+			}
+			spinner.wildCard = (ReelSymbol)Resources.Load("Symbols/Wild", typeof(ReelSymbol));
 			// Objects whose scripts show and hide their first child.
 			foreach (string name in new[] { "FreeGemButtonControl", "GuiMenuOKCancel" })
 			{
@@ -132,12 +277,33 @@ public static class Program
 			end.smartDefeat = OwnWidgets(new GameObject("SmartDefeat").AddComponent<SmartDefeatScreen>());
 			end.nextLevelReward = OwnWidgets(new GameObject("NextLevelReward").AddComponent<LevelRewardDisplay>());
 			end.justAwardedReward = OwnWidgets(new GameObject("JustAwardedReward").AddComponent<LevelRewardDisplay>());
-			// The scene's main dialog is the one reached through NewGenericDialog.instance.
-			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
 			// The daily reward panel's five boxes.
 			DailyRewardPanel daily = GameObject.Find("DailyRewardPanel").GetComponent<DailyRewardPanel>();
 			daily.rewardBoxes = new ToggleButton[5];
 			for (int i = 0; i < daily.rewardBoxes.Length; i++) daily.rewardBoxes[i] = new GameObject("RewardBox" + i).AddComponent<ToggleButton>();
+			// The older menus that MenuManager switches between: one object a menu, with its view (GuiMenuGameList, not the main menu, for the game list).
+			MenuManager menus = GameObject.Find("MenuManager").GetComponent<MenuManager>();
+			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => typeof(IMenuHandler).IsAssignableFrom(f.FieldType) && typeof(Component).IsAssignableFrom(f.FieldType)))
+			{
+				Component menu = new GameObject(f.Name).AddComponent(f.FieldType);
+				f.SetValue(menus, menu);
+				FieldInfo view = f.FieldType.GetField("view");
+				Type kind = view == null ? null : Assemblies[0].GetTypes().Where(t => view.FieldType.IsAssignableFrom(t) && !t.IsAbstract).OrderByDescending(t => t.Name).FirstOrDefault();
+				if (kind != null) view.SetValue(menu, new GameObject(f.Name + "View").AddComponent(kind));
+			}
+			// Text fields and labels of their own: children named as the panel's fields (type into a field
+			// by `send <field> OnInput <text>`).
+			foreach (string[] f in new[] { new[] { "NewLoginPanel", "UIInput", "emailInput", "nameInput" }, new[] { "NewPasswordPanel", "UIInput", "passwordInput" } })
+			{
+				Component panel = GameObject.Find(f[0]).GetComponent(f[0]);
+				foreach (string field in f.Skip(2))
+				{
+					GameObject child = new GameObject(field);
+					child.transform.parent = panel.transform;
+					panel.GetType().GetField(field).SetValue(panel, child.AddComponent(Find(f[1])));
+				}
+			}
+			BuildParts();
 		};
 	}
 
@@ -232,6 +398,18 @@ public static class Program
 		return places;
 	}
 
+	static void SetField(GameObject go, string name, string value)
+	{
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f == null) continue;
+			f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+			return;
+		}
+		Console.WriteLine("host: no field " + name + " on " + go.name);
+	}
+
 	static object Argument(string s)
 	{
 		if (s == null) return null;
@@ -275,10 +453,16 @@ public static class Program
 			{
 				case "send": if (w.Length >= 3) Send(w[1], w[2], w.Length > 3 ? w[3] : null); EngineHost.Frame(); break;
 				case "add":
-					Type t = w.Length > 1 ? Find(w[1]) : null;
-					if (t == null) { Console.WriteLine("host: no component " + (w.Length > 1 ? w[1] : "")); break; }
-					EngineHost.FillReferences(new GameObject(w[1]).AddComponent(t));
-					EngineHost.Frame();
+					// One object named after the first type, carrying every type named; field=value words
+					// give its components' serialized values, as the scene would.
+					string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+					string[] types = words.Where(x => !x.Contains("=")).ToArray();
+					if (types.Length == 0) break;
+					EngineHost.Build(() =>
+					{
+						GameObject made = Build(types[0], types);
+						if (made != null) foreach (string x in words.Where(x => x.Contains("="))) SetField(made, x.Substring(0, x.IndexOf('=')), x.Substring(x.IndexOf('=') + 1));
+					});
 					break;
 				case "frames": EngineHost.Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
 				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
