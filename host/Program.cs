@@ -272,6 +272,9 @@ public static class Program
 			VictoryDefeat end = GameObject.Find("VictoryDefeat").GetComponent<VictoryDefeat>();
 			end.gainedCoinsObject = Tweened("GainedCoins");
 			end.gainedXPObject = Tweened("GainedXP");
+			end.experienceSound = new GameObject("ExperienceSound").AddComponent<AudioSource>();
+			end.experienceSound.clip = (AudioClip)Resources.Load("Sounds/Experience", typeof(AudioClip));
+			end.smartDefeat = OwnWidgets(new GameObject("SmartDefeat").AddComponent<SmartDefeatScreen>());
 			end.nextLevelReward = OwnWidgets(new GameObject("NextLevelReward").AddComponent<LevelRewardDisplay>());
 			end.justAwardedReward = OwnWidgets(new GameObject("JustAwardedReward").AddComponent<LevelRewardDisplay>());
 			// The daily reward panel's five boxes.
