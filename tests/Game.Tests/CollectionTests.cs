@@ -9,7 +9,7 @@ using Xunit;
 public class CollectionTests
 {
 	// A first start of the game for a player at this level, with no saved decks or cloud save.
-	public static void NewUser(int level)
+	internal static void NewUser(int level)
 	{
 		TestSetup.FreshEngine();
 		KeychainPrefs.DeleteAll();
@@ -22,7 +22,7 @@ public class CollectionTests
 		EngineHost.Frames(120);
 	}
 
-	public static int Count(string deck, string card)
+	internal static int Count(string deck, string card)
 	{
 		DeckEditor.LoadDeck(deck);
 		return card == null ? DeckEditor.GetCurrentlyLoadedDeckSize() : DeckEditor.GetCountOfCardInCurrentDeck(card);
