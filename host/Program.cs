@@ -36,7 +36,7 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
-		"CardBackHolder",
+		"CardBackHolder", "RunnerStoreManager",
 	};
 
 	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
@@ -99,6 +99,12 @@ public static class Program
 		new[] { "DialogEventNew", "ReallyGenericDialog", "myType=EventNew" },
 		new[] { "DialogEventPrize", "ReallyGenericDialog", "myType=EventPrize", "titleLabel=DialogEventPrize/Title" },
 		new[] { "DialogLeaderboardTutorial", "ReallyGenericDialog", "myType=LeaderboardTutorial" },
+		new[] { "Prefabs/ProductButton", "ProductButton" },
+		new[] { "Prefabs/ProductButton", "ProductButtonPrice", "priceText=Prefabs/ProductButton/Price" },
+		new[] { "MenuManager/Store/Grid", "UIGrid" },
+		new[] { "MenuManager/Store", "ProductPanel", "panelVisible=false", "buttonContainerPrefab=Prefabs/ProductButton", "addButtonTo=MenuManager/Store/Grid" },
+		new[] { "MenuManager/Store", "VanillaMenuHandler" },
+		new[] { "MenuManager", "MenuManager", "storeMenu=MenuManager/Store", "offerwallPanel=MenuManager/Offerwall" },
 		new[] { "MenuManager", "MenuManager", "gameListMenu=MenuManager/GameList", "pullMessageMenu=MenuManager/PullMessage", "welcomeMenu=MenuManager/Welcome", "chooseGameTypeMenu=MenuManager/ChooseGame",
 			"optionsMenu=MenuManager/Options", "statsMenu=MenuManager/Stats" },
 		new[] { "NewPackRewardPanel/Card1", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card2", "UIButtonOffset" },
@@ -231,8 +237,14 @@ public static class Program
 
 	static void Send(string target, string message, string arg)
 	{
-		GameObject go = GameObject.Find(target);
-		if (go == null)
+		GameObject go = GameObject.Find(target.Split('#')[0]);
+		if (go != null && target.Contains("#"))
+		{
+			// The n-th child of an object whose children share a name (copies of one prefab).
+			int n = int.Parse(target.Split('#')[1]);
+			go = n < go.transform.childCount ? go.transform.GetChild(n).gameObject : null;
+		}
+		else if (go == null)
 		{
 			Type t = Find(target);
 			Component c = t == null ? null : UnityEngine.Object.FindObjectOfType(t) as Component;

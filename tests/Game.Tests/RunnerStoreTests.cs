@@ -1,0 +1,60 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The runner's store: StoreManager over the Products and ProductBundles assets, its panel and buttons.
+public class RunnerStoreTests
+{
+	static int Count(InventoryManager.ComsumableType t) { return InventoryManager.instance.GetItemCount(t); }
+
+	[Fact]
+	public void AProductBoughtWithCoinsFromThePanelIsCountedAndPaid()
+	{
+		CollectionTests.NewUser(1);
+		Assert.IsType<RunnerStoreManager>(StoreManager.instance);
+		MenuManager.Instance.OpenStorePanel();
+		EngineHost.Frames(5);
+		ProductButton[] buttons = MenuManager.Instance.storeMenu.GetComponentsInChildren<ProductButton>();
+		Assert.Equal(new[] { "Coins1000", "Spins5", "Resurrects3", "Bucks20", "BeginnerBundle" }, buttons.Select(b => b.product.productKey).ToArray());
+		InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Coins, 1600, InventoryManager.TransactionType.Earned);
+		buttons[2].SendMessage("HandleBuyClick");
+		Assert.Equal(100, Count(InventoryManager.ComsumableType.Coins));
+		Assert.Equal(3, Count(InventoryManager.ComsumableType.Resurrects));
+		// Too few coins for another: the in-app panel opens instead and nothing is paid.
+		buttons[2].SendMessage("HandleBuyClick");
+		Assert.Equal(100, Count(InventoryManager.ComsumableType.Coins));
+		Assert.Same(MenuManager.Instance.offerwallPanel, MenuManager.Instance.currentMenu);
+	}
+
+	[Fact]
+	public void PricesOwnershipEquipmentAndTheBundle()
+	{
+		CollectionTests.NewUser(1);
+		StoreManager store = StoreManager.instance;
+		// The price list gives the price and its currency.
+		StoreItem coins = store.GetProduct("Coins1000");
+		Assert.Equal(10, coins.GetCurrentPrice());
+		Assert.Equal(InventoryManager.ComsumableType.Bucks, coins.GetCurrencyUsed());
+		Assert.False(store.canPurchase(coins));
+		InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, 10, InventoryManager.TransactionType.IAP);
+		Assert.True(store.canPurchase(coins));
+		store.purchaseAndEquipItem(coins, InventoryManager.PurchaseType.InGameCurrency);
+		Assert.Equal(0, Count(InventoryManager.ComsumableType.Bucks));
+		Assert.Equal(1000, Count(InventoryManager.ComsumableType.Coins));
+		Assert.False(coins.isOwned());
+		// The default board is owned and equipped from the start; it can't be bought.
+		StoreItem board = store.GetProduct("DefaultBoard");
+		Assert.True(board.isEquippable());
+		Assert.False(board.IsBuyable());
+		Assert.True(board.isEquipped());
+		// The bundle takes its contents from the price list and gives them once bought.
+		ProductBundle bundle = store.GetBundleForKey("BeginnerBundle");
+		Assert.Equal(2000, bundle.softCurrencyAmount);
+		Assert.Same(store.GetProduct("Spins5"), bundle.productAwards[0]);
+		store.purchaseAndEquipItem(bundle, InventoryManager.PurchaseType.RealCash);
+		Assert.Equal(3000, Count(InventoryManager.ComsumableType.Coins));
+		Assert.Equal(10, Count(InventoryManager.ComsumableType.Bucks));
+		Assert.Equal(5, Count(InventoryManager.ComsumableType.Spins));
+		Assert.True(bundle.isOwned());
+	}
+}
