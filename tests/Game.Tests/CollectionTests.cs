@@ -6,15 +6,23 @@ using UnityEngine;
 using Xunit;
 
 // Deck editing and the forge, from the program's start with taps sent as the buttons send them.
-public class CollectionTests
+public class CollectionTests : System.IDisposable
 {
+	// No saved game, decks or cloud save stay behind (a newer cloud save holds the next start at a prompt).
+	internal static void Clean()
+	{
+		KeychainPrefs.DeleteAll();
+		Directory.Delete(TestSetup.DataDir, true);
+		Directory.CreateDirectory(TestSetup.DataDir);
+	}
+
+	public void Dispose() { Clean(); }
+
 	// A first start of the game for a player at this level, with no saved decks or cloud save.
 	internal static void NewUser(int level)
 	{
 		TestSetup.FreshEngine();
-		KeychainPrefs.DeleteAll();
-		Directory.Delete(TestSetup.DataDir, true);
-		Directory.CreateDirectory(TestSetup.DataDir);
+		Clean();
 		((Dictionary<string, RawDeck>)typeof(DeckEditor).GetField("_persistantDeckCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		DeckEditor.userDeckEncrypted = DeckEditor.userCollectionEncrypted = false;
 		KeychainPrefs.SetInt(DataKeys.LEVEL_KEY, level);

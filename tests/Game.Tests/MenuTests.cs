@@ -2,8 +2,10 @@ using UnityEngine;
 using Xunit;
 
 // Menus, the back button and the dialogs, from the program's start.
-public class MenuTests
+public class MenuTests : System.IDisposable
 {
+	public void Dispose() { CollectionTests.Clean(); }
+
 	static void Back()
 	{
 		Input.HostKey(KeyCode.Escape);

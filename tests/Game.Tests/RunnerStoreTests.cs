@@ -3,14 +3,23 @@ using UnityEngine;
 using Xunit;
 
 // The runner's store: StoreManager over the Products and ProductBundles assets, its panel and buttons.
-public class RunnerStoreTests
+public class RunnerStoreTests : System.IDisposable
 {
+	public void Dispose() { CollectionTests.Clean(); }
+
 	static int Count(InventoryManager.ComsumableType t) { return InventoryManager.instance.GetItemCount(t); }
+
+	// The store's item list is static: a new start in this process begins without the last one's.
+	static void NewUser()
+	{
+		((System.Collections.Generic.List<StoreItem>)typeof(StoreManager).GetField("storeItemList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+		CollectionTests.NewUser(1);
+	}
 
 	[Fact]
 	public void AProductBoughtWithCoinsFromThePanelIsCountedAndPaid()
 	{
-		CollectionTests.NewUser(1);
+		NewUser();
 		Assert.IsType<RunnerStoreManager>(StoreManager.instance);
 		MenuManager.Instance.OpenStorePanel();
 		EngineHost.Frames(5);
@@ -29,7 +38,7 @@ public class RunnerStoreTests
 	[Fact]
 	public void PricesOwnershipEquipmentAndTheBundle()
 	{
-		CollectionTests.NewUser(1);
+		NewUser();
 		StoreManager store = StoreManager.instance;
 		// The price list gives the price and its currency.
 		StoreItem coins = store.GetProduct("Coins1000");

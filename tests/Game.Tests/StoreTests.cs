@@ -2,8 +2,16 @@ using UnityEngine;
 using Xunit;
 
 // The card game's store, from the program's start with taps sent as the buttons send them.
-public class StoreTests
+public class StoreTests : System.IDisposable
 {
+	public void Dispose() { CollectionTests.Clean(); }
+
+	// The bundle's 48 hours run on network time: a time server of this machine answers.
+	static StoreTests()
+	{
+		System.Environment.SetEnvironmentVariable("GAME_NTP_SERVER", "127.0.0.1:" + NTP.NtpServer.Start(0));
+	}
+
 	static int Coins { get { return InventoryManager.Instance.GetCurrencyCount(CurrencyType.Coins); } }
 	static int Gems { get { return InventoryManager.Instance.GetCurrencyCount(CurrencyType.Gems); } }
 
@@ -62,10 +70,9 @@ public class StoreTests
 	[Fact]
 	public void RealMoneyPurchasesGoToTheBillerWhichAnswersUnpaid()
 	{
-		OpenStore(2);
 		// The bundle comes with adventure progress; the billing stand-in refuses every payment.
+		CollectionTests.NewUser(2);
 		BundleTracker.instance.StartBundleDate();
-		NewStoreScreenPanel.Instance.SendMessage("OnCloseClicked");
 		NewMainMenu.instance.SendMessage("StoreButtonPressed");
 		EngineHost.Frames(90);
 		Tap("NoAds");
