@@ -36,7 +36,7 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
-		"CardBackHolder",
+		"CardBackHolder", "RunnerStoreManager",
 		"LaunchRewards",
 		"ServiceGameObject",
 	};
@@ -90,6 +90,25 @@ public static class Program
 			"storeItemsCards=NewStoreScreenPanel/Items/Single,NewStoreScreenPanel/Items/Basic,NewStoreScreenPanel/Items/Rare,NewStoreScreenPanel/Items/Dust",
 			"storeItemsGems=NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100",
 			"masterStoreItems=NewStoreScreenPanel/Items/NoAds,NewStoreScreenPanel/Items/Bundle,NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100" },
+		new[] { "MenuManager/Welcome", "GuiMenuWelcome" },
+		new[] { "MenuManager/Welcome", "WelcomeMenuHandler", "view=MenuManager/Welcome" },
+		new[] { "MenuManager/ChooseGame", "GuiMenuChooseGameType" },
+		new[] { "MenuManager/ChooseGame", "ChooseGameHandler", "view=MenuManager/ChooseGame" },
+		new[] { "MenuManager/GameList", "GuiMenuGameList" },
+		new[] { "MenuManager/GameList", "GameListMenuHandler", "view=MenuManager/GameList" },
+		new[] { "MenuManager/PullMessage", "GuiMenuLoading" },
+		new[] { "MenuManager/PullMessage", "PullMessageMenuHandler", "view=MenuManager/PullMessage" },
+		new[] { "DialogEventNew", "ReallyGenericDialog", "myType=EventNew" },
+		new[] { "DialogEventPrize", "ReallyGenericDialog", "myType=EventPrize", "titleLabel=DialogEventPrize/Title" },
+		new[] { "DialogLeaderboardTutorial", "ReallyGenericDialog", "myType=LeaderboardTutorial" },
+		new[] { "Prefabs/ProductButton", "ProductButton" },
+		new[] { "Prefabs/ProductButton", "ProductButtonPrice", "priceText=Prefabs/ProductButton/Price" },
+		new[] { "MenuManager/Store/Grid", "UIGrid" },
+		new[] { "MenuManager/Store", "ProductPanel", "panelVisible=false", "buttonContainerPrefab=Prefabs/ProductButton", "addButtonTo=MenuManager/Store/Grid" },
+		new[] { "MenuManager/Store", "VanillaMenuHandler" },
+		new[] { "MenuManager", "MenuManager", "storeMenu=MenuManager/Store", "offerwallPanel=MenuManager/Offerwall" },
+		new[] { "MenuManager", "MenuManager", "gameListMenu=MenuManager/GameList", "pullMessageMenu=MenuManager/PullMessage", "welcomeMenu=MenuManager/Welcome", "chooseGameTypeMenu=MenuManager/ChooseGame",
+			"optionsMenu=MenuManager/Options", "statsMenu=MenuManager/Stats" },
 		new[] { "NewPackRewardPanel/Card1", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card2", "UIButtonOffset" },
 		new[] { "NewPackRewardPanel/Card3", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card4", "UIButtonOffset" },
 		new[] { "NewPackRewardPanel", "NewPackRewardPanel", "cardViews=NewPackRewardPanel/Card1,NewPackRewardPanel/Card2,NewPackRewardPanel/Card3,NewPackRewardPanel/Card4",
@@ -422,8 +441,14 @@ public static class Program
 
 	static void Send(string target, string message, string arg)
 	{
-		GameObject go = GameObject.Find(target);
-		if (go == null)
+		GameObject go = GameObject.Find(target.Split('#')[0]);
+		if (go != null && target.Contains("#"))
+		{
+			// The n-th child of an object whose children share a name (copies of one prefab).
+			int n = int.Parse(target.Split('#')[1]);
+			go = n < go.transform.childCount ? go.transform.GetChild(n).gameObject : null;
+		}
+		else if (go == null)
 		{
 			Type t = Find(target);
 			Component c = t == null ? null : UnityEngine.Object.FindObjectOfType(t) as Component;
