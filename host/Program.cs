@@ -65,6 +65,14 @@ public static class Program
 		}
 	}
 
+	static GameObject Prefab(string name, params string[] types)
+	{
+		Build(name, types);
+		GameObject go = GameObject.Find(name);
+		go.SetActive(false);
+		return go;
+	}
+
 	public static void RegisterScenes()
 	{
 		EngineHost.Scenes["LoadGame"] = () =>
@@ -95,6 +103,23 @@ public static class Program
 				FieldInfo view = f.FieldType.GetField("view");
 				Type kind = view == null ? null : Assemblies[0].GetTypes().Where(t => view.FieldType.IsAssignableFrom(t) && !t.IsAbstract).OrderByDescending(t => t.Name).FirstOrDefault();
 				if (kind != null) view.SetValue(menu, new GameObject(f.Name + "View").AddComponent(kind));
+			}
+			// The game lists' row prefabs (inactive: prefabs are out of the scene) and the older list's grid.
+			GameObject[] rows = { Prefab("TabPrefab", "GUISectionHeader"), Prefab("GameButtonPrefab", "GUIGameDescription", "UIButtonMessage"), Prefab("UserButtonPrefab", "GUIUserDescription", "UIButtonMessage") };
+			GUIGameDescription gameRow = rows[1].GetComponent<GUIGameDescription>();
+			foreach (string button in new[] { "forfeitButton", "notifyButton" })
+			{
+				GameObject b = new GameObject(button);
+				b.transform.parent = rows[1].transform;
+				b.AddComponent<UIButtonMessage>();
+				typeof(GUIGameDescription).GetField(button).SetValue(gameRow, b.AddComponent<UIWidgetHelper>());
+			}
+			GuiMenuGameList oldList = (GuiMenuGameList)menus.gameListMenu.view;
+			oldList.ScrollListPanel = new GameObject("ScrollListPanel");
+			oldList.ScrollListPanel.AddComponent<UIGridOffset>();
+			foreach (Component list in new Component[] { GameObject.Find("NewAsyncGameMenu").GetComponent<NewAsyncGameMenu>(), oldList })
+			{
+				foreach (GameObject row in rows) list.GetType().GetField(row.name).SetValue(list, row);
 			}
 			// The scene's one dialog is the static instance.
 			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;

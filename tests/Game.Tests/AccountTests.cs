@@ -17,7 +17,16 @@ public class AccountTests
 		EngineHost.Frames(150);
 	}
 
-	static void Type(string field, string text)
+	// A fresh install on another phone.
+	internal static void NewPhone()
+	{
+		KeychainPrefs.DeleteAll();
+		KeychainPrefs.Save();
+		PlayerPrefs.Save();
+		Start(true);
+	}
+
+	internal static void Type(string field, string text)
 	{
 		EngineHost.Frames(60);
 		GameObject.Find(field).SendMessage("OnInput", text);
@@ -27,9 +36,7 @@ public class AccountTests
 	public void GuestIsRegisteredThenLoggedBackInFromTheCache()
 	{
 		TestSetup.FreshEngine();
-		KeychainPrefs.DeleteAll();
-		KeychainPrefs.Save();
-		Start(true);
+		NewPhone();
 		BSUser guest = BSUserManager.Instance.CurrentUser;
 		Assert.NotNull(guest);
 		Assert.Null(guest.Email);
@@ -63,8 +70,7 @@ public class AccountTests
 		Assert.False(LoginManager.instance.IsLoggedIn());
 
 		// Another phone: the account exists, so the password panel asks for its password.
-		KeychainPrefs.DeleteAll();
-		Start(true);
+		NewPhone();
 		NewLoginPanel.instance.Show();
 		Type("emailInput", email);
 		NewLoginPanel.instance.OnLoginClicked();
