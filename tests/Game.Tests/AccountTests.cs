@@ -15,11 +15,27 @@ public class AccountTests
 		TestSetup.FreshEngine();
 		EngineHost.LoadScene("LoadGame");
 		EngineHost.Frames(150);
+		Until(() => BSUserManager.Instance.LoggedIn);
 	}
 
-	// A fresh install on another phone.
+	// Frames until the condition holds: the server answers in real time, and some waits are in real seconds.
+	internal static void Until(System.Func<bool> done)
+	{
+		for (int i = 0; i < 400 && !done(); i++)
+		{
+			EngineHost.Frame();
+			System.Threading.Thread.Sleep(10);
+		}
+	}
+
+	// A fresh install on another phone, signed in to another Play Games account (no cloud save).
 	internal static void NewPhone()
 	{
+		string saves = System.IO.Path.Combine(TestSetup.DataDir, "SavedGames");
+		if (System.IO.Directory.Exists(saves))
+		{
+			System.IO.Directory.Delete(saves, true);
+		}
 		KeychainPrefs.DeleteAll();
 		KeychainPrefs.Save();
 		PlayerPrefs.Save();
@@ -54,7 +70,7 @@ public class AccountTests
 		Type("emailInput", email);
 		Type("nameInput", "Ada");
 		NewLoginPanel.instance.OnLoginClicked();
-		EngineHost.Frames(60);
+		Until(() => BSUserManager.Instance.LoggedIn && BSUserManager.Instance.CurrentUser.Email == email);
 		Assert.Equal(email, BSUserManager.Instance.CurrentUser.Email);
 		Assert.Equal("Ada", BSUserManager.Instance.CurrentUser.Name);
 		Assert.True(LoginManager.instance.IsLoggedInEmail());
@@ -62,7 +78,7 @@ public class AccountTests
 		GuiMenuFeedback feedback = new GameObject("Feedback").AddComponent<GuiMenuFeedback>();
 		EngineHost.FillReferences(feedback);
 		feedback.PostMessage("Lovely cards");
-		EngineHost.Frames(30);
+		Until(() => TestSetup.Server.Feedback.Count > 0);
 		Assert.Contains(TestSetup.Server.Feedback, f => f.Uuid == BSUserManager.Instance.CurrentUser.Uuid && f.Message == "Lovely cards");
 
 		NewOptionsPanel.instance.OnLogoutClicked();
@@ -74,21 +90,21 @@ public class AccountTests
 		NewLoginPanel.instance.Show();
 		Type("emailInput", email);
 		NewLoginPanel.instance.OnLoginClicked();
-		EngineHost.Frames(60);
+		Until(() => NewPasswordPanel.instance.willShow);
 		Assert.True(NewPasswordPanel.instance.willShow);
 		Assert.Equal(email, NewPasswordPanel.instance.emailAddress);
 		Type("passwordInput", "guess");
 		NewPasswordPanel.instance.OnLoginClicked();
-		EngineHost.Frames(60);
+		Until(() => NewGenericDialog.instance.bodyLabel.text == "Incorrect password. Please try again.");
 		Assert.False(BSUserManager.Instance.LoggedIn);
 		Assert.Equal("Incorrect password. Please try again.", NewGenericDialog.instance.bodyLabel.text);
 
 		NewPasswordPanel.instance.OnForgotClicked();
-		EngineHost.Frames(60);
+		Until(() => TestSetup.Server.Outbox.Exists(m => m.To == email));
 		string mail = TestSetup.Server.Outbox.FindLast(m => m.To == email).Text;
 		Type("passwordInput", "\b\b\b\b\b" + Regex.Match(mail, "password is (\\w+)").Groups[1].Value);
 		NewPasswordPanel.instance.OnLoginClicked();
-		EngineHost.Frames(60);
+		Until(() => BSUserManager.Instance.LoggedIn);
 		Assert.Equal(email, BSUserManager.Instance.CurrentUser.UserUniq);
 	}
 }

@@ -11,23 +11,12 @@ public class VersusTests
 		return BSUserManager.Instance.CurrentUser;
 	}
 
-	// Frames until the condition holds; some of the game's waits are in real seconds.
-	static void Until(System.Func<bool> done)
-	{
-		for (int i = 0; i < 400 && !done(); i++)
-		{
-			EngineHost.Frame();
-			System.Threading.Thread.Sleep(10);
-		}
-	}
-
 	static List<BSGame> Games()
 	{
-		List<BSGame> list = null;
-		BSGamesManager.OnGetGamesSuccess += games => list = games;
+		AccountTests.Until(() => !BSGamesManager.Instance.IsLoading);
 		BSGamesManager.Instance.GetGames(true);
-		Until(() => list != null);
-		return list;
+		AccountTests.Until(() => !BSGamesManager.Instance.IsLoading);
+		return BSGamesManager.Instance.CurrentGames;
 	}
 
 	[Fact]
@@ -42,7 +31,7 @@ public class VersusTests
 		GameState.instance.SaveByteData(new byte[] { 7, 8, 9 });
 		GameState.instance.SetCurrentRound(1);
 		VersusGameOver.instance.OnRoundOver(false, false);
-		Until(() => GameState.multiplayerSession.Game != null);
+		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
 		BSGame sent = GameState.multiplayerSession.Game;
 		Assert.NotNull(sent);
 		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, sent.GetSublist());
@@ -52,13 +41,13 @@ public class VersusTests
 		NewLoginPanel.instance.Show();
 		AccountTests.Type("emailInput", email);
 		NewLoginPanel.instance.OnLoginClicked();
-		EngineHost.Frames(90);
+		AccountTests.Until(() => BSUserManager.Instance.LoggedIn && BSUserManager.Instance.CurrentUser.Email == email);
 		BSGame game = Games().Single();
 		Assert.Equal(sent.Uuid, game.Uuid);
 		Assert.Equal(bob.Uuid, game.OtherUuid);
 		Assert.Equal(BSGameExtensions.Sublist.YourTurn, game.GetSublist());
 		NewAsyncGameMenu.instance.GameSelected(game);
-		EngineHost.Frames(30);
+		AccountTests.Until(() => GameState.multiplayerSession.SessionState == MultiplayerSession.State.Invited);
 		Assert.Equal(new byte[] { 7, 8, 9 }, GameState.instance.GetByteData());
 		Assert.Equal(1, GameState.instance.GetCurrentRound());
 		Assert.Equal(game.Uuid, GameState.multiplayerSession.Game.Uuid);
@@ -66,15 +55,15 @@ public class VersusTests
 		GameState.instance.SaveByteData(new byte[] { 7, 8, 9, 10 });
 		GameState.instance.SetCurrentRound(2);
 		VersusGameOver.instance.OnRoundOver(false, false);
-		EngineHost.Frames(60);
+		AccountTests.Until(() => Games().Single().GetSublist() == BSGameExtensions.Sublist.TheirTurn);
 		game = Games().Single();
 		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, game.GetSublist());
 		Assert.True(game.Notify);
 		NewAsyncGameMenu.instance.OnGameNotifyClicked(game);
-		EngineHost.Frames(30);
+		AccountTests.Until(() => !Games().Single().Notify);
 		Assert.False(Games().Single().Notify);
 		NewAsyncGameMenu.instance.RemoveGame(game);
-		EngineHost.Frames(30);
+		AccountTests.Until(() => Games().Count == 0);
 		Assert.Empty(Games());
 	}
 }
