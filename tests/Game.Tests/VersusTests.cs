@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class VersusTests
+{
+	static BSUser NewPhone()
+	{
+		AccountTests.NewPhone();
+		return BSUserManager.Instance.CurrentUser;
+	}
+
+	static List<BSGame> Games()
+	{
+		AccountTests.Until(() => !BSGamesManager.Instance.IsLoading);
+		BSGamesManager.Instance.GetGames(true);
+		AccountTests.Until(() => !BSGamesManager.Instance.IsLoading);
+		return BSGamesManager.Instance.CurrentGames;
+	}
+
+	[Fact]
+	public void InviteByEmailSubmitOpenPlayNotifyAndDelete()
+	{
+		string email = "eve" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
+		BSUser bob = NewPhone();
+		NewEmailInvitePanel.instance.StartGame(email);
+		EngineHost.Frames(30);
+		Assert.Equal(email, GameState.multiplayerSession.Opponent.UserUniq);
+		// The first turn is played; its packed state goes with the invite.
+		GameState.instance.SaveByteData(new byte[] { 7, 8, 9 });
+		GameState.instance.SetCurrentRound(1);
+		VersusGameOver.instance.OnRoundOver(false, false);
+		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
+		BSGame sent = GameState.multiplayerSession.Game;
+		Assert.NotNull(sent);
+		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, sent.GetSublist());
+
+		// Eve installs the game and registers with the invited email: the game waits for her.
+		NewPhone();
+		NewLoginPanel.instance.Show();
+		AccountTests.Type("emailInput", email);
+		NewLoginPanel.instance.OnLoginClicked();
+		AccountTests.Until(() => BSUserManager.Instance.LoggedIn && BSUserManager.Instance.CurrentUser.Email == email);
+		BSGame game = Games().Single();
+		Assert.Equal(sent.Uuid, game.Uuid);
+		Assert.Equal(bob.Uuid, game.OtherUuid);
+		Assert.Equal(BSGameExtensions.Sublist.YourTurn, game.GetSublist());
+		NewAsyncGameMenu.instance.GameSelected(game);
+		AccountTests.Until(() => GameState.multiplayerSession.SessionState == MultiplayerSession.State.Invited);
+		Assert.Equal(new byte[] { 7, 8, 9 }, GameState.instance.GetByteData());
+		Assert.Equal(1, GameState.instance.GetCurrentRound());
+		Assert.Equal(game.Uuid, GameState.multiplayerSession.Game.Uuid);
+
+		GameState.instance.SaveByteData(new byte[] { 7, 8, 9, 10 });
+		GameState.instance.SetCurrentRound(2);
+		VersusGameOver.instance.OnRoundOver(false, false);
+		AccountTests.Until(() => Games().Single().GetSublist() == BSGameExtensions.Sublist.TheirTurn);
+		game = Games().Single();
+		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, game.GetSublist());
+		Assert.True(game.Notify);
+		NewAsyncGameMenu.instance.OnGameNotifyClicked(game);
+		AccountTests.Until(() => !Games().Single().Notify);
+		Assert.False(Games().Single().Notify);
+		NewAsyncGameMenu.instance.RemoveGame(game);
+		AccountTests.Until(() => Games().Count == 0);
+		Assert.Empty(Games());
+	}
+}
