@@ -73,6 +73,9 @@ public static class Program
 			cam.AddComponent<Camera>();
 			cam.tag = "MainCamera";
 			foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray());
+			// The sound manager's volumes as the scene sets them: full scale for every kind of sound.
+			SoundManager sound = GameObject.Find("Persist").GetComponent<SoundManager>();
+			sound.volumeScalingFactor = sound.voVolume = sound.environmentVolume = sound.gameVolume = sound.guiVolume = sound.musicSoundVolume = 1f;
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{
@@ -85,6 +88,15 @@ public static class Program
 				Build(name, name);
 				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
 			}
+			// The offerwall and video providers under the offerwall manager; the game-over ad runner with
+			// its provider; the interstitial menu that MenuManager opens.
+			Build("Offerwalls", "AarkiOfferwall", "AdColonyVideoWall");
+			GameObject.Find("Offerwalls").transform.parent = GameObject.Find("OfferwallManager").transform;
+			Build("GameOverAdRunner", "GameOverAdRunner", "MessagingAdProvider");
+			Build("InterstitialMenuHandler", "InterstitialMenuHandler");
+			GameObject.Find("TelmeTraManager").GetComponent<TelmeTraManager>().enableInterstitials = true;
+			// The scene's main dialog is the one reached through NewGenericDialog.instance.
+			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
 		};
 	}
 

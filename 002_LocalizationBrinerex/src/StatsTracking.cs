@@ -324,7 +324,7 @@ public class StatsTracking : MonoBehaviour
 				
 				return 0;
 			}
-			else if (j == rangeDelimits.Length - 1)
+			else if (j == rangeDelimits.Length - 1 && i >= rangeDelimits[j])
 			{
 				
 				return rangeDelimits[rangeDelimits.Length - 1];

@@ -211,7 +211,7 @@ public class TruckAdCampaign
 		{
 			int count = GetInt( InterstitialShowCountKey, 0 );
 			
-			if( count > interstitialMaxShows )
+			if( count >= interstitialMaxShows )
 			{
 				return false;
 			}
