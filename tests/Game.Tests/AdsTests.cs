@@ -15,9 +15,10 @@ public class AdsTests
 
 	internal static void Boot()
 	{
+		// An earlier test's pending save lands first; then there is no cloud save to ask about.
+		EngineHost.Frames(5);
 		TestSetup.FreshEngine();
 		KeychainPrefs.DeleteAll();
-		// No cloud save from an earlier test to ask about.
 		string saves = Path.Combine(Application.persistentDataPath, "SavedGames");
 		if (Directory.Exists(saves)) Directory.Delete(saves, true);
 		EngineHost.LoadScene("LoadGame");
