@@ -76,6 +76,9 @@ public static class Program
 			// The sound manager's volumes as the scene sets them: full scale for every kind of sound.
 			SoundManager sound = GameObject.Find("Persist").GetComponent<SoundManager>();
 			sound.volumeScalingFactor = sound.voVolume = sound.environmentVolume = sound.gameVolume = sound.guiVolume = sound.musicSoundVolume = 1f;
+			// It holds no music source until it makes one (a gone object stands for the scene's None).
+			sound.currentMusicSource = new GameObject("None").AddComponent<AudioSource>();
+			UnityEngine.Object.DestroyImmediate(sound.currentMusicSource.gameObject);
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{
