@@ -52,6 +52,9 @@ public static class Program
 		new[] { "Prefabs/Card", "UIButtonOffset" }, new[] { "Prefabs/Card", "UIDragPanelContents" }, new[] { "Prefabs/Card", "SwipeToTransferDetector" },
 		new[] { "Prefabs/Card", "UIButtonMessage" }, new[] { "Prefabs/Card", "CardEdgeColliderControl" },
 		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance=true", "titleLabel=NewGenericDialog/Title", "bodyLabel=NewGenericDialog/Body" },
+		new[] { "OfferwallManager/Offerwalls", "AarkiOfferwall" }, new[] { "OfferwallManager/Offerwalls", "AdColonyVideoWall" },
+		new[] { "GameOverAdRunner", "GameOverAdRunner" }, new[] { "GameOverAdRunner", "MessagingAdProvider" },
+		new[] { "InterstitialMenuHandler", "InterstitialMenuHandler" }, new[] { "TelmeTraManager", "TelmeTraManager", "enableInterstitials=true" },
 		new[] { "CardBackHolder", "CardBackHolder", "cardBacks=CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
 		new[] { "NewDeckViewer/Deck", "UIGrid" },
 		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
@@ -226,6 +229,12 @@ public static class Program
 			// load panel) exists, so it shows without the menus' fade.
 			Build("CloudSaveDialog", "NewGenericDialog");
 			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
+			// The sound manager's volumes as the scene sets them: full scale for every kind of sound.
+			SoundManager sound = GameObject.Find("Persist").GetComponent<SoundManager>();
+			sound.volumeScalingFactor = sound.voVolume = sound.environmentVolume = sound.gameVolume = sound.guiVolume = sound.musicSoundVolume = 1f;
+			// It holds no music source until it makes one (a gone object stands for the scene's None).
+			sound.currentMusicSource = new GameObject("None").AddComponent<AudioSource>();
+			UnityEngine.Object.DestroyImmediate(sound.currentMusicSource.gameObject);
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{
