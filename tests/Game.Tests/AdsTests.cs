@@ -6,7 +6,7 @@ using MiniJSON;
 using UnityEngine;
 using Xunit;
 
-public class AdsTests
+public class AdsTests : IDisposable
 {
 	static AdsTests()
 	{
@@ -23,6 +23,22 @@ public class AdsTests
 		if (Directory.Exists(saves)) Directory.Delete(saves, true);
 		EngineHost.LoadScene("LoadGame");
 		EngineHost.Frames(120);
+	}
+
+	// What a booted game cached (downloads, saves, prefs) goes, so that later tests start as a fresh install.
+	internal static void Clean()
+	{
+		EngineHost.Frames(5);
+		TestSetup.FreshEngine();
+		KeychainPrefs.DeleteAll();
+		PlayerPrefs.Save();
+		foreach (string f in Directory.GetFiles(TestSetup.DataDir)) if (!f.EndsWith("gameserver.json") && !f.EndsWith("playerprefs.json")) File.Delete(f);
+		foreach (string d in new[] { "SavedGames", "Localizations" }) if (Directory.Exists(Path.Combine(TestSetup.DataDir, d))) Directory.Delete(Path.Combine(TestSetup.DataDir, d), true);
+	}
+
+	public void Dispose()
+	{
+		Clean();
 	}
 
 	static void Tap(string target, string message, object arg = null)

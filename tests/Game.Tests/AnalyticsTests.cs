@@ -2,8 +2,13 @@ using System;
 using UnityEngine;
 using Xunit;
 
-public class AnalyticsTests
+public class AnalyticsTests : IDisposable
 {
+	public void Dispose()
+	{
+		AdsTests.Clean();
+	}
+
 	static AnalyticsTests()
 	{
 		Servers.Start();

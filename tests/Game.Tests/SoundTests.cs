@@ -4,8 +4,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class SoundTests
+public class SoundTests : IDisposable
 {
+	public void Dispose()
+	{
+		AdsTests.Clean();
+	}
+
 	static SoundTests()
 	{
 		Servers.Start();
