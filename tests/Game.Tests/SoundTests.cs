@@ -47,7 +47,8 @@ public class SoundTests : IDisposable
 		EngineHost.Pause(true);
 		EngineHost.Frames(5);
 		TestSetup.FreshEngine();
-		Directory.Delete(Path.Combine(Application.persistentDataPath, "SavedGames"), true);
+		string saves = Path.Combine(Application.persistentDataPath, "SavedGames");
+		if (Directory.Exists(saves)) Directory.Delete(saves, true);
 		EngineHost.LoadScene("LoadGame");
 		EngineHost.Frames(120);
 		sound = SoundManager.GetInstance;
