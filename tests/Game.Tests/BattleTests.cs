@@ -1,8 +1,13 @@
 using UnityEngine;
 using Xunit;
 
-public class BattleTests
+public class BattleTests : System.IDisposable
 {
+	public void Dispose()
+	{
+		new ProgressionTests().Dispose();
+	}
+
 	static void Tap(string target, string message, object arg = null)
 	{
 		GameObject.Find(target).SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);

@@ -2,16 +2,22 @@ using System;
 using UnityEngine;
 using Xunit;
 
-public class ProgressionTests
+public class ProgressionTests : IDisposable
 {
+	// What a test saved to the cloud stand-in would stop the next test's start at the restore question.
+	public void Dispose()
+	{
+		string cloud = System.IO.Path.Combine(Application.persistentDataPath, "SavedGames");
+		if (System.IO.Directory.Exists(cloud)) System.IO.Directory.Delete(cloud, true);
+	}
+
 	// A fresh install: no saved values, no cloud save; the program starts and GameNew is up.
 	internal static void Boot()
 	{
 		TestSetup.FreshEngine();
 		KeychainPrefs.DeleteAll();
 		KeychainPrefs.SetInt("FrstPlayed", 1);
-		string cloud = System.IO.Path.Combine(Application.persistentDataPath, "SavedGames");
-		if (System.IO.Directory.Exists(cloud)) System.IO.Directory.Delete(cloud, true);
+		new ProgressionTests().Dispose();
 		EngineHost.LoadScene("LoadGame");
 		for (int i = 0; i < 600 && GameObject.Find("GameMain") == null; i++) EngineHost.Frame();
 		EngineHost.Frames(60);
