@@ -36,7 +36,7 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
-		"CardBackHolder",
+		"CardBackHolder", "RunnerStoreManager",
 		"LaunchRewards",
 		"ServiceGameObject",
 	};
@@ -52,6 +52,9 @@ public static class Program
 		new[] { "Prefabs/Card", "UIButtonOffset" }, new[] { "Prefabs/Card", "UIDragPanelContents" }, new[] { "Prefabs/Card", "SwipeToTransferDetector" },
 		new[] { "Prefabs/Card", "UIButtonMessage" }, new[] { "Prefabs/Card", "CardEdgeColliderControl" },
 		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance=true", "titleLabel=NewGenericDialog/Title", "bodyLabel=NewGenericDialog/Body" },
+		new[] { "OfferwallManager/Offerwalls", "AarkiOfferwall" }, new[] { "OfferwallManager/Offerwalls", "AdColonyVideoWall" },
+		new[] { "GameOverAdRunner", "GameOverAdRunner" }, new[] { "GameOverAdRunner", "MessagingAdProvider" },
+		new[] { "InterstitialMenuHandler", "InterstitialMenuHandler" }, new[] { "TelmeTraManager", "TelmeTraManager", "enableInterstitials=true" },
 		new[] { "CardBackHolder", "CardBackHolder", "cardBacks=CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
 		new[] { "NewDeckViewer/Deck", "UIGrid" },
 		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
@@ -90,6 +93,25 @@ public static class Program
 			"storeItemsCards=NewStoreScreenPanel/Items/Single,NewStoreScreenPanel/Items/Basic,NewStoreScreenPanel/Items/Rare,NewStoreScreenPanel/Items/Dust",
 			"storeItemsGems=NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100",
 			"masterStoreItems=NewStoreScreenPanel/Items/NoAds,NewStoreScreenPanel/Items/Bundle,NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100" },
+		new[] { "MenuManager/Welcome", "GuiMenuWelcome" },
+		new[] { "MenuManager/Welcome", "WelcomeMenuHandler", "view=MenuManager/Welcome" },
+		new[] { "MenuManager/ChooseGame", "GuiMenuChooseGameType" },
+		new[] { "MenuManager/ChooseGame", "ChooseGameHandler", "view=MenuManager/ChooseGame" },
+		new[] { "MenuManager/GameList", "GuiMenuGameList" },
+		new[] { "MenuManager/GameList", "GameListMenuHandler", "view=MenuManager/GameList" },
+		new[] { "MenuManager/PullMessage", "GuiMenuLoading" },
+		new[] { "MenuManager/PullMessage", "PullMessageMenuHandler", "view=MenuManager/PullMessage" },
+		new[] { "DialogEventNew", "ReallyGenericDialog", "myType=EventNew" },
+		new[] { "DialogEventPrize", "ReallyGenericDialog", "myType=EventPrize", "titleLabel=DialogEventPrize/Title" },
+		new[] { "DialogLeaderboardTutorial", "ReallyGenericDialog", "myType=LeaderboardTutorial" },
+		new[] { "Prefabs/ProductButton", "ProductButton" },
+		new[] { "Prefabs/ProductButton", "ProductButtonPrice", "priceText=Prefabs/ProductButton/Price" },
+		new[] { "MenuManager/Store/Grid", "UIGrid" },
+		new[] { "MenuManager/Store", "ProductPanel", "panelVisible=false", "buttonContainerPrefab=Prefabs/ProductButton", "addButtonTo=MenuManager/Store/Grid" },
+		new[] { "MenuManager/Store", "VanillaMenuHandler" },
+		new[] { "MenuManager", "MenuManager", "storeMenu=MenuManager/Store", "offerwallPanel=MenuManager/Offerwall" },
+		new[] { "MenuManager", "MenuManager", "gameListMenu=MenuManager/GameList", "pullMessageMenu=MenuManager/PullMessage", "welcomeMenu=MenuManager/Welcome", "chooseGameTypeMenu=MenuManager/ChooseGame",
+			"optionsMenu=MenuManager/Options", "statsMenu=MenuManager/Stats" },
 		new[] { "NewPackRewardPanel/Card1", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card2", "UIButtonOffset" },
 		new[] { "NewPackRewardPanel/Card3", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card4", "UIButtonOffset" },
 		new[] { "NewPackRewardPanel", "NewPackRewardPanel", "cardViews=NewPackRewardPanel/Card1,NewPackRewardPanel/Card2,NewPackRewardPanel/Card3,NewPackRewardPanel/Card4",
@@ -186,6 +208,14 @@ public static class Program
 		return go;
 	}
 
+	static GameObject Prefab(string name, params string[] types)
+	{
+		Build(name, types);
+		GameObject go = GameObject.Find(name);
+		go.SetActive(false);
+		return go;
+	}
+
 	public static void RegisterScenes()
 	{
 		EngineHost.Scenes["LoadGame"] = () =>
@@ -199,6 +229,12 @@ public static class Program
 			// load panel) exists, so it shows without the menus' fade.
 			Build("CloudSaveDialog", "NewGenericDialog");
 			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
+			// The sound manager's volumes as the scene sets them: full scale for every kind of sound.
+			SoundManager sound = GameObject.Find("Persist").GetComponent<SoundManager>();
+			sound.volumeScalingFactor = sound.voVolume = sound.environmentVolume = sound.gameVolume = sound.guiVolume = sound.musicSoundVolume = 1f;
+			// It holds no music source until it makes one (a gone object stands for the scene's None).
+			sound.currentMusicSource = new GameObject("None").AddComponent<AudioSource>();
+			UnityEngine.Object.DestroyImmediate(sound.currentMusicSource.gameObject);
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{
@@ -281,15 +317,35 @@ public static class Program
 			DailyRewardPanel daily = GameObject.Find("DailyRewardPanel").GetComponent<DailyRewardPanel>();
 			daily.rewardBoxes = new ToggleButton[5];
 			for (int i = 0; i < daily.rewardBoxes.Length; i++) daily.rewardBoxes[i] = new GameObject("RewardBox" + i).AddComponent<ToggleButton>();
-			// The older menus that MenuManager switches between: one object a menu, with its view (GuiMenuGameList, not the main menu, for the game list).
+			BuildParts();
+			// The older menus that MenuManager switches between and the parts above leave unset: one object a menu,
+			// with its view (GuiMenuGameList, not the main menu, for the game list).
 			MenuManager menus = GameObject.Find("MenuManager").GetComponent<MenuManager>();
 			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => typeof(IMenuHandler).IsAssignableFrom(f.FieldType) && typeof(Component).IsAssignableFrom(f.FieldType)))
 			{
+				if (f.GetValue(menus) != null) continue;
 				Component menu = new GameObject(f.Name).AddComponent(f.FieldType);
 				f.SetValue(menus, menu);
 				FieldInfo view = f.FieldType.GetField("view");
 				Type kind = view == null ? null : Assemblies[0].GetTypes().Where(t => view.FieldType.IsAssignableFrom(t) && !t.IsAbstract).OrderByDescending(t => t.Name).FirstOrDefault();
 				if (kind != null) view.SetValue(menu, new GameObject(f.Name + "View").AddComponent(kind));
+			}
+			// The game lists' row prefabs (inactive: prefabs are out of the scene) and the older list's grid.
+			GameObject[] rows = { Prefab("TabPrefab", "GUISectionHeader"), Prefab("GameButtonPrefab", "GUIGameDescription", "UIButtonMessage"), Prefab("UserButtonPrefab", "GUIUserDescription", "UIButtonMessage") };
+			GUIGameDescription gameRow = rows[1].GetComponent<GUIGameDescription>();
+			foreach (string button in new[] { "forfeitButton", "notifyButton" })
+			{
+				GameObject b = new GameObject(button);
+				b.transform.parent = rows[1].transform;
+				b.AddComponent<UIButtonMessage>();
+				typeof(GUIGameDescription).GetField(button).SetValue(gameRow, b.AddComponent<UIWidgetHelper>());
+			}
+			GuiMenuGameList oldList = (GuiMenuGameList)menus.gameListMenu.view;
+			oldList.ScrollListPanel = new GameObject("ScrollListPanel");
+			oldList.ScrollListPanel.AddComponent<UIGridOffset>();
+			foreach (Component list in new Component[] { GameObject.Find("NewAsyncGameMenu").GetComponent<NewAsyncGameMenu>(), oldList })
+			{
+				foreach (GameObject row in rows) list.GetType().GetField(row.name).SetValue(list, row);
 			}
 			// Text fields and labels of their own: children named as the panel's fields (type into a field
 			// by `send <field> OnInput <text>`).
@@ -303,7 +359,6 @@ public static class Program
 					panel.GetType().GetField(field).SetValue(panel, child.AddComponent(Find(f[1])));
 				}
 			}
-			BuildParts();
 		};
 	}
 
@@ -422,8 +477,14 @@ public static class Program
 
 	static void Send(string target, string message, string arg)
 	{
-		GameObject go = GameObject.Find(target);
-		if (go == null)
+		GameObject go = GameObject.Find(target.Split('#')[0]);
+		if (go != null && target.Contains("#"))
+		{
+			// The n-th child of an object whose children share a name (copies of one prefab).
+			int n = int.Parse(target.Split('#')[1]);
+			go = n < go.transform.childCount ? go.transform.GetChild(n).gameObject : null;
+		}
+		else if (go == null)
 		{
 			Type t = Find(target);
 			Component c = t == null ? null : UnityEngine.Object.FindObjectOfType(t) as Component;

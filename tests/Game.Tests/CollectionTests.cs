@@ -6,15 +6,23 @@ using UnityEngine;
 using Xunit;
 
 // Deck editing and the forge, from the program's start with taps sent as the buttons send them.
-public class CollectionTests
+public class CollectionTests : System.IDisposable
 {
-	// A first start of the game for a player at this level, with no saved decks or cloud save.
-	public static void NewUser(int level)
+	// No saved game, decks or cloud save stay behind (a newer cloud save holds the next start at a prompt).
+	internal static void Clean()
 	{
-		TestSetup.FreshEngine();
 		KeychainPrefs.DeleteAll();
 		Directory.Delete(TestSetup.DataDir, true);
 		Directory.CreateDirectory(TestSetup.DataDir);
+	}
+
+	public void Dispose() { Clean(); }
+
+	// A first start of the game for a player at this level, with no saved decks or cloud save.
+	internal static void NewUser(int level)
+	{
+		TestSetup.FreshEngine();
+		Clean();
 		((Dictionary<string, RawDeck>)typeof(DeckEditor).GetField("_persistantDeckCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		DeckEditor.userDeckEncrypted = DeckEditor.userCollectionEncrypted = false;
 		KeychainPrefs.SetInt(DataKeys.LEVEL_KEY, level);
@@ -22,7 +30,7 @@ public class CollectionTests
 		EngineHost.Frames(120);
 	}
 
-	public static int Count(string deck, string card)
+	internal static int Count(string deck, string card)
 	{
 		DeckEditor.LoadDeck(deck);
 		return card == null ? DeckEditor.GetCurrentlyLoadedDeckSize() : DeckEditor.GetCountOfCardInCurrentDeck(card);
