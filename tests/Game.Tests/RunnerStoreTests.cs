@@ -40,12 +40,14 @@ public class RunnerStoreTests : System.IDisposable
 	{
 		NewUser();
 		StoreManager store = StoreManager.instance;
-		// The price list gives the price and its currency.
+		// The price list (downloaded or bundled) gives the price, on sale or not, and its currency.
 		StoreItem coins = store.GetProduct("Coins1000");
-		Assert.Equal(10, coins.GetCurrentPrice());
+		FetchPrices.CloudProduct listed = FetchPrices.GetProdNameToPrice["Coins1000"];
+		int price = listed.isSaleActive ? listed.salePrice : listed.regPrice;
+		Assert.Equal(price, coins.GetCurrentPrice());
 		Assert.Equal(InventoryManager.ComsumableType.Bucks, coins.GetCurrencyUsed());
 		Assert.False(store.canPurchase(coins));
-		InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, 10, InventoryManager.TransactionType.IAP);
+		InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, price, InventoryManager.TransactionType.IAP);
 		Assert.True(store.canPurchase(coins));
 		store.purchaseAndEquipItem(coins, InventoryManager.PurchaseType.InGameCurrency);
 		Assert.Equal(0, Count(InventoryManager.ComsumableType.Bucks));
