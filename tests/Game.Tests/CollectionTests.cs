@@ -12,8 +12,9 @@ public class CollectionTests : System.IDisposable
 	internal static void Clean()
 	{
 		KeychainPrefs.DeleteAll();
-		Directory.Delete(TestSetup.DataDir, true);
-		Directory.CreateDirectory(TestSetup.DataDir);
+		foreach (string f in Directory.GetFiles(TestSetup.DataDir)) File.Delete(f);
+		string saves = Path.Combine(TestSetup.DataDir, "SavedGames");
+		if (Directory.Exists(saves)) Directory.Delete(saves, true);
 	}
 
 	public void Dispose() { Clean(); }
