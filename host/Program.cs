@@ -310,7 +310,7 @@ public static class Program
 			MenuManager menus = GameObject.Find("MenuManager").GetComponent<MenuManager>();
 			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => typeof(IMenuHandler).IsAssignableFrom(f.FieldType) && typeof(Component).IsAssignableFrom(f.FieldType)))
 			{
-				if (f.GetValue(menus) != null) continue;
+				if (f.GetValue(menus) != null || UnityEngine.Object.FindObjectOfType(f.FieldType) != null) continue;
 				Component menu = new GameObject(f.Name).AddComponent(f.FieldType);
 				f.SetValue(menus, menu);
 				FieldInfo view = f.FieldType.GetField("view");
