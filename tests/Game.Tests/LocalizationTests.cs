@@ -111,6 +111,7 @@ public class LocalizationTests
 		}
 		finally
 		{
+			KeychainPrefsTests.ForgetCloudSave();
 			ContentStandIn.Clear();
 			foreach (string f in Directory.GetFiles(dir)) File.Delete(f);
 			Translator.Instance.Reload();

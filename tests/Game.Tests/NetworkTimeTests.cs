@@ -14,6 +14,7 @@ public class NetworkTimeTests
 		EngineHost.LoadScene("LoadGame");
 		Assert.True(ContentStandIn.FramesUntil(() => FetchTime.GetInstance() != null && FetchTime.GetInstance().NtpAvailable()));
 		FetchTime time = FetchTime.GetInstance();
+		KeychainPrefsTests.ForgetCloudSave();
 		Assert.True(time.TimeHasBeenFetched());
 		Assert.InRange((time.GetNtpUtcTime() - DateTime.UtcNow).Duration(), TimeSpan.Zero, TimeSpan.FromSeconds(2));
 		Assert.InRange((time.GetNtpTime() - DateTime.Now).Duration(), TimeSpan.Zero, TimeSpan.FromSeconds(2));

@@ -15,9 +15,9 @@ static class ContentStandIn
 
 	public static void Serve(string file, string text)
 	{
+		Directory.CreateDirectory(Folder);
 		if (server == null)
 		{
-			Directory.CreateDirectory(Folder);
 			server = GameServer.Start(0, root, null);
 		}
 		Environment.SetEnvironmentVariable("GAME_CONTENT_URL", server.BaseUrl + "/");
@@ -26,6 +26,7 @@ static class ContentStandIn
 
 	public static void Clear()
 	{
+		Directory.CreateDirectory(Folder);
 		foreach (string f in Directory.GetFiles(Folder)) File.Delete(f);
 	}
 
@@ -103,6 +104,7 @@ public class RemoteSettingsTests
 		}
 		finally
 		{
+			KeychainPrefsTests.ForgetCloudSave();
 			ContentStandIn.Clear();
 			foreach (string f in new[] { "settings.txt", "prices.txt" }) File.Delete(Path.Combine(Application.persistentDataPath, f));
 		}

@@ -46,13 +46,20 @@ public class StartTests
 		// The pause saved the value that was only set.
 		KeychainPrefsTests.Restart();
 		Assert.Equal(42, KeychainPrefs.GetInt("savedOnPause"));
-		string saves = Path.Combine(Application.persistentDataPath, "SavedGames");
-		if (Directory.Exists(saves)) Directory.Delete(saves, true);
+		KeychainPrefsTests.ForgetCloudSave();
 	}
 }
 
 public class KeychainPrefsTests
 {
+	// A cloud save left behind would hold up the next start that has lost its local data (at the
+	// question whether to use it), so tests that run long enough to save remove it.
+	public static void ForgetCloudSave()
+	{
+		string saves = Path.Combine(Application.persistentDataPath, "SavedGames");
+		if (Directory.Exists(saves)) Directory.Delete(saves, true);
+	}
+
 	public static void Restart()
 	{
 		typeof(KeychainPrefs).GetField("_cache", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -114,8 +121,7 @@ public class KeychainPrefsTests
 		}
 		finally
 		{
-			// A cloud save left behind would hold up the next start that has lost its local data.
-			Directory.Delete(saves, true);
+			ForgetCloudSave();
 		}
 	}
 
