@@ -36,8 +36,9 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
-		"CardBackHolder",
 		"LaunchRewards",
+		"ServiceGameObject",
+		"RunnerStoreManager",
 	};
 
 	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
@@ -51,7 +52,9 @@ public static class Program
 		new[] { "Prefabs/Card", "UIButtonOffset" }, new[] { "Prefabs/Card", "UIDragPanelContents" }, new[] { "Prefabs/Card", "SwipeToTransferDetector" },
 		new[] { "Prefabs/Card", "UIButtonMessage" }, new[] { "Prefabs/Card", "CardEdgeColliderControl" },
 		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance=true", "titleLabel=NewGenericDialog/Title", "bodyLabel=NewGenericDialog/Body" },
-		new[] { "CardBackHolder", "CardBackHolder", "cardBacks=CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
+		new[] { "OfferwallManager/Offerwalls", "AarkiOfferwall" }, new[] { "OfferwallManager/Offerwalls", "AdColonyVideoWall" },
+		new[] { "GameOverAdRunner", "GameOverAdRunner" }, new[] { "GameOverAdRunner", "MessagingAdProvider" },
+		new[] { "InterstitialMenuHandler", "InterstitialMenuHandler" }, new[] { "TelmeTraManager", "TelmeTraManager", "enableInterstitials=true" },
 		new[] { "NewDeckViewer/Deck", "UIGrid" },
 		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
 		new[] { "NewDeckViewer/Collection", "UIGrid" },
@@ -89,6 +92,13 @@ public static class Program
 			"storeItemsCards=NewStoreScreenPanel/Items/Single,NewStoreScreenPanel/Items/Basic,NewStoreScreenPanel/Items/Rare,NewStoreScreenPanel/Items/Dust",
 			"storeItemsGems=NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100",
 			"masterStoreItems=NewStoreScreenPanel/Items/NoAds,NewStoreScreenPanel/Items/Bundle,NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100" },
+		new[] { "DialogEventNew", "ReallyGenericDialog", "myType=EventNew" },
+		new[] { "DialogEventPrize", "ReallyGenericDialog", "myType=EventPrize", "titleLabel=DialogEventPrize/Title" },
+		new[] { "DialogLeaderboardTutorial", "ReallyGenericDialog", "myType=LeaderboardTutorial" },
+		new[] { "Prefabs/ProductButton", "ProductButton" },
+		new[] { "Prefabs/ProductButton", "ProductButtonPrice", "priceText=Prefabs/ProductButton/Price" },
+		new[] { "storeMenu/Grid", "UIGrid" },
+		new[] { "storeMenu", "ProductPanel", "panelVisible=false", "buttonContainerPrefab=Prefabs/ProductButton", "addButtonTo=storeMenu/Grid" },
 		new[] { "NewPackRewardPanel/Card1", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card2", "UIButtonOffset" },
 		new[] { "NewPackRewardPanel/Card3", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card4", "UIButtonOffset" },
 		new[] { "NewPackRewardPanel", "NewPackRewardPanel", "cardViews=NewPackRewardPanel/Card1,NewPackRewardPanel/Card2,NewPackRewardPanel/Card3,NewPackRewardPanel/Card4",
@@ -162,10 +172,10 @@ public static class Program
 
 	static Type Find(string name)
 	{
-		return Assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
+		return Assemblies.Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
 	}
 
-	static void Build(string objectName, params string[] types)
+	static GameObject Build(string objectName, params string[] types)
 	{
 		GameObject go = null;
 		foreach (string name in types)
@@ -182,6 +192,15 @@ public static class Program
 			}
 			go.AddComponent(t);
 		}
+		return go;
+	}
+
+	static GameObject Prefab(string name, params string[] types)
+	{
+		Build(name, types);
+		GameObject go = GameObject.Find(name);
+		go.SetActive(false);
+		return go;
 	}
 
 	public static void RegisterScenes()
@@ -197,12 +216,37 @@ public static class Program
 			// load panel) exists, so it shows without the menus' fade.
 			Build("CloudSaveDialog", "NewGenericDialog");
 			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
+			// The sound manager's volumes as the scene sets them: full scale for every kind of sound.
+			SoundManager sound = GameObject.Find("Persist").GetComponent<SoundManager>();
+			sound.volumeScalingFactor = sound.voVolume = sound.environmentVolume = sound.gameVolume = sound.guiVolume = sound.musicSoundVolume = 1f;
+			// It holds no music source until it makes one (a gone object stands for the scene's None).
+			sound.currentMusicSource = new GameObject("None").AddComponent<AudioSource>();
+			UnityEngine.Object.DestroyImmediate(sound.currentMusicSource.gameObject);
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{
 			Console.WriteLine("host: building scene GameNew");
 			foreach (string name in GameNew) Build(name, name);
 			Build("VersionNo", "UILabel", "VersionNo");
+			Build("SpinnerMenu", "SpinnerManager", "SpinnerHandler", "ConsumableRinger", "ReelSet", "SpinToWinLights");
+			// The spinner's reel set holds its three reels.
+			ReelSet reels = GameObject.Find("SpinnerMenu").GetComponent<ReelSet>();
+			reels.leftReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			reels.midReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			reels.rightReel = NGUITools.AddChild(reels.gameObject, (GameObject)Resources.Load("Reel")).GetComponent<Reel>();
+			// The spinner's buttons, each with its label and the handler it calls, and its wild-card symbol.
+			SpinnerManager spinner = reels.GetComponent<SpinnerManager>();
+			foreach (string[] b in new[] { new[] { "spinButton", "StartSpin" }, new[] { "noSpinButton", "StartNoSpin" }, new[] { "leaveButton", "Leave" },
+				new[] { "prizeListingButton", "ViewAvailablePrizes" }, new[] { "winAcceptanceButton", "PrizeBack" } })
+			{
+				GameObject button = Build(b[0], "UIButton", "UIButtonMessage");
+				button.transform.parent = spinner.transform;
+				button.GetComponent<UIButtonMessage>().target = spinner.gameObject;
+				button.GetComponent<UIButtonMessage>().functionName = b[1];
+				new GameObject("Label").AddComponent<UILabel>().transform.parent = button.transform;
+				typeof(SpinnerManager).GetField(b[0]).SetValue(spinner, button.GetComponent<UIButton>());
+			}
+			spinner.wildCard = (ReelSymbol)Resources.Load("Symbols/Wild", typeof(ReelSymbol));
 			// Objects whose scripts show and hide their first child.
 			foreach (string name in new[] { "FreeGemButtonControl", "GuiMenuOKCancel" })
 			{
@@ -251,15 +295,57 @@ public static class Program
 			VictoryDefeat end = GameObject.Find("VictoryDefeat").GetComponent<VictoryDefeat>();
 			end.gainedCoinsObject = Tweened("GainedCoins");
 			end.gainedXPObject = Tweened("GainedXP");
+			end.experienceSound = new GameObject("ExperienceSound").AddComponent<AudioSource>();
+			end.experienceSound.clip = (AudioClip)Resources.Load("Sounds/Experience", typeof(AudioClip));
+			end.smartDefeat = OwnWidgets(new GameObject("SmartDefeat").AddComponent<SmartDefeatScreen>());
 			end.nextLevelReward = OwnWidgets(new GameObject("NextLevelReward").AddComponent<LevelRewardDisplay>());
 			end.justAwardedReward = OwnWidgets(new GameObject("JustAwardedReward").AddComponent<LevelRewardDisplay>());
-			// The scene's main dialog is the one reached through NewGenericDialog.instance.
-			GameObject.Find("NewGenericDialog").GetComponent<NewGenericDialog>().isStaticInstance = true;
 			// The daily reward panel's five boxes.
 			DailyRewardPanel daily = GameObject.Find("DailyRewardPanel").GetComponent<DailyRewardPanel>();
 			daily.rewardBoxes = new ToggleButton[5];
 			for (int i = 0; i < daily.rewardBoxes.Length; i++) daily.rewardBoxes[i] = new GameObject("RewardBox" + i).AddComponent<ToggleButton>();
 			BuildParts();
+			// The older menus that MenuManager switches between and the parts above leave unset: one object a menu,
+			// with its view (GuiMenuGameList, not the main menu, for the game list).
+			MenuManager menus = GameObject.Find("MenuManager").GetComponent<MenuManager>();
+			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => typeof(IMenuHandler).IsAssignableFrom(f.FieldType) && typeof(Component).IsAssignableFrom(f.FieldType)))
+			{
+				if (f.GetValue(menus) != null) continue;
+				Component menu = new GameObject(f.Name).AddComponent(f.FieldType);
+				f.SetValue(menus, menu);
+				FieldInfo view = f.FieldType.GetField("view");
+				Type kind = view == null ? null : Assemblies[0].GetTypes().Where(t => view.FieldType.IsAssignableFrom(t) && !t.IsAbstract).OrderByDescending(t => t.Name).FirstOrDefault();
+				if (kind != null) view.SetValue(menu, new GameObject(f.Name + "View").AddComponent(kind));
+			}
+			// The game lists' row prefabs (inactive: prefabs are out of the scene) and the older list's grid.
+			GameObject[] rows = { Prefab("TabPrefab", "GUISectionHeader"), Prefab("GameButtonPrefab", "GUIGameDescription", "UIButtonMessage"), Prefab("UserButtonPrefab", "GUIUserDescription", "UIButtonMessage") };
+			GUIGameDescription gameRow = rows[1].GetComponent<GUIGameDescription>();
+			foreach (string button in new[] { "forfeitButton", "notifyButton" })
+			{
+				GameObject b = new GameObject(button);
+				b.transform.parent = rows[1].transform;
+				b.AddComponent<UIButtonMessage>();
+				typeof(GUIGameDescription).GetField(button).SetValue(gameRow, b.AddComponent<UIWidgetHelper>());
+			}
+			GuiMenuGameList oldList = (GuiMenuGameList)menus.gameListMenu.view;
+			oldList.ScrollListPanel = new GameObject("ScrollListPanel");
+			oldList.ScrollListPanel.AddComponent<UIGridOffset>();
+			foreach (Component list in new Component[] { GameObject.Find("NewAsyncGameMenu").GetComponent<NewAsyncGameMenu>(), oldList })
+			{
+				foreach (GameObject row in rows) list.GetType().GetField(row.name).SetValue(list, row);
+			}
+			// Text fields and labels of their own: children named as the panel's fields (type into a field
+			// by `send <field> OnInput <text>`).
+			foreach (string[] f in new[] { new[] { "NewLoginPanel", "UIInput", "emailInput", "nameInput" }, new[] { "NewPasswordPanel", "UIInput", "passwordInput" } })
+			{
+				Component panel = GameObject.Find(f[0]).GetComponent(f[0]);
+				foreach (string field in f.Skip(2))
+				{
+					GameObject child = new GameObject(field);
+					child.transform.parent = panel.transform;
+					panel.GetType().GetField(field).SetValue(panel, child.AddComponent(Find(f[1])));
+				}
+			}
 		};
 	}
 
@@ -354,6 +440,18 @@ public static class Program
 		return places;
 	}
 
+	static void SetField(GameObject go, string name, string value)
+	{
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f == null) continue;
+			f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+			return;
+		}
+		Console.WriteLine("host: no field " + name + " on " + go.name);
+	}
+
 	static object Argument(string s)
 	{
 		if (s == null) return null;
@@ -366,8 +464,14 @@ public static class Program
 
 	static void Send(string target, string message, string arg)
 	{
-		GameObject go = GameObject.Find(target);
-		if (go == null)
+		GameObject go = GameObject.Find(target.Split('#')[0]);
+		if (go != null && target.Contains("#"))
+		{
+			// The n-th child of an object whose children share a name (copies of one prefab).
+			int n = int.Parse(target.Split('#')[1]);
+			go = n < go.transform.childCount ? go.transform.GetChild(n).gameObject : null;
+		}
+		else if (go == null)
 		{
 			Type t = Find(target);
 			Component c = t == null ? null : UnityEngine.Object.FindObjectOfType(t) as Component;
@@ -397,10 +501,16 @@ public static class Program
 			{
 				case "send": if (w.Length >= 3) Send(w[1], w[2], w.Length > 3 ? w[3] : null); EngineHost.Frame(); break;
 				case "add":
-					Type t = w.Length > 1 ? Find(w[1]) : null;
-					if (t == null) { Console.WriteLine("host: no component " + (w.Length > 1 ? w[1] : "")); break; }
-					EngineHost.FillReferences(new GameObject(w[1]).AddComponent(t));
-					EngineHost.Frame();
+					// One object named after the first type, carrying every type named; field=value words
+					// give its components' serialized values, as the scene would.
+					string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray();
+					string[] types = words.Where(x => !x.Contains("=")).ToArray();
+					if (types.Length == 0) break;
+					EngineHost.Build(() =>
+					{
+						GameObject made = Build(types[0], types);
+						if (made != null) foreach (string x in words.Where(x => x.Contains("="))) SetField(made, x.Substring(0, x.IndexOf('=')), x.Substring(x.IndexOf('=') + 1));
+					});
 					break;
 				case "frames": EngineHost.Frames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
 				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
