@@ -4,8 +4,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class SoundTests
+public class SoundTests : IDisposable
 {
+	public void Dispose()
+	{
+		AdsTests.Clean();
+	}
+
 	static SoundTests()
 	{
 		Servers.Start();
@@ -42,7 +47,8 @@ public class SoundTests
 		EngineHost.Pause(true);
 		EngineHost.Frames(5);
 		TestSetup.FreshEngine();
-		Directory.Delete(Path.Combine(Application.persistentDataPath, "SavedGames"), true);
+		string saves = Path.Combine(Application.persistentDataPath, "SavedGames");
+		if (Directory.Exists(saves)) Directory.Delete(saves, true);
 		EngineHost.LoadScene("LoadGame");
 		EngineHost.Frames(120);
 		sound = SoundManager.GetInstance;
