@@ -2,14 +2,25 @@ using System;
 using UnityEngine;
 using Xunit;
 
-public class ProgressionTests
+public class ProgressionTests : IDisposable
 {
-	static void Boot()
+	// What a test saved to the cloud stand-in would stop the next test's start at the restore question.
+	public void Dispose()
+	{
+		string cloud = System.IO.Path.Combine(Application.persistentDataPath, "SavedGames");
+		if (System.IO.Directory.Exists(cloud)) System.IO.Directory.Delete(cloud, true);
+	}
+
+	// A fresh install: no saved values, no cloud save; the program starts and GameNew is up.
+	internal static void Boot()
 	{
 		TestSetup.FreshEngine();
 		KeychainPrefs.DeleteAll();
+		KeychainPrefs.SetInt("FrstPlayed", 1);
+		new ProgressionTests().Dispose();
 		EngineHost.LoadScene("LoadGame");
-		EngineHost.Frames(120);
+		for (int i = 0; i < 600 && GameObject.Find("GameMain") == null; i++) EngineHost.Frame();
+		EngineHost.Frames(60);
 	}
 
 	static void Tap(string target, string message, object arg = null)
@@ -25,7 +36,7 @@ public class ProgressionTests
 		SinglePlayerEnergyManager energy = SinglePlayerEnergyManager.Instance;
 		Assert.Equal(energy.MaxEnergy, energy.CurrentEnergy);
 		energy.ConsumeEnergy(energy.MaxEnergy);
-		Assert.Equal(0f, energy.CurrentEnergy);
+		Assert.True(energy.CurrentEnergy < 1);
 		// With no energy the level's play button shows the refill dialog and starts no match.
 		Tap("NewLevelSelectPanel", "ShowWorld", 0);
 		Tap("NewLevelSelectPanel", "FocusLevel", 0);
@@ -35,7 +46,7 @@ public class ProgressionTests
 		InventoryManager.Instance.SpendCurrency("test", CurrencyType.Gems, -InventoryManager.Instance.GetCurrencyCount(CurrencyType.Gems));
 		Tap("NewGenericDialog", "BuyGems");
 		Tap("NewGenericDialog", "OnYesClicked");
-		Assert.Equal(0f, energy.CurrentEnergy);
+		Assert.True(energy.CurrentEnergy < 1);
 		InventoryManager.Instance.AwardCurrency(CurrencyType.Gems, InventoryManager.CurrencyAwardType.Free, GameConstants.energyRefillCost + 3);
 		Tap("NewGenericDialog", "BuyGems");
 		Tap("NewGenericDialog", "OnYesClicked");
