@@ -304,13 +304,12 @@ public static class Program
 			DailyRewardPanel daily = GameObject.Find("DailyRewardPanel").GetComponent<DailyRewardPanel>();
 			daily.rewardBoxes = new ToggleButton[5];
 			for (int i = 0; i < daily.rewardBoxes.Length; i++) daily.rewardBoxes[i] = new GameObject("RewardBox" + i).AddComponent<ToggleButton>();
-			BuildParts();
-			// The older menus that MenuManager switches between and the parts above leave unset: one object a menu,
-			// with its view (GuiMenuGameList, not the main menu, for the game list).
+			// The older menus that MenuManager switches between: one object a menu, with its view (GuiMenuGameList, not
+			// the main menu, for the game list), unless the scene holds one already.
 			MenuManager menus = GameObject.Find("MenuManager").GetComponent<MenuManager>();
 			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => typeof(IMenuHandler).IsAssignableFrom(f.FieldType) && typeof(Component).IsAssignableFrom(f.FieldType)))
 			{
-				if (f.GetValue(menus) != null || UnityEngine.Object.FindObjectOfType(f.FieldType) != null) continue;
+				if (UnityEngine.Object.FindObjectOfType(f.FieldType) != null) continue;
 				Component menu = new GameObject(f.Name).AddComponent(f.FieldType);
 				f.SetValue(menus, menu);
 				FieldInfo view = f.FieldType.GetField("view");
@@ -346,6 +345,7 @@ public static class Program
 					panel.GetType().GetField(field).SetValue(panel, child.AddComponent(Find(f[1])));
 				}
 			}
+			BuildParts();
 		};
 	}
 
