@@ -66,4 +66,25 @@ public class VersusTests
 		AccountTests.Until(() => Games().Count == 0);
 		Assert.Empty(Games());
 	}
+
+	[Fact]
+	public void RandomOpponentTakesTheWaitingMatchmadeGame()
+	{
+		BSUser bob = NewPhone();
+		NewAsyncGameMenu.instance.OnRandomClicked();
+		AccountTests.Until(() => GameState.multiplayerSession != null && GameState.multiplayerSession.IsMatchmaking);
+		BSGame waiting = GameState.multiplayerSession.Game;
+		Assert.Null(waiting.OtherUuid);
+		GameState.instance.SaveByteData(new byte[] { 4, 2 });
+		VersusGameOver.instance.OnRoundOver(false, false);
+		AccountTests.Until(() => Games().Single().GetSublist() == BSGameExtensions.Sublist.TheirTurn);
+		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, Games().Single().GetSublist());
+
+		NewPhone();
+		NewAsyncGameMenu.instance.OnRandomClicked();
+		AccountTests.Until(() => GameState.multiplayerSession.SessionState == MultiplayerSession.State.Invited);
+		Assert.Equal(waiting.Uuid, GameState.multiplayerSession.Game.Uuid);
+		Assert.Equal(bob.Uuid, GameState.multiplayerSession.Game.OtherUuid);
+		Assert.Equal(new byte[] { 4, 2 }, GameState.instance.GetByteData());
+	}
 }
