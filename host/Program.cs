@@ -39,6 +39,7 @@ public static class Program
 		"CardBackHolder",
 		"LaunchRewards",
 		"ServiceGameObject",
+		"VersusPhotonManager",
 	};
 
 	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
@@ -99,7 +100,7 @@ public static class Program
 		new[] { "Prefabs/ListTab", "GUISectionHeader" }, new[] { "Prefabs/GameRow", "GUIGameDescription" }, new[] { "Prefabs/GameRow", "UIButtonMessage" },
 		new[] { "Prefabs/GameRow/forfeitButton", "UIButtonMessage" }, new[] { "Prefabs/GameRow/notifyButton", "UIButtonMessage" },
 		new[] { "Prefabs/UserRow", "GUIUserDescription" }, new[] { "Prefabs/UserRow", "UIButtonMessage" },
-		new[] { "NewAsyncGameMenu", "NewAsyncGameMenu", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow", "UserButtonPrefab=Prefabs/UserRow" },
+		new[] { "NewAsyncGameMenu", "NewAsyncGameMenu", "ScrollListPanel=NewAsyncGameMenu/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow", "UserButtonPrefab=Prefabs/UserRow" },
 		new[] { "gameListMenuView/List", "UIGridOffset" },
 		new[] { "gameListMenuView", "GuiMenuGameList", "ScrollListPanel=gameListMenuView/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
 			"UserButtonPrefab=Prefabs/UserRow" },
