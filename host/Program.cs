@@ -36,7 +36,7 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
-		"CardBackHolder",
+		"CardBackHolder", "RunnerStoreManager",
 		"LaunchRewards",
 		"ServiceGameObject",
 		"VersusPhotonManager",
@@ -53,6 +53,9 @@ public static class Program
 		new[] { "Prefabs/Card", "UIButtonOffset" }, new[] { "Prefabs/Card", "UIDragPanelContents" }, new[] { "Prefabs/Card", "SwipeToTransferDetector" },
 		new[] { "Prefabs/Card", "UIButtonMessage" }, new[] { "Prefabs/Card", "CardEdgeColliderControl" },
 		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance=true", "titleLabel=NewGenericDialog/Title", "bodyLabel=NewGenericDialog/Body" },
+		new[] { "OfferwallManager/Offerwalls", "AarkiOfferwall" }, new[] { "OfferwallManager/Offerwalls", "AdColonyVideoWall" },
+		new[] { "GameOverAdRunner", "GameOverAdRunner" }, new[] { "GameOverAdRunner", "MessagingAdProvider" },
+		new[] { "InterstitialMenuHandler", "InterstitialMenuHandler" }, new[] { "TelmeTraManager", "TelmeTraManager", "enableInterstitials=true" },
 		new[] { "CardBackHolder", "CardBackHolder", "cardBacks=CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
 		new[] { "NewDeckViewer/Deck", "UIGrid" },
 		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
@@ -91,6 +94,25 @@ public static class Program
 			"storeItemsCards=NewStoreScreenPanel/Items/Single,NewStoreScreenPanel/Items/Basic,NewStoreScreenPanel/Items/Rare,NewStoreScreenPanel/Items/Dust",
 			"storeItemsGems=NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100",
 			"masterStoreItems=NewStoreScreenPanel/Items/NoAds,NewStoreScreenPanel/Items/Bundle,NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100" },
+		new[] { "MenuManager/Welcome", "GuiMenuWelcome" },
+		new[] { "MenuManager/Welcome", "WelcomeMenuHandler", "view=MenuManager/Welcome" },
+		new[] { "MenuManager/ChooseGame", "GuiMenuChooseGameType" },
+		new[] { "MenuManager/ChooseGame", "ChooseGameHandler", "view=MenuManager/ChooseGame" },
+		new[] { "MenuManager/GameList", "GuiMenuGameList" },
+		new[] { "MenuManager/GameList", "GameListMenuHandler", "view=MenuManager/GameList" },
+		new[] { "MenuManager/PullMessage", "GuiMenuLoading" },
+		new[] { "MenuManager/PullMessage", "PullMessageMenuHandler", "view=MenuManager/PullMessage" },
+		new[] { "DialogEventNew", "ReallyGenericDialog", "myType=EventNew" },
+		new[] { "DialogEventPrize", "ReallyGenericDialog", "myType=EventPrize", "titleLabel=DialogEventPrize/Title" },
+		new[] { "DialogLeaderboardTutorial", "ReallyGenericDialog", "myType=LeaderboardTutorial" },
+		new[] { "Prefabs/ProductButton", "ProductButton" },
+		new[] { "Prefabs/ProductButton", "ProductButtonPrice", "priceText=Prefabs/ProductButton/Price" },
+		new[] { "MenuManager/Store/Grid", "UIGrid" },
+		new[] { "MenuManager/Store", "ProductPanel", "panelVisible=false", "buttonContainerPrefab=Prefabs/ProductButton", "addButtonTo=MenuManager/Store/Grid" },
+		new[] { "MenuManager/Store", "VanillaMenuHandler" },
+		new[] { "MenuManager", "MenuManager", "storeMenu=MenuManager/Store", "offerwallPanel=MenuManager/Offerwall" },
+		new[] { "MenuManager", "MenuManager", "gameListMenu=MenuManager/GameList", "pullMessageMenu=MenuManager/PullMessage", "welcomeMenu=MenuManager/Welcome", "chooseGameTypeMenu=MenuManager/ChooseGame",
+			"optionsMenu=MenuManager/Options", "statsMenu=MenuManager/Stats" },
 		new[] { "NewPackRewardPanel/Card1", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card2", "UIButtonOffset" },
 		new[] { "NewPackRewardPanel/Card3", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card4", "UIButtonOffset" },
 		new[] { "NewPackRewardPanel", "NewPackRewardPanel", "cardViews=NewPackRewardPanel/Card1,NewPackRewardPanel/Card2,NewPackRewardPanel/Card3,NewPackRewardPanel/Card4",
@@ -101,8 +123,8 @@ public static class Program
 		new[] { "Prefabs/GameRow/forfeitButton", "UIButtonMessage" }, new[] { "Prefabs/GameRow/notifyButton", "UIButtonMessage" },
 		new[] { "Prefabs/UserRow", "GUIUserDescription" }, new[] { "Prefabs/UserRow", "UIButtonMessage" },
 		new[] { "NewAsyncGameMenu", "NewAsyncGameMenu", "ScrollListPanel=NewAsyncGameMenu/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow", "UserButtonPrefab=Prefabs/UserRow" },
-		new[] { "gameListMenuView/List", "UIGridOffset" },
-		new[] { "gameListMenuView", "GuiMenuGameList", "ScrollListPanel=gameListMenuView/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
+		new[] { "MenuManager/GameList/List", "UIGridOffset" },
+		new[] { "MenuManager/GameList", "GuiMenuGameList", "ScrollListPanel=MenuManager/GameList/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
 			"UserButtonPrefab=Prefabs/UserRow" },
 	};
 
@@ -207,6 +229,12 @@ public static class Program
 			// load panel) exists, so it shows without the menus' fade.
 			Build("CloudSaveDialog", "NewGenericDialog");
 			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
+			// The sound manager's volumes as the scene sets them: full scale for every kind of sound.
+			SoundManager sound = GameObject.Find("Persist").GetComponent<SoundManager>();
+			sound.volumeScalingFactor = sound.voVolume = sound.environmentVolume = sound.gameVolume = sound.guiVolume = sound.musicSoundVolume = 1f;
+			// It holds no music source until it makes one (a gone object stands for the scene's None).
+			sound.currentMusicSource = new GameObject("None").AddComponent<AudioSource>();
+			UnityEngine.Object.DestroyImmediate(sound.currentMusicSource.gameObject);
 		};
 		EngineHost.Scenes["GameNew"] = () =>
 		{
@@ -280,16 +308,22 @@ public static class Program
 			VictoryDefeat end = GameObject.Find("VictoryDefeat").GetComponent<VictoryDefeat>();
 			end.gainedCoinsObject = Tweened("GainedCoins");
 			end.gainedXPObject = Tweened("GainedXP");
+			end.experienceSound = new GameObject("ExperienceSound").AddComponent<AudioSource>();
+			end.experienceSound.clip = (AudioClip)Resources.Load("Sounds/Experience", typeof(AudioClip));
+			end.smartDefeat = OwnWidgets(new GameObject("SmartDefeat").AddComponent<SmartDefeatScreen>());
 			end.nextLevelReward = OwnWidgets(new GameObject("NextLevelReward").AddComponent<LevelRewardDisplay>());
 			end.justAwardedReward = OwnWidgets(new GameObject("JustAwardedReward").AddComponent<LevelRewardDisplay>());
 			// The daily reward panel's five boxes.
 			DailyRewardPanel daily = GameObject.Find("DailyRewardPanel").GetComponent<DailyRewardPanel>();
 			daily.rewardBoxes = new ToggleButton[5];
 			for (int i = 0; i < daily.rewardBoxes.Length; i++) daily.rewardBoxes[i] = new GameObject("RewardBox" + i).AddComponent<ToggleButton>();
-			// The older menus that MenuManager switches between: one object a menu, with its view (GuiMenuGameList, not the main menu, for the game list).
+			BuildParts();
+			// The older menus that MenuManager switches between and the parts above leave unset: one object a menu,
+			// with its view (GuiMenuGameList, not the main menu, for the game list).
 			MenuManager menus = GameObject.Find("MenuManager").GetComponent<MenuManager>();
 			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => typeof(IMenuHandler).IsAssignableFrom(f.FieldType) && typeof(Component).IsAssignableFrom(f.FieldType)))
 			{
+				if (f.GetValue(menus) != null) continue;
 				Component menu = new GameObject(f.Name).AddComponent(f.FieldType);
 				f.SetValue(menus, menu);
 				FieldInfo view = f.FieldType.GetField("view");
@@ -308,7 +342,6 @@ public static class Program
 					panel.GetType().GetField(field).SetValue(panel, child.AddComponent(Find(f[1])));
 				}
 			}
-			BuildParts();
 		};
 	}
 
@@ -427,8 +460,14 @@ public static class Program
 
 	static void Send(string target, string message, string arg)
 	{
-		GameObject go = GameObject.Find(target);
-		if (go == null)
+		GameObject go = GameObject.Find(target.Split('#')[0]);
+		if (go != null && target.Contains("#"))
+		{
+			// The n-th child of an object whose children share a name (copies of one prefab).
+			int n = int.Parse(target.Split('#')[1]);
+			go = n < go.transform.childCount ? go.transform.GetChild(n).gameObject : null;
+		}
+		else if (go == null)
 		{
 			Type t = Find(target);
 			Component c = t == null ? null : UnityEngine.Object.FindObjectOfType(t) as Component;
