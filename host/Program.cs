@@ -119,6 +119,7 @@ public static class Program
 			"cardPackRewardFinalAnchors=NewPackRewardPanel/Anchor1,NewPackRewardPanel/Anchor2,NewPackRewardPanel/Anchor3,NewPackRewardPanel/Anchor4",
 			"cardCountLabels=NewPackRewardPanel/Count1/Label,NewPackRewardPanel/Count2/Label,NewPackRewardPanel/Count3/Label,NewPackRewardPanel/Count4/Label",
 			"okButton=NewPackRewardPanel/Ok/Button", "rebuyButton=NewPackRewardPanel/Rebuy/Button" },
+		new[] { "LeaderboardPanel", "BSGetLeaderboardService" }, new[] { "LeaderboardPanel", "LeaderboardPanel", "leaderboardService=LeaderboardPanel" },
 		new[] { "Prefabs/ListTab", "GUISectionHeader" }, new[] { "Prefabs/GameRow", "GUIGameDescription" }, new[] { "Prefabs/GameRow", "UIButtonMessage" },
 		new[] { "Prefabs/GameRow/forfeitButton", "UIButtonMessage" }, new[] { "Prefabs/GameRow/notifyButton", "UIButtonMessage" },
 		new[] { "Prefabs/UserRow", "GUIUserDescription" }, new[] { "Prefabs/UserRow", "UIButtonMessage" },
