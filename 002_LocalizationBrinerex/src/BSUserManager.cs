@@ -604,6 +604,7 @@ public class BSUserManager : MonoBehaviour
 				KeychainPrefs.SetInt(LOGIN_TYPE_PLAYER_PREFS_KEY, LOGIN_TYPE_USER_ID);
 			}
 			Debug.Log("Succeeded updating user, call OnCurrentUserUpdate()");
+			UserInfoUpdated(updatedUser);
 			OnCurrentUserUpdated(true, updatedUser, false);
 		};
 		updateUserService.OnUpdateUserFailure += (error) => {
