@@ -36,10 +36,10 @@ public static class Program
 		"NetworkPicCache", "FetchPrices", "FetchPrizes", "FetchSettings", "FetchTime", "FetchLocalizations", "FetchExcludedWords",
 		"ParseAdsService", "TelmeTraManager", "YerdyHandler", "SessionMHandler", "AppStoreLinkManager", "BundleTracker", "FbLikeButton",
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
-		"CardBackHolder", "RunnerStoreManager",
 		"LaunchRewards",
 		"ServiceGameObject",
 		"VersusPhotonManager",
+		"RunnerStoreManager",
 	};
 
 	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
@@ -56,7 +56,6 @@ public static class Program
 		new[] { "OfferwallManager/Offerwalls", "AarkiOfferwall" }, new[] { "OfferwallManager/Offerwalls", "AdColonyVideoWall" },
 		new[] { "GameOverAdRunner", "GameOverAdRunner" }, new[] { "GameOverAdRunner", "MessagingAdProvider" },
 		new[] { "InterstitialMenuHandler", "InterstitialMenuHandler" }, new[] { "TelmeTraManager", "TelmeTraManager", "enableInterstitials=true" },
-		new[] { "CardBackHolder", "CardBackHolder", "cardBacks=CardBacks/Common,CardBacks/Uncommon,CardBacks/Rare,CardBacks/Epic" },
 		new[] { "NewDeckViewer/Deck", "UIGrid" },
 		new[] { "NewDeckViewer/Deck", "CardAddControl", "cardPrefab=Prefabs/Card" },
 		new[] { "NewDeckViewer/Collection", "UIGrid" },
@@ -94,25 +93,13 @@ public static class Program
 			"storeItemsCards=NewStoreScreenPanel/Items/Single,NewStoreScreenPanel/Items/Basic,NewStoreScreenPanel/Items/Rare,NewStoreScreenPanel/Items/Dust",
 			"storeItemsGems=NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100",
 			"masterStoreItems=NewStoreScreenPanel/Items/NoAds,NewStoreScreenPanel/Items/Bundle,NewStoreScreenPanel/Items/Gems45,NewStoreScreenPanel/Items/Gems100" },
-		new[] { "MenuManager/Welcome", "GuiMenuWelcome" },
-		new[] { "MenuManager/Welcome", "WelcomeMenuHandler", "view=MenuManager/Welcome" },
-		new[] { "MenuManager/ChooseGame", "GuiMenuChooseGameType" },
-		new[] { "MenuManager/ChooseGame", "ChooseGameHandler", "view=MenuManager/ChooseGame" },
-		new[] { "MenuManager/GameList", "GuiMenuGameList" },
-		new[] { "MenuManager/GameList", "GameListMenuHandler", "view=MenuManager/GameList" },
-		new[] { "MenuManager/PullMessage", "GuiMenuLoading" },
-		new[] { "MenuManager/PullMessage", "PullMessageMenuHandler", "view=MenuManager/PullMessage" },
 		new[] { "DialogEventNew", "ReallyGenericDialog", "myType=EventNew" },
 		new[] { "DialogEventPrize", "ReallyGenericDialog", "myType=EventPrize", "titleLabel=DialogEventPrize/Title" },
 		new[] { "DialogLeaderboardTutorial", "ReallyGenericDialog", "myType=LeaderboardTutorial" },
 		new[] { "Prefabs/ProductButton", "ProductButton" },
 		new[] { "Prefabs/ProductButton", "ProductButtonPrice", "priceText=Prefabs/ProductButton/Price" },
-		new[] { "MenuManager/Store/Grid", "UIGrid" },
-		new[] { "MenuManager/Store", "ProductPanel", "panelVisible=false", "buttonContainerPrefab=Prefabs/ProductButton", "addButtonTo=MenuManager/Store/Grid" },
-		new[] { "MenuManager/Store", "VanillaMenuHandler" },
-		new[] { "MenuManager", "MenuManager", "storeMenu=MenuManager/Store", "offerwallPanel=MenuManager/Offerwall" },
-		new[] { "MenuManager", "MenuManager", "gameListMenu=MenuManager/GameList", "pullMessageMenu=MenuManager/PullMessage", "welcomeMenu=MenuManager/Welcome", "chooseGameTypeMenu=MenuManager/ChooseGame",
-			"optionsMenu=MenuManager/Options", "statsMenu=MenuManager/Stats" },
+		new[] { "storeMenu/Grid", "UIGrid" },
+		new[] { "storeMenu", "ProductPanel", "panelVisible=false", "buttonContainerPrefab=Prefabs/ProductButton", "addButtonTo=storeMenu/Grid" },
 		new[] { "NewPackRewardPanel/Card1", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card2", "UIButtonOffset" },
 		new[] { "NewPackRewardPanel/Card3", "UIButtonOffset" }, new[] { "NewPackRewardPanel/Card4", "UIButtonOffset" },
 		new[] { "NewPackRewardPanel", "NewPackRewardPanel", "cardViews=NewPackRewardPanel/Card1,NewPackRewardPanel/Card2,NewPackRewardPanel/Card3,NewPackRewardPanel/Card4",
@@ -324,7 +311,7 @@ public static class Program
 			MenuManager menus = GameObject.Find("MenuManager").GetComponent<MenuManager>();
 			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => typeof(IMenuHandler).IsAssignableFrom(f.FieldType) && typeof(Component).IsAssignableFrom(f.FieldType)))
 			{
-				if (f.GetValue(menus) != null) continue;
+				if (f.GetValue(menus) != null || UnityEngine.Object.FindObjectOfType(f.FieldType) != null) continue;
 				Component menu = new GameObject(f.Name).AddComponent(f.FieldType);
 				f.SetValue(menus, menu);
 				FieldInfo view = f.FieldType.GetField("view");

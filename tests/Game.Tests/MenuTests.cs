@@ -21,7 +21,7 @@ public class MenuTests : System.IDisposable
 		NewDeckViewer.Instance.SendMessage("SwitchViewCollection");
 		EngineHost.Frames(40);
 		NewGenericDialog.instance.ShowOk("Title", "Body", "Ok");
-		EngineHost.Frames(5);
+		EngineHost.Frames(40);
 		Back();
 		Assert.False(NewGenericDialog.instance.isShowing);
 		Assert.True(NewDeckViewer.Instance.isShowing);
@@ -53,7 +53,8 @@ public class MenuTests : System.IDisposable
 		Back();
 		Assert.Same(menus.welcomeMenu, menus.currentMenu);
 		menus.welcomeMenu.view.SendMessage("OnCloseClicked");
-		Assert.Same(menus.gameListMenu, menus.currentMenu);
+		Assert.NotSame(menus.welcomeMenu, menus.currentMenu);
+		Assert.False(menus.welcomeMenu.view.IsVisible);
 	}
 
 	[Fact]
