@@ -38,6 +38,7 @@ public static class Program
 		"GameHud", "DisableStart", "BatchAssetUnloader", "FadeController", "TweenController", "PersistentParticlePanel", "ScreenSizeController",
 		"LaunchRewards",
 		"ServiceGameObject",
+		"VersusPhotonManager",
 		"RunnerStoreManager",
 	};
 
@@ -105,6 +106,14 @@ public static class Program
 			"cardPackRewardFinalAnchors=NewPackRewardPanel/Anchor1,NewPackRewardPanel/Anchor2,NewPackRewardPanel/Anchor3,NewPackRewardPanel/Anchor4",
 			"cardCountLabels=NewPackRewardPanel/Count1/Label,NewPackRewardPanel/Count2/Label,NewPackRewardPanel/Count3/Label,NewPackRewardPanel/Count4/Label",
 			"okButton=NewPackRewardPanel/Ok/Button", "rebuyButton=NewPackRewardPanel/Rebuy/Button" },
+		new[] { "LeaderboardPanel", "BSGetLeaderboardService" }, new[] { "LeaderboardPanel", "LeaderboardPanel", "leaderboardService=LeaderboardPanel" },
+		new[] { "Prefabs/ListTab", "GUISectionHeader" }, new[] { "Prefabs/GameRow", "GUIGameDescription" }, new[] { "Prefabs/GameRow", "UIButtonMessage" },
+		new[] { "Prefabs/GameRow/forfeitButton", "UIButtonMessage" }, new[] { "Prefabs/GameRow/notifyButton", "UIButtonMessage" },
+		new[] { "Prefabs/UserRow", "GUIUserDescription" }, new[] { "Prefabs/UserRow", "UIButtonMessage" },
+		new[] { "NewAsyncGameMenu", "NewAsyncGameMenu", "ScrollListPanel=NewAsyncGameMenu/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow", "UserButtonPrefab=Prefabs/UserRow" },
+		new[] { "MenuManager/GameList/List", "UIGridOffset" },
+		new[] { "MenuManager/GameList", "GuiMenuGameList", "ScrollListPanel=MenuManager/GameList/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
+			"UserButtonPrefab=Prefabs/UserRow" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();
@@ -192,14 +201,6 @@ public static class Program
 			}
 			go.AddComponent(t);
 		}
-		return go;
-	}
-
-	static GameObject Prefab(string name, params string[] types)
-	{
-		Build(name, types);
-		GameObject go = GameObject.Find(name);
-		go.SetActive(false);
 		return go;
 	}
 
@@ -315,23 +316,6 @@ public static class Program
 				FieldInfo view = f.FieldType.GetField("view");
 				Type kind = view == null ? null : Assemblies[0].GetTypes().Where(t => view.FieldType.IsAssignableFrom(t) && !t.IsAbstract).OrderByDescending(t => t.Name).FirstOrDefault();
 				if (kind != null) view.SetValue(menu, new GameObject(f.Name + "View").AddComponent(kind));
-			}
-			// The game lists' row prefabs (inactive: prefabs are out of the scene) and the older list's grid.
-			GameObject[] rows = { Prefab("TabPrefab", "GUISectionHeader"), Prefab("GameButtonPrefab", "GUIGameDescription", "UIButtonMessage"), Prefab("UserButtonPrefab", "GUIUserDescription", "UIButtonMessage") };
-			GUIGameDescription gameRow = rows[1].GetComponent<GUIGameDescription>();
-			foreach (string button in new[] { "forfeitButton", "notifyButton" })
-			{
-				GameObject b = new GameObject(button);
-				b.transform.parent = rows[1].transform;
-				b.AddComponent<UIButtonMessage>();
-				typeof(GUIGameDescription).GetField(button).SetValue(gameRow, b.AddComponent<UIWidgetHelper>());
-			}
-			GuiMenuGameList oldList = (GuiMenuGameList)menus.gameListMenu.view;
-			oldList.ScrollListPanel = new GameObject("ScrollListPanel");
-			oldList.ScrollListPanel.AddComponent<UIGridOffset>();
-			foreach (Component list in new Component[] { GameObject.Find("NewAsyncGameMenu").GetComponent<NewAsyncGameMenu>(), oldList })
-			{
-				foreach (GameObject row in rows) list.GetType().GetField(row.name).SetValue(list, row);
 			}
 			// Text fields and labels of their own: children named as the panel's fields (type into a field
 			// by `send <field> OnInput <text>`).

@@ -39,7 +39,7 @@ public class VersusGameOver : MonoBehaviour
 
 	private void HandleSubmission(bool gameFinished, bool localPlayerWon)
 	{
-		if ((int)GameState.multiplayerSession.SessionState == 0)
+		if ((int)GameState.multiplayerSession.SessionState == 0 && !GameState.multiplayerSession.IsMatchmaking)
 		{
 			HandleInviteSubmission();
 		}
