@@ -117,7 +117,8 @@ namespace UnityEngine
 		// Each public or [SerializeField] field of the component's own classes that is still null gets a value
 		// as a scene would give it: a string "", an empty array or list, a new [Serializable] object, and an
 		// engine object: the live one of that type, else a blank inactive placeholder named after the field
-		// (a GameObject or Transform field always gets a placeholder; [HideInInspector] ones stay null).
+		// (a GameObject or Transform field, or an engine or toolkit component, always gets a placeholder;
+		// [HideInInspector] ones stay null).
 		public static void FillReferences(Component c)
 		{
 			if (!c) return;
@@ -158,7 +159,10 @@ namespace UnityEngine
 		{
 			if (t != typeof(GameObject) && t != typeof(Transform))
 			{
-				Object live = Object.FindObjectOfType(t);
+				// The scene's one manager or panel of a game type serves every field of it; an engine or UI
+				// toolkit component (a button, label, sound source ...) is each field's own, as a scene wires it.
+				bool own = typeof(Component).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly;
+				Object live = own ? null : Object.FindObjectOfType(t);
 				if (live != null || !typeof(Component).IsAssignableFrom(t)) return live ?? Resources.Blank(t, name, false);
 			}
 			if (t.IsAbstract)
