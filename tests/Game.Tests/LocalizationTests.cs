@@ -76,6 +76,8 @@ public class LocalizationTests
 	[Fact]
 	public void FetchLocalizationsUnpacksTheDownloadedTarAndLabelsFollow()
 	{
+		// A fresh install: no settings, versions or tables that an earlier start downloaded.
+		AdsTests.Clean();
 		string dir = Translator.DownloadedPath();
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(dir + "French.txt", "{\"Play\": {\"text\": \"Vieux\"}}");
