@@ -295,11 +295,14 @@ public static class Program
 			DailyRewardPanel daily = GameObject.Find("DailyRewardPanel").GetComponent<DailyRewardPanel>();
 			daily.rewardBoxes = new ToggleButton[5];
 			for (int i = 0; i < daily.rewardBoxes.Length; i++) daily.rewardBoxes[i] = new GameObject("RewardBox" + i).AddComponent<ToggleButton>();
-			// The older menus that MenuManager switches between: one object a menu (menus of one type each their own; the
-			// scene parts below go onto them by name), with its view (GuiMenuGameList, not the main menu, for the game list).
+			// The older menus that MenuManager switches between: one object a menu, with its view (GuiMenuGameList, not
+			// the main menu, for the game list), unless the scene holds one already (menus of one type each get their own:
+			// the scene parts below go onto them by name).
 			MenuManager menus = GameObject.Find("MenuManager").GetComponent<MenuManager>();
 			foreach (FieldInfo f in typeof(MenuManager).GetFields().Where(f => typeof(IMenuHandler).IsAssignableFrom(f.FieldType) && typeof(Component).IsAssignableFrom(f.FieldType)))
 			{
+				Component held = (Component)UnityEngine.Object.FindObjectOfType(f.FieldType);
+				if (held != null && typeof(MenuManager).GetField(held.name) == null) continue;
 				Component menu = new GameObject(f.Name).AddComponent(f.FieldType);
 				f.SetValue(menus, menu);
 				FieldInfo view = f.FieldType.GetField("view");
