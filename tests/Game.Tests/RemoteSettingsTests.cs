@@ -58,6 +58,8 @@ public class RemoteSettingsTests
 	[Fact]
 	public void NewerSettingsAreDownloadedCachedAndPayTheLaunchRewardOnce()
 	{
+		// A fresh install: nothing that an earlier start downloaded.
+		AdsTests.Clean();
 		ContentStandIn.Serve("settings.txt", Settings);
 		ContentStandIn.Serve("prices.txt", "{\"SoftProducts\": {\"Gift\": {\"name\": \"Gift\", \"regPrice\": 3}}}");
 		try

@@ -8,9 +8,8 @@ public class SpinnerTests
 	static SpinnerManager Boot()
 	{
 		Environment.SetEnvironmentVariable("GAME_NTP_SERVER", "127.0.0.1:" + NTP.NtpServer.Start(0));
-		TestSetup.FreshEngine();
-		PlayerPrefs.DeleteAll();
-		KeychainPrefs.DeleteAll();
+		// A fresh install: no prefs, and no cloud save that would hold the start at its question.
+		AdsTests.Clean();
 		EngineHost.LoadScene("LoadGame");
 		// GameNew loads and the network time comes from a thread: wait for both as a player would.
 		bool ok = ContentStandIn.FramesUntil(() => GameObject.Find("SpinnerMenu") != null && FetchTime.GetInstance() != null && FetchTime.GetInstance().NtpAvailable());
