@@ -25,7 +25,11 @@ public class SoundTests : IDisposable
 	[Fact]
 	public void OptionsSlidersSetTheMusicAndSoundVolumesAndARestartKeepsThem()
 	{
-		AdsTests.Boot();
+		// A returning player: no first practice match takes the music over while the test runs.
+		AdsTests.Clean();
+		KeychainPrefs.SetInt("FrstPlayed", 1);
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frames(120);
 		SoundManager sound = SoundManager.GetInstance;
 		AudioSource music = sound.currentMusicSource;
 		Assert.True(music.isPlaying && music.loop);
