@@ -229,6 +229,10 @@ public static class Program
 			Console.WriteLine("host: building scene GameNew");
 			foreach (string name in GameNew) Build(name, name);
 			Build("VersionNo", "UILabel", "VersionNo");
+			// The runner's HUD holds no start area here (a gone object stands for the scene's None), so it starts no run.
+			GameHud hud = GameObject.Find("GameHud").GetComponent<GameHud>();
+			hud.startArea = new GameObject("None");
+			UnityEngine.Object.DestroyImmediate(hud.startArea);
 			Build("SpinnerMenu", "SpinnerManager", "SpinnerHandler", "ConsumableRinger", "ReelSet", "SpinToWinLights");
 			// The spinner's reel set holds its three reels.
 			ReelSet reels = GameObject.Find("SpinnerMenu").GetComponent<ReelSet>();
