@@ -114,6 +114,7 @@ public static class Program
 		new[] { "MenuManager/GameList/List", "UIGridOffset" },
 		new[] { "MenuManager/GameList", "GuiMenuGameList", "ScrollListPanel=MenuManager/GameList/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
 			"UserButtonPrefab=Prefabs/UserRow" },
+		new[] { "UIHandler/OpponentTimer", "RoundTimerDisplay" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();

@@ -404,6 +404,8 @@ public class VersusGameMode : NewAbstractGameHandler {
 		if(isFreshGameForRandom) {
 			return;
 		}
-		Debug.Log("VersusGameMode - GameSubmitted - would trigger AI Bot here if enabled and random game");
+		if(GameState.multiplayerSession.Game != null && GameState.multiplayerSession.Game.RandomGame) {
+			OnRightPlayersTurn(GameState.multiplayerSession.Game, rightPlayer, leftPlayer, gameState);
+		}
 	}
 }

@@ -87,4 +87,33 @@ public class VersusTests
 		Assert.Equal(bob.Uuid, GameState.multiplayerSession.Game.OtherUuid);
 		Assert.Equal(new byte[] { 4, 2 }, GameState.instance.GetByteData());
 	}
+
+	[Fact]
+	public void BotAnswersTheSubmittedTurnOfARandomGame()
+	{
+		NewPhone();
+		NewAsyncGameMenu.instance.OnRandomClicked();
+		AccountTests.Until(() => GameState.multiplayerSession != null && GameState.multiplayerSession.IsMatchmaking);
+		GameStateManager first = new GameStateManager();
+		first.loadDefaults();
+		GameState.instance.SaveByteData(first.bytesNew);
+		GameState.instance.SetCurrentRound(1);
+		VersusGameOver.instance.OnRoundOver(false, false);
+		AccountTests.Until(() => Games().Single().GetSublist() == BSGameExtensions.Sublist.TheirTurn);
+		// The other phone's game mode stays subscribed to the static event in this one process.
+		VersusGameOver.OnGameSubmitted = delegate { };
+
+		NewPhone();
+		new GameObject("AIBot").AddComponent<AIBot>();
+		EngineHost.Frames(2);
+		AIBot.Activate();
+		NewAsyncGameMenu.instance.OnRandomClicked();
+		AccountTests.Until(() => GameState.multiplayerSession.SessionState == MultiplayerSession.State.Invited);
+		EngineHost.Frames(30);
+		GameStateManager state = VersusGameMode.instance.gameState;
+		int round = state.round;
+		VersusGameOver.instance.OnRoundOver(false, false);
+		AccountTests.Until(() => VersusGameMode.instance.gameState.round == round + 1);
+		Assert.Equal(round + 1, VersusGameMode.instance.gameState.round);
+	}
 }
