@@ -53,6 +53,9 @@ public static class Program
 		new[] { "Prefabs/Card", "UIButtonOffset" }, new[] { "Prefabs/Card", "UIDragPanelContents" }, new[] { "Prefabs/Card", "SwipeToTransferDetector" },
 		new[] { "Prefabs/Card", "UIButtonMessage" }, new[] { "Prefabs/Card", "CardEdgeColliderControl" },
 		new[] { "NewGenericDialog", "NewGenericDialog", "isStaticInstance=true", "titleLabel=NewGenericDialog/Title", "bodyLabel=NewGenericDialog/Body" },
+		// The login panels' text fields (type into one by `send <field> OnInput <text>`).
+		new[] { "NewLoginPanel", "NewLoginPanel", "emailInput=NewLoginPanel/emailInput", "nameInput=NewLoginPanel/nameInput" },
+		new[] { "NewPasswordPanel", "NewPasswordPanel", "passwordInput=NewPasswordPanel/passwordInput" },
 		new[] { "OfferwallManager/Offerwalls", "AarkiOfferwall" }, new[] { "OfferwallManager/Offerwalls", "AdColonyVideoWall" },
 		new[] { "GameOverAdRunner", "GameOverAdRunner" }, new[] { "GameOverAdRunner", "MessagingAdProvider" },
 		new[] { "InterstitialMenuHandler", "InterstitialMenuHandler" }, new[] { "TelmeTraManager", "TelmeTraManager", "enableInterstitials=true" },
@@ -313,18 +316,6 @@ public static class Program
 				FieldInfo view = f.FieldType.GetField("view");
 				Type kind = view == null ? null : Assemblies[0].GetTypes().Where(t => view.FieldType.IsAssignableFrom(t) && !t.IsAbstract).OrderByDescending(t => t.Name).FirstOrDefault();
 				if (kind != null) view.SetValue(menu, new GameObject(f.Name + "View").AddComponent(kind));
-			}
-			// Text fields and labels of their own: children named as the panel's fields (type into a field
-			// by `send <field> OnInput <text>`).
-			foreach (string[] f in new[] { new[] { "NewLoginPanel", "UIInput", "emailInput", "nameInput" }, new[] { "NewPasswordPanel", "UIInput", "passwordInput" } })
-			{
-				Component panel = GameObject.Find(f[0]).GetComponent(f[0]);
-				foreach (string field in f.Skip(2))
-				{
-					GameObject child = new GameObject(field);
-					child.transform.parent = panel.transform;
-					panel.GetType().GetField(field).SetValue(panel, child.AddComponent(Find(f[1])));
-				}
 			}
 			BuildParts();
 		};
