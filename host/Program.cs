@@ -317,6 +317,7 @@ public static class Program
 				Type kind = view == null ? null : Assemblies[0].GetTypes().Where(t => view.FieldType.IsAssignableFrom(t) && !t.IsAbstract).OrderByDescending(t => t.Name).FirstOrDefault();
 				if (kind != null) view.SetValue(menu, new GameObject(f.Name + "View").AddComponent(kind));
 			}
+			Runner();
 			BuildParts();
 		};
 	}
@@ -346,6 +347,96 @@ public static class Program
 			}
 			panel.worldMarkers[w] = world;
 		}
+	}
+
+	// The runner's world as its scene holds it: the rider (controls, collider, ring pickup), the chaser with its
+	// meter, the tile generator and its pools, the start road, the power-ups, camera arm, intro, pause and game over
+	// screen; the tile prefabs (a straight, an obstacle's barricade, the finish line, a ring group) under "Prefabs".
+	static void Runner()
+	{
+		foreach (string[] o in new[] { new[] { "Player", "PlayerController", "InputHandler", "BoxCollider", "Rigidbody", "RingCollect" },
+			new[] { "Chaser", "Animation", "Chaser" }, new[] { "ChaseMeter", "ChaseMeter" }, new[] { "RunnerTiles", "TileGenerator", "TilePoolManager", "TileWeightManager", "WeightingProfiler" },
+			new[] { "PowerupManager", "PowerupManager" }, new[] { "CameraArm", "CameraArm" }, new[] { "OpeningAnimation", "OpeningAnimation" },
+			new[] { "PauseHandler", "PauseHandler" }, new[] { "GameOverScript", "GameOverScript" }, new[] { "BendShaderManager", "BendShaderManager" },
+			new[] { "FetchTiles", "FetchTiles" }, new[] { "FetchTileWeights", "FetchTileWeights" }, new[] { "Tombstone", "MeshRenderer", "Tombstone" } }) Build(o[0], o.Skip(1).ToArray());
+		foreach (ObjectFinder.ObjectName n in new[] { ObjectFinder.ObjectName.Pool, ObjectFinder.ObjectName.AccessoryPool, ObjectFinder.ObjectName.Tiles,
+			ObjectFinder.ObjectName.TutorialTriggers, ObjectFinder.ObjectName.RingDestination }) new GameObject(n.ToString()).AddComponent<ObjectFinder>().myKey = n;
+		PlayerController player = GameObject.Find("Player").GetComponent<PlayerController>();
+		player.startSpeed = 12.8f;
+		player.trackLength = 1200f;
+		player.GetComponent<Rigidbody>().isKinematic = true;
+		player.blobShadowProjector = new GameObject("BlobShadow").AddComponent<MeshRenderer>().transform;
+		player.boostSpeedGlow = new GameObject("SpeedGlow").AddComponent<SpeedGlow>();
+		player.boostSpeedGlow.gameObject.AddComponent<MeshRenderer>();
+		Chaser chaser = GameObject.Find("Chaser").GetComponent<Chaser>();
+		foreach (string clip in new[] { "run", "intro", "jump", "slide", "tackle" }) chaser.GetComponent<Animation>().AddClip(new AnimationClip { name = clip }, clip);
+		// The chase meter's face groups: the chaser's and the rider's.
+		player.myFaceGroup = new GameObject("FaceGroup").AddComponent<ChaseMeterFaceGroup>();
+		player.myFaceGroup.transform.parent = Part("Prefabs").transform;
+		chaser.faceGroupPrefab = player.myFaceGroup.gameObject;
+		OpeningAnimation intro = GameObject.Find("OpeningAnimation").GetComponent<OpeningAnimation>();
+		intro.mainCam = GameObject.Find("CameraArm").GetComponent<CameraArm>().myCamera = new GameObject("RunnerCamera").AddComponent<Camera>().transform;
+		intro.snowMusic = new[] { (AudioClip)Resources.Load("Sounds/Music/Snow", typeof(AudioClip)) };
+		// The road: six start tiles ten apart, the second tile's spot, and the prefabs the pools copy.
+		DisableStart start = GameObject.Find("DisableStart").GetComponent<DisableStart>();
+		start.startPathTiles = new Tile[6];
+		for (int i = 0; i < 6; i++)
+		{
+			start.startPathTiles[i] = RoadTile("Start" + i, start.transform, Tile.TileType.Straight, null);
+			start.startPathTiles[i].transform.position = new Vector3(0f, 0f, 10f * i);
+			start.startPathTiles[i].startTile = true;
+		}
+		start.secondTile = start.startPathTiles[1].transform;
+		TileGenerator tiles = GameObject.Find("RunnerTiles").GetComponent<TileGenerator>();
+		tiles.startTileGroup = start.transform;
+		tiles.poolGameObject = GameObject.Find("Pool").transform;
+		tiles.tiles = GameObject.Find("Tiles").transform;
+		tiles.tutorialTriggers = GameObject.Find("TutorialTriggers").transform;
+		tiles.tombstone = GameObject.Find("Tombstone").GetComponent<Tombstone>();
+		tiles.tombstone.myRenderer = tiles.tombstone.GetComponent<MeshRenderer>();
+		TilePoolManager pools = tiles.GetComponent<TilePoolManager>();
+		Transform prefabs = Part("Prefabs").transform;
+		pools.roadPaths = new System.Collections.Generic.List<Tile> { RoadTile("Straight", prefabs, Tile.TileType.Straight, null), RoadTile("Finish", prefabs, Tile.TileType.FinishLine, "FinishLine") };
+		TileAccessory barricade = Collide(new GameObject("Barricade"), prefabs, "Barricade", false).AddComponent<TileAccessory>();
+		barricade.goesOnTileType = Tile.TileType.StumbleCenter;
+		pools.roadAccessories = new System.Collections.Generic.List<TileAccessory> { barricade };
+		pools.ringGroupPrefab = new GameObject("Rings").AddComponent<RingGroup>();
+		pools.ringGroupPrefab.transform.parent = prefabs;
+		for (int i = 0; i < 5; i++)
+		{
+			GameObject ring = Collide(new GameObject("Ring"), pools.ringGroupPrefab.transform, "Ring", true);
+			ring.transform.localPosition = new Vector3(0f, 0f, 2f * i - 4f);
+			ring.AddComponent<MeshFilter>();
+			ring.AddComponent<Ring>();
+		}
+	}
+
+	// A road tile ten long with its ways on, and a collider child of the given tag (the finish line) if any; the
+	// references it leaves empty hold a gone object (the scene's None), but for the rings' spawn point.
+	static Tile RoadTile(string name, Transform parent, Tile.TileType type, string tag)
+	{
+		Tile t = new GameObject(name).AddComponent<Tile>();
+		foreach (FieldInfo f in typeof(Tile).GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(Transform) && !f.FieldType.IsAbstract))
+		{
+			Component none = new GameObject("None").AddComponent(f.FieldType);
+			f.SetValue(t, none);
+			UnityEngine.Object.DestroyImmediate(none.gameObject);
+		}
+		t.transform.parent = parent;
+		t.myType = t.currentType = type;
+		t.pathTile = t.exitBack = t.exitForward = true;
+		t.numberToAddToPool = 8;
+		if (tag != null) Collide(new GameObject(tag), t.transform, tag, false);
+		return t;
+	}
+
+	static GameObject Collide(GameObject go, Transform parent, string tag, bool trigger)
+	{
+		go.transform.parent = parent;
+		go.tag = tag;
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<BoxCollider>().isTrigger = trigger;
+		return go;
 	}
 
 	// The match screen's card table: the card pool with its card prefab, and the places of the

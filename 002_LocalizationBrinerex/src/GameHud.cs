@@ -495,6 +495,7 @@ public class GameHud : MonoBehaviour{
 		bonusValue = 600;
 		
 		KeychainPrefs.SetInt("currentRing", 0);
+		TileGenerator.GetInstance.startGame = true;
 		yield break;
 		
 		

@@ -225,6 +225,7 @@ public class OpeningAnimation : MonoBehaviour
 
         }
         playerScript.RunAfterIntro();
+        Chaser.instance.RunAfterIntro();
 
         Quaternion origRot = mainCam.rotation;
         Quaternion targetRot = Quaternion.identity;
@@ -262,6 +263,7 @@ public class OpeningAnimation : MonoBehaviour
         cameraArm.transform.position = new Vector3(player.position.x, cameraArm.transform.position.y, player.position.z);
 
         playerScript.SetStartVars();
+        Chaser.instance.SetStartVars();
         playerScript.dead = false;
         Time.timeScale = 1.5f;
         StartCoroutine(gameHud.FinishStarting());

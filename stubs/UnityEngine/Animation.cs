@@ -69,8 +69,21 @@ namespace UnityEngine
 
 	public class Animation : Behaviour, IEnumerable
 	{
-		List<AnimationState> states = new List<AnimationState>();
+		List<AnimationState> mStates = new List<AnimationState>();
 		AnimationClip mClip;
+		// The clips the asset holds (a prefab's "animations"), each a state under its clip's name once asked for.
+		[SerializeField] AnimationClip[] animations;
+
+		List<AnimationState> states
+		{
+			get
+			{
+				AnimationClip[] held = animations;
+				animations = null;
+				if (held != null) foreach (AnimationClip c in held) if (c != null && Find(c.name) == null) AddClip(c, c.name);
+				return mStates;
+			}
+		}
 
 		public WrapMode wrapMode;
 		public AnimationCullingType cullingType;
