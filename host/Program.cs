@@ -224,6 +224,9 @@ public static class Program
 			// The sound manager's volumes as the scene sets them: full scale for every kind of sound.
 			SoundManager sound = GameObject.Find("Persist").GetComponent<SoundManager>();
 			sound.volumeScalingFactor = sound.voVolume = sound.environmentVolume = sound.gameVolume = sound.guiVolume = sound.musicSoundVolume = 1f;
+			// Its sources for the runner's ring pickups.
+			sound.ringAudioSources = new[] { new GameObject("RingSound").AddComponent<AudioSource>(), new GameObject("RingSound").AddComponent<AudioSource>() };
+			foreach (AudioSource ring in sound.ringAudioSources) ring.transform.parent = sound.transform;
 			// It holds no music source until it makes one (a gone object stands for the scene's None).
 			sound.currentMusicSource = new GameObject("None").AddComponent<AudioSource>();
 			UnityEngine.Object.DestroyImmediate(sound.currentMusicSource.gameObject);
@@ -365,6 +368,10 @@ public static class Program
 		player.startSpeed = 12.8f;
 		player.trackLength = 1200f;
 		player.GetComponent<Rigidbody>().isKinematic = true;
+		player.GetComponent<BoxCollider>().center = new Vector3(0f, 1.4f, 0f);
+		player.fenceImpact = new[] { Clip("Sounds/Game/Fence1"), Clip("Sounds/Game/Fence2") };
+		player.treeHitSounds = new[] { Clip("Sounds/Game/Tree") };
+		player.magnetParticles = new[] { new GameObject("Magnet").AddComponent<ParticleSystem>(), new GameObject("Magnet").AddComponent<ParticleSystem>() };
 		player.blobShadowProjector = new GameObject("BlobShadow").AddComponent<MeshRenderer>().transform;
 		player.boostSpeedGlow = new GameObject("SpeedGlow").AddComponent<SpeedGlow>();
 		player.boostSpeedGlow.gameObject.AddComponent<MeshRenderer>();
@@ -376,7 +383,7 @@ public static class Program
 		chaser.faceGroupPrefab = player.myFaceGroup.gameObject;
 		OpeningAnimation intro = GameObject.Find("OpeningAnimation").GetComponent<OpeningAnimation>();
 		intro.mainCam = GameObject.Find("CameraArm").GetComponent<CameraArm>().myCamera = new GameObject("RunnerCamera").AddComponent<Camera>().transform;
-		intro.snowMusic = new[] { (AudioClip)Resources.Load("Sounds/Music/Snow", typeof(AudioClip)) };
+		intro.snowMusic = new[] { Clip("Sounds/Music/Snow") };
 		// The road: six start tiles ten apart, the second tile's spot, and the prefabs the pools copy.
 		DisableStart start = GameObject.Find("DisableStart").GetComponent<DisableStart>();
 		start.startPathTiles = new Tile[6];
@@ -397,15 +404,21 @@ public static class Program
 		TilePoolManager pools = tiles.GetComponent<TilePoolManager>();
 		Transform prefabs = Part("Prefabs").transform;
 		pools.roadPaths = new System.Collections.Generic.List<Tile> { RoadTile("Straight", prefabs, Tile.TileType.Straight, null), RoadTile("Finish", prefabs, Tile.TileType.FinishLine, "FinishLine") };
-		TileAccessory barricade = Collide(new GameObject("Barricade"), prefabs, "Barricade", false).AddComponent<TileAccessory>();
-		barricade.goesOnTileType = Tile.TileType.StumbleCenter;
-		pools.roadAccessories = new System.Collections.Generic.List<TileAccessory> { barricade };
+		// The accessories the tile table names, on the road's obstacle tiles: trees, fences and mega coins.
+		pools.roadAccessories = new System.Collections.Generic.List<TileAccessory>();
+		foreach (string a in new[] { "Tree", "TreeFat", "TreeSmall", "ShortFence", "MegaCoinGround", "MegaCoinAir" })
+		{
+			TileAccessory accessory = Collide(new GameObject(a), prefabs, a.StartsWith("Tree") ? "Tree" : a.StartsWith("MegaCoin") ? "MegaCoin" : "Barricade", a.StartsWith("MegaCoin")).AddComponent<TileAccessory>();
+			accessory.goesOnTileType = Tile.TileType.StumbleCenter;
+			accessory.numberToPool = 6;
+			pools.roadAccessories.Add(accessory);
+		}
 		pools.ringGroupPrefab = new GameObject("Rings").AddComponent<RingGroup>();
 		pools.ringGroupPrefab.transform.parent = prefabs;
 		for (int i = 0; i < 5; i++)
 		{
 			GameObject ring = Collide(new GameObject("Ring"), pools.ringGroupPrefab.transform, "Ring", true);
-			ring.transform.localPosition = new Vector3(0f, 0f, 2f * i - 4f);
+			ring.transform.localPosition = new Vector3(2f * i - 4f, 0f, 0f);
 			ring.AddComponent<MeshFilter>();
 			ring.AddComponent<Ring>();
 		}
@@ -428,6 +441,11 @@ public static class Program
 		t.numberToAddToPool = 8;
 		if (tag != null) Collide(new GameObject(tag), t.transform, tag, false);
 		return t;
+	}
+
+	static AudioClip Clip(string path)
+	{
+		return (AudioClip)Resources.Load(path, typeof(AudioClip));
 	}
 
 	static GameObject Collide(GameObject go, Transform parent, string tag, bool trigger)

@@ -210,6 +210,7 @@ public class Chaser : MonoBehaviour
     public void SetStartVars()
     {
         myPlayerTransform = player.transform;
+        LoadSounds(player.currStreaker);
     }
 
 
@@ -256,6 +257,7 @@ public class Chaser : MonoBehaviour
 
         tackle = true;
         followDistance = 1.5f;
+        tileGenerator.startGame = false;
         _animation.Stop();
         _animation.Play("tackle");
         shadowRenderer.enabled = false;

@@ -1698,6 +1698,7 @@ public class PlayerController : MonoBehaviour
             alreadySlowed = true;
             tripped = true;
             stumbleCount++;
+            Chaser.instance.Trip(largeStumble);
 
             if(isThirdPerson) {
                 _animation.CrossFade(animationToPlay);
@@ -2296,10 +2297,14 @@ public class PlayerController : MonoBehaviour
         boostCount = 0;
         runsSpeedTally = 0;
         speedSamples = 0;
+        gameHud.GameOver(gameObject, (short)Distance, isPlayerOne, won || lost);
     }
 
     private void SetDistance() {
         KeychainPrefs.SetInt("lastrundistance", (int)Distance);
+        if((int)Distance > bestDist) {
+            KeychainPrefs.SetInt("bestDistance", (int)Distance);
+        }
 		
         System.DateTime ntpTime = System.DateTime.MinValue;
 		if (ntpTime != System.DateTime.MinValue) {

@@ -62,6 +62,7 @@ namespace UnityEngine
 			{
 				Time.fixedTime += Time.fixedDeltaTime;
 				Call("FixedUpdate");
+				Physics.Step(objects.ToArray());
 				RunCoroutines(Phase.Fixed);
 			}
 			Call("Update");
@@ -111,6 +112,7 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			Time.fixedDeltaTime = 0.02f;
 			Resources.UnloadUnusedAssets();
+			Physics.Step(objects);
 			PlayerPrefs.Reload();
 		}
 
