@@ -100,7 +100,7 @@ public class GameState
 	 */
 	short gameOver;
 	
-	byte[] rawBytes;
+	byte[] rawBytes = new byte[0];
 	
 	// Helper for in-game opponent display.
 	List<float> opponentCheckpointTimes;
