@@ -118,10 +118,10 @@ public static class Program
 		new[] { "MenuManager/GameList", "GuiMenuGameList", "ScrollListPanel=MenuManager/GameList/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
 			"UserButtonPrefab=Prefabs/UserRow" },
 		new[] { "UIHandler/OpponentTimer", "RoundTimerDisplay" },
-		// The runner's versus screen: a row for each of the three rounds and the total.
+		// The runner's versus screen: a row for each of the three rounds and the total; its power-up screen's names.
 		new[] { "versusMenuView/Round1", "GUIRoundDescription" }, new[] { "versusMenuView/Round2", "GUIRoundDescription" },
 		new[] { "versusMenuView/Round3", "GUIRoundDescription" }, new[] { "versusMenuView/Total", "GUIRoundDescription" },
-		new[] { "versusMenuView/Next", "GUIButtonGroupData" },
+		new[] { "powerUpsMenuView", "GuiMenuPowerUpCloudNames" }, new[] { "versusMenuView/Next", "GUIButtonGroupData" },
 		new[] { "versusMenuView/PlayerWin", "GuiMenuVersusWinnerSprite" }, new[] { "versusMenuView/OpponentWin", "GuiMenuVersusWinnerSprite" },
 		new[] { "versusMenuView", "GuiMenuVersus", "roundTimeObjects=versusMenuView/Round1,versusMenuView/Round2,versusMenuView/Round3,versusMenuView/Total",
 			"nextButtonObject=versusMenuView/Next",

@@ -438,6 +438,7 @@ public class GameHud : MonoBehaviour{
 		UpdateAdPlacement();
 		
 		if(openingAnimation){
+			openingAnimation.Restart();
 			openingAnimation.PlayAnimation();
 		}
 		

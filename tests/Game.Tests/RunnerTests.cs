@@ -1,8 +1,10 @@
 using UnityEngine;
 using Xunit;
 
-public class RunnerTests
+public class RunnerTests : System.IDisposable
 {
+	public void Dispose() { CollectionTests.Clean(); }
+
 	static GameObject Player()
 	{
 		TestSetup.FreshEngine();
@@ -54,5 +56,112 @@ public class RunnerTests
 		runner.runSpeed = 31f;
 		runner.IncreaseSpeed();
 		Assert.Equal(31.005f, runner.runSpeed, 3);
+	}
+
+	// The pass-and-play tap of a fresh install's menu starts a run; it runs until the rider is down.
+	static PlayerController Run(int bestDistance)
+	{
+		ProgressionTests.Boot();
+		KeychainPrefs.SetInt("bestDistance", bestDistance);
+		GameObject.Find("chooseGameTypeMenuView").SendMessage("OnPlayClicked");
+		for (int i = 0; i < 400 && !TileGenerator.GetInstance.startGame; i++) EngineHost.Frame();
+		Assert.True(TileGenerator.GetInstance.startGame);
+		return PlayerController.GetInstance;
+	}
+
+	static void Until(System.Func<bool> done, int frames)
+	{
+		for (int i = 0; i < frames && !done(); i++) EngineHost.Frame();
+		Assert.True(done());
+	}
+
+	[Fact]
+	public void ARunFromThePlayTapEndsOnTheVersusScreenAndKeepsItsDistance()
+	{
+		PlayerController rider = Run(0);
+		EngineHost.Frames(30);
+		Assert.True(rider.Distance > 5f);
+		rider.SendMessage("onAndroidSwipe", "left");
+		EngineHost.Frames(30);
+		Assert.Equal(-2f, rider.transform.position.x, 1);
+		rider.SendMessage("onAndroidSwipe", "right");
+		Until(() => rider.dead, 3000);
+		Assert.True(RingCollect.GetInstance.currRings > 0);
+		Assert.True(rider.GetTopSpeed() > rider.startSpeed);
+		Assert.False(TileGenerator.GetInstance.startGame && rider.currentDeathType == GameOverScript.DeathType.Caught);
+		Assert.Same(MenuManager.Instance.versusMenu, MenuManager.Instance.currentMenu);
+		int distance = (int)rider.Distance;
+		Assert.Equal(distance, KeychainPrefs.GetInt("lastrundistance"));
+		Assert.Equal(distance, KeychainPrefs.GetInt("bestDistance"));
+		// The next start reads the record back.
+		EngineHost.Pause(true);
+		KeychainPrefsTests.Restart();
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frames(150);
+		Assert.Equal(distance, PlayerController.GetInstance.bestDist);
+	}
+
+	[Fact]
+	public void ABarricadeSlowsTheRiderByItsSpeedAndBringsTheChaserCloserOncePerTile()
+	{
+		PlayerController rider = Run(0);
+		Chaser chaser = Chaser.instance;
+		chaser.stumbleEnabled = true;
+		chaser.targetStep = 5;
+		rider.runSpeed = 2f * rider.startSpeed;
+		GameObject barricade = new GameObject("Barricade");
+		barricade.tag = "Barricade";
+		barricade.AddComponent<BoxCollider>();
+		barricade.transform.position = rider.transform.position + new Vector3(0f, 1.4f, 0f);
+		EngineHost.Frame();
+		// A large stumble takes half the start speed times (speed / start speed)^4: 25.6 - 0.5 * 16.
+		Assert.InRange(rider.runSpeed, rider.startSpeed * 2f - 8f, rider.startSpeed * 2f - 7.5f);
+		// A big trip takes the chaser three steps closer, to two at most; a small one a step; another on the same tile counts not.
+		Assert.Equal(2f, chaser.targetStep);
+		rider.lastTripTile = null;
+		chaser.Trip(false);
+		Assert.Equal(1f, chaser.targetStep);
+		chaser.Trip(true);
+		Assert.Equal(1f, chaser.targetStep);
+	}
+
+	[Fact]
+	public void AMegaCoinBoostsTheRiderForItsTimeOnly()
+	{
+		ProgressionTests.Boot();
+		PlayerController rider = PlayerController.GetInstance;
+		float speed = rider.runSpeed;
+		GameObject coin = new GameObject("MegaCoinGround");
+		coin.tag = "MegaCoin";
+		coin.AddComponent<MeshRenderer>();
+		coin.AddComponent<BoxCollider>().isTrigger = true;
+		coin.transform.position = rider.transform.position + new Vector3(0f, 1.4f, 0f);
+		EngineHost.Frame();
+		Assert.False(coin.GetComponent<MeshRenderer>().enabled);
+		Assert.Equal(speed + 2.5f, rider.runSpeed, 3);
+		EngineHost.Frames(60);
+		Assert.Equal(speed + 2.5f, rider.runSpeed, 3);
+		EngineHost.Frames(120);
+		Assert.Equal(speed, rider.runSpeed, 3);
+	}
+
+	[Fact]
+	public void TheChaserCatchesAfterThreeBigTripsAndAnUnbeatenRecordStays()
+	{
+		PlayerController rider = Run(100000);
+		Chaser chaser = Chaser.instance;
+		chaser.stumbleEnabled = true;
+		chaser.targetStep = 5;
+		for (int trips = 0; trips < 3; trips++)
+		{
+			Until(() => rider.lastTripTile == null, 60);
+			chaser.Trip(true);
+		}
+		Assert.Equal(-4f, chaser.targetStep);
+		Until(() => rider.dead, 300);
+		Assert.Equal(GameOverScript.DeathType.Caught, rider.currentDeathType);
+		Assert.False(TileGenerator.GetInstance.startGame);
+		Assert.Equal(100000, KeychainPrefs.GetInt("bestDistance"));
+		Assert.Equal((int)rider.Distance, KeychainPrefs.GetInt("lastrundistance"));
 	}
 }
