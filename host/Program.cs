@@ -56,6 +56,10 @@ public static class Program
 		// The login panels' text fields (type into one by `send <field> OnInput <text>`).
 		new[] { "NewLoginPanel", "NewLoginPanel", "emailInput=NewLoginPanel/emailInput", "nameInput=NewLoginPanel/nameInput" },
 		new[] { "NewPasswordPanel", "NewPasswordPanel", "passwordInput=NewPasswordPanel/passwordInput" },
+		// The tutorial's dialog and its name field (its label shows the hint until the field is tapped: `send <field> OnSelect true`).
+		new[] { "TutorialPanel", "TutorialPanel", "popupObject=TutorialPanel/Popup", "nameInput=TutorialPanel/Popup/NameInput" },
+		new[] { "TutorialPanel/Popup/NameInput/Label", "UILabel", "mText=ENTER NAME" },
+		new[] { "TutorialPanel/Popup/NameInput", "UIInput", "label=TutorialPanel/Popup/NameInput/Label", "eventReceiver=TutorialPanel", "functionName=OnNameSubmit" },
 		new[] { "OfferwallManager/Offerwalls", "AarkiOfferwall" }, new[] { "OfferwallManager/Offerwalls", "AdColonyVideoWall" },
 		new[] { "GameOverAdRunner", "GameOverAdRunner" }, new[] { "GameOverAdRunner", "MessagingAdProvider" },
 		new[] { "InterstitialMenuHandler", "InterstitialMenuHandler" }, new[] { "TelmeTraManager", "TelmeTraManager", "enableInterstitials=true" },

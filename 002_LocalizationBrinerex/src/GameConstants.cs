@@ -43,8 +43,8 @@ public static class GameConstants
 
 	public const string defaultPlayerName = "Player";
 	public const string defaultPlayerAvatar = "Main_Wizard";
-	// Compared with the upper-cased name the player types.
-	public static string[] illegalNames = new string[] { "ADMIN", "MODERATOR", "PLAYER", "COMPUTER" };
+	// Compared with the upper-cased name the player types; the tutorial's name field shows "ENTER NAME" until typed into.
+	public static string[] illegalNames = new string[] { "ADMIN", "MODERATOR", "PLAYER", "COMPUTER", "ENTER NAME" };
 
 	public const string EVER_FB_CONNECT_PARAM = "Castlewars_EverFbConnected";
 	// Fallbacks of the remote settings socialDetails/cwUrl and cwFbIconUrl.
