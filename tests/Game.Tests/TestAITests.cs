@@ -13,7 +13,6 @@ public class TestAITests : IDisposable
 	static string Run(Action<TestAI> set)
 	{
 		CollectionTests.NewUser(1);
-		KeychainPrefs.SetInt("FrstPlayed", 1);
 		return AdsTests.Log(() =>
 		{
 			TestAI ai = null;
