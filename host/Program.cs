@@ -118,6 +118,12 @@ public static class Program
 		new[] { "MenuManager/GameList", "GuiMenuGameList", "ScrollListPanel=MenuManager/GameList/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
 			"UserButtonPrefab=Prefabs/UserRow" },
 		new[] { "UIHandler/OpponentTimer", "RoundTimerDisplay" },
+		// The events manager's services, and an event panel, small and full screen, for each kind of event.
+		new[] { "EventsManager", "EventsManager", "eventGetService=EventsManager", "eventPostService=EventsManager" },
+		new[] { "Events/arena", "EventPanel", "eventKey=arena" }, new[] { "Events/battle", "EventPanel", "eventKey=battle" },
+		new[] { "Events/dust", "EventPanel", "eventKey=dust" }, new[] { "Events/arenaFull", "EventPanel", "eventKey=arena", "isFullScreen=true" },
+		new[] { "Events/battleFull", "EventPanel", "eventKey=battle", "isFullScreen=true" },
+		new[] { "Events/dustFull", "EventPanel", "eventKey=dust", "isFullScreen=true" }, new[] { "NewMainMenu/EventsBadge", "EventsBadge" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();

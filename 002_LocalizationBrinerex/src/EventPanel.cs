@@ -303,7 +303,7 @@ public class EventPanel : NewPanelParent
 
     int GetPrizeLevel(string eventUuid, int amount)
     {
-        Debug.LogError("Event key: " + currentEvent.eventKey + ", amount of stuff: " + amount);
+        Debug.LogError("Event key: " + eventKey + ", amount of stuff: " + amount);
         // check if we've already found a prize for this event thing
         Debug.LogError("Threshold 1 already awarded: " + KeychainPrefs.GetInt(eventUuid + evtThreshParam + 1, 0));
         Debug.LogError("Threshold 2 already awarded: " + KeychainPrefs.GetInt(eventUuid + evtThreshParam + 2, 0));

@@ -151,7 +151,7 @@ public class EventsManager : MonoBehaviour
 				KeychainPrefs.SetInt(string.Concat(eventUuid, this.EVENTS_PROCESSED_SUFFIX_KEY), 6);
 			}
 		}
-		else if (item.status != EventStatus.EndedSuccess)
+		else if (item.count < item.target)
 		{
 			Debug.LogError("[EventPanel] - HandleFinishedEvent - set game processed as completed with failure!");
 			KeychainPrefs.SetInt(string.Concat(eventUuid, this.EVENTS_PROCESSED_SUFFIX_KEY), 0);

@@ -25,6 +25,15 @@ namespace StubServers
 			}
 		}
 
+		public void EndEvent(string uuid)
+		{
+			lock (sync)
+			{
+				events.Find(x => x.Uuid == uuid).End = DateTime.UtcNow;
+				Save();
+			}
+		}
+
 		public void EndSeason()
 		{
 			lock (sync)
@@ -36,13 +45,13 @@ namespace StubServers
 
 		void CloseSeason()
 		{
+			seasonEnd = DateTime.UtcNow + SeasonLength;
 			List<User> ranked = Ranked();
 			for (int i = 0; i < ranked.Count; i++)
 			{
 				ranked[i].AwardRank = i + 1;
 				ranked[i].Points = 0;
 			}
-			seasonEnd = DateTime.UtcNow + SeasonLength;
 		}
 
 		List<User> Ranked()
