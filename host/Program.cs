@@ -124,6 +124,8 @@ public static class Program
 		new[] { "Events/dust", "EventPanel", "eventKey=dust" }, new[] { "Events/arenaFull", "EventPanel", "eventKey=arena", "isFullScreen=true" },
 		new[] { "Events/battleFull", "EventPanel", "eventKey=battle", "isFullScreen=true" },
 		new[] { "Events/dustFull", "EventPanel", "eventKey=dust", "isFullScreen=true" }, new[] { "NewMainMenu/EventsBadge", "EventsBadge" },
+		// The achievements menu's list (the manager's object is that menu's panel: leaving the menu hides it).
+		new[] { "AchievementsManager/List", "UIGridOffset" }, new[] { "AchievementsManager/List", "AchievementsList" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();
