@@ -40,6 +40,7 @@ public static class Program
 		"ServiceGameObject",
 		"VersusPhotonManager",
 		"RunnerStoreManager",
+		"EventNewDialog",
 	};
 
 	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
