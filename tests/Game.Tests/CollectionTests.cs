@@ -29,6 +29,8 @@ public class CollectionTests : System.IDisposable
 		KeychainPrefs.SetInt(DataKeys.LEVEL_KEY, level);
 		EngineHost.LoadScene("LoadGame");
 		EngineHost.Frames(120);
+		// The old menus' own first-play practice match (three real seconds after the start) is no test's job here.
+		GameObject.Find("MenuManager").GetComponent<MenuManager>().StopAllCoroutines();
 	}
 
 	internal static int Count(string deck, string card)

@@ -9,8 +9,6 @@ public class TutorialTests : System.IDisposable
 	static TutorialPanel FreshStart()
 	{
 		CollectionTests.NewUser(1);
-		// The old menus' own first-play practice match (three real seconds after the start) is not this job.
-		GameObject.Find("MenuManager").GetComponent<MenuManager>().StopAllCoroutines();
 		return TutorialPanel.Instance;
 	}
 
