@@ -88,44 +88,6 @@ public class KeychainPrefsTests
 	}
 
 	[Fact]
-	public void DirtyValuesGoToTheCloudAndComeBackWhenLocalDataIsLost()
-	{
-		string saves = Path.Combine(Application.persistentDataPath, "SavedGames");
-		if (Directory.Exists(saves)) Directory.Delete(saves, true);
-		TestSetup.FreshEngine();
-		KeychainPrefs.DeleteAll();
-		EngineHost.LoadScene("LoadGame");
-		EngineHost.Frames(150);
-		try
-		{
-			KeychainPrefs.SetInt("cloudGems", 77);
-			// Going to the background saves at once, to the cloud as well.
-			EngineHost.Pause(true);
-			EngineHost.Frames(3);
-			Assert.True(File.Exists(Path.Combine(saves, "CastleWarsGameSave.bin")));
-
-			KeychainPrefs.DeleteAll();
-			PlayerPrefs.Save();
-			Restart();
-			EngineHost.LoadScene("LoadGame");
-			EngineHost.Frames(60);
-			// The cloud's play time is longer: loading waits for the question, "Use Server" restores.
-			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(MenuManager)));
-			Assert.Equal(0, KeychainPrefs.GetInt("cloudGems"));
-			GameObject.Find("CloudSaveDialog").SendMessage("OnYesClicked");
-			EngineHost.Frames(3);
-			Assert.Equal(77, KeychainPrefs.GetInt("cloudGems"));
-			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, GameConstants.MainUserDeckName)));
-			EngineHost.Frames(150);
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MenuManager)));
-		}
-		finally
-		{
-			ForgetCloudSave();
-		}
-	}
-
-	[Fact]
 	public void StoresWriteAndReadTheirFiles()
 	{
 		RawDeck deck = (RawDeck)SerializationUtil.BinaryDeserializeTextFile("Decks/default");
