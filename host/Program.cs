@@ -118,6 +118,9 @@ public static class Program
 		new[] { "MenuManager/GameList", "GuiMenuGameList", "ScrollListPanel=MenuManager/GameList/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
 			"UserButtonPrefab=Prefabs/UserRow" },
 		new[] { "UIHandler/OpponentTimer", "RoundTimerDisplay" },
+		new[] { "Prefabs/FBUserRow", "FBUserButton" }, new[] { "FacebookOpponentsPanel/List", "UIGrid" },
+		new[] { "FacebookOpponentsPanel", "FacebookOpponentsPanel", "PlayerPrefab=Prefabs/FBUserRow", "scrollListGrid=FacebookOpponentsPanel/List" },
+		new[] { "SocialManager", "FBScoreManager" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();

@@ -226,7 +226,7 @@ public class FBScoresParser
         scoreList = new List<FBScore>(parsedValues.Values);
         scoreList.Sort(delegate(FBScore x, FBScore y)
         {
-            return x.score.GetValueOrDefault().CompareTo(y.score.GetValueOrDefault());
+            return y.score.GetValueOrDefault().CompareTo(x.score.GetValueOrDefault());
         });
 
         return scoreList;

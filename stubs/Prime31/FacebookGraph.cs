@@ -1,4 +1,4 @@
-// Stand-in for Facebook's servers behind the Prime31 plugin: the user that GAME_FACEBOOK_USER names ("First Last;Friend One;..."), its friends, its page likes and the scores posted, answering Graph and FQL requests in Graph's shapes.
+// Stand-in for Facebook's servers behind the Prime31 plugin: the user that GAME_FACEBOOK_USER names ("First Last;Friend One;..."; read again when it changes, as another phone's account), its friends, its page likes, the scores posted and the shares and app requests sent, answering Graph and FQL requests in Graph's shapes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,9 +20,11 @@ namespace Prime31
 		{
 			public Dictionary<string, long> scores { get; set; } = new Dictionary<string, long>();
 			public List<string> likes { get; set; } = new List<string>();
+			public List<Dictionary<string, string>> posts { get; set; } = new List<Dictionary<string, string>>();
 		}
 
 		static List<Person> people;
+		static string peopleSetting;
 		static Store store;
 		static string token;
 
@@ -35,10 +37,11 @@ namespace Prime31
 		{
 			get
 			{
-				if (people == null)
+				string setting = Environment.GetEnvironmentVariable("GAME_FACEBOOK_USER");
+				if (people == null || setting != peopleSetting)
 				{
 					people = new List<Person>();
-					string setting = Environment.GetEnvironmentVariable("GAME_FACEBOOK_USER");
+					peopleSetting = setting;
 					foreach (string entry in (setting ?? string.Empty).Split(';'))
 					{
 						if (entry.Trim().Length > 0)
@@ -110,6 +113,16 @@ namespace Prime31
 		{
 			bool success = token != null;
 			Debug.Log("Facebook: " + kind + " dialog " + (success ? "sent " + Describe(parameters) : "cancelled, not logged in"));
+			if (success)
+			{
+				Dictionary<string, string> post = new Dictionary<string, string> { { "kind", kind }, { "from", People[0].id } };
+				foreach (KeyValuePair<string, object> pair in parameters)
+				{
+					post[pair.Key] = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
+				}
+				Data.posts.Add(post);
+				Save();
+			}
 			SdkDispatch.Later(() => FacebookManager.RaiseComposerCompleted(success));
 		}
 
