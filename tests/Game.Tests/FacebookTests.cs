@@ -102,11 +102,11 @@ public class FacebookTests : IDisposable
 	public void InviteLikeAndShareReachFacebook()
 	{
 		FacebookPhone(Ada + ";" + Bob);
-		// The Facebook game panel's invite sends the game's app request.
+		// The Facebook game panel's invite sends the game's app request, with the invitation the settings give.
 		NewChooseGameTypePanel.instance.OnFbGameClicked();
 		FacebookOpponentsPanel.instance.OnInviteClicked();
 		EngineHost.Frames(3);
-		Assert.Equal("You've been challenged to a game in Mines & Magic!", Posts().Find(p => p["kind"] == "request")["message"]);
+		Assert.Equal(FetchSettings.GetInstance.GetSetting<string>("You've been challenged to a game in Mines & Magic!", "InviteMessage"), Posts().Find(p => p["kind"] == "request")["message"]);
 		// The like button (shown once logged in to Facebook) likes the page for good; the game reads the like back.
 		FbLikeButton.Instance.SendMessage("OnClick");
 		EngineHost.Frames(3);
