@@ -12,11 +12,12 @@ public class FacebookTests : IDisposable
 	// This run's own Facebook people (the game server and Facebook keep everyone who ever registered).
 	static readonly string Tag = Guid.NewGuid().ToString("N").Substring(0, 5);
 	static readonly string Ada = "Ada " + Tag, Bob = "Bob " + Tag, Cy = "Cy " + Tag;
+	static readonly string Setting = Environment.GetEnvironmentVariable("GAME_FACEBOOK_USER");
 
 	public void Dispose()
 	{
 		SocialManager.instance.DoFacebookLogout();
-		Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", "Ada Lovelace;Bob Byte");
+		Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", Setting);
 		CollectionTests.Clean();
 	}
 
@@ -42,7 +43,7 @@ public class FacebookTests : IDisposable
 		return BSUserManager.Instance.CurrentUser;
 	}
 
-	// The stand-in's Facebook user and friend (read once, when Facebook is first asked).
+	// The stand-in's Facebook user and friend, unless the setting names others.
 	[ModuleInitializer]
 	internal static void Init()
 	{
