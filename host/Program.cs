@@ -123,6 +123,9 @@ public static class Program
 		new[] { "MenuManager/GameList", "GuiMenuGameList", "ScrollListPanel=MenuManager/GameList/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
 			"UserButtonPrefab=Prefabs/UserRow" },
 		new[] { "UIHandler/OpponentTimer", "RoundTimerDisplay" },
+		new[] { "Prefabs/FBUserRow", "FBUserButton" }, new[] { "FacebookOpponentsPanel/List", "UIGrid" },
+		new[] { "FacebookOpponentsPanel", "FacebookOpponentsPanel", "PlayerPrefab=Prefabs/FBUserRow", "scrollListGrid=FacebookOpponentsPanel/List" },
+		new[] { "SocialManager", "FBScoreManager" },
 		// The events manager's services, and an event panel, small and full screen, for each kind of event.
 		new[] { "EventsManager", "EventsManager", "eventGetService=EventsManager", "eventPostService=EventsManager" },
 		new[] { "Events/arena", "EventPanel", "eventKey=arena" }, new[] { "Events/battle", "EventPanel", "eventKey=battle" },
