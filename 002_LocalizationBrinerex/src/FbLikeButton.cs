@@ -1,7 +1,7 @@
 /*
  * The "like us on Facebook" button. A tap asks SocialManager to like the game's page. Once a like
- * has been sent the button disables itself for good, unless Facebook refuses the like: the flag it
- * stores under FBLikeTriggered is the one LoginManager reads before showing the button again.
+ * has been sent the button disables itself for good: the flag it stores under FBLikeTriggered is
+ * the one LoginManager reads before showing the button again.
  */
 using UnityEngine;
 
@@ -28,15 +28,7 @@ public class FbLikeButton : MonoBehaviour
 	{
 		if (SocialManager.instance != null)
 		{
-			SocialManager.instance.DoLike(Liked);
-		}
-	}
-
-	private void Liked(bool liked)
-	{
-		if (!liked)
-		{
-			PlayerPrefs.DeleteKey(LikeTriggeredKey);
+			SocialManager.instance.DoLike(delegate(bool liked) { });
 		}
 	}
 
