@@ -41,7 +41,8 @@ public class ProgressionTests : IDisposable
 		Tap("NewLevelSelectPanel", "ShowWorld", 0);
 		Tap("NewLevelSelectPanel", "FocusLevel", 0);
 		Tap("NewLevelSelectPanel", "StartInspectedLevelAtDifficulty", 0);
-		Assert.Equal(-1, KeychainPrefs.GetInt(DataKeys.LAST_WORLD_FOUGHT, -1));
+		Assert.True(NewGenericDialog.instance.isShowing);
+		Assert.False(KeychainPrefs.HasKey(DataKeys.CURRENT_SINGLEPLAYER_WORLD));
 		// Too few gems: no refill.
 		InventoryManager.Instance.SpendCurrency("test", CurrencyType.Gems, -InventoryManager.Instance.GetCurrencyCount(CurrencyType.Gems));
 		Tap("NewGenericDialog", "BuyGems");
