@@ -39,6 +39,7 @@ public static class Program
 		"LaunchRewards",
 		"ServiceGameObject",
 		"VersusPhotonManager",
+		"ReloadGame",
 		"RunnerStoreManager",
 	};
 

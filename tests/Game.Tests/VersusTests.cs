@@ -11,7 +11,7 @@ public class VersusTests
 		return BSUserManager.Instance.CurrentUser;
 	}
 
-	static List<BSGame> Games()
+	internal static List<BSGame> Games()
 	{
 		AccountTests.Until(() => !BSGamesManager.Instance.IsLoading);
 		BSGamesManager.Instance.GetGames(true);
