@@ -116,4 +116,52 @@ public class VersusTests
 		AccountTests.Until(() => VersusGameMode.instance.gameState.round == round + 1);
 		Assert.Equal(round + 1, VersusGameMode.instance.gameState.round);
 	}
+
+	[Fact]
+	public void AFinishedGameOffersARematchWithTheSameOpponent()
+	{
+		string email = "eve" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
+		BSUser bob = NewPhone();
+		NewEmailInvitePanel.instance.StartGame(email);
+		EngineHost.Frames(30);
+		GameStateManager first = new GameStateManager();
+		first.loadDefaults();
+		GameState.instance.SaveByteData(first.bytesNew);
+		GameState.instance.SetCurrentRound(1);
+		VersusGameOver.instance.OnRoundOver(false, false);
+		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
+		string old = GameState.multiplayerSession.Game.Uuid;
+		VersusGameOver.OnGameSubmitted = delegate { };
+
+		// Eve wins the game with her turn, then opens the finished game from her list after a restart.
+		NewPhone();
+		NewLoginPanel.instance.Show();
+		AccountTests.Type("emailInput", email);
+		NewLoginPanel.instance.OnLoginClicked();
+		AccountTests.Until(() => BSUserManager.Instance.LoggedIn && BSUserManager.Instance.CurrentUser.Email == email);
+		NewAsyncGameMenu.instance.GameSelected(Games().Single());
+		AccountTests.Until(() => GameState.multiplayerSession != null && GameState.multiplayerSession.SessionState == MultiplayerSession.State.Invited);
+		EngineHost.Frames(60);
+		GameState.instance.SetCurrentRound(2);
+		VersusGameOver.instance.OnRoundOver(true, true);
+		AccountTests.Until(() => Games().Single().IsGameOver());
+		Assert.True(Games().Single().IsGameOver());
+		VersusGameOver.OnGameSubmitted = delegate { };
+		AccountTests.Start(true);
+		NewAsyncGameMenu.instance.GameSelected(Games().Single());
+		AccountTests.Until(() => VictoryDefeat.instance.rematchBtn.activeSelf);
+		Assert.True(VictoryDefeat.instance.rematchBtn.activeSelf);
+
+		VictoryDefeat.instance.Rematch();
+		AccountTests.Until(() => GameState.multiplayerSession.Game == null && GameState.multiplayerSession.Opponent != null);
+		Assert.Equal(bob.Uuid, GameState.multiplayerSession.Opponent.Uuid);
+		EngineHost.Frames(60);
+		GameState.instance.SaveByteData(first.bytesNew);
+		GameState.instance.SetCurrentRound(1);
+		VersusGameOver.instance.OnRoundOver(false, false);
+		AccountTests.Until(() => Games().Count == 2);
+		BSGame rematch = Games().Single(g => g.Uuid != old);
+		Assert.Equal(bob.Uuid, rematch.OtherUuid);
+		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, rematch.GetSublist());
+	}
 }
