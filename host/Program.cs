@@ -116,8 +116,8 @@ public static class Program
 		new[] { "Prefabs/GameRow/forfeitButton", "UIButtonMessage" }, new[] { "Prefabs/GameRow/notifyButton", "UIButtonMessage" },
 		new[] { "Prefabs/UserRow", "GUIUserDescription" }, new[] { "Prefabs/UserRow", "UIButtonMessage" },
 		new[] { "NewAsyncGameMenu", "NewAsyncGameMenu", "ScrollListPanel=NewAsyncGameMenu/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow", "UserButtonPrefab=Prefabs/UserRow" },
-		new[] { "MenuManager/GameList/List", "UIGridOffset" },
-		new[] { "MenuManager/GameList", "GuiMenuGameList", "ScrollListPanel=MenuManager/GameList/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
+		new[] { "gameListMenuView/List", "UIGridOffset" },
+		new[] { "gameListMenuView", "GuiMenuGameList", "ScrollListPanel=gameListMenuView/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
 			"UserButtonPrefab=Prefabs/UserRow" },
 		new[] { "UIHandler/OpponentTimer", "RoundTimerDisplay" },
 		// The events manager's services, and an event panel, small and full screen, for each kind of event.
