@@ -148,7 +148,10 @@ public class VersusTests
 		Assert.True(Games().Single().IsGameOver());
 		VersusGameOver.OnGameSubmitted = delegate { };
 		AccountTests.Start(true);
-		NewAsyncGameMenu.instance.GameSelected(Games().Single());
+		// Her game list: a tap on the finished game's row opens it.
+		NewAsyncGameMenu.instance.Show();
+		AccountTests.Until(() => Object.FindObjectOfType(typeof(GUIGameDescription)) != null);
+		((Component)Object.FindObjectOfType(typeof(GUIGameDescription))).SendMessage("OnClick");
 		AccountTests.Until(() => VictoryDefeat.instance.rematchBtn.activeSelf);
 		Assert.True(VictoryDefeat.instance.rematchBtn.activeSelf);
 
