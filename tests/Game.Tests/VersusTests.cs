@@ -146,12 +146,14 @@ public class VersusTests
 		VersusGameOver.instance.OnRoundOver(true, true);
 		AccountTests.Until(() => Games().Single().IsGameOver());
 		Assert.True(Games().Single().IsGameOver());
+		// A restart starts a new process: the earlier phones' game lists no longer listen.
 		VersusGameOver.OnGameSubmitted = delegate { };
+		BSGamesManager.OnGetGamesSuccess = delegate { };
 		AccountTests.Start(true);
 		// Her game list: a tap on the finished game's row opens it.
 		NewAsyncGameMenu.instance.Show();
-		AccountTests.Until(() => Object.FindObjectOfType(typeof(GUIGameDescription)) != null);
-		((Component)Object.FindObjectOfType(typeof(GUIGameDescription))).SendMessage("OnClick");
+		AccountTests.Until(() => NewAsyncGameMenu.instance.ScrollListPanel.GetComponentInChildren<GUIGameDescription>() != null);
+		NewAsyncGameMenu.instance.ScrollListPanel.GetComponentInChildren<GUIGameDescription>().SendMessage("OnClick");
 		AccountTests.Until(() => VictoryDefeat.instance.rematchBtn.activeSelf);
 		Assert.True(VictoryDefeat.instance.rematchBtn.activeSelf);
 
