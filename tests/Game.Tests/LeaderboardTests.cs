@@ -54,10 +54,11 @@ public class LeaderboardTests : System.IDisposable
 		AccountTests.Until(() => KeychainPrefs.GetInt(DataKeys.ARENA_MEDALS_KEY) == 7 + reward);
 		Assert.Equal(7 + reward, KeychainPrefs.GetInt(DataKeys.ARENA_MEDALS_KEY));
 
-		LeaderboardPanel.instance.FetchLeaderboardAndRank();
-		AccountTests.Until(() => LeaderboardPanel.instance.userRankList != null && LeaderboardPanel.instance.userRankList.Exists(r => r.isLocal));
-		BSRank mine = LeaderboardPanel.instance.userRankList.Find(r => r.isLocal);
-		Assert.Equal(7 + reward, mine.points);
-		Assert.Equal(LeaderboardPanel.instance.myRank, mine.rank);
+		// The leaderboard, opened from the main menu, lists the player with the posted medals.
+		LeaderboardPanel.instance.ShowFromMain();
+		AccountTests.Until(() => LeaderboardPanel.instance.leaderboardGrid.GetComponentInChildren<LeaderboardButton>() != null);
+		LeaderboardButton mine = System.Array.Find(LeaderboardPanel.instance.leaderboardGrid.GetComponentsInChildren<LeaderboardButton>(), b => b.nameLabel.color == Color.yellow);
+		Assert.Equal((7 + reward).ToString(), mine.pointsLabel.text);
+		Assert.Equal(LeaderboardPanel.instance.myRank.ToString(), mine.rankLabel.text);
 	}
 }
