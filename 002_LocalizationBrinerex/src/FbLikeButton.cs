@@ -28,7 +28,7 @@ public class FbLikeButton : MonoBehaviour
 	{
 		if (SocialManager.instance != null)
 		{
-			SocialManager.instance.DoLike(null);
+			SocialManager.instance.DoLike(delegate(bool liked) { });
 		}
 	}
 
