@@ -118,6 +118,15 @@ public static class Program
 		new[] { "MenuManager/GameList", "GuiMenuGameList", "ScrollListPanel=MenuManager/GameList/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
 			"UserButtonPrefab=Prefabs/UserRow" },
 		new[] { "UIHandler/OpponentTimer", "RoundTimerDisplay" },
+		// The arena's three opponent displays (tap one by `send NewArenaPanel/Opponent0 BattleOpponent`).
+		new[] { "NewArenaPanel/Opponent0", "ArenaOpponentDisplay", "opponentNumber=0" }, new[] { "NewArenaPanel/Opponent1", "ArenaOpponentDisplay", "opponentNumber=1" },
+		new[] { "NewArenaPanel/Opponent2", "ArenaOpponentDisplay", "opponentNumber=2" },
+		new[] { "NewArenaPanel", "NewArenaPanel", "opponentDisplays=NewArenaPanel/Opponent0,NewArenaPanel/Opponent1,NewArenaPanel/Opponent2" },
+		// The versus screen's two player displays; the weekly reward's rank tiers (best first) and their three boxes.
+		new[] { "VSScreenPanel/User", "PreGamePlayerDisplay" }, new[] { "VSScreenPanel/Opponent", "PreGamePlayerDisplay" },
+		new[] { "VSScreenPanel", "VSScreenPanel", "userDisplay=VSScreenPanel/User", "opponentDisplay=VSScreenPanel/Opponent" },
+		new[] { "WeeklyRewardPanel", "WeeklyRewardPanel", "rewardThresholds=10,50,100", "rewardAmounts=30,20,10",
+			"rewardBoxes=WeeklyRewardPanel/Box0,WeeklyRewardPanel/Box1,WeeklyRewardPanel/Box2" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();

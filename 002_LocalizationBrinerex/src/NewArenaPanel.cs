@@ -115,7 +115,7 @@ public class NewArenaPanel : NewPanelParent
 		}
 		if (!HasEnergyForFight())
 		{
-			NewGenericDialog.instance.ShowOk("Need More Energy", "You need " + FightEnergyCost + " Arena Energy to fight, you have " + Mathf.FloorToInt(ArenaEnergyManager.instance != null ? ArenaEnergyManager.instance.CurrentEnergy : 0f), "OK", null);
+			NewGenericDialog.instance.ShowEnergyMessage("Need More Runes", "You need " + FightEnergyCost + " rune to fight, you have " + Mathf.FloorToInt(ArenaEnergyManager.instance != null ? ArenaEnergyManager.instance.CurrentEnergy : 0f), "Refill runes for " + GameConstants.runeRefillCost + "         ?", NewGenericDialog.ENERGY_MESSAGE.Arena);
 			return;
 		}
 		ArenaOpponentInformation opponent = opponents[opponentNumber];
@@ -132,6 +132,8 @@ public class NewArenaPanel : NewPanelParent
 		KeychainPrefs.SetString(DataKeys.CURRENT_OPPONENT_AVATAR, opponent.texID);
 		KeychainPrefs.SetString(DataKeys.CURRENT_OPPONENT_CASTLEATLAS, opponent.castle);
 		KeychainPrefs.SetInt(DataKeys.CURRENT_OPPONENT_REWARD, opponent.rewardAmnt);
+		// VictoryDefeat pays every single-player win the payout its start set: an arena win pays the reward in coins too.
+		KeychainPrefs.SetInt("CASTLEWARS_CoinPayout", opponent.rewardAmnt);
 		KeychainPrefs.SetInt(DataKeys.DAILYREWARD_GAMEWASARENAGAME_KEY, 1);
 
 		// The listed opponents are used up; the next visit looks for new ones.

@@ -158,7 +158,9 @@ namespace StubServers
 			Ranked();
 			u.Points += (int)inc;
 			u.PointsAt = DateTime.UtcNow;
-			Reply(call, RankJson(u, Ranked().IndexOf(u) + 1, u.Points, u));
+			Dictionary<string, object> d = RankJson(u, Ranked().IndexOf(u) + 1, u.Points, u);
+			d["NewScore"] = u.Points;
+			Reply(call, d);
 		}
 
 		void GetElo(Call call, User u)

@@ -15,7 +15,7 @@ public class BattleTests : System.IDisposable
 	}
 
 	// A tap on a hand card opens its menu; Play or Discard hands it to GameMain.
-	static void TapCard(int slot, string choice)
+	internal static void TapCard(int slot, string choice)
 	{
 		Tap(slot.ToString(), "OnPress", true);
 		Tap(slot.ToString(), "OnPress", false);
