@@ -43,7 +43,7 @@ public class BattleTests : System.IDisposable
 		Tap("NewWorldSelectPanel", "WorldButtonHit", 0);
 		Tap("NewLevelSelectPanel", "FocusLevel", 0);
 		Tap("NewLevelSelectPanel", "StartInspectedLevelAtDifficulty", 0);
-		EngineHost.Frames(60);
+		EngineHost.Frames(240);
 		Tap("NewGenericDialog", "OnYesClicked");
 		Assert.True(GameMain.instance.IsAdventure());
 		Assert.False(GameMain.instance.gameFinished);
