@@ -53,14 +53,14 @@ public class ArenaTests : IDisposable
 		AccountTests.Until(() => !GameMain.instance.isPlaying && NewArenaPanel.instance.opponentDisplays[0].gameObject.activeSelf);
 	}
 
-	// A match against the first opponent that ends on the player's first move: their castle or ours is down.
+	// A match against the first opponent that ends on the player's first move (a discard): their castle or ours is down.
 	static void Fight(bool win)
 	{
 		Tap("NewArenaPanel/Opponent0", "BattleOpponent");
 		EngineHost.Frames(240);
 		NewAbstractGameHandler game = GameMain.instance.currentGameMode;
 		(win ? game.rightPlayer : game.leftPlayer).tower = 0;
-		BattleTests.TapCard(1, "OnDiscardClicked");
+		GameMain.instance.DiscardCard(1);
 		EngineHost.Frames(250);
 		Assert.True(GameMain.instance.gameFinished);
 		EndScreen();

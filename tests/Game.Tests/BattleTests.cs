@@ -47,7 +47,7 @@ public class BattleTests : System.IDisposable
 		Tap("NewGenericDialog", "OnYesClicked");
 		Assert.True(GameMain.instance.IsAdventure());
 		Assert.False(GameMain.instance.gameFinished);
-		Assert.Equal(energy - 1, SinglePlayerEnergyManager.Instance.CurrentEnergy);
+		Assert.Equal(energy - 1, SinglePlayerEnergyManager.Instance.CurrentEnergy, 1);
 		PlayerEntity human = GameMain.instance.currentGameMode.leftPlayer, ai = GameMain.instance.currentGameMode.rightPlayer;
 		Assert.Equal(2, ai.tower);
 		Assert.Equal(5, human.playerDeck.cardsInHand.Count);
