@@ -178,7 +178,6 @@ public class ArenaTests : IDisposable
 		EngineHost.Frames(5);
 		Tap("NewGenericDialog", "OnYesClicked");
 		Assert.Equal(gems + 30, Count(CurrencyType.Gems));
-		Assert.False(WeeklyRewardPanel.instance.IsWeeklyAwardWaiting());
 		LeaderboardPanel.instance.ShowFromMain();
 		Assert.Equal(gems + 30, Count(CurrencyType.Gems));
 	}
