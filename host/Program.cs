@@ -40,6 +40,7 @@ public static class Program
 		"ServiceGameObject",
 		"VersusPhotonManager",
 		"RunnerStoreManager",
+		"EventNewDialog",
 	};
 
 	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
@@ -56,6 +57,10 @@ public static class Program
 		// The login panels' text fields (type into one by `send <field> OnInput <text>`).
 		new[] { "NewLoginPanel", "NewLoginPanel", "emailInput=NewLoginPanel/emailInput", "nameInput=NewLoginPanel/nameInput" },
 		new[] { "NewPasswordPanel", "NewPasswordPanel", "passwordInput=NewPasswordPanel/passwordInput" },
+		// The tutorial's dialog and its name field (its label shows the hint until the field is tapped: `send <field> OnSelect true`).
+		new[] { "TutorialPanel", "TutorialPanel", "popupObject=TutorialPanel/Popup", "nameInput=TutorialPanel/Popup/NameInput" },
+		new[] { "TutorialPanel/Popup/NameInput/Label", "UILabel", "mText=ENTER NAME" },
+		new[] { "TutorialPanel/Popup/NameInput", "UIInput", "label=TutorialPanel/Popup/NameInput/Label", "eventReceiver=TutorialPanel", "functionName=OnNameSubmit" },
 		new[] { "OfferwallManager/Offerwalls", "AarkiOfferwall" }, new[] { "OfferwallManager/Offerwalls", "AdColonyVideoWall" },
 		new[] { "GameOverAdRunner", "GameOverAdRunner" }, new[] { "GameOverAdRunner", "MessagingAdProvider" },
 		new[] { "InterstitialMenuHandler", "InterstitialMenuHandler" }, new[] { "TelmeTraManager", "TelmeTraManager", "enableInterstitials=true" },
@@ -127,6 +132,14 @@ public static class Program
 		new[] { "VSScreenPanel", "VSScreenPanel", "userDisplay=VSScreenPanel/User", "opponentDisplay=VSScreenPanel/Opponent" },
 		new[] { "WeeklyRewardPanel", "WeeklyRewardPanel", "rewardThresholds=10,50,100", "rewardAmounts=30,20,10",
 			"rewardBoxes=WeeklyRewardPanel/Box0,WeeklyRewardPanel/Box1,WeeklyRewardPanel/Box2" },
+		// The events manager's services, and an event panel, small and full screen, for each kind of event.
+		new[] { "EventsManager", "EventsManager", "eventGetService=EventsManager", "eventPostService=EventsManager" },
+		new[] { "Events/arena", "EventPanel", "eventKey=arena" }, new[] { "Events/battle", "EventPanel", "eventKey=battle" },
+		new[] { "Events/dust", "EventPanel", "eventKey=dust" }, new[] { "Events/arenaFull", "EventPanel", "eventKey=arena", "isFullScreen=true" },
+		new[] { "Events/battleFull", "EventPanel", "eventKey=battle", "isFullScreen=true" },
+		new[] { "Events/dustFull", "EventPanel", "eventKey=dust", "isFullScreen=true" }, new[] { "NewMainMenu/EventsBadge", "EventsBadge" },
+		// The achievements menu's list (the manager's object is that menu's panel: leaving the menu hides it).
+		new[] { "AchievementsManager/List", "UIGridOffset" }, new[] { "AchievementsManager/List", "AchievementsList" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();
