@@ -132,6 +132,9 @@ public static class Program
 		new[] { "VSScreenPanel", "VSScreenPanel", "userDisplay=VSScreenPanel/User", "opponentDisplay=VSScreenPanel/Opponent" },
 		new[] { "WeeklyRewardPanel", "WeeklyRewardPanel", "rewardThresholds=10,50,100", "rewardAmounts=30,20,10",
 			"rewardBoxes=WeeklyRewardPanel/Box0,WeeklyRewardPanel/Box1,WeeklyRewardPanel/Box2" },
+		new[] { "Prefabs/FBUserRow", "FBUserButton" }, new[] { "FacebookOpponentsPanel/List", "UIGrid" },
+		new[] { "FacebookOpponentsPanel", "FacebookOpponentsPanel", "PlayerPrefab=Prefabs/FBUserRow", "scrollListGrid=FacebookOpponentsPanel/List" },
+		new[] { "SocialManager", "FBScoreManager" },
 		// The events manager's services, and an event panel, small and full screen, for each kind of event.
 		new[] { "EventsManager", "EventsManager", "eventGetService=EventsManager", "eventPostService=EventsManager" },
 		new[] { "Events/arena", "EventPanel", "eventKey=arena" }, new[] { "Events/battle", "EventPanel", "eventKey=battle" },
