@@ -220,7 +220,7 @@ public class ArenaEnergyManager : MonoBehaviour
 				}
 				
 				seconds %= 60;
-				minutes %= 10;
+				minutes %= Mathf.CeilToInt (RefillTime / MaxEnergy / 60);
 
 				string ret = string.Empty;
 				if (minutes > 0)

@@ -135,6 +135,8 @@ public class ArenaTests : IDisposable
 		runes.LastFillTime = FetchTime.GetInstance().GetNtpTime().AddMinutes(-24).AddSeconds(-1);
 		EngineHost.Frames(2);
 		Assert.Equal(2, (int)runes.CurrentEnergy);
+		// The out-of-runes dialog's timer tells the time to the next rune (12 minutes each).
+		Assert.StartsWith("11 mins and 5", runes.GetTimeRemainingWordString());
 		runes.LastFillTime = FetchTime.GetInstance().GetNtpTime().AddHours(-2).AddSeconds(-1);
 		EngineHost.Frames(2);
 		Assert.Equal(runes.MaxEnergy, runes.CurrentEnergy);
