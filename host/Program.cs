@@ -66,8 +66,6 @@ public static class Program
 			"energyLabels=LevelInspector/Cost0,LevelInspector/Cost1,LevelInspector/Cost2", "starRewards=LevelInspector/Reward0,LevelInspector/Reward1,LevelInspector/Reward2,LevelInspector/Reward3,LevelInspector/Reward4", "starSprites=LevelInspector/Star0,LevelInspector/Star1,LevelInspector/Star2,LevelInspector/Star3,LevelInspector/Star4,LevelInspector/Star5",
 			"opponentContainer=LevelInspector/Opponents" },
 		new[] { "LevelInspector/Opponents", "OpponentContainer", "inspectorOpponentObjects=LevelInspector/Opponents/World0,LevelInspector/Opponents/World1,LevelInspector/Opponents/World2,LevelInspector/Opponents/World3,LevelInspector/Opponents/World4" },
-		// The versus screen's two player displays (its intro runs 5.2 seconds before a match).
-		new[] { "VSScreenPanel", "VSScreenPanel", "userDisplay=VSScreenPanel/UserDisplay", "opponentDisplay=VSScreenPanel/OpponentDisplay" },
 		new[] { "TutorialPanel", "TutorialPanel", "popupObject=TutorialPanel/Popup", "nameInput=TutorialPanel/Popup/NameInput" },
 		new[] { "TutorialPanel/Popup/NameInput/Label", "UILabel", "mText=ENTER NAME" },
 		new[] { "TutorialPanel/Popup/NameInput", "UIInput", "label=TutorialPanel/Popup/NameInput/Label", "eventReceiver=TutorialPanel", "functionName=OnNameSubmit" },

@@ -45,8 +45,6 @@ public class BattleTests : System.IDisposable
 		Tap("NewLevelSelectPanel", "StartInspectedLevelAtDifficulty", 0);
 		EngineHost.Frames(240);
 		Tap("NewGenericDialog", "OnYesClicked");
-		// The versus screen's intro runs before the match.
-		EngineHost.Frames(330);
 		Assert.True(GameMain.instance.IsAdventure());
 		Assert.False(GameMain.instance.gameFinished);
 		Assert.Equal(energy - 1, SinglePlayerEnergyManager.Instance.CurrentEnergy, 1);
