@@ -39,7 +39,9 @@ public static class Program
 		"LaunchRewards",
 		"ServiceGameObject",
 		"VersusPhotonManager",
+		"ReloadGame",
 		"RunnerStoreManager",
+		"EventNewDialog",
 	};
 
 	// Objects that the scene holds under its panels, and prefabs that the code copies (under the inactive
@@ -56,6 +58,17 @@ public static class Program
 		// The login panels' text fields (type into one by `send <field> OnInput <text>`).
 		new[] { "NewLoginPanel", "NewLoginPanel", "emailInput=NewLoginPanel/emailInput", "nameInput=NewLoginPanel/nameInput" },
 		new[] { "NewPasswordPanel", "NewPasswordPanel", "passwordInput=NewPasswordPanel/passwordInput" },
+		// The tutorial's dialog and its name field (its label shows the hint until the field is tapped: `send <field> OnSelect true`).
+		// The level select's star count; the level inspector's icons, costs and star rewards of its three difficulty buttons, and each world's opponents.
+		new[] { "NewLevelSelectPanel", "NewLevelSelectPanel", "islandCount=NewLevelSelectPanel/IslandCount" },
+		new[] { "NewLevelSelectPanel/IslandCount", "CounterObject", "countLabel=NewLevelSelectPanel/IslandCount/Label" },
+		new[] { "LevelInspector", "SinglePlayerLevelInspector", "energyIcons=LevelInspector/E0,LevelInspector/E1,LevelInspector/E2", "lockIcons=LevelInspector/L0,LevelInspector/L1,LevelInspector/L2",
+			"energyLabels=LevelInspector/Cost0,LevelInspector/Cost1,LevelInspector/Cost2", "starRewards=LevelInspector/Reward0,LevelInspector/Reward1,LevelInspector/Reward2,LevelInspector/Reward3,LevelInspector/Reward4", "starSprites=LevelInspector/Star0,LevelInspector/Star1,LevelInspector/Star2,LevelInspector/Star3,LevelInspector/Star4,LevelInspector/Star5",
+			"opponentContainer=LevelInspector/Opponents" },
+		new[] { "LevelInspector/Opponents", "OpponentContainer", "inspectorOpponentObjects=LevelInspector/Opponents/World0,LevelInspector/Opponents/World1,LevelInspector/Opponents/World2,LevelInspector/Opponents/World3,LevelInspector/Opponents/World4" },
+		new[] { "TutorialPanel", "TutorialPanel", "popupObject=TutorialPanel/Popup", "nameInput=TutorialPanel/Popup/NameInput" },
+		new[] { "TutorialPanel/Popup/NameInput/Label", "UILabel", "mText=ENTER NAME" },
+		new[] { "TutorialPanel/Popup/NameInput", "UIInput", "label=TutorialPanel/Popup/NameInput/Label", "eventReceiver=TutorialPanel", "functionName=OnNameSubmit" },
 		new[] { "OfferwallManager/Offerwalls", "AarkiOfferwall" }, new[] { "OfferwallManager/Offerwalls", "AdColonyVideoWall" },
 		new[] { "GameOverAdRunner", "GameOverAdRunner" }, new[] { "GameOverAdRunner", "MessagingAdProvider" },
 		new[] { "InterstitialMenuHandler", "InterstitialMenuHandler" }, new[] { "TelmeTraManager", "TelmeTraManager", "enableInterstitials=true" },
@@ -109,13 +122,15 @@ public static class Program
 			"cardPackRewardFinalAnchors=NewPackRewardPanel/Anchor1,NewPackRewardPanel/Anchor2,NewPackRewardPanel/Anchor3,NewPackRewardPanel/Anchor4",
 			"cardCountLabels=NewPackRewardPanel/Count1/Label,NewPackRewardPanel/Count2/Label,NewPackRewardPanel/Count3/Label,NewPackRewardPanel/Count4/Label",
 			"okButton=NewPackRewardPanel/Ok/Button", "rebuyButton=NewPackRewardPanel/Rebuy/Button" },
-		new[] { "LeaderboardPanel", "BSGetLeaderboardService" }, new[] { "LeaderboardPanel", "LeaderboardPanel", "leaderboardService=LeaderboardPanel" },
+		new[] { "Prefabs/RankRow", "LeaderboardButton" },
+		new[] { "LeaderboardPanel", "BSGetLeaderboardService" }, new[] { "LeaderboardPanel", "LeaderboardPanel", "leaderboardService=LeaderboardPanel", "rankPrefab=Prefabs/RankRow",
+			"leaderboardGrid=LeaderboardPanel/Grid" },
 		new[] { "Prefabs/ListTab", "GUISectionHeader" }, new[] { "Prefabs/GameRow", "GUIGameDescription" }, new[] { "Prefabs/GameRow", "UIButtonMessage" },
 		new[] { "Prefabs/GameRow/forfeitButton", "UIButtonMessage" }, new[] { "Prefabs/GameRow/notifyButton", "UIButtonMessage" },
 		new[] { "Prefabs/UserRow", "GUIUserDescription" }, new[] { "Prefabs/UserRow", "UIButtonMessage" },
 		new[] { "NewAsyncGameMenu", "NewAsyncGameMenu", "ScrollListPanel=NewAsyncGameMenu/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow", "UserButtonPrefab=Prefabs/UserRow" },
-		new[] { "MenuManager/GameList/List", "UIGridOffset" },
-		new[] { "MenuManager/GameList", "GuiMenuGameList", "ScrollListPanel=MenuManager/GameList/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
+		new[] { "gameListMenuView/List", "UIGridOffset" },
+		new[] { "gameListMenuView", "GuiMenuGameList", "ScrollListPanel=gameListMenuView/List", "TabPrefab=Prefabs/ListTab", "GameButtonPrefab=Prefabs/GameRow",
 			"UserButtonPrefab=Prefabs/UserRow" },
 		new[] { "UIHandler/OpponentTimer", "RoundTimerDisplay" },
 		// The runner's versus screen: a row for each of the three rounds and the total; its power-up screen's names.
@@ -126,6 +141,26 @@ public static class Program
 		new[] { "versusMenuView", "GuiMenuVersus", "roundTimeObjects=versusMenuView/Round1,versusMenuView/Round2,versusMenuView/Round3,versusMenuView/Total",
 			"nextButtonObject=versusMenuView/Next",
 			"playerWinGroup=versusMenuView/PlayerWin", "opponentWinGroup=versusMenuView/OpponentWin" },
+		// The arena's three opponent displays (tap one by `send NewArenaPanel/Opponent0 BattleOpponent`).
+		new[] { "NewArenaPanel/Opponent0", "ArenaOpponentDisplay", "opponentNumber=0" }, new[] { "NewArenaPanel/Opponent1", "ArenaOpponentDisplay", "opponentNumber=1" },
+		new[] { "NewArenaPanel/Opponent2", "ArenaOpponentDisplay", "opponentNumber=2" },
+		new[] { "NewArenaPanel", "NewArenaPanel", "opponentDisplays=NewArenaPanel/Opponent0,NewArenaPanel/Opponent1,NewArenaPanel/Opponent2" },
+		// The versus screen's two player displays; the weekly reward's rank tiers (best first) and their three boxes.
+		new[] { "VSScreenPanel/User", "PreGamePlayerDisplay" }, new[] { "VSScreenPanel/Opponent", "PreGamePlayerDisplay" },
+		new[] { "VSScreenPanel", "VSScreenPanel", "userDisplay=VSScreenPanel/User", "opponentDisplay=VSScreenPanel/Opponent" },
+		new[] { "WeeklyRewardPanel", "WeeklyRewardPanel", "rewardThresholds=10,50,100", "rewardAmounts=30,20,10",
+			"rewardBoxes=WeeklyRewardPanel/Box0,WeeklyRewardPanel/Box1,WeeklyRewardPanel/Box2" },
+		new[] { "Prefabs/FBUserRow", "FBUserButton" }, new[] { "FacebookOpponentsPanel/List", "UIGrid" },
+		new[] { "FacebookOpponentsPanel", "FacebookOpponentsPanel", "PlayerPrefab=Prefabs/FBUserRow", "scrollListGrid=FacebookOpponentsPanel/List" },
+		new[] { "SocialManager", "FBScoreManager" },
+		// The events manager's services, and an event panel, small and full screen, for each kind of event.
+		new[] { "EventsManager", "EventsManager", "eventGetService=EventsManager", "eventPostService=EventsManager" },
+		new[] { "Events/arena", "EventPanel", "eventKey=arena" }, new[] { "Events/battle", "EventPanel", "eventKey=battle" },
+		new[] { "Events/dust", "EventPanel", "eventKey=dust" }, new[] { "Events/arenaFull", "EventPanel", "eventKey=arena", "isFullScreen=true" },
+		new[] { "Events/battleFull", "EventPanel", "eventKey=battle", "isFullScreen=true" },
+		new[] { "Events/dustFull", "EventPanel", "eventKey=dust", "isFullScreen=true" }, new[] { "NewMainMenu/EventsBadge", "EventsBadge" },
+		// The achievements menu's list (the manager's object is that menu's panel: leaving the menu hides it).
+		new[] { "AchievementsManager/List", "UIGridOffset" }, new[] { "AchievementsManager/List", "AchievementsList" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();

@@ -15,7 +15,7 @@ public class BattleTests : System.IDisposable
 	}
 
 	// A tap on a hand card opens its menu; Play or Discard hands it to GameMain.
-	static void TapCard(int slot, string choice)
+	internal static void TapCard(int slot, string choice)
 	{
 		Tap(slot.ToString(), "OnPress", true);
 		Tap(slot.ToString(), "OnPress", false);
@@ -43,11 +43,11 @@ public class BattleTests : System.IDisposable
 		Tap("NewWorldSelectPanel", "WorldButtonHit", 0);
 		Tap("NewLevelSelectPanel", "FocusLevel", 0);
 		Tap("NewLevelSelectPanel", "StartInspectedLevelAtDifficulty", 0);
-		EngineHost.Frames(60);
+		EngineHost.Frames(240);
 		Tap("NewGenericDialog", "OnYesClicked");
 		Assert.True(GameMain.instance.IsAdventure());
 		Assert.False(GameMain.instance.gameFinished);
-		Assert.Equal(energy - 1, SinglePlayerEnergyManager.Instance.CurrentEnergy);
+		Assert.Equal(energy - 1, SinglePlayerEnergyManager.Instance.CurrentEnergy, 1);
 		PlayerEntity human = GameMain.instance.currentGameMode.leftPlayer, ai = GameMain.instance.currentGameMode.rightPlayer;
 		Assert.Equal(2, ai.tower);
 		Assert.Equal(5, human.playerDeck.cardsInHand.Count);

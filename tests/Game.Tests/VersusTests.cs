@@ -11,7 +11,7 @@ public class VersusTests
 		return BSUserManager.Instance.CurrentUser;
 	}
 
-	static List<BSGame> Games()
+	internal static List<BSGame> Games()
 	{
 		AccountTests.Until(() => !BSGamesManager.Instance.IsLoading);
 		BSGamesManager.Instance.GetGames(true);
@@ -115,5 +115,58 @@ public class VersusTests
 		VersusGameOver.instance.OnRoundOver(false, false);
 		AccountTests.Until(() => VersusGameMode.instance.gameState.round == round + 1);
 		Assert.Equal(round + 1, VersusGameMode.instance.gameState.round);
+	}
+
+	[Fact]
+	public void AFinishedGameOffersARematchWithTheSameOpponent()
+	{
+		string email = "eve" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
+		BSUser bob = NewPhone();
+		NewEmailInvitePanel.instance.StartGame(email);
+		EngineHost.Frames(30);
+		GameStateManager first = new GameStateManager();
+		first.loadDefaults();
+		GameState.instance.SaveByteData(first.bytesNew);
+		GameState.instance.SetCurrentRound(1);
+		VersusGameOver.instance.OnRoundOver(false, false);
+		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
+		string old = GameState.multiplayerSession.Game.Uuid;
+		VersusGameOver.OnGameSubmitted = delegate { };
+
+		// Eve wins the game with her turn, then opens the finished game from her list after a restart.
+		NewPhone();
+		NewLoginPanel.instance.Show();
+		AccountTests.Type("emailInput", email);
+		NewLoginPanel.instance.OnLoginClicked();
+		AccountTests.Until(() => BSUserManager.Instance.LoggedIn && BSUserManager.Instance.CurrentUser.Email == email);
+		NewAsyncGameMenu.instance.GameSelected(Games().Single());
+		AccountTests.Until(() => GameState.multiplayerSession != null && GameState.multiplayerSession.SessionState == MultiplayerSession.State.Invited);
+		EngineHost.Frames(60);
+		GameState.instance.SetCurrentRound(2);
+		VersusGameOver.instance.OnRoundOver(true, true);
+		AccountTests.Until(() => Games().Single().IsGameOver());
+		Assert.True(Games().Single().IsGameOver());
+		// A restart starts a new process: the earlier phones' game lists no longer listen.
+		VersusGameOver.OnGameSubmitted = delegate { };
+		BSGamesManager.OnGetGamesSuccess = delegate { };
+		AccountTests.Start(true);
+		// Her game list: a tap on the finished game's row opens it.
+		NewAsyncGameMenu.instance.Show();
+		AccountTests.Until(() => NewAsyncGameMenu.instance.ScrollListPanel.GetComponentInChildren<GUIGameDescription>() != null);
+		NewAsyncGameMenu.instance.ScrollListPanel.GetComponentInChildren<GUIGameDescription>().SendMessage("OnClick");
+		AccountTests.Until(() => VictoryDefeat.instance.rematchBtn.activeSelf);
+		Assert.True(VictoryDefeat.instance.rematchBtn.activeSelf);
+
+		VictoryDefeat.instance.Rematch();
+		AccountTests.Until(() => GameState.multiplayerSession.Game == null && GameState.multiplayerSession.Opponent != null);
+		Assert.Equal(bob.Uuid, GameState.multiplayerSession.Opponent.Uuid);
+		EngineHost.Frames(60);
+		GameState.instance.SaveByteData(first.bytesNew);
+		GameState.instance.SetCurrentRound(1);
+		VersusGameOver.instance.OnRoundOver(false, false);
+		AccountTests.Until(() => Games().Count == 2);
+		BSGame rematch = Games().Single(g => g.Uuid != old);
+		Assert.Equal(bob.Uuid, rematch.OtherUuid);
+		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, rematch.GetSublist());
 	}
 }
