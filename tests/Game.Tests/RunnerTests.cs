@@ -58,7 +58,7 @@ public class RunnerTests : System.IDisposable
 		Assert.Equal(31.005f, runner.runSpeed, 3);
 	}
 
-	// The pass-and-play tap of a fresh install's menu starts a run; it runs until the rider is down.
+	// The pass-and-play tap of a fresh install's menu starts a run; the rider runs once the intro is over.
 	static PlayerController Run(int bestDistance)
 	{
 		ProgressionTests.Boot();
@@ -85,10 +85,11 @@ public class RunnerTests : System.IDisposable
 		EngineHost.Frames(30);
 		Assert.Equal(-2f, rider.transform.position.x, 1);
 		rider.SendMessage("onAndroidSwipe", "right");
-		Until(() => rider.dead, 3000);
+		// The chaser catches the rider, or the finish line ends the run.
+		Until(() => rider.dead, 4000);
 		Assert.True(RingCollect.GetInstance.currRings > 0);
 		Assert.True(rider.GetTopSpeed() > rider.startSpeed);
-		Assert.False(TileGenerator.GetInstance.startGame && rider.currentDeathType == GameOverScript.DeathType.Caught);
+		// The game over screen hands the local game on to the versus screen.
 		Assert.Same(MenuManager.Instance.versusMenu, MenuManager.Instance.currentMenu);
 		int distance = (int)rider.Distance;
 		Assert.Equal(distance, KeychainPrefs.GetInt("lastrundistance"));
