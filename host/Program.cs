@@ -403,7 +403,7 @@ public static class Program
 		foreach (string[] o in new[] { new[] { "Player", "PlayerController", "InputHandler", "BoxCollider", "Rigidbody", "RingCollect" },
 			new[] { "Chaser", "Animation", "Chaser" }, new[] { "ChaseMeter", "ChaseMeter" }, new[] { "RunnerTiles", "TileGenerator", "TilePoolManager", "TileWeightManager", "WeightingProfiler" },
 			new[] { "PowerupManager", "PowerupManager" }, new[] { "CameraArm", "CameraArm" }, new[] { "OpeningAnimation", "OpeningAnimation" },
-			new[] { "PauseHandler", "PauseHandler" }, new[] { "GameOverScript", "GameOverScript" }, new[] { "BendShaderManager", "BendShaderManager" },
+			new[] { "PauseHandler", "PauseHandler" }, new[] { "PauseMenu", "GuiPauseMenu" }, new[] { "GameOverScript", "GameOverScript" }, new[] { "BendShaderManager", "BendShaderManager" },
 			new[] { "FetchTiles", "FetchTiles" }, new[] { "FetchTileWeights", "FetchTileWeights" }, new[] { "Tombstone", "MeshRenderer", "Tombstone" } }) Build(o[0], o.Skip(1).ToArray());
 		foreach (ObjectFinder.ObjectName n in new[] { ObjectFinder.ObjectName.Pool, ObjectFinder.ObjectName.AccessoryPool, ObjectFinder.ObjectName.Tiles,
 			ObjectFinder.ObjectName.TutorialTriggers, ObjectFinder.ObjectName.RingDestination }) new GameObject(n.ToString()).AddComponent<ObjectFinder>().myKey = n;

@@ -61,10 +61,13 @@ namespace UnityEngine
 			while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= Time.time)
 			{
 				Time.fixedTime += Time.fixedDeltaTime;
+				// Inside the fixed step deltaTime is the fixed step, as the engine gives it.
+				Time.deltaTime = Time.fixedDeltaTime;
 				Call("FixedUpdate");
 				Physics.Step(objects.ToArray());
 				RunCoroutines(Phase.Fixed);
 			}
+			Time.deltaTime = Time.Step * Time.timeScale;
 			Call("Update");
 			RunCoroutines(Phase.Update);
 			RunTimers();

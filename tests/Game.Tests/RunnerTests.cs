@@ -85,9 +85,25 @@ public class RunnerTests : System.IDisposable
 		EngineHost.Frames(30);
 		Assert.Equal(-2f, rider.transform.position.x, 1);
 		rider.SendMessage("onAndroidSwipe", "right");
+		EngineHost.Frames(30);
+		Assert.Equal(0f, rider.transform.position.x, 1);
+		// The phone's pause stops the run until the pause menu's resume has counted down (on the real clock).
+		EngineHost.Pause(true);
+		EngineHost.Pause(false);
+		float at = rider.Distance;
+		EngineHost.Frames(30);
+		Assert.Equal(at, rider.Distance);
+		PauseHandler.GetInstance.UnPause();
+		for (int i = 0; i < 500 && PauseHandler.GetInstance.IsPaused; i++)
+		{
+			System.Threading.Thread.Sleep(10);
+			EngineHost.Frame();
+		}
+		EngineHost.Frames(30);
+		Assert.True(rider.Distance > at);
 		// The chaser catches the rider, or the finish line ends the run.
 		Until(() => rider.dead, 4000);
-		Assert.True(RingCollect.GetInstance.currRings > 0);
+		Assert.True(RingCollect.GetInstance.currRings > 0, rider.Distance + " " + rider.currentDeathType + " " + rider.GetTopSpeed() + " " + RingCollect.GetInstance.EarnedRings + " " + Time.timeScale);
 		Assert.True(rider.GetTopSpeed() > rider.startSpeed);
 		// The game over screen hands the local game on to the versus screen.
 		Assert.Same(MenuManager.Instance.versusMenu, MenuManager.Instance.currentMenu);
