@@ -24,13 +24,7 @@ public class PhotonTests : System.IDisposable
 		AccountTests.NewPhone();
 		BSUser bob = BSUserManager.Instance.CurrentUser;
 		string bobSecret = BSUserManager.Instance.CurrentUserSecret;
-		NewEmailInvitePanel.instance.StartGame(email);
-		EngineHost.Frames(30);
-		GameStateManager first = new GameStateManager();
-		first.loadDefaults();
-		GameState.instance.SaveByteData(first.bytesNew);
-		GameState.instance.SetCurrentRound(1);
-		VersusGameOver.instance.OnRoundOver(false, false);
+		VersusTests.FirstTurn(email);
 		AccountTests.Until(() => GameState.multiplayerSession.Game != null && PhotonNetwork.room != null);
 		string uuid = GameState.multiplayerSession.Game.Uuid;
 		Assert.Equal(uuid, PhotonNetwork.room.name);

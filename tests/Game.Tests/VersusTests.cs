@@ -117,11 +117,9 @@ public class VersusTests
 		Assert.Equal(round + 1, VersusGameMode.instance.gameState.round);
 	}
 
-	[Fact]
-	public void AFinishedGameOffersARematchWithTheSameOpponent()
+	// Bob invites this player and submits the first turn, the game's starting state.
+	internal static GameStateManager FirstTurn(string email)
 	{
-		string email = "eve" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
-		BSUser bob = NewPhone();
 		NewEmailInvitePanel.instance.StartGame(email);
 		EngineHost.Frames(30);
 		GameStateManager first = new GameStateManager();
@@ -129,6 +127,15 @@ public class VersusTests
 		GameState.instance.SaveByteData(first.bytesNew);
 		GameState.instance.SetCurrentRound(1);
 		VersusGameOver.instance.OnRoundOver(false, false);
+		return first;
+	}
+
+	[Fact]
+	public void AFinishedGameOffersARematchWithTheSameOpponent()
+	{
+		string email = "eve" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
+		BSUser bob = NewPhone();
+		GameStateManager first = FirstTurn(email);
 		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
 		string old = GameState.multiplayerSession.Game.Uuid;
 		VersusGameOver.OnGameSubmitted = delegate { };
