@@ -166,7 +166,7 @@ public class ArenaEnergyManager : MonoBehaviour
 									
 								TimeSpan delta = now.Subtract (LastFillTime);
 
-								if (CurrentEnergy >= MaxEnergy || delta.Seconds < 0.9f) {
+								if (CurrentEnergy >= MaxEnergy || delta.TotalSeconds < 0.9f) {
 										return;
 								}
 

@@ -254,7 +254,7 @@ public class SinglePlayerEnergyManager:MonoBehaviour{
 				nowTime = System.DateTime.Now;
 				
 				System.TimeSpan timeSpan = nowTime.Subtract(LastFillTime);
-				if(CurrentEnergy >= MaxEnergy || (timeSpan.Seconds < 0.9f))
+				if(CurrentEnergy >= MaxEnergy || (timeSpan.TotalSeconds < 0.9f))
 				{
 					return;
 				}
@@ -268,7 +268,7 @@ public class SinglePlayerEnergyManager:MonoBehaviour{
 			else
 			{
 				System.TimeSpan timeSpan = nowTime.Subtract(LastFillTime);
-				if(CurrentEnergy >= MaxEnergy || (timeSpan.Seconds < 0.9f))
+				if(CurrentEnergy >= MaxEnergy || (timeSpan.TotalSeconds < 0.9f))
 				{
 					return;
 				}

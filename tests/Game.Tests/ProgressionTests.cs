@@ -53,12 +53,12 @@ public class ProgressionTests : IDisposable
 		Tap("NewGenericDialog", "OnYesClicked");
 		Assert.Equal(energy.MaxEnergy, energy.CurrentEnergy);
 		Assert.Equal(3, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Gems));
-		// One point comes back per refill period, up to the cap.
+		// One point comes back per refill period, up to the cap, also after a span of whole minutes.
 		energy.ConsumeEnergy(energy.MaxEnergy - 1);
-		energy.LastFillTime = DateTime.Now.AddSeconds(-2.5 * SinglePlayerConstants.energyRefillRate - 1);
+		energy.LastFillTime = DateTime.Now.AddSeconds(-2.5 * SinglePlayerConstants.energyRefillRate);
 		EngineHost.Frames(2);
 		Assert.Equal(3, (int)energy.CurrentEnergy);
-		energy.LastFillTime = DateTime.Now.AddDays(-1).AddSeconds(-1);
+		energy.LastFillTime = DateTime.Now.AddDays(-1);
 		EngineHost.Frames(2);
 		Assert.Equal(energy.MaxEnergy, energy.CurrentEnergy);
 	}
