@@ -115,7 +115,7 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			Time.fixedDeltaTime = 0.02f;
 			Resources.UnloadUnusedAssets();
-			Physics.Step(objects);
+			Physics.Forget();
 			PlayerPrefs.Reload();
 		}
 

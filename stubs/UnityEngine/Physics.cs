@@ -92,6 +92,12 @@ namespace UnityEngine
 			touching = now;
 		}
 
+		// A new engine: no contacts are left over from the old one.
+		internal static void Forget()
+		{
+			touching.Clear();
+		}
+
 		static void Contact(Collider a, Collider b, string phase)
 		{
 			bool trigger = a.isTrigger || b.isTrigger;
