@@ -58,7 +58,6 @@ public static class Program
 		// The login panels' text fields (type into one by `send <field> OnInput <text>`).
 		new[] { "NewLoginPanel", "NewLoginPanel", "emailInput=NewLoginPanel/emailInput", "nameInput=NewLoginPanel/nameInput" },
 		new[] { "NewPasswordPanel", "NewPasswordPanel", "passwordInput=NewPasswordPanel/passwordInput" },
-		// The tutorial's dialog and its name field (its label shows the hint until the field is tapped: `send <field> OnSelect true`).
 		// The level select's star count; the level inspector's icons, costs and star rewards of its three difficulty buttons, and each world's opponents.
 		new[] { "NewLevelSelectPanel", "NewLevelSelectPanel", "islandCount=NewLevelSelectPanel/IslandCount" },
 		new[] { "NewLevelSelectPanel/IslandCount", "CounterObject", "countLabel=NewLevelSelectPanel/IslandCount/Label" },
@@ -66,6 +65,7 @@ public static class Program
 			"energyLabels=LevelInspector/Cost0,LevelInspector/Cost1,LevelInspector/Cost2", "starRewards=LevelInspector/Reward0,LevelInspector/Reward1,LevelInspector/Reward2,LevelInspector/Reward3,LevelInspector/Reward4", "starSprites=LevelInspector/Star0,LevelInspector/Star1,LevelInspector/Star2,LevelInspector/Star3,LevelInspector/Star4,LevelInspector/Star5",
 			"opponentContainer=LevelInspector/Opponents" },
 		new[] { "LevelInspector/Opponents", "OpponentContainer", "inspectorOpponentObjects=LevelInspector/Opponents/World0,LevelInspector/Opponents/World1,LevelInspector/Opponents/World2,LevelInspector/Opponents/World3,LevelInspector/Opponents/World4" },
+		// The tutorial's dialog and its name field (its label shows the hint until the field is tapped: `send <field> OnSelect true`).
 		new[] { "TutorialPanel", "TutorialPanel", "popupObject=TutorialPanel/Popup", "nameInput=TutorialPanel/Popup/NameInput" },
 		new[] { "TutorialPanel/Popup/NameInput/Label", "UILabel", "mText=ENTER NAME" },
 		new[] { "TutorialPanel/Popup/NameInput", "UIInput", "label=TutorialPanel/Popup/NameInput/Label", "eventReceiver=TutorialPanel", "functionName=OnNameSubmit" },
