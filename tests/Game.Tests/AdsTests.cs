@@ -5,6 +5,7 @@ using System.Reflection;
 using MiniJSON;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 public class AdsTests : IDisposable
 {
@@ -39,12 +40,6 @@ public class AdsTests : IDisposable
 	public void Dispose()
 	{
 		Clean();
-	}
-
-	static void Tap(string target, string message, object arg = null)
-	{
-		GameObject.Find(target).SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-		EngineHost.Frame();
 	}
 
 	// Runs the frames and answers what the game logged meanwhile.

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The arena from the program's start: opponents that other phones' players leave on the game server,
 // runes, medals, the rank and the weekly reward.
@@ -11,12 +12,6 @@ public class ArenaTests : IDisposable
 	public void Dispose()
 	{
 		CollectionTests.Clean();
-	}
-
-	static void Tap(string target, string message, object arg = null)
-	{
-		GameObject.Find(target).SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-		EngineHost.Frame();
 	}
 
 	static int Count(CurrencyType type)
@@ -167,6 +162,12 @@ public class ArenaTests : IDisposable
 		LeaderboardPanel.instance.FetchLeaderboardAndRank();
 		AccountTests.Until(() => LeaderboardPanel.instance.myRank == 1);
 		Assert.Equal(1, LeaderboardPanel.instance.myRank);
+		// The leaderboard, opened from the main menu, lists the player with the posted medals.
+		LeaderboardPanel.instance.ShowFromMain();
+		AccountTests.Until(() => LeaderboardPanel.instance.leaderboardGrid.GetComponentInChildren<LeaderboardButton>() != null);
+		LeaderboardButton mine = Array.Find(LeaderboardPanel.instance.leaderboardGrid.GetComponentsInChildren<LeaderboardButton>(), b => b.nameLabel.color == Color.yellow);
+		Assert.Equal(medals.ToString(), mine.pointsLabel.text);
+		Assert.Equal("1", mine.rankLabel.text);
 
 		// The week ends on the server: the main menu tells of it and the leaderboard pays rank 1's gems.
 		Tap("NewArenaPanel", "OnCloseClicked");

@@ -1,17 +1,12 @@
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 public class BattleTests : System.IDisposable
 {
 	public void Dispose()
 	{
 		new ProgressionTests().Dispose();
-	}
-
-	static void Tap(string target, string message, object arg = null)
-	{
-		GameObject.Find(target).SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-		EngineHost.Frame();
 	}
 
 	// A tap on a hand card opens its menu; Play or Discard hands it to GameMain.

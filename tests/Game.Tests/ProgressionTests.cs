@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 public class ProgressionTests : IDisposable
 {
@@ -21,12 +22,6 @@ public class ProgressionTests : IDisposable
 		EngineHost.LoadScene("LoadGame");
 		for (int i = 0; i < 600 && GameObject.Find("GameMain") == null; i++) EngineHost.Frame();
 		EngineHost.Frames(60);
-	}
-
-	static void Tap(string target, string message, object arg = null)
-	{
-		GameObject.Find(target).SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-		EngineHost.Frame();
 	}
 
 	[Fact]

@@ -64,8 +64,7 @@ public class RunnerTests : System.IDisposable
 		ProgressionTests.Boot();
 		KeychainPrefs.SetInt("bestDistance", bestDistance);
 		GameObject.Find("chooseGameTypeMenuView").SendMessage("OnPlayClicked");
-		for (int i = 0; i < 400 && !TileGenerator.GetInstance.startGame; i++) EngineHost.Frame();
-		Assert.True(TileGenerator.GetInstance.startGame);
+		Until(() => TileGenerator.GetInstance.startGame, 400);
 		return PlayerController.GetInstance;
 	}
 

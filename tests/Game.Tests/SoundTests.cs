@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 public class SoundTests : IDisposable
 {
@@ -14,12 +15,6 @@ public class SoundTests : IDisposable
 	static SoundTests()
 	{
 		Servers.Start();
-	}
-
-	static void Tap(string target, string message, object arg)
-	{
-		GameObject.Find(target).SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-		EngineHost.Frame();
 	}
 
 	[Fact]

@@ -27,4 +27,11 @@ static class TestSetup
 		EngineHost.Reset();
 		Program.RegisterScenes();
 	}
+
+	// A tap on a button: its message to the object that the path or type names, then a frame.
+	internal static void Tap(string target, string message, object arg = null)
+	{
+		GameObject.Find(target).SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+		EngineHost.Frame();
+	}
 }

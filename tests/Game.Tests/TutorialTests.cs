@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The first start's tutorial: welcome, the player's name, then a free first match against the goblin.
 public class TutorialTests : System.IDisposable
@@ -10,12 +11,6 @@ public class TutorialTests : System.IDisposable
 	{
 		CollectionTests.NewUser(1);
 		return TutorialPanel.Instance;
-	}
-
-	static void Tap(string target, string message, object arg = null)
-	{
-		GameObject.Find(target).SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-		EngineHost.Frame();
 	}
 
 	// A tap on the name field, then typing.
