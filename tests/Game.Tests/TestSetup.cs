@@ -19,6 +19,35 @@ static class TestSetup
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
 		Server = StubServers.GameServer.Start(0);
 		Environment.SetEnvironmentVariable("GAME_SERVICE_HOST", Server.HostAndPort);
+		Console.SetOut(Log = new LogWriter(Console.Out));
+	}
+
+	// The game's log (standard output), passed on, with the exceptions that it logs kept for the test.
+	internal static LogWriter Log;
+
+	internal sealed class LogWriter : StringWriter
+	{
+		readonly TextWriter output;
+		public readonly System.Collections.Generic.List<string> Exceptions = new System.Collections.Generic.List<string>();
+
+		public LogWriter(TextWriter output) { this.output = output; }
+
+		public override void WriteLine(string value)
+		{
+			if (value != null && value.StartsWith("Exception: ")) lock (Exceptions) Exceptions.Add(value);
+			output.WriteLine(value);
+		}
+
+		public override void Write(char value) { output.Write(value); }
+		public override void Write(string value) { output.Write(value); }
+	}
+
+	// Fails with the first exception logged since the last call (or the start).
+	internal static void NoExceptions()
+	{
+		string[] seen;
+		lock (Log.Exceptions) { seen = Log.Exceptions.ToArray(); Log.Exceptions.Clear(); }
+		Assert.True(seen.Length == 0, seen.Length == 0 ? null : seen[0]);
 	}
 
 	// A fresh engine with the host's scenes registered, as the program starts.
