@@ -431,13 +431,14 @@ public class GameHud : MonoBehaviour{
 		lastRunShown = false;
 		bestRunShown = false;
 		
-		inMainMenu = false;
+		// an AI card match leaves the runner at its menu: no run beside the cards
+		inMainMenu = MenuManager.Instance.isAiSelected;
 		
 		yield return new WaitForSeconds(0.1f);
 		
 		UpdateAdPlacement();
 		
-		if(openingAnimation){
+		if(openingAnimation && !inMainMenu){
 			openingAnimation.Restart();
 			openingAnimation.PlayAnimation();
 		}

@@ -69,6 +69,37 @@ public class BattleTests : System.IDisposable
 		Assert.Equal(won ? easy.rewardExp : 20, PlayerLevelManager.Instance.GetCurrentXP());
 	}
 
+	// An AI match (the choose-game menu's AI tap, the first practice match's path) runs no runner's run
+	// beside it; a pause and resume at the card menus after it leaves the next level dealing its cards.
+	[Fact]
+	public void AnAiMatchRunsNoRunBesideItAndAPauseAtTheMenusLeavesTheCardsDealt()
+	{
+		ProgressionTests.Boot();
+		NoExceptions();
+		Tap("chooseGameTypeMenuView", "OnAiClicked");
+		EngineHost.Frames(2000);
+		Assert.True(GameMain.instance.IsPractice());
+		Assert.False(KeychainPrefs.HasKey("lastrundistance"));
+		NoExceptions();
+
+		Tap("GameMain", "BackHit");
+		Tap("GuiMenuOKCancel", "OnYesClicked");
+		EngineHost.Frames(120);
+		EngineHost.Pause(true);
+		EngineHost.Frame();
+		EngineHost.Pause(false);
+		EngineHost.Frame();
+		Tap("NewMainMenu", "SinglePlayerPressed");
+		Tap("NewWorldSelectPanel", "WorldButtonHit", 0);
+		Tap("NewLevelSelectPanel", "FocusLevel", 0);
+		Tap("NewLevelSelectPanel", "StartInspectedLevelAtDifficulty", 0);
+		EngineHost.Frames(240);
+		Tap("NewGenericDialog", "OnYesClicked");
+		Assert.True(GameMain.instance.IsAdventure());
+		for (int card = 1; card <= 5; card++) Assert.NotNull(GameObject.Find(card.ToString()));
+		NoExceptions();
+	}
+
 	static Card Make(int cost, CardRarity rarity, params Effects[] effects)
 	{
 		Card c = new Card { name = "Test", quntity = cost, cardRarity = rarity };
