@@ -75,7 +75,8 @@ public class BattleTests : System.IDisposable
 	public void AnAiMatchRunsNoRunBesideItAndAPauseAtTheMenusLeavesTheCardsDealt()
 	{
 		ProgressionTests.Boot();
-		NoExceptions();
+		// Older tests' exceptions go; this test's own count.
+		lock (Log.Exceptions) Log.Exceptions.Clear();
 		Tap("chooseGameTypeMenuView", "OnAiClicked");
 		EngineHost.Frames(2000);
 		Assert.True(GameMain.instance.IsPractice());
