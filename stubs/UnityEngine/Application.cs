@@ -1,12 +1,13 @@
-// Stand-in for UnityEngine.Application and SceneManagement.SceneManager: an Android player whose folders come from settings, and scene loads from EngineHost.Scenes.
+// Stand-in for UnityEngine.Application and SceneManagement.SceneManager: an Android player whose folders and language come from settings, and scene loads from EngineHost.Scenes.
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
 {
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { English = 10, Unknown = 42 }
+	public enum SystemLanguage { English = 10, French = 14, Unknown = 42 }
 
 	public static class Application
 	{
@@ -24,7 +25,17 @@ namespace UnityEngine
 		public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Data"); } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		// GAME_LANGUAGE (a code such as "fr"), else this machine's culture (English when it has none), by the language's English name.
+		public static SystemLanguage systemLanguage
+		{
+			get
+			{
+				string code = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
+				if (string.IsNullOrEmpty(code)) code = CultureInfo.CurrentCulture.Name == "" ? "en" : CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+				SystemLanguage lang;
+				return Enum.TryParse(CultureInfo.GetCultureInfo(code).EnglishName.Split(' ')[0], out lang) ? lang : SystemLanguage.Unknown;
+			}
+		}
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static int targetFrameRate = -1;
 		public static int loadedLevel { get { return EngineHost.level; } }

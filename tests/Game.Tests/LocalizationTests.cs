@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using LocalizationBrinerex;
 using UnityEngine;
@@ -52,6 +53,31 @@ public class LocalizationTests
 		{
 			File.Delete(Translator.DownloadedPath() + "English.txt");
 			Translator.Instance.Reload();
+		}
+	}
+
+	[Fact]
+	public void ThePhonesLanguageChoosesTheTextOfTheScreenItOpens()
+	{
+		TestSetup.NoExceptions();
+		string language = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
+		Environment.SetEnvironmentVariable("GAME_LANGUAGE", "fr");
+		try
+		{
+			CollectionTests.NewUser(2);
+			// The store's title, as the scene holds it under the panel.
+			LabelProbe title = new GameObject("title").AddComponent<LabelProbe>();
+			title.Key = "Store";
+			title.transform.parent = NewStoreScreenPanel.Instance.transform;
+			TestSetup.Tap("NewMainMenu", "StoreButtonPressed");
+			EngineHost.Frames(90);
+			Assert.Equal("Boutique", title.shown);
+			TestSetup.NoExceptions();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_LANGUAGE", language);
+			CollectionTests.Clean();
 		}
 	}
 
