@@ -75,6 +75,8 @@ namespace UnityEngine
 			RunCoroutines(Phase.EndOfFrame);
 			RunDestroys();
 			RunLoads();
+			// What a new scene's Awake destroyed goes before the next frame: it gets no Start.
+			RunDestroys();
 		}
 
 		public static void Frames(int n)
