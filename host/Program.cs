@@ -259,10 +259,15 @@ public static class Program
 			GameObject cam = new GameObject("Main Camera");
 			cam.AddComponent<Camera>();
 			cam.tag = "MainCamera";
-			foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray());
+			GameObject managers = null;
+			foreach (string[] o in LoadGame)
+			{
+				GameObject go = Build(o[0], o.Skip(1).ToArray());
+				if (o[0] == "Managers") managers = go;
+			}
 			// GameServicesManager's own dialog for the cloud-save question, asked before GameNew (and its
-			// load panel) exists, so it shows without the menus' fade.
-			Build("CloudSaveDialog", "NewGenericDialog");
+			// load panel) exists, so it shows without the menus' fade; a child of the managers, kept with them.
+			Build("CloudSaveDialog", "NewGenericDialog").transform.parent = managers.transform;
 			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
 			// The sound manager's volumes as the scene sets them: full scale for every kind of sound.
 			SoundManager sound = GameObject.Find("Persist").GetComponent<SoundManager>();
@@ -295,8 +300,7 @@ public static class Program
 			// Objects whose scripts show and hide their first child.
 			foreach (string name in new[] { "FreeGemButtonControl", "GuiMenuOKCancel" })
 			{
-				Build(name, name);
-				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
+				new GameObject("Content").transform.parent = Build(name, name).transform;
 			}
 			Build("LevelInspector", "SinglePlayerLevelInspector");
 			Build("SelectContainer", "GameObjectAnchorControl");

@@ -108,4 +108,24 @@ public class CloudSaveTests : IDisposable
 		Assert.Equal(77, KeychainPrefs.GetInt("cloudGems"));
 		Assert.Equal(1, Catapults());
 	}
+
+	[Fact]
+	public void APauseWhileTheQuestionIsUpStillRestoresAndGoesOnToTheGame()
+	{
+		PlayOnFirstPhone();
+		OnPhone(OtherPhone);
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frames(60);
+		TestSetup.NoExceptions();
+		// The phone goes to the background and back: LoadGame is built again, the question stays.
+		EngineHost.Pause(true);
+		EngineHost.Frame();
+		EngineHost.Pause(false);
+		EngineHost.Frame();
+		Answer("OnYesClicked");
+		EngineHost.Frames(150);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MenuManager)));
+		Assert.Equal(77, KeychainPrefs.GetInt("cloudGems"));
+		TestSetup.NoExceptions();
+	}
 }
