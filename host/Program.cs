@@ -259,10 +259,15 @@ public static class Program
 			GameObject cam = new GameObject("Main Camera");
 			cam.AddComponent<Camera>();
 			cam.tag = "MainCamera";
-			foreach (string[] o in LoadGame) Build(o[0], o.Skip(1).ToArray());
+			GameObject managers = null;
+			foreach (string[] o in LoadGame)
+			{
+				GameObject go = Build(o[0], o.Skip(1).ToArray());
+				if (o[0] == "Managers") managers = go;
+			}
 			// GameServicesManager's own dialog for the cloud-save question, asked before GameNew (and its
-			// load panel) exists, so it shows without the menus' fade.
-			Build("CloudSaveDialog", "NewGenericDialog");
+			// load panel) exists, so it shows without the menus' fade; a child of the managers, kept with them.
+			Build("CloudSaveDialog", "NewGenericDialog").transform.parent = managers.transform;
 			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
 			// The sound manager's volumes as the scene sets them: full scale for every kind of sound.
 			SoundManager sound = GameObject.Find("Persist").GetComponent<SoundManager>();
@@ -295,8 +300,7 @@ public static class Program
 			// Objects whose scripts show and hide their first child.
 			foreach (string name in new[] { "FreeGemButtonControl", "GuiMenuOKCancel" })
 			{
-				Build(name, name);
-				new GameObject("Content").transform.parent = GameObject.Find(name).transform;
+				new GameObject("Content").transform.parent = Build(name, name).transform;
 			}
 			Build("LevelInspector", "SinglePlayerLevelInspector");
 			Build("SelectContainer", "GameObjectAnchorControl");
@@ -640,11 +644,13 @@ public static class Program
 				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
 				case "wait": System.Threading.Thread.Sleep((int)(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) * 1000)); EngineHost.Frame(); break;
 				case "pause": EngineHost.Pause(w.Length < 2 || w[1] != "false"); EngineHost.Frame(); break;
-				case "quit": EngineHost.Quit(); Servers.Stop(); return 0;
+				case "quit": EngineHost.Pause(true); EngineHost.Quit(); Servers.Stop(); return 0;
 				default: Console.WriteLine("host: commands are send, add, frames, wait, key, pause, quit"); break;
 			}
 		}
 		EngineHost.Frames(300);
+		// A phone that closes the app pauses it first.
+		EngineHost.Pause(true);
 		EngineHost.Quit();
 		Servers.Stop();
 		return 0;
