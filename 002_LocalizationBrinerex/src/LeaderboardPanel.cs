@@ -336,7 +336,7 @@ public class LeaderboardPanel : NewPanelParent
 			userRankList = ranks;
 		}
 		
-		if(! isShowing)
+		if(! willShow)
 		{
 			Debug.LogError("LeaderboardPanel - not showing, call was prob from main menu, return");
 			NewMainMenu.instance.CheckForLeaderboardReward();

@@ -159,12 +159,11 @@ public class ArenaTests : IDisposable
 		}
 		AccountTests.Until(() => KeychainPrefs.GetInt(DataKeys.ARENA_MEDALS_KEY) == medals);
 		Assert.Equal(medals, KeychainPrefs.GetInt(DataKeys.ARENA_MEDALS_KEY));
-		LeaderboardPanel.instance.FetchLeaderboardAndRank();
-		AccountTests.Until(() => LeaderboardPanel.instance.myRank == 1);
-		Assert.Equal(1, LeaderboardPanel.instance.myRank);
-		// The leaderboard, opened from the main menu, lists the player with the posted medals.
-		LeaderboardPanel.instance.ShowFromMain();
+		// The leaderboard, opened by the main menu's button (its answer comes while the panel fades in),
+		// lists the player with the posted medals.
+		Tap("NewMainMenu", "LeaderboardPressed");
 		AccountTests.Until(() => LeaderboardPanel.instance.leaderboardGrid.GetComponentInChildren<LeaderboardButton>() != null);
+		Assert.Equal(1, LeaderboardPanel.instance.myRank);
 		LeaderboardButton mine = Array.Find(LeaderboardPanel.instance.leaderboardGrid.GetComponentsInChildren<LeaderboardButton>(), b => b.nameLabel.color == Color.yellow);
 		Assert.Equal(medals.ToString(), mine.pointsLabel.text);
 		Assert.Equal("1", mine.rankLabel.text);
