@@ -707,6 +707,7 @@ public class GameMain : MonoBehaviour
     public void SendGameCompleteFlurryEvent(bool victory, bool leftIsCurrentPlayer)
     {  
         Debug.LogError("SendGameCompleteFlurryEvent, victor = " + victory + ", leftIsCurrentPlayer: " + leftIsCurrentPlayer);
+        victory = victory == leftIsCurrentPlayer;
         
         int[] roundRanges = new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 15, 20, 25, 30, 40, 50 };
         

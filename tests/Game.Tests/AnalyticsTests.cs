@@ -53,6 +53,31 @@ public class AnalyticsTests : IDisposable
 		Assert.DoesNotContain("progression", AdsTests.Log(GameEvents.PlayerLeveledUp));
 	}
 
+	// A match that ends on the AI's move logs the human's result, as the adventure's own event does.
+	[Fact]
+	public void AMatchLostOnTheAisMoveLogsTheHumansLoss()
+	{
+		ProgressionTests.Boot();
+		TestSetup.NoExceptions();
+		Tap("NewMainMenu", "SinglePlayerPressed");
+		Tap("NewWorldSelectPanel", "WorldButtonHit", 0);
+		Tap("NewLevelSelectPanel", "FocusLevel", 0);
+		Tap("NewLevelSelectPanel", "StartInspectedLevelAtDifficulty", 0);
+		EngineHost.Frames(240);
+		Tap("NewGenericDialog", "OnYesClicked");
+		NewAbstractGameHandler game = GameMain.instance.currentGameMode;
+		BattleTests.TapCard(1, "OnDiscardClicked");
+		// The AI has chosen its card: the human's castle falls before its turn ends.
+		AccountTests.Until(() => game.rightPlayer.playerDeck.lastPlayed.Count > 0);
+		game.leftPlayer.tower = 0;
+		string log = AdsTests.Log(() => EngineHost.Frames(500));
+		Assert.Contains("AdventureGameCompleted {Result=Loss", log);
+		Assert.Contains("Flurry: event singlePlayerGameCompleted {result=loss", log);
+		Assert.Contains("Flurry: event singlePlayerGameLoss", log);
+		Assert.DoesNotContain("Exception: ", log);
+		TestSetup.NoExceptions();
+	}
+
 	[Fact]
 	public void StatsBuckets()
 	{
