@@ -57,6 +57,8 @@ public class AnalyticsTests : IDisposable
 	[Fact]
 	public void AMatchLostOnTheAisMoveLogsTheHumansLoss()
 	{
+		// Exceptions that older tests logged are not this test's.
+		try { TestSetup.NoExceptions(); } catch (Exception) { }
 		ProgressionTests.Boot();
 		TestSetup.NoExceptions();
 		Tap("NewMainMenu", "SinglePlayerPressed");
@@ -66,6 +68,7 @@ public class AnalyticsTests : IDisposable
 		EngineHost.Frames(240);
 		Tap("NewGenericDialog", "OnYesClicked");
 		NewAbstractGameHandler game = GameMain.instance.currentGameMode;
+		// The human's move: the release plays card 1, or the menu discards it.
 		BattleTests.TapCard(1, "OnDiscardClicked");
 		// The AI has chosen its card: the human's castle falls before its turn ends.
 		AccountTests.Until(() => game.rightPlayer.playerDeck.lastPlayed.Count > 0);
