@@ -51,6 +51,7 @@ public class GameState
 	
 	public static void ResetForLocalPlay() {
 		sharedInstance = new GameState();
+		sharedInstance.SaveByteData(new byte[0]);
 		sharedSession = new MultiplayerSession();
 		sharedSession.SessionState = MultiplayerSession.State.Local;
 	}
@@ -100,7 +101,7 @@ public class GameState
 	 */
 	short gameOver;
 	
-	byte[] rawBytes = new byte[0];
+	byte[] rawBytes;
 	
 	// Helper for in-game opponent display.
 	List<float> opponentCheckpointTimes;
