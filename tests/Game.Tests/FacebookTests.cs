@@ -75,6 +75,7 @@ public class FacebookTests : IDisposable
 	[Fact]
 	public void FriendsWithTheGameAreListedAndChallengedAndANewOneIsSuggested()
 	{
+		TestSetup.Log.Exceptions.Clear();
 		ulong bob = FacebookPhone(Bob + ";" + Ada).UserId.Value;
 		// Ada's Facebook game panel lists Bob; a tap on him starts a challenge, whose first turn makes a game with him on the server.
 		FacebookPhone(Ada + ";" + Bob);
@@ -87,10 +88,11 @@ public class FacebookTests : IDisposable
 		row.SendMessage("OnClick");
 		AccountTests.Until(() => GameMain.instance.currentGameMode is VersusGameMode);
 		Assert.Equal(bob, GameState.multiplayerSession.Opponent.UserId);
-		GameState.instance.SaveByteData(new byte[] { 1 });
-		VersusGameOver.instance.OnRoundOver(false, false);
+		EngineHost.Frames(120);
+		BattleTests.TapCard(1, "OnDiscardClicked");
 		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
 		Assert.Equal(bob, GameState.multiplayerSession.Game.OtherUserId);
+		TestSetup.NoExceptions();
 		// Cy has since joined: the next start finds a new friend with the game and offers to challenge Cy.
 		EngineHost.Pause(true);
 		Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", Ada + ";" + Bob + ";" + Cy);

@@ -54,6 +54,8 @@ static class TestSetup
 	public static void FreshEngine()
 	{
 		EngineHost.Reset();
+		// A new process: the game lists of earlier phones no longer listen.
+		BSGamesManager.OnGetGamesSuccess = delegate { };
 		Program.RegisterScenes();
 	}
 

@@ -23,15 +23,13 @@ public class VersusTests
 	public void InviteByEmailSubmitOpenPlayNotifyAndDelete()
 	{
 		string email = "eve" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
+		TestSetup.Log.Exceptions.Clear();
 		BSUser bob = NewPhone();
-		NewEmailInvitePanel.instance.StartGame(email);
-		EngineHost.Frames(30);
-		Assert.Equal(email, GameState.multiplayerSession.Opponent.UserUniq);
 		// The first turn is played; its packed state goes with the invite.
-		GameState.instance.SaveByteData(new byte[] { 7, 8, 9 });
-		GameState.instance.SetCurrentRound(1);
-		VersusGameOver.instance.OnRoundOver(false, false);
+		FirstTurn(email);
+		Assert.Equal(email, GameState.multiplayerSession.Opponent.UserUniq);
 		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
+		byte[] bytes = GameState.instance.GetByteData();
 		BSGame sent = GameState.multiplayerSession.Game;
 		Assert.NotNull(sent);
 		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, sent.GetSublist());
@@ -48,10 +46,11 @@ public class VersusTests
 		Assert.Equal(BSGameExtensions.Sublist.YourTurn, game.GetSublist());
 		NewAsyncGameMenu.instance.GameSelected(game);
 		AccountTests.Until(() => GameState.multiplayerSession.SessionState == MultiplayerSession.State.Invited);
-		Assert.Equal(new byte[] { 7, 8, 9 }, GameState.instance.GetByteData());
+		Assert.Equal(bytes, GameState.instance.GetByteData());
 		Assert.Equal(1, GameState.instance.GetCurrentRound());
 		Assert.Equal(game.Uuid, GameState.multiplayerSession.Game.Uuid);
 
+		EngineHost.Frames(60);
 		GameState.instance.SaveByteData(new byte[] { 7, 8, 9, 10 });
 		GameState.instance.SetCurrentRound(2);
 		VersusGameOver.instance.OnRoundOver(false, false);
@@ -65,19 +64,22 @@ public class VersusTests
 		NewAsyncGameMenu.instance.RemoveGame(game);
 		AccountTests.Until(() => Games().Count == 0);
 		Assert.Empty(Games());
+		TestSetup.NoExceptions();
 	}
 
 	[Fact]
 	public void RandomOpponentTakesTheWaitingMatchmadeGame()
 	{
+		TestSetup.Log.Exceptions.Clear();
 		BSUser bob = NewPhone();
-		NewAsyncGameMenu.instance.OnRandomClicked();
+		TestSetup.Tap("NewAsyncGameMenu", "OnRandomClicked");
 		AccountTests.Until(() => GameState.multiplayerSession != null && GameState.multiplayerSession.IsMatchmaking);
 		BSGame waiting = GameState.multiplayerSession.Game;
 		Assert.Null(waiting.OtherUuid);
-		GameState.instance.SaveByteData(new byte[] { 4, 2 });
-		VersusGameOver.instance.OnRoundOver(false, false);
+		EngineHost.Frames(120);
+		BattleTests.TapCard(1, "OnDiscardClicked");
 		AccountTests.Until(() => Games().Single().GetSublist() == BSGameExtensions.Sublist.TheirTurn);
+		byte[] bytes = GameState.instance.GetByteData();
 		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, Games().Single().GetSublist());
 
 		NewPhone();
@@ -85,7 +87,8 @@ public class VersusTests
 		AccountTests.Until(() => GameState.multiplayerSession.SessionState == MultiplayerSession.State.Invited);
 		Assert.Equal(waiting.Uuid, GameState.multiplayerSession.Game.Uuid);
 		Assert.Equal(bob.Uuid, GameState.multiplayerSession.Game.OtherUuid);
-		Assert.Equal(new byte[] { 4, 2 }, GameState.instance.GetByteData());
+		Assert.Equal(bytes, GameState.instance.GetByteData());
+		TestSetup.NoExceptions();
 	}
 
 	[Fact]
@@ -117,25 +120,21 @@ public class VersusTests
 		Assert.Equal(round + 1, VersusGameMode.instance.gameState.round);
 	}
 
-	// Bob invites this player and submits the first turn, the game's starting state.
-	internal static GameStateManager FirstTurn(string email)
+	// Bob invites this player and submits the first turn: a card tap.
+	internal static void FirstTurn(string email)
 	{
-		NewEmailInvitePanel.instance.StartGame(email);
-		EngineHost.Frames(30);
-		GameStateManager first = new GameStateManager();
-		first.loadDefaults();
-		GameState.instance.SaveByteData(first.bytesNew);
-		GameState.instance.SetCurrentRound(1);
-		VersusGameOver.instance.OnRoundOver(false, false);
-		return first;
+		TestSetup.Tap("NewEmailInvitePanel", "StartGame", email);
+		EngineHost.Frames(120);
+		BattleTests.TapCard(1, "OnDiscardClicked");
 	}
 
 	[Fact]
 	public void AFinishedGameOffersARematchWithTheSameOpponent()
 	{
 		string email = "eve" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
+		TestSetup.Log.Exceptions.Clear();
 		BSUser bob = NewPhone();
-		GameStateManager first = FirstTurn(email);
+		FirstTurn(email);
 		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
 		string old = GameState.multiplayerSession.Game.Uuid;
 		VersusGameOver.OnGameSubmitted = delegate { };
@@ -168,12 +167,11 @@ public class VersusTests
 		AccountTests.Until(() => GameState.multiplayerSession.Game == null && GameState.multiplayerSession.Opponent != null);
 		Assert.Equal(bob.Uuid, GameState.multiplayerSession.Opponent.Uuid);
 		EngineHost.Frames(60);
-		GameState.instance.SaveByteData(first.bytesNew);
-		GameState.instance.SetCurrentRound(1);
-		VersusGameOver.instance.OnRoundOver(false, false);
+		BattleTests.TapCard(1, "OnDiscardClicked");
 		AccountTests.Until(() => Games().Count == 2);
 		BSGame rematch = Games().Single(g => g.Uuid != old);
 		Assert.Equal(bob.Uuid, rematch.OtherUuid);
 		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, rematch.GetSublist());
+		TestSetup.NoExceptions();
 	}
 }
