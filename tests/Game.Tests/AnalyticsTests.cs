@@ -57,8 +57,6 @@ public class AnalyticsTests : IDisposable
 	[Fact]
 	public void AMatchLostOnTheAisMoveLogsTheHumansLoss()
 	{
-		// Exceptions that older tests logged are not this test's.
-		try { TestSetup.NoExceptions(); } catch (Exception) { }
 		ProgressionTests.Boot();
 		TestSetup.NoExceptions();
 		Tap("NewMainMenu", "SinglePlayerPressed");

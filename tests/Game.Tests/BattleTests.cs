@@ -75,8 +75,6 @@ public class BattleTests : System.IDisposable
 	public void AnAiMatchRunsNoRunBesideItAndAPauseAtTheMenusLeavesTheCardsDealt()
 	{
 		ProgressionTests.Boot();
-		// Older tests' exceptions go; this test's own count.
-		lock (Log.Exceptions) Log.Exceptions.Clear();
 		Tap("chooseGameTypeMenuView", "OnAiClicked");
 		EngineHost.Frames(2000);
 		Assert.True(GameMain.instance.IsPractice());

@@ -75,7 +75,6 @@ public class FacebookTests : IDisposable
 	[Fact]
 	public void FriendsWithTheGameAreListedAndChallengedAndANewOneIsSuggested()
 	{
-		TestSetup.Log.Exceptions.Clear();
 		ulong bob = FacebookPhone(Bob + ";" + Ada).UserId.Value;
 		// Ada's Facebook game panel lists Bob; a tap on him starts a challenge, whose first turn makes a game with him on the server.
 		FacebookPhone(Ada + ";" + Bob);

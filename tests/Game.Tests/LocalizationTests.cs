@@ -59,8 +59,6 @@ public class LocalizationTests
 	[Fact]
 	public void ThePhonesLanguageChoosesTheTextOfTheScreenItOpens()
 	{
-		// Clears what earlier tests logged: theirs to answer for.
-		try { TestSetup.NoExceptions(); } catch (Xunit.Sdk.XunitException) { }
 		string language = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
 		Environment.SetEnvironmentVariable("GAME_LANGUAGE", "fr");
 		try

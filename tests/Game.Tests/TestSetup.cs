@@ -42,7 +42,7 @@ static class TestSetup
 		public override void Write(string value) { output.Write(value); }
 	}
 
-	// Fails with the first exception logged since the last call (or the start).
+	// Fails with the first exception logged since the last call or the last fresh engine.
 	internal static void NoExceptions()
 	{
 		string[] seen;
@@ -53,6 +53,8 @@ static class TestSetup
 	// A fresh engine with the host's scenes registered, as the program starts.
 	public static void FreshEngine()
 	{
+		// What the last test logged was its own.
+		lock (Log.Exceptions) Log.Exceptions.Clear();
 		EngineHost.Reset();
 		// A new process: the game lists of earlier phones no longer listen.
 		BSGamesManager.OnGetGamesSuccess = delegate { };

@@ -23,7 +23,6 @@ public class VersusTests
 	public void InviteByEmailSubmitOpenPlayNotifyAndDelete()
 	{
 		string email = "eve" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
-		TestSetup.Log.Exceptions.Clear();
 		BSUser bob = NewPhone();
 		// The first turn is played; its packed state goes with the invite.
 		FirstTurn(email);
@@ -70,7 +69,6 @@ public class VersusTests
 	[Fact]
 	public void RandomOpponentTakesTheWaitingMatchmadeGame()
 	{
-		TestSetup.Log.Exceptions.Clear();
 		BSUser bob = NewPhone();
 		TestSetup.Tap("NewAsyncGameMenu", "OnRandomClicked");
 		AccountTests.Until(() => GameState.multiplayerSession != null && GameState.multiplayerSession.IsMatchmaking);
@@ -132,7 +130,6 @@ public class VersusTests
 	public void AFinishedGameOffersARematchWithTheSameOpponent()
 	{
 		string email = "eve" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
-		TestSetup.Log.Exceptions.Clear();
 		BSUser bob = NewPhone();
 		FirstTurn(email);
 		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
