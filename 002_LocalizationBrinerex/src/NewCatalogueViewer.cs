@@ -269,6 +269,7 @@ public class NewCatalogueViewer : NewPanelParent {
 
 	void ProceedWithExtraSalvage()
 	{
+		SetupDeck(viewingDeckName, null);
 		ProcessExtraSalvage(true);
 	}
 

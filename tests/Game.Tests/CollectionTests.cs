@@ -169,4 +169,38 @@ public class CollectionTests : System.IDisposable
 		Assert.Equal(0, Count("collection", "Stone Block"));
 		Assert.Equal(3, Count("collection", "Citadel"));
 	}
+
+	[Fact]
+	public void SalvagingExtrasCountsTheCopiesHeldAtTheTap()
+	{
+		TestSetup.NoExceptions();
+		NewUser(4);
+		DeckEditor.LoadDeck("collection");
+		DeckEditor.AddCardToDeck("Pickpocket", 3, false);
+		DeckEditor.SaveDeckChanges();
+		// Five at the opening, two sold: none is extra.
+		OpenForgeOn("Pickpocket");
+		CardEnchantPanel.Instance.SendMessage("SellCard");
+		CardEnchantPanel.Instance.SendMessage("SellCard");
+		CardEnchantPanel.Instance.SendMessage("DoneWithCard");
+		EngineHost.Frames(30);
+		NewCatalogueViewer.Instance.SendMessage("SalvageExtra");
+		NewGenericDialog.instance.SendMessage("OnYesClicked");
+		EngineHost.Frames(30);
+		Assert.Equal(3, Count("collection", "Pickpocket"));
+		Assert.Equal(10, Dust);
+		// Two crafted in the same visit: both are.
+		InventoryManager.Instance.AwardCurrency(CurrencyType.EnchantDust, InventoryManager.CurrencyAwardType.Free, 40);
+		NewCatalogueViewer.Instance.deckAddControl.transform.Find("Pickpocket").gameObject.SendMessage("CardHit");
+		CardEnchantPanel.Instance.SendMessage("BuyCard");
+		CardEnchantPanel.Instance.SendMessage("BuyCard");
+		CardEnchantPanel.Instance.SendMessage("DoneWithCard");
+		EngineHost.Frames(30);
+		NewCatalogueViewer.Instance.SendMessage("SalvageExtra");
+		NewGenericDialog.instance.SendMessage("OnYesClicked");
+		EngineHost.Frames(30);
+		Assert.Equal(3, Count("collection", "Pickpocket"));
+		Assert.Equal(10, Dust);
+		TestSetup.NoExceptions();
+	}
 }
