@@ -23,7 +23,7 @@ public class BundleTracker : MonoBehaviour {
 	}
 
 	void Update() {
-		if(bundleUnlocked && SecondsToFill() <= 0) {
+		if(bundleUnlocked && FetchTime.GetInstance().TimeHasBeenFetched() && SecondsToFill() <= 0) {
 			Debug.LogError("Starter Bundle Expired");
 			KeychainPrefs.SetInt(DataKeys.BUNDLE_PURCHASED, 1);
 			bundleUnlocked = false;
@@ -136,6 +136,9 @@ public class BundleTracker : MonoBehaviour {
 
 	public IEnumerator GetBundleDate() {
 		yield return new WaitForSeconds(0.2f);
+		while (!FetchTime.GetInstance().TimeHasBeenFetched()) {
+			yield return null;
+		}
 
 		if (BundlePurchased()) {
 			yield break; // already purchased, do not unlock

@@ -92,4 +92,21 @@ public class StoreTests : System.IDisposable
 		Tap("Bundle", false);
 		Assert.Equal("Already Purchased", NewGenericDialog.instance.titleLabel.text);
 	}
+
+	[Fact]
+	public void TheUnlockedBundleStaysOfferedAtTheNextStart()
+	{
+		TestSetup.NoExceptions();
+		CollectionTests.NewUser(2);
+		BundleTracker.instance.StartBundleDate();
+		// The next start: the bundle's 48 hours count once the network time is known.
+		TestSetup.FreshEngine();
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frames(120);
+		Assert.True(ContentStandIn.FramesUntil(() => FetchTime.GetInstance().NtpAvailable()));
+		EngineHost.Frames(10);
+		Assert.True(BundleTracker.instance.BundleAvailable());
+		Assert.InRange(BundleTracker.instance.SecondsToFill(), 47 * 3600, 48 * 3600);
+		TestSetup.NoExceptions();
+	}
 }
