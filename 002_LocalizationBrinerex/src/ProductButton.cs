@@ -140,7 +140,7 @@ public class ProductButton : MonoBehaviour {
 	void CompleteInGamePurchase() {
         UtilScript.Log("Buy item with in game currency: " + actualProductToBuy.productName + "? Current balance is " + StoreManager.instance.GetCurrentBalance());
 		int price = actualProductToBuy.GetCurrentPrice();
-		int balance = StoreManager.instance.GetCurrentBalance();
+		int balance = InventoryManager.instance.GetItemCount(actualProductToBuy.GetCurrencyUsed());
 		if (price <= balance) {
 			currentPurchaseType = InventoryManager.PurchaseType.InGameCurrency;
 			PurchaseComplete();

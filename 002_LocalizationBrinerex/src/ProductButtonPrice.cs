@@ -38,7 +38,7 @@ public class ProductButtonPrice : ProductButtonBehavior {
 				// Set the cost to be green or red depending on whether the player can afford it, if the product is set to handle this
 				// behavior
 				if(productButton.product.allowPriceColoring && !productButton.product.isFeatured) {
-					if(productButton.product.GetCurrentPrice() <= StoreManager.instance.GetCurrentBalance()) {
+					if(productButton.product.GetCurrentPrice() <= InventoryManager.instance.GetItemCount(productButton.product.GetCurrencyUsed())) {
 						priceText.color = productButton.product.affordablePriceColor;
 					} else {
 						priceText.color = productButton.product.unaffordablePriceColor;
