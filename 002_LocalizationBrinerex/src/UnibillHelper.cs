@@ -1,10 +1,12 @@
 /*
  * Keeps one store connection alive across scene loads and passes the store panel's requests on to
  * Unibill. Start subscribes to the biller's events and initialises it; billingInitialized turns
- * true once the biller reports ready. A purchase comes back through OnPurchaseSuccess or
- * OnPurchaseFail with its product id, and a restore through OnTransactionsRestored.
+ * true once the biller reports ready, and its items' prices (or its failure) go on to the store panel.
+ * A purchase comes back through OnPurchaseSuccess or OnPurchaseFail with its product id, and a
+ * restore through OnTransactionsRestored.
  */
 using UnityEngine;
+using System.Collections.Generic;
 
 public class UnibillHelper : MonoBehaviour
 {
@@ -69,6 +71,12 @@ public class UnibillHelper : MonoBehaviour
 	{
 		billingInitialized = state != UnibillState.CRITICAL_ERROR;
 		Debug.Log("UnibillHelper - biller ready: " + state);
+		Dictionary<string, string> prices = new Dictionary<string, string>();
+		foreach (PurchasableItem item in Unibiller.AllPurchasableItems)
+		{
+			prices[item.Id] = item.localizedPriceString;
+		}
+		NewStoreScreenPanel.Instance.UpdateUnibillPrices(prices, billingInitialized);
 	}
 
 	void PurchaseComplete(PurchaseEvent purchase)

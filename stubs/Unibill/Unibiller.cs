@@ -1,4 +1,5 @@
-// Stand-in for Unibill's Unibiller: the store answers unpaid: it comes up ready, every purchase fails and a restore finds nothing.
+// Stand-in for Unibill's Unibiller: the store answers unpaid: it comes up ready with the game's in-app items and their
+// localized prices (as the Play store lists them), every purchase fails and a restore finds nothing.
 using System;
 using UnityEngine;
 
@@ -12,10 +13,12 @@ public enum UnibillState
 public class PurchasableItem
 {
 	public string Id { get; private set; }
+	public string localizedPriceString { get; private set; }
 
-	internal PurchasableItem(string id)
+	internal PurchasableItem(string id, string price = null)
 	{
 		Id = id;
+		localizedPriceString = price;
 	}
 }
 
@@ -32,6 +35,12 @@ public static class Unibiller
 #pragma warning restore 0067
 	public static event Action<PurchasableItem> onPurchaseFailed;
 	public static event Action<bool> onTransactionsRestored;
+
+	public static readonly PurchasableItem[] AllPurchasableItems =
+	{
+		new PurchasableItem("noads", "$1.99"), new PurchasableItem("starterbundle", "$4.99"),
+		new PurchasableItem("gems45", "$4.99"), new PurchasableItem("gems100", "$9.99")
+	};
 
 	public static void Initialise()
 	{

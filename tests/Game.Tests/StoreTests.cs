@@ -109,4 +109,15 @@ public class StoreTests : System.IDisposable
 		Assert.InRange(BundleTracker.instance.SecondsToFill(), 47 * 3600, 48 * 3600);
 		TestSetup.NoExceptions();
 	}
+
+	[Fact]
+	public void RealMoneyItemsShowTheBillersPrices()
+	{
+		TestSetup.NoExceptions();
+		OpenStore(2);
+		Tap("Crystals", false);
+		Assert.Equal("$9.99", NewStoreScreenPanel.Instance.prodIdToPriceString["gems100"]);
+		Assert.Equal("$9.99", NewStoreScreenPanel.Instance.buttonAddControl.transform.Find("Gems100").GetComponent<SimpleStoreItemButton>().itemPrice.text);
+		TestSetup.NoExceptions();
+	}
 }
