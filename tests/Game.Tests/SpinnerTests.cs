@@ -77,4 +77,19 @@ public class SpinnerTests
 		Assert.Equal(1, spinner.GetSpinCount());
 		Assert.True(SpinnerManager.HasFreeSpinsStatic());
 	}
+
+	[Fact]
+	public void ANewPhonesFreeSpinDrawsFromThePrizesTheDataHas()
+	{
+		TestSetup.NoExceptions();
+		SpinnerManager spinner = Boot();
+		Open();
+		EngineHost.Frame();
+		spinner.SendMessage("StartSpin");
+		EngineHost.Frames(400);
+		// No trial prizes: the free spin draws from the consumables (big wins blacked out on a new phone).
+		Assert.Equal(0, KeychainPrefs.GetInt("SpinPrize.Nothing"));
+		Assert.Equal(1, KeychainPrefs.GetInt("SpinPrize.Coins100") + KeychainPrefs.GetInt("SpinPrize.FreeSpin"));
+		TestSetup.NoExceptions();
+	}
 }
