@@ -72,18 +72,18 @@ public class RunnerStoreTests : System.IDisposable
 	[Fact]
 	public void AProductIsPaidAndPricedInItsOwnCurrency()
 	{
-		TestSetup.NoExceptions();
+		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
 		NewUser();
 		MenuManager.Instance.OpenStorePanel();
 		EngineHost.Frames(5);
-		ProductButton coins = MenuManager.Instance.storeMenu.GetComponentsInChildren<ProductButton>()[0];
-		// Coins1000 costs bucks: coins don't pay for it, and its price shows unaffordable.
+		ProductButton spins = MenuManager.Instance.storeMenu.GetComponentsInChildren<ProductButton>()[1];
+		// Spins5 costs bucks: coins don't pay for it, and its price shows unaffordable.
 		InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Coins, 1600, InventoryManager.TransactionType.Earned);
-		coins.SendMessage("HandleBuyClick");
+		spins.SendMessage("HandleBuyClick");
 		Assert.Equal(0, Count(InventoryManager.ComsumableType.Bucks));
 		Assert.Equal(1600, Count(InventoryManager.ComsumableType.Coins));
 		Assert.Same(MenuManager.Instance.offerwallPanel, MenuManager.Instance.currentMenu);
-		Assert.Equal(coins.product.unaffordablePriceColor, coins.GetComponent<ProductButtonPrice>().priceText.color);
+		Assert.Equal(spins.product.unaffordablePriceColor, spins.GetComponent<ProductButtonPrice>().priceText.color);
 		TestSetup.NoExceptions();
 	}
 }

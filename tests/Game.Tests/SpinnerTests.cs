@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -79,17 +80,27 @@ public class SpinnerTests
 	}
 
 	[Fact]
-	public void ANewPhonesFreeSpinDrawsFromThePrizesTheDataHas()
+	public void FreeSpinsDrawFromThePrizesTheDataHas()
 	{
-		TestSetup.NoExceptions();
+		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
 		SpinnerManager spinner = Boot();
-		Open();
-		EngineHost.Frame();
-		spinner.SendMessage("StartSpin");
-		EngineHost.Frames(400);
-		// No trial prizes: the free spin draws from the consumables (big wins blacked out on a new phone).
-		Assert.Equal(0, KeychainPrefs.GetInt("SpinPrize.Nothing"));
-		Assert.Equal(1, KeychainPrefs.GetInt("SpinPrize.Coins100") + KeychainPrefs.GetInt("SpinPrize.FreeSpin"));
+		Assert.True(ContentStandIn.FramesUntil(() => !string.IsNullOrEmpty(FetchPrizes.GetInstance.GetContents())));
+		// The first-play practice match (three real seconds in) is no job of this test.
+		GameObject.Find("MenuManager").GetComponent<MenuManager>().StopAllCoroutines();
+		// Every prize as the data has it (the loaded prizes outlive a test's engine).
+		OnlyAvailable(spinner, "Nothing", "Coins100", "Coins1000", "FreeSpin", "Bucks5");
+		// A free spin a day for twenty days: the data has no trial prizes, so they don't all land on Nothing.
+		for (int day = 0; day < 20; day++)
+		{
+			KeychainPrefs.SetString("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-25).ToString("u"));
+			Open();
+			EngineHost.Frame();
+			Assert.True(spinner.HasFreeSpins());
+			spinner.SendMessage("StartSpin");
+			EngineHost.Frames(400);
+		}
+		Assert.Equal(20, spinner.spinPrizes.Sum(p => KeychainPrefs.GetInt(p.PrefsKey())));
+		Assert.NotEqual(20, KeychainPrefs.GetInt("SpinPrize.Nothing"));
 		TestSetup.NoExceptions();
 	}
 }

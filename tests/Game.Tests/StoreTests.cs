@@ -96,8 +96,9 @@ public class StoreTests : System.IDisposable
 	[Fact]
 	public void TheUnlockedBundleStaysOfferedAtTheNextStart()
 	{
-		TestSetup.NoExceptions();
+		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
 		CollectionTests.NewUser(2);
+		Assert.True(ContentStandIn.FramesUntil(() => FetchTime.GetInstance().NtpAvailable()));
 		BundleTracker.instance.StartBundleDate();
 		// The next start: the bundle's 48 hours count once the network time is known.
 		TestSetup.FreshEngine();
@@ -113,7 +114,7 @@ public class StoreTests : System.IDisposable
 	[Fact]
 	public void RealMoneyItemsShowTheBillersPrices()
 	{
-		TestSetup.NoExceptions();
+		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
 		OpenStore(2);
 		Tap("Crystals", false);
 		Assert.Equal("$9.99", NewStoreScreenPanel.Instance.prodIdToPriceString["gems100"]);
