@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -76,5 +77,30 @@ public class SpinnerTests
 		spinner.CalculateConsumables();
 		Assert.Equal(1, spinner.GetSpinCount());
 		Assert.True(SpinnerManager.HasFreeSpinsStatic());
+	}
+
+	[Fact]
+	public void FreeSpinsDrawFromThePrizesTheDataHas()
+	{
+		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
+		SpinnerManager spinner = Boot();
+		Assert.True(ContentStandIn.FramesUntil(() => !string.IsNullOrEmpty(FetchPrizes.GetInstance.GetContents())));
+		// The first-play practice match (three real seconds in) is no job of this test.
+		GameObject.Find("MenuManager").GetComponent<MenuManager>().StopAllCoroutines();
+		// Every prize as the data has it (the loaded prizes outlive a test's engine).
+		OnlyAvailable(spinner, "Nothing", "Coins100", "Coins1000", "FreeSpin", "Bucks5");
+		// A free spin a day for twenty days: the data has no trial prizes, so they don't all land on Nothing.
+		for (int day = 0; day < 20; day++)
+		{
+			KeychainPrefs.SetString("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-25).ToString("u"));
+			Open();
+			EngineHost.Frame();
+			Assert.True(spinner.HasFreeSpins());
+			spinner.SendMessage("StartSpin");
+			EngineHost.Frames(400);
+		}
+		Assert.Equal(20, spinner.spinPrizes.Sum(p => KeychainPrefs.GetInt(p.PrefsKey())));
+		Assert.NotEqual(20, KeychainPrefs.GetInt("SpinPrize.Nothing"));
+		TestSetup.NoExceptions();
 	}
 }

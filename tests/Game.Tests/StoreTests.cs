@@ -92,4 +92,33 @@ public class StoreTests : System.IDisposable
 		Tap("Bundle", false);
 		Assert.Equal("Already Purchased", NewGenericDialog.instance.titleLabel.text);
 	}
+
+	[Fact]
+	public void TheUnlockedBundleStaysOfferedAtTheNextStart()
+	{
+		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
+		CollectionTests.NewUser(2);
+		Assert.True(ContentStandIn.FramesUntil(() => FetchTime.GetInstance().NtpAvailable()));
+		BundleTracker.instance.StartBundleDate();
+		// The next start: the bundle's 48 hours count once the network time is known.
+		TestSetup.FreshEngine();
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frames(120);
+		Assert.True(ContentStandIn.FramesUntil(() => FetchTime.GetInstance().NtpAvailable()));
+		EngineHost.Frames(10);
+		Assert.True(BundleTracker.instance.BundleAvailable());
+		Assert.InRange(BundleTracker.instance.SecondsToFill(), 47 * 3600, 48 * 3600);
+		TestSetup.NoExceptions();
+	}
+
+	[Fact]
+	public void RealMoneyItemsShowTheBillersPrices()
+	{
+		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
+		OpenStore(2);
+		Tap("Crystals", false);
+		Assert.Equal("$9.99", NewStoreScreenPanel.Instance.prodIdToPriceString["gems100"]);
+		Assert.Equal("$9.99", NewStoreScreenPanel.Instance.buttonAddControl.transform.Find("Gems100").GetComponent<SimpleStoreItemButton>().itemPrice.text);
+		TestSetup.NoExceptions();
+	}
 }
