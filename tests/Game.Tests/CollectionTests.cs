@@ -173,7 +173,6 @@ public class CollectionTests : System.IDisposable
 	[Fact]
 	public void SalvagingExtrasCountsTheCopiesHeldAtTheTap()
 	{
-		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
 		NewUser(4);
 		DeckEditor.LoadDeck("collection");
 		DeckEditor.AddCardToDeck("Pickpocket", 3, false);

@@ -72,7 +72,6 @@ public class RunnerStoreTests : System.IDisposable
 	[Fact]
 	public void AProductIsPaidAndPricedInItsOwnCurrency()
 	{
-		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
 		NewUser();
 		MenuManager.Instance.OpenStorePanel();
 		EngineHost.Frames(5);

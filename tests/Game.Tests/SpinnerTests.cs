@@ -82,7 +82,6 @@ public class SpinnerTests
 	[Fact]
 	public void FreeSpinsDrawFromThePrizesTheDataHas()
 	{
-		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
 		SpinnerManager spinner = Boot();
 		Assert.True(ContentStandIn.FramesUntil(() => !string.IsNullOrEmpty(FetchPrizes.GetInstance.GetContents())));
 		// The first-play practice match (three real seconds in) is no job of this test.

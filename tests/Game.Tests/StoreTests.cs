@@ -96,7 +96,6 @@ public class StoreTests : System.IDisposable
 	[Fact]
 	public void TheUnlockedBundleStaysOfferedAtTheNextStart()
 	{
-		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
 		CollectionTests.NewUser(2);
 		Assert.True(ContentStandIn.FramesUntil(() => FetchTime.GetInstance().NtpAvailable()));
 		BundleTracker.instance.StartBundleDate();
@@ -114,7 +113,6 @@ public class StoreTests : System.IDisposable
 	[Fact]
 	public void RealMoneyItemsShowTheBillersPrices()
 	{
-		Record.Exception(TestSetup.NoExceptions); // clears what earlier tests logged
 		OpenStore(2);
 		Tap("Crystals", false);
 		Assert.Equal("$9.99", NewStoreScreenPanel.Instance.prodIdToPriceString["gems100"]);
