@@ -161,6 +161,17 @@ public static class Program
 		new[] { "Events/dustFull", "EventPanel", "eventKey=dust", "isFullScreen=true" }, new[] { "NewMainMenu/EventsBadge", "EventsBadge" },
 		// The achievements menu's list (the manager's object is that menu's panel: leaving the menu hides it).
 		new[] { "AchievementsManager/List", "UIGridOffset" }, new[] { "AchievementsManager/List", "AchievementsList" },
+		// The practice match's opponent starts as the code's own start values (GameConstants').
+		new[] { "PracticeMatchSettings", "PracticeMatchSettings", "startingTower=20", "startingWall=10", "startingGems=5", "startingMagic=2" },
+		// The match's self-damage particles; the end screen's level label and its level-up and rank-up effects, with their tweens.
+		new[] { "Prefabs/SelfWallParticles", "ParticleSystem" }, new[] { "Prefabs/SelfTowerParticles", "ParticleSystem" }, new[] { "Prefabs/SelfMineParticles", "ParticleSystem" },
+		new[] { "NewVisualsCoordinator", "NewVisualsCoordinator", "selfWallParticles=Prefabs/SelfWallParticles", "selfTowerParticles=Prefabs/SelfTowerParticles",
+			"selfMineParticles=Prefabs/SelfMineParticles" },
+		new[] { "VictoryDefeat/CurrentLevel", "TweenScale" }, new[] { "VictoryDefeat/LevelUp", "TweenScale" }, new[] { "VictoryDefeat/LevelUp", "TweenAlpha" },
+		new[] { "VictoryDefeat/LevelUp", "LevelUpEffects", "scale=VictoryDefeat/LevelUp", "alpha=VictoryDefeat/LevelUp" },
+		new[] { "VictoryDefeat/RankUp", "TweenScale" }, new[] { "VictoryDefeat/RankUp", "TweenAlpha" },
+		new[] { "VictoryDefeat/RankUp", "LevelUpEffects", "scale=VictoryDefeat/RankUp", "alpha=VictoryDefeat/RankUp" },
+		new[] { "VictoryDefeat", "VictoryDefeat", "currentLevelLabel=VictoryDefeat/CurrentLevel", "levelUpObject=VictoryDefeat/LevelUp", "rankUpObject=VictoryDefeat/RankUp" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();
@@ -606,7 +617,20 @@ public static class Program
 			Console.WriteLine("host: nothing named " + target);
 			return;
 		}
+		if (!Reachable(go))
+		{
+			Console.WriteLine("host: " + target + " is out of a finger's reach");
+			return;
+		}
 		go.SendMessage(message, Argument(arg), SendMessageOptions.DontRequireReceiver);
+	}
+
+	// A tap finds an object that has a collider only while the collider is on and has a size, as the
+	// touch screen's ray does (a played card's view shrinks to nothing).
+	public static bool Reachable(GameObject go)
+	{
+		Collider c = go.GetComponent<Collider>();
+		return c == null || c.enabled && go.transform.lossyScale != Vector3.zero;
 	}
 
 	public static int Main(string[] args)

@@ -33,6 +33,9 @@ public class BattleTests : System.IDisposable
 		OpponentDifficultyLevel easy = NewLevelSelectPanel.instance.worldMarkers[0].levelMarkers[0].difficultyLevels[0];
 		easy.startingCastle = 2;
 		easy.startingWall = 0;
+		// 95 XP: this match's XP levels the player up.
+		NoExceptions();
+		Tap("PlayerLevelManager", "GainExperience", 95);
 
 		Tap("NewMainMenu", "SinglePlayerPressed");
 		Tap("NewWorldSelectPanel", "WorldButtonHit", 0);
@@ -46,6 +49,16 @@ public class BattleTests : System.IDisposable
 		PlayerEntity human = GameMain.instance.currentGameMode.leftPlayer, ai = GameMain.instance.currentGameMode.rightPlayer;
 		Assert.Equal(2, ai.tower);
 		Assert.Equal(5, human.playerDeck.cardsInHand.Count);
+		// A play-again card: its slot is empty for the second turn; then a card that costs our own wall too.
+		human.playerDeck.handCards[0] = human.playerDeck.cardsInHand[0] = CardUtil.GetCardForName("Quick Repair");
+		human.playerDeck.handCards[1] = human.playerDeck.cardsInHand[1] = CardUtil.GetCardForName("Reckless Charge");
+		TapCard(1, "OnPlayClicked");
+		EngineHost.Frames(250);
+		TapCard(1, "OnPlayClicked");
+		EngineHost.Frames(250);
+		Assert.Equal(new[] { 12, 4 }, new[] { human.wall, human.gems });
+		TapCard(2, "OnPlayClicked");
+		EngineHost.Frames(250);
 
 		// Each turn: an affordable attack if there is one, else any affordable card, else discard the first.
 		for (int turn = 0; turn < 60 && !GameMain.instance.gameFinished; turn++)
@@ -60,13 +73,15 @@ public class BattleTests : System.IDisposable
 			EngineHost.Frames(250);
 		}
 		Assert.True(GameMain.instance.gameFinished);
-		EngineHost.Frames(300);
+		EngineHost.Frames(600);
 		bool won = ai.tower <= 0;
-		// Energy is never given back; the win pays the level's coins and a star, a loss 5 coins.
-		Assert.Equal(energy - 1, SinglePlayerEnergyManager.Instance.CurrentEnergy, 1);
+		// The level-up fills the energy; the win pays the level's coins and a star, a loss 5 coins.
+		Assert.Equal(SinglePlayerEnergyManager.Instance.MaxEnergy, SinglePlayerEnergyManager.Instance.CurrentEnergy, 1);
 		Assert.Equal(coins + (won ? easy.rewardCoins : 5), InventoryManager.Instance.GetCurrencyCount(CurrencyType.Coins));
 		Assert.Equal(won ? 1 : 0, Stars(0, 0));
-		Assert.Equal(won ? easy.rewardExp : 20, PlayerLevelManager.Instance.GetCurrentXP());
+		Assert.Equal(2, PlayerLevelManager.Instance.GetCurrentLevel());
+		Assert.Equal(95 + (won ? easy.rewardExp : 20) - 100, PlayerLevelManager.Instance.GetCurrentXP());
+		NoExceptions();
 	}
 
 	static Card Make(int cost, CardRarity rarity, params Effects[] effects)

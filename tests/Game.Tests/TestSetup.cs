@@ -57,10 +57,11 @@ static class TestSetup
 		Program.RegisterScenes();
 	}
 
-	// A tap on a button: its message to the object that the path or type names, then a frame.
+	// A tap on a button: its message to the object that the path or type names (if a finger can reach it), then a frame.
 	internal static void Tap(string target, string message, object arg = null)
 	{
-		GameObject.Find(target).SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+		GameObject go = GameObject.Find(target);
+		if (Program.Reachable(go)) go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		EngineHost.Frame();
 	}
 }
