@@ -172,6 +172,13 @@ public static class Program
 		new[] { "VictoryDefeat/RankUp", "TweenScale" }, new[] { "VictoryDefeat/RankUp", "TweenAlpha" },
 		new[] { "VictoryDefeat/RankUp", "LevelUpEffects", "scale=VictoryDefeat/RankUp", "alpha=VictoryDefeat/RankUp" },
 		new[] { "VictoryDefeat", "VictoryDefeat", "currentLevelLabel=VictoryDefeat/CurrentLevel", "levelUpObject=VictoryDefeat/LevelUp", "rankUpObject=VictoryDefeat/RankUp" },
+		// The profile's avatar and castle pickers: the button prefab, the grids of copies, the avatars' scroll arrows.
+		new[] { "Prefabs/AvatarButton", "UIButton" }, new[] { "Prefabs/AvatarButton", "AvatarButtonControl" },
+		new[] { "UserAvatarSelectionPanel/Grid", "UIGrid" },
+		new[] { "UserAvatarSelectionPanel", "UserAvatarSelectionPanel", "avatarbutton=Prefabs/AvatarButton", "buttonContainer=UserAvatarSelectionPanel/Grid",
+			"arrows=UserAvatarSelectionPanel/ArrowLeft,UserAvatarSelectionPanel/ArrowRight" },
+		new[] { "UserCastleSelectionPanel/Grid", "UIGrid" },
+		new[] { "UserCastleSelectionPanel", "UserCastleSelectionPanel", "castleButton=Prefabs/AvatarButton", "buttonContainer=UserCastleSelectionPanel/Grid" },
 	};
 
 	static readonly System.Collections.Generic.Dictionary<string, GameObject> parts = new System.Collections.Generic.Dictionary<string, GameObject>();

@@ -18,9 +18,27 @@ public class ProfileTests : System.IDisposable
 	public void ARenameReachesTheHudOptionsAreKeptAndStatsComeFromTheServer()
 	{
 		CollectionTests.NewUser(6);
+		TestSetup.NoExceptions();
 		Tap("NewMainMenu", "OnProfileClicked");
 		Tap("NewProfilePanel", "OnSubmit", "  Robin  ");
+		// The avatar picker: a locked avatar tells how to unlock it, the starter is taken; then the castle picker's first (basic) castle.
+		Tap("NewProfilePanel", "OpenAvatarSelectPanel");
+		UserAvatarSelectionPanel.Instance.buttonControls[1].SendMessage("AvatarButtonHit");
+		EngineHost.Frames(30);
+		Assert.Equal("AVATAR LOCKED!", NewGenericDialog.instance.titleLabel.text);
+		Tap("NewGenericDialog", "OnOkClicked");
+		UserAvatarSelectionPanel.Instance.buttonControls[0].SendMessage("AvatarButtonHit");
+		EngineHost.Frames(30);
+		Assert.Equal(UserAvatarSelectionPanel.Instance.selectableTextures[0].name, KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY));
+		Tap("UserAvatarSelectionPanel", "OnCloseClicked");
 		Tap("NewProfilePanel", "OnCloseClicked");
+		Tap("NewMainMenu", "OnCastleSelectClicked");
+		UserCastleSelectionPanel.Instance.buttonContainer.GetChild(0).SendMessage("AvatarButtonHit");
+		EngineHost.Frames(30);
+		Assert.Equal("Basic", KeychainPrefs.GetString(DataKeys.USER_CASTLEATLAS));
+		Tap("UserCastleSelectionPanel", "OnCloseClicked");
+		Tap("NewProfilePanel", "OnCloseClicked");
+		TestSetup.NoExceptions();
 		Assert.Equal("Robin", ProfileHUDPanel.Instance.playerName.text);
 
 		Tap("NewMainMenu", "OnOptionsClicked");
