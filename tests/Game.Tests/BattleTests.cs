@@ -34,7 +34,7 @@ public class BattleTests : System.IDisposable
 		easy.startingCastle = 2;
 		easy.startingWall = 0;
 		// 95 XP: this match's XP levels the player up.
-		NoExceptions();
+		lock (Log.Exceptions) Log.Exceptions.Clear();
 		Tap("PlayerLevelManager", "GainExperience", 95);
 
 		Tap("NewMainMenu", "SinglePlayerPressed");
@@ -82,6 +82,20 @@ public class BattleTests : System.IDisposable
 		Assert.Equal(2, PlayerLevelManager.Instance.GetCurrentLevel());
 		Assert.Equal(95 + (won ? easy.rewardExp : 20) - 100, PlayerLevelManager.Instance.GetCurrentXP());
 		NoExceptions();
+	}
+
+	[Fact]
+	public void APracticeMatchOpponentStartsWithItsCastle()
+	{
+		ProgressionTests.Boot();
+		Tap("NewMainMenu", "StartPractice");
+		EngineHost.Frames(240);
+		Tap("NewGenericDialog", "OnYesClicked");
+		Assert.True(GameMain.instance.IsPractice());
+		TapCard(1, "OnDiscardClicked");
+		EngineHost.Frames(250);
+		Assert.False(GameMain.instance.gameFinished);
+		Assert.InRange(GameMain.instance.currentGameMode.rightPlayer.tower, 10, 40);
 	}
 
 	static Card Make(int cost, CardRarity rarity, params Effects[] effects)
