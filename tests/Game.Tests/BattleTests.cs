@@ -34,7 +34,6 @@ public class BattleTests : System.IDisposable
 		easy.startingCastle = 2;
 		easy.startingWall = 0;
 		// 95 XP: this match's XP levels the player up.
-		lock (Log.Exceptions) Log.Exceptions.Clear();
 		Tap("PlayerLevelManager", "GainExperience", 95);
 
 		Tap("NewMainMenu", "SinglePlayerPressed");

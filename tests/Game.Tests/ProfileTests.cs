@@ -18,8 +18,6 @@ public class ProfileTests : System.IDisposable
 	public void ARenameReachesTheHudOptionsAreKeptAndStatsComeFromTheServer()
 	{
 		CollectionTests.NewUser(6);
-		// Exceptions logged before this point (a versus start left by an earlier test) are not this test's.
-		lock (TestSetup.Log.Exceptions) TestSetup.Log.Exceptions.Clear();
 		Tap("NewMainMenu", "OnProfileClicked");
 		Tap("NewProfilePanel", "OnSubmit", "  Robin  ");
 		// The avatar picker: a locked avatar tells how to unlock it, the starter is taken; then the castle picker's first (basic) castle.
