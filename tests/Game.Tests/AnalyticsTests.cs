@@ -59,12 +59,7 @@ public class AnalyticsTests : IDisposable
 	{
 		ProgressionTests.Boot();
 		TestSetup.NoExceptions();
-		Tap("NewMainMenu", "SinglePlayerPressed");
-		Tap("NewWorldSelectPanel", "WorldButtonHit", 0);
-		Tap("NewLevelSelectPanel", "FocusLevel", 0);
-		Tap("NewLevelSelectPanel", "StartInspectedLevelAtDifficulty", 0);
-		EngineHost.Frames(240);
-		Tap("NewGenericDialog", "OnYesClicked");
+		BattleTests.StartFirstLevel();
 		NewAbstractGameHandler game = GameMain.instance.currentGameMode;
 		// The human's move: the release plays card 1, or the menu discards it.
 		BattleTests.TapCard(1, "OnDiscardClicked");

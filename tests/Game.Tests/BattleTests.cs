@@ -18,6 +18,17 @@ public class BattleTests : System.IDisposable
 		Tap("CardPopupMenu", choice);
 	}
 
+	// The first adventure level from the main menu, past its versus intro.
+	internal static void StartFirstLevel()
+	{
+		Tap("NewMainMenu", "SinglePlayerPressed");
+		Tap("NewWorldSelectPanel", "WorldButtonHit", 0);
+		Tap("NewLevelSelectPanel", "FocusLevel", 0);
+		Tap("NewLevelSelectPanel", "StartInspectedLevelAtDifficulty", 0);
+		EngineHost.Frames(240);
+		Tap("NewGenericDialog", "OnYesClicked");
+	}
+
 	static int Stars(int world, int level)
 	{
 		return KeychainPrefs.GetInt(SinglePlayerConstants.SINGLEPLAYER_WORLD + world + SinglePlayerConstants._STARS_APPEND_LEVEL + level);
@@ -36,12 +47,7 @@ public class BattleTests : System.IDisposable
 		// 95 XP: this match's XP levels the player up.
 		Tap("PlayerLevelManager", "GainExperience", 95);
 
-		Tap("NewMainMenu", "SinglePlayerPressed");
-		Tap("NewWorldSelectPanel", "WorldButtonHit", 0);
-		Tap("NewLevelSelectPanel", "FocusLevel", 0);
-		Tap("NewLevelSelectPanel", "StartInspectedLevelAtDifficulty", 0);
-		EngineHost.Frames(240);
-		Tap("NewGenericDialog", "OnYesClicked");
+		StartFirstLevel();
 		Assert.True(GameMain.instance.IsAdventure());
 		Assert.False(GameMain.instance.gameFinished);
 		Assert.Equal(energy - 1, SinglePlayerEnergyManager.Instance.CurrentEnergy, 1);
@@ -116,12 +122,7 @@ public class BattleTests : System.IDisposable
 		EngineHost.Frame();
 		EngineHost.Pause(false);
 		EngineHost.Frame();
-		Tap("NewMainMenu", "SinglePlayerPressed");
-		Tap("NewWorldSelectPanel", "WorldButtonHit", 0);
-		Tap("NewLevelSelectPanel", "FocusLevel", 0);
-		Tap("NewLevelSelectPanel", "StartInspectedLevelAtDifficulty", 0);
-		EngineHost.Frames(240);
-		Tap("NewGenericDialog", "OnYesClicked");
+		StartFirstLevel();
 		Assert.True(GameMain.instance.IsAdventure());
 		for (int card = 1; card <= 5; card++) Assert.NotNull(GameObject.Find(card.ToString()));
 		NoExceptions();
