@@ -101,6 +101,7 @@ public class BattleTests : System.IDisposable
 		EngineHost.Frames(250);
 		Assert.False(GameMain.instance.gameFinished);
 		Assert.InRange(GameMain.instance.currentGameMode.rightPlayer.tower, 10, 40);
+		NoExceptions();
 	}
 
 	// An AI match (the choose-game menu's AI tap, the first practice match's path) runs no runner's run
