@@ -285,8 +285,9 @@ public static class Program
 			}
 			// GameServicesManager's own dialog for the cloud-save question, asked before GameNew (and its
 			// load panel) exists, so it shows without the menus' fade; a child of the managers, kept with them.
-			Build("CloudSaveDialog", "NewGenericDialog").transform.parent = managers.transform;
-			GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().UseFadeTransition = false;
+			GameObject dialog = Build("CloudSaveDialog", "NewGenericDialog");
+			dialog.transform.parent = managers.transform;
+			dialog.GetComponent<NewGenericDialog>().UseFadeTransition = false;
 			// The sound manager's volumes as the scene sets them: full scale for every kind of sound.
 			SoundManager sound = GameObject.Find("Persist").GetComponent<SoundManager>();
 			sound.volumeScalingFactor = sound.voVolume = sound.environmentVolume = sound.gameVolume = sound.guiVolume = sound.musicSoundVolume = 1f;

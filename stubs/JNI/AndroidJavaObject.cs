@@ -14,7 +14,7 @@ namespace UnityEngine
 				{
 					{ "getAppID", a => Setting("GAME_APP_ID", "com.brinerex.CardGameFree") },
 					{ "getAppVersion", a => Setting("GAME_APP_VERSION", "1.0") },
-					{ "getLanguage", a => Setting("GAME_LANGUAGE", Language()) },
+					{ "getLanguage", a => Application.languageCode },
 					{ "getCountry", a => Setting("GAME_COUNTRY", Country()) }
 				}
 			}
@@ -31,12 +31,6 @@ namespace UnityEngine
 		{
 			string value = Environment.GetEnvironmentVariable(name);
 			return string.IsNullOrEmpty(value) ? fallback : value;
-		}
-
-		static string Language()
-		{
-			string lang = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
-			return string.IsNullOrEmpty(CultureInfo.CurrentCulture.Name) ? "en" : lang;
 		}
 
 		static string Country()

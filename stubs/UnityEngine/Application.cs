@@ -25,15 +25,23 @@ namespace UnityEngine
 		public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Data"); } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		// GAME_LANGUAGE (a code such as "fr"), else this machine's culture (English when it has none), by the language's English name.
-		public static SystemLanguage systemLanguage
+		// The phone's language code: GAME_LANGUAGE (such as "fr"), else this machine's culture's (English when it has none).
+		internal static string languageCode
 		{
 			get
 			{
 				string code = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
-				if (string.IsNullOrEmpty(code)) code = CultureInfo.CurrentCulture.Name == "" ? "en" : CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+				if (!string.IsNullOrEmpty(code)) return code;
+				return string.IsNullOrEmpty(CultureInfo.CurrentCulture.Name) ? "en" : CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+			}
+		}
+		// The language of that code, by its English name.
+		public static SystemLanguage systemLanguage
+		{
+			get
+			{
 				SystemLanguage lang;
-				return Enum.TryParse(CultureInfo.GetCultureInfo(code).EnglishName.Split(' ')[0], out lang) ? lang : SystemLanguage.Unknown;
+				return Enum.TryParse(CultureInfo.GetCultureInfo(languageCode).EnglishName.Split(' ')[0], out lang) ? lang : SystemLanguage.Unknown;
 			}
 		}
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }

@@ -170,6 +170,18 @@ public class CollectionTests : System.IDisposable
 		Assert.Equal(3, Count("collection", "Citadel"));
 	}
 
+	// Sells or crafts the open card twice, closes it, then salvages the extras with a yes.
+	static void TwiceThenSalvageExtras(string action)
+	{
+		CardEnchantPanel.Instance.SendMessage(action);
+		CardEnchantPanel.Instance.SendMessage(action);
+		CardEnchantPanel.Instance.SendMessage("DoneWithCard");
+		EngineHost.Frames(30);
+		NewCatalogueViewer.Instance.SendMessage("SalvageExtra");
+		NewGenericDialog.instance.SendMessage("OnYesClicked");
+		EngineHost.Frames(30);
+	}
+
 	[Fact]
 	public void SalvagingExtrasCountsTheCopiesHeldAtTheTap()
 	{
@@ -179,25 +191,13 @@ public class CollectionTests : System.IDisposable
 		DeckEditor.SaveDeckChanges();
 		// Five at the opening, two sold: none is extra.
 		OpenForgeOn("Pickpocket");
-		CardEnchantPanel.Instance.SendMessage("SellCard");
-		CardEnchantPanel.Instance.SendMessage("SellCard");
-		CardEnchantPanel.Instance.SendMessage("DoneWithCard");
-		EngineHost.Frames(30);
-		NewCatalogueViewer.Instance.SendMessage("SalvageExtra");
-		NewGenericDialog.instance.SendMessage("OnYesClicked");
-		EngineHost.Frames(30);
+		TwiceThenSalvageExtras("SellCard");
 		Assert.Equal(3, Count("collection", "Pickpocket"));
 		Assert.Equal(10, Dust);
 		// Two crafted in the same visit: both are.
 		InventoryManager.Instance.AwardCurrency(CurrencyType.EnchantDust, InventoryManager.CurrencyAwardType.Free, 40);
 		NewCatalogueViewer.Instance.deckAddControl.transform.Find("Pickpocket").gameObject.SendMessage("CardHit");
-		CardEnchantPanel.Instance.SendMessage("BuyCard");
-		CardEnchantPanel.Instance.SendMessage("BuyCard");
-		CardEnchantPanel.Instance.SendMessage("DoneWithCard");
-		EngineHost.Frames(30);
-		NewCatalogueViewer.Instance.SendMessage("SalvageExtra");
-		NewGenericDialog.instance.SendMessage("OnYesClicked");
-		EngineHost.Frames(30);
+		TwiceThenSalvageExtras("BuyCard");
 		Assert.Equal(3, Count("collection", "Pickpocket"));
 		Assert.Equal(10, Dust);
 		TestSetup.NoExceptions();
