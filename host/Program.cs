@@ -676,12 +676,17 @@ public static class Program
 				case "key": Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); EngineHost.Frame(); break;
 				case "wait": System.Threading.Thread.Sleep((int)(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) * 1000)); EngineHost.Frame(); break;
 				case "pause": EngineHost.Pause(w.Length < 2 || w[1] != "false"); EngineHost.Frame(); break;
-				case "quit": EngineHost.Pause(true); EngineHost.Quit(); Servers.Stop(); return 0;
+				case "quit": return Close();
 				default: Console.WriteLine("host: commands are send, add, frames, wait, key, pause, quit"); break;
 			}
 		}
 		EngineHost.Frames(300);
-		// A phone that closes the app pauses it first.
+		return Close();
+	}
+
+	// A phone that closes the app pauses it first; then the servers stop.
+	static int Close()
+	{
 		EngineHost.Pause(true);
 		EngineHost.Quit();
 		Servers.Stop();
