@@ -163,6 +163,8 @@ public static class Program
 		new[] { "AchievementsManager/List", "UIGridOffset" }, new[] { "AchievementsManager/List", "AchievementsList" },
 		// The practice match's opponent starts as the code's own start values (GameConstants').
 		new[] { "PracticeMatchSettings", "PracticeMatchSettings", "startingTower=20", "startingWall=10", "startingGems=5", "startingMagic=2" },
+		// Both players' start gems and magic in every card match (GameScenarios.txt's default row holds the same).
+		new[] { "GameScenarioManager", "GameScenarioManager", "player1_startGems=5", "player1_startMagic=2", "player2_startGems=5", "player2_startMagic=2" },
 		// The match's self-damage particles; the end screen's level label and its level-up and rank-up effects, with their tweens.
 		new[] { "Prefabs/SelfWallParticles", "ParticleSystem" }, new[] { "Prefabs/SelfTowerParticles", "ParticleSystem" }, new[] { "Prefabs/SelfMineParticles", "ParticleSystem" },
 		new[] { "NewVisualsCoordinator", "NewVisualsCoordinator", "selfWallParticles=Prefabs/SelfWallParticles", "selfTowerParticles=Prefabs/SelfTowerParticles",

@@ -61,10 +61,11 @@ public class AnalyticsTests : IDisposable
 		TestSetup.NoExceptions();
 		BattleTests.StartFirstLevel();
 		NewAbstractGameHandler game = GameMain.instance.currentGameMode;
-		// The human's move: the release plays card 1, or the menu discards it.
-		BattleTests.TapCard(1, "OnDiscardClicked");
+		// The human's move: a discard, which hands the turn to the AI.
+		BattleTests.Discard(1);
 		// The AI has chosen its card: the human's castle falls before its turn ends.
 		AccountTests.Until(() => game.rightPlayer.playerDeck.lastPlayed.Count > 0);
+		Assert.NotEmpty(game.rightPlayer.playerDeck.lastPlayed);
 		game.leftPlayer.tower = 0;
 		string log = AdsTests.Log(() => EngineHost.Frames(500));
 		Assert.Contains("AdventureGameCompleted {Result=Loss", log);

@@ -18,6 +18,15 @@ public class BattleTests : System.IDisposable
 		Tap("CardPopupMenu", choice);
 	}
 
+	// A discard on the first turn, whatever the draw: the slot holds a card that the human can't pay
+	// for, so the release keeps it and the menu that the tap opens sacrifices it.
+	internal static void Discard(int slot)
+	{
+		Deck hand = GameMain.instance.currentGameMode.leftPlayer.playerDeck;
+		hand.handCards[slot - 1] = hand.cardsInHand[slot - 1] = CardUtil.GetCardForName("Dragon Fire");
+		TapCard(slot, "OnDiscardClicked");
+	}
+
 	// The first adventure level from the main menu, past its versus intro.
 	internal static void StartFirstLevel()
 	{
@@ -90,14 +99,16 @@ public class BattleTests : System.IDisposable
 	}
 
 	[Fact]
-	public void APracticeMatchOpponentStartsWithItsCastle()
+	public void APracticeMatchStartsTheHumanWithTheOpponentsGemsAndMagicAndTheOpponentWithItsCastle()
 	{
 		ProgressionTests.Boot();
 		Tap("NewMainMenu", "StartPractice");
 		EngineHost.Frames(240);
 		Tap("NewGenericDialog", "OnYesClicked");
 		Assert.True(GameMain.instance.IsPractice());
-		TapCard(1, "OnDiscardClicked");
+		PlayerEntity human = GameMain.instance.currentGameMode.leftPlayer, ai = GameMain.instance.currentGameMode.rightPlayer;
+		Assert.Equal(new[] { ai.gems, ai.magic }, new[] { human.gems, human.magic });
+		Discard(1);
 		EngineHost.Frames(250);
 		Assert.False(GameMain.instance.gameFinished);
 		Assert.InRange(GameMain.instance.currentGameMode.rightPlayer.tower, 10, 40);

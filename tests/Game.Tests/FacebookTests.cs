@@ -88,7 +88,7 @@ public class FacebookTests : IDisposable
 		AccountTests.Until(() => GameMain.instance.currentGameMode is VersusGameMode);
 		Assert.Equal(bob, GameState.multiplayerSession.Opponent.UserId);
 		EngineHost.Frames(120);
-		BattleTests.TapCard(1, "OnDiscardClicked");
+		BattleTests.Discard(1);
 		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
 		Assert.Equal(bob, GameState.multiplayerSession.Game.OtherUserId);
 		TestSetup.NoExceptions();

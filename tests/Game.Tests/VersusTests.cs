@@ -75,7 +75,7 @@ public class VersusTests
 		BSGame waiting = GameState.multiplayerSession.Game;
 		Assert.Null(waiting.OtherUuid);
 		EngineHost.Frames(120);
-		BattleTests.TapCard(1, "OnDiscardClicked");
+		BattleTests.Discard(1);
 		AccountTests.Until(() => Games().Single().GetSublist() == BSGameExtensions.Sublist.TheirTurn);
 		byte[] bytes = GameState.instance.GetByteData();
 		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, Games().Single().GetSublist());
@@ -123,7 +123,7 @@ public class VersusTests
 	{
 		TestSetup.Tap("NewEmailInvitePanel", "StartGame", email);
 		EngineHost.Frames(120);
-		BattleTests.TapCard(1, "OnDiscardClicked");
+		BattleTests.Discard(1);
 	}
 
 	[Fact]
@@ -164,7 +164,7 @@ public class VersusTests
 		AccountTests.Until(() => GameState.multiplayerSession.Game == null && GameState.multiplayerSession.Opponent != null);
 		Assert.Equal(bob.Uuid, GameState.multiplayerSession.Opponent.Uuid);
 		EngineHost.Frames(60);
-		BattleTests.TapCard(1, "OnDiscardClicked");
+		BattleTests.Discard(1);
 		AccountTests.Until(() => Games().Count == 2);
 		BSGame rematch = Games().Single(g => g.Uuid != old);
 		Assert.Equal(bob.Uuid, rematch.OtherUuid);
