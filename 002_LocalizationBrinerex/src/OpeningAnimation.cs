@@ -306,6 +306,7 @@ public class OpeningAnimation : MonoBehaviour
         camArm.StopShaking();
         tileGeneratorScript.Init();
         playerScript.Init();
+        Chaser.instance.Init();
         gameHud.Init();
         playerScript.ringCollector.Init();
         Init();

@@ -180,4 +180,30 @@ public class RunnerTests : System.IDisposable
 		Assert.Equal(100000, KeychainPrefs.GetInt("bestDistance"));
 		Assert.Equal((int)rider.Distance, KeychainPrefs.GetInt("lastrundistance"));
 	}
+
+	[Fact]
+	public void ARunFromTheVersusScreenEndsAfterARunLeftWithoutInputAndTheRecordsCountBoth()
+	{
+		// Tiles (by the seed) on which the rider left alone is caught before the finish line: the catch leaves the chaser tackling.
+		Random.InitState(1);
+		PlayerController rider = Run(0);
+		Until(() => rider.dead, 6000);
+		Assert.Equal(GameOverScript.DeathType.Caught, rider.currentDeathType);
+		int first = (int)rider.Distance;
+		GameObject.Find("versusMenuView").SendMessage("OnNextClicked");
+		GameObject.Find("powerUpsMenuView").SendMessage("OnPlayClicked");
+		Until(() => !rider.dead && TileGenerator.GetInstance.startGame, 400);
+		// Swipes into the edge trip the rider until the chaser catches him.
+		for (int i = 0; i < 40 && !rider.dead; i++)
+		{
+			rider.SendMessage("onAndroidSwipe", "left");
+			EngineHost.Frames(45);
+		}
+		Until(() => rider.dead, 2000);
+		int second = (int)rider.Distance;
+		Assert.Equal(second, KeychainPrefs.GetInt("lastrundistance"));
+		Assert.Equal(Mathf.Max(first, second), KeychainPrefs.GetInt("bestDistance"));
+		Assert.Equal(first + second, KeychainPrefs.GetInt("totalDistance"));
+		TestSetup.NoExceptions();
+	}
 }
