@@ -81,14 +81,7 @@ public class ArenaTests : IDisposable
 		// A weakened opponent, so that the match ends within a few turns.
 		ai.tower = 2;
 		ai.wall = 0;
-		for (int turn = 0; turn < 60 && !GameMain.instance.gameFinished; turn++)
-		{
-			Card[] hand = human.playerDeck.handCards;
-			int slot = Array.FindIndex(hand, c => human.CanAfford(c) && c.monsterEffects.Exists(e => e.party == Party.enemy));
-			BattleTests.TapCard(slot < 0 ? 1 : slot + 1, slot < 0 ? "OnDiscardClicked" : "OnPlayClicked");
-			EngineHost.Frames(250);
-		}
-		Assert.True(GameMain.instance.gameFinished);
+		BattleTests.PlayToTheEnd(human);
 		bool won = ai.tower <= 0;
 		// The first arena match of the day pays the day's 20 coins; it waits on its panel.
 		EngineHost.Frames(300);

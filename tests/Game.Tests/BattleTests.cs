@@ -27,6 +27,29 @@ public class BattleTests : System.IDisposable
 		TapCard(slot, "OnDiscardClicked");
 	}
 
+	// Each of the human's turns until the match ends (a tap lands only once the AI's turn is over, however long
+	// its draw keeps it), among the cards in reach (not one just played, as a play-again card's): an affordable
+	// attack if there is one, else any affordable card, else discard the first.
+	internal static void PlayToTheEnd(PlayerEntity human)
+	{
+		for (int turn = 0; turn < 60 && !GameMain.instance.gameFinished; turn++)
+		{
+			for (int i = 0; i < 2000 && !GameMain.instance.CanPlay() && !GameMain.instance.gameFinished; i++) EngineHost.Frame();
+			if (GameMain.instance.gameFinished) break;
+			Card[] hand = human.playerDeck.handCards;
+			int slot = -1, first = -1;
+			for (int i = 0; i < hand.Length; i++)
+			{
+				if (hand[i] == null || !Program.Reachable(GameObject.Find((i + 1).ToString()))) continue;
+				if (first < 0) first = i;
+				if (human.CanAfford(hand[i]) && (slot < 0 || hand[i].monsterEffects.Exists(e => e.party == Party.enemy))) slot = i;
+			}
+			TapCard((slot < 0 ? first : slot) + 1, slot < 0 ? "OnDiscardClicked" : "OnPlayClicked");
+			EngineHost.Frames(250);
+		}
+		Assert.True(GameMain.instance.gameFinished);
+	}
+
 	// The first adventure level from the main menu, past its versus intro.
 	internal static void StartFirstLevel()
 	{
@@ -74,19 +97,7 @@ public class BattleTests : System.IDisposable
 		TapCard(2, "OnPlayClicked");
 		EngineHost.Frames(250);
 
-		// Each turn: an affordable attack if there is one, else any affordable card, else discard the first.
-		for (int turn = 0; turn < 60 && !GameMain.instance.gameFinished; turn++)
-		{
-			Card[] hand = human.playerDeck.handCards;
-			int slot = -1;
-			for (int i = 0; i < hand.Length; i++)
-			{
-				if (human.CanAfford(hand[i]) && (slot < 0 || hand[i].monsterEffects.Exists(e => e.party == Party.enemy))) slot = i;
-			}
-			TapCard(slot < 0 ? 1 : slot + 1, slot < 0 ? "OnDiscardClicked" : "OnPlayClicked");
-			EngineHost.Frames(250);
-		}
-		Assert.True(GameMain.instance.gameFinished);
+		PlayToTheEnd(human);
 		EngineHost.Frames(600);
 		bool won = ai.tower <= 0;
 		// The level-up fills the energy; the win pays the level's coins and a star, a loss 5 coins.
