@@ -78,9 +78,11 @@ public class ArenaTests : IDisposable
 		Assert.Equal(4f, ArenaEnergyManager.instance.CurrentEnergy, 2);
 		PlayerEntity human = GameMain.instance.currentGameMode.leftPlayer, ai = GameMain.instance.currentGameMode.rightPlayer;
 		Assert.Equal(new[] { 20, 10, 20, 10 }, new[] { human.tower, human.wall, ai.tower, ai.wall });
-		// A weakened opponent, so that the match ends within a few turns.
+		// A weakened opponent and an attack in the first hand, so that the match ends on the first move (both
+		// players may build for ever: only a fallen castle ends a match).
 		ai.tower = 2;
 		ai.wall = 0;
+		human.playerDeck.handCards[0] = human.playerDeck.cardsInHand[0] = CardUtil.GetCardForName("Fire Arrows");
 		BattleTests.PlayToTheEnd(human);
 		bool won = ai.tower <= 0;
 		// The first arena match of the day pays the day's 20 coins; it waits on its panel.
