@@ -82,7 +82,7 @@ public class ArenaTests : IDisposable
 		// players may build for ever: only a fallen castle ends a match).
 		ai.tower = 2;
 		ai.wall = 0;
-		human.playerDeck.handCards[0] = human.playerDeck.cardsInHand[0] = CardUtil.GetCardForName("Fire Arrows");
+		BattleTests.Deal(human, 1, "Fire Arrows");
 		BattleTests.PlayToTheEnd(human);
 		bool won = ai.tower <= 0;
 		// The first arena match of the day pays the day's 20 coins; it waits on its panel.

@@ -18,12 +18,17 @@ public class BattleTests : System.IDisposable
 		Tap("CardPopupMenu", choice);
 	}
 
+	// A card of the player's choice in a slot (counted as TapCard counts) of a full hand, in both of the deck's rows.
+	internal static void Deal(PlayerEntity player, int slot, string card)
+	{
+		player.playerDeck.handCards[slot - 1] = player.playerDeck.cardsInHand[slot - 1] = CardUtil.GetCardForName(card);
+	}
+
 	// A discard on the first turn, whatever the draw: the slot holds a card that the human can't pay
 	// for, so the release keeps it and the menu that the tap opens sacrifices it.
 	internal static void Discard(int slot)
 	{
-		Deck hand = GameMain.instance.currentGameMode.leftPlayer.playerDeck;
-		hand.handCards[slot - 1] = hand.cardsInHand[slot - 1] = CardUtil.GetCardForName("Dragon Fire");
+		Deal(GameMain.instance.currentGameMode.leftPlayer, slot, "Dragon Fire");
 		TapCard(slot, "OnDiscardClicked");
 	}
 
@@ -87,8 +92,8 @@ public class BattleTests : System.IDisposable
 		Assert.Equal(2, ai.tower);
 		Assert.Equal(5, human.playerDeck.cardsInHand.Count);
 		// A play-again card: its slot is empty for the second turn; then a card that costs our own wall too.
-		human.playerDeck.handCards[0] = human.playerDeck.cardsInHand[0] = CardUtil.GetCardForName("Quick Repair");
-		human.playerDeck.handCards[1] = human.playerDeck.cardsInHand[1] = CardUtil.GetCardForName("Reckless Charge");
+		Deal(human, 1, "Quick Repair");
+		Deal(human, 2, "Reckless Charge");
 		TapCard(1, "OnPlayClicked");
 		EngineHost.Frames(250);
 		TapCard(1, "OnPlayClicked");
