@@ -9,19 +9,25 @@ public class PZAndroid :  MonoBehaviour {
 
 	public static void SetEnabled(bool enabled)
 	{
-		new AndroidJavaClass("com.packetzoom.speed.PacketZoomClient").CallStatic("setEnabled", enabled);
+		using (AndroidJavaClass client = new AndroidJavaClass("com.packetzoom.speed.PacketZoomClient"))
+			client.CallStatic("setEnabled", enabled);
 	}
 
 	public static void Init(string appId, string apiKey)
 	{
-		new AndroidJavaClass("com.packetzoom.speed.PacketZoomClient").CallStatic("init", new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity"), appId, apiKey);
+		using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
+		using (AndroidJavaClass client = new AndroidJavaClass("com.packetzoom.speed.PacketZoomClient"))
+			client.CallStatic("init", activity, appId, apiKey);
 	}
 
 	public static void EnableDebugLogs()
 	{
 		// The level is read as a Java static object, not as a number.
-		AndroidJavaObject debugLogs = new AndroidJavaClass("com.packetzoom.speed.PZLogLevel").GetStatic<AndroidJavaObject>("pzlogDEBUG1");
-		new AndroidJavaClass("com.packetzoom.speed.PacketZoomClient").CallStatic("setLogLevel", debugLogs);
+		using (AndroidJavaClass level = new AndroidJavaClass("com.packetzoom.speed.PZLogLevel"))
+		using (AndroidJavaObject debugLogs = level.GetStatic<AndroidJavaObject>("pzlogDEBUG1"))
+		using (AndroidJavaClass client = new AndroidJavaClass("com.packetzoom.speed.PacketZoomClient"))
+			client.CallStatic("setLogLevel", debugLogs);
 	}
 
 }
