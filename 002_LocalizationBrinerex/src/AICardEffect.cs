@@ -55,7 +55,7 @@ public class AICardEffect : MonoBehaviour {
             ListHelper.Shuffle<int>(indexesToPlay);
         }
 
-        int orderIdx = currIdx;
+        int orderIdx = indexesToPlay[currIdx];
         currIdx++;
         Transform chosenCardTransform = CardHandler.instance.aiCardPlaceholders[orderIdx];
 
