@@ -378,7 +378,7 @@ public class AIHandler : NewAbstractGameHandler
                     + ", draws = " + draws
                     + ", max rounds = " + maxRounds
                     + ", min rounds = " + minRounds
-                    + ", avg rounds = " + totalRounds / testsDone);
+                    + ", avg rounds = " + totalRounds / (testsDone - 1));
                 Debug.Log("Left Build Wins: " + leftBuildWins + ", Destroy Wins: " + leftDestroyWins);
                 Debug.Log("Right Build Wins: " + rightBuildWins + ", Destroy Wins: " + rightDestroyWins);
             }
@@ -397,13 +397,13 @@ public class AIHandler : NewAbstractGameHandler
             }
             else
             {
-                YerdyLogSingleWin(!(gameOverState == GameOverConditions.WIN));
-                VictoryDefeat.instance.Show(!(gameOverState == GameOverConditions.WIN), true, string.Empty, gameState, false, false, false);
+                YerdyLogSingleWin(gameOverState == GameOverConditions.LOSE);
+                VictoryDefeat.instance.Show(gameOverState == GameOverConditions.LOSE, true, string.Empty, gameState, false, false, false);
             }
             SetCurrentPlayer(Turn.NA);
             if (GameMain.instance.IsAdventure())
             {
-                if (gameOverState == GameOverConditions.WIN && prevPlayer == leftPlayer)
+                if ((gameOverState == GameOverConditions.WIN && prevPlayer == leftPlayer) || (gameOverState == GameOverConditions.LOSE && prevPlayer == rightPlayer))
                 {
                     NewWorldSelectPanel.instance.FinishedAdventureMatch(true);
                 }
