@@ -270,7 +270,8 @@ public class AchievementsManager : MonoBehaviour
 				return false;
 			}
 			
-			CheckAchievement(AchievementForCode(achievementCode), 1, false);
+			Achievement details = AchievementForCode(achievementCode);
+			CheckAchievement(details, Mathf.Max(details.targetEventCount - GetProgressCount(details), 0), false);
 			return true;
 		}
 		else
@@ -351,7 +352,7 @@ public class AchievementsManager : MonoBehaviour
 	void ReportAchievement(Achievement details)
 	{
 		int currCount = KeychainPrefs.GetInt (details.code + countSuffix);
-		ReportAchievement (details, currCount / details.targetEventCount);
+		ReportAchievement (details, (float)currCount / details.targetEventCount);
 	}
 	
 	void ReportAchievement(Achievement achievement, float prct)
