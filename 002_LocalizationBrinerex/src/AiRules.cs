@@ -178,7 +178,7 @@ public abstract class AiRules {
 			Card c = handToUse[ret]; //save typing;
 			
 			for (int j = 0; j < c.monsterEffects.Count; ++j) {
-				if ((c.monsterEffects[j].party == Party.Player && c.monsterEffects[j].resourceType == ResourceType.Tower && c.monsterEffects[j].action == ActionType.Subtract && c.monsterEffects[j].quantity >= aiPlayer.tower) || (c.monsterEffects[j].resourceType == ResourceType.Health && c.monsterEffects[j].action == ActionType.Subtract && c.monsterEffects[j].quantity >= (aiPlayer.tower + aiPlayer.wall))) {
+				if ((c.monsterEffects[j].party == Party.Player && c.monsterEffects[j].resourceType == ResourceType.Tower && c.monsterEffects[j].action == ActionType.Subtract && c.monsterEffects[j].quantity >= aiPlayer.tower) || (c.monsterEffects[j].party == Party.Player && c.monsterEffects[j].resourceType == ResourceType.Health && c.monsterEffects[j].action == ActionType.Subtract && c.monsterEffects[j].quantity >= (aiPlayer.tower + aiPlayer.wall))) {
 					return -1;
 				}
 			}
@@ -322,7 +322,7 @@ public abstract class AiRules {
 			Card c = handTempCopy[i];
 			
 			if ((int)c.cardRarity > rarestRarity) {
-				ret = i;
+				ret = handToUse.IndexOf(c);
 				rarestRarity = (int)c.cardRarity;
 				
 				if (dumbdown) {
