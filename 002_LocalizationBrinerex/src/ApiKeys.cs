@@ -83,6 +83,8 @@ public class ApiKeys : ScriptableObject
 	private static bool IS_TABLET()
 	{
 		float pixelsPerInch = Screen.dpi;
+		if(pixelsPerInch <= 0.0f)
+			return false;
 		float rawScreenWidth = Screen.width;
 
 		// We need to utilize the screen's supported dpi in order to find out the pixels we need given the dp of
@@ -97,7 +99,7 @@ public class ApiKeys : ScriptableObject
 
 		// Example at 320 dpi: banner 1456 px, cutoff 160 px, threshold 1456 - 320 = 1136, so a
 		// 1536-px-wide screen counts as a tablet and a 1080-px one does not. If Screen.dpi reads
-		// 0, the threshold is 0 and every screen passes.
+		// 0 or less, the device is treated as a phone.
 		return rawScreenWidth >= rawBannerWidth - (rawAllowedCutoff * 2.0);
 	}
 
