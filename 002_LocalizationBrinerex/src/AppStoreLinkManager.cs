@@ -84,7 +84,7 @@ public class AppStoreLinkManager : MonoBehaviour
 		while (n > 1)
         {
 			n--;
-			int k = UnityEngine.Random.Range(0, n);
+			int k = UnityEngine.Random.Range(0, n + 1);
 			object value = linksList[k];
 			linksList[k] = linksList[n];
 			linksList[n] = value;
