@@ -94,6 +94,7 @@ public abstract class BSBaseService : MonoBehaviour
         if (running)
         {
             running = false;
+            StopAllCoroutines();
 
             if (destroyWhenFinished)
             {
@@ -398,7 +399,7 @@ public abstract class BSBaseService : MonoBehaviour
     {
         // Check JSON
         string contentType = response.headers.Get("Content-Type");
-        if (contentType != "application/json")
+        if (contentType == null || !string.Equals(contentType.Split(';')[0].Trim(), "application/json", StringComparison.OrdinalIgnoreCase))
         {
             return false;
         }
