@@ -68,7 +68,7 @@ public class BSEvent
     };
   }
 
-  public string ToString(){
+  public override string ToString(){
     return "Event " + eventKey + " (" + eventUuid + "), seconds remain: " + secondsRemaining + ", seconds to start: " + secondsToStart + ", count:" + count + ", target:" + target;
   }
 
