@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 public static class BSGameExtensions {
 
@@ -53,7 +54,7 @@ public static class BSGameExtensions {
 			return null;
 		}
 		float timeDifference = 0;
-		if (float.TryParse(game.ShortData, out timeDifference)) {
+		if (float.TryParse(game.ShortData, NumberStyles.Float, CultureInfo.InvariantCulture, out timeDifference)) {
 			string myUuid = BSUserManager.Instance.CurrentUser.Uuid;
 			if (myUuid == game.UuidOne) {
 				return FloatFormatter.FormatTime(timeDifference);
@@ -72,6 +73,9 @@ public static class BSGameExtensions {
 			now = DateTime.UtcNow;
 		}
 		DateTime last = game.LastTurnAt;
+		if (last.Kind == DateTimeKind.Local) {
+			last = last.ToUniversalTime();
+		}
 		return (int)now.Subtract(last).TotalSeconds;
 	}
 
@@ -81,7 +85,7 @@ public static class BSGameExtensions {
 		}
 		float timeDifference = 0;
 
-		if (float.TryParse(game.ShortData, out timeDifference)) {
+		if (float.TryParse(game.ShortData, NumberStyles.Float, CultureInfo.InvariantCulture, out timeDifference)) {
 			return timeDifference;
 		}
 		return 0f;
@@ -94,7 +98,7 @@ public static class BSGameExtensions {
 		}
 		float timeDifference = 0;
 		
-		if (float.TryParse(game.ShortData, out timeDifference)) {
+		if (float.TryParse(game.ShortData, NumberStyles.Float, CultureInfo.InvariantCulture, out timeDifference)) {
 			string myUuid = BSUserManager.Instance.CurrentUser.Uuid;
 			if (myUuid == game.UuidOne) {
 				return timeDifference;
@@ -136,6 +140,9 @@ public static class BSGameExtensions {
 	public static string GetLastUpdatedString(this BSGame game) {
 		DateTime now = DateTime.UtcNow;
 		DateTime last = game.LastTurnAt;
+		if (last.Kind == DateTimeKind.Local) {
+			last = last.ToUniversalTime();
+		}
 		TimeSpan elapsed = now.Subtract(last);
 		if (elapsed < new TimeSpan(0, -5, 0)) {
 			// Ignoring updates that seem too futuristic
