@@ -22,8 +22,9 @@ public class BackButtonManager : MonoBehaviour {
 		if (Input.GetKeyUp(KeyCode.Escape)) {
 
 			if(popupBackButtonDel != null) {
-				popupBackButtonDel();
+				System.Action del = popupBackButtonDel;
 				popupBackButtonDel = null;
+				del();
 				return;
 			}
 
