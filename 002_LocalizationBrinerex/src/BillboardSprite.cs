@@ -60,7 +60,7 @@ public class BillboardSprite : MonoBehaviour
     void Update()
     {
         UtilScript.Log("I am on " + transform.parent.name);
-        if (!myTile.available)
+        if (myTile != null && !myTile.available)
         {
             transform.LookAt(Camera.main.transform);
 
