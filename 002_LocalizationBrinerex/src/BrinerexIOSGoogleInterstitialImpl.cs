@@ -84,6 +84,7 @@ public class BrinerexIOSGoogleInterstitialImpl : MonoBehaviour, IBrinerexInterst
 			Debug.Log("BrinerexInterstitialManager - wait 20 before mopub interstitial request... ");
 			yield return new WaitForSeconds (30f);
 			Debug.Log("BrinerexInterstitialManager - request mopub interstitial now... ");
+			RequestInterstitial ();
 		}
 
 		// -- interstitial events
