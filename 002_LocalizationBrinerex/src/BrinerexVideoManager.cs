@@ -58,6 +58,23 @@ public class BrinerexVideoManager : MonoBehaviour
 		StartCoroutine (Init ());
 	}
 
+	private void OnDestroy()
+	{
+		if (instance != this)
+		{
+			return;
+		}
+		MoPubManager.onRewardedVideoLoadedEvent -= OnRewardedLoaded;
+		MoPubManager.onRewardedVideoFailedEvent -= OnRewardedFailed;
+		MoPubManager.onRewardedVideoExpiredEvent -= OnRewardedExpired;
+		MoPubManager.onRewardedVideoFailedToPlayEvent -= OnRewardedFailedToPlay;
+		MoPubManager.onRewardedVideoReceivedRewardEvent -= OnRewardedReward;
+		MoPubManager.onRewardedVideoClosedEvent -= OnRewardedClosed;
+		MoPubManager.onRewardedVideoShownEvent -= OnRewardedShown;
+		hasInit = false;
+		instance = null;
+	}
+
 	
 	private IEnumerator Init() 
 	{		
@@ -77,8 +94,6 @@ public class BrinerexVideoManager : MonoBehaviour
 			MoPubManager.onRewardedVideoShownEvent += OnRewardedShown;
 			// unitID depends on the screen resolution and is used by every request and show.
 			unitID = ApiKeys.Instance.MOPUB_REWARDED_ID (Screen.currentResolution);
-			
-			hasInit = false;
 		}
 		
 		yield return null;
@@ -117,6 +132,8 @@ public class BrinerexVideoManager : MonoBehaviour
 		if (mopubVideoReady)
 		{
 			Debug.LogError("BrinerexVideoManager - Showing rewarded video...");
+			onrewardedrewardfirst = false;
+			onrewardedclosedfirst = false;
 			MoPub.showRewardedVideo(unitID);
 			watchingad = true;
 			// The video is used up when shown; the next request is made on close or in
