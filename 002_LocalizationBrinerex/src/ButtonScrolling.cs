@@ -40,7 +40,7 @@ public class ButtonScrolling : MonoBehaviour {
 		{
 			mStartOnElement = value;
 			currentElement = mStartOnElement;
-			UpdatePosition();
+			StartCoroutine(UpdatePosition());
 		}
 	}
 	
@@ -84,7 +84,7 @@ public class ButtonScrolling : MonoBehaviour {
 			}
 		}
 		else {
-			if (scrollPanel.transform.localPosition.y < -1 * (grid.cellHeight * (numberOfItems-1)))
+			if (scrollPanel.transform.localPosition.y > -1 * (grid.cellHeight * (numberOfItems-1)))
 			{
 				scrollPanel.MoveRelative(new Vector3(0, grid.cellHeight * -1, 0));
 			} 
