@@ -110,7 +110,7 @@ public class CardAddControl : MonoBehaviour
         public void UpdateCard (string name, int num, int numInDeck, bool updatingCollection)
         {
                 for (int i = 0; i < transform.childCount; i++) {
-                        if (transform.GetChild (i).name.Contains (name)) {
+                        if (transform.GetChild (i).name.Equals (name)) {
                                 transform.GetChild (i).GetComponent<SimpleCardView> ().SetupCard (name, num, numInDeck, updatingCollection);
                         }
                 }
