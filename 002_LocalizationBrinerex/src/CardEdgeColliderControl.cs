@@ -14,10 +14,10 @@ public class CardEdgeColliderControl : MonoBehaviour
 		public void SetCollidersActive (bool LCollider, bool RCollider)
 		{
 				if (leftCollider) {
-						leftCollider.enabled = false;
+						leftCollider.enabled = LCollider;
 				}
 				if (rightCollider) {
-						rightCollider.enabled = false;
+						rightCollider.enabled = RCollider;
 				}
 		}
 }
