@@ -66,7 +66,7 @@ public class CardEffect : MonoBehaviour {
 		myTweenScale.Play(forward);
 		myTweenScale.Reset();
 		
-		StartCoroutine(DelayParticles(playedCardParticles, myTweenScale.duration*0.7f*GameSpeedController.speedModifier));
+		StartCoroutine(DelayParticles(playedCardParticles, myTweenScale.duration*0.7f));
 		
 		return myTweenScale.duration;
 	}
@@ -77,16 +77,16 @@ public class CardEffect : MonoBehaviour {
 		
 		mySpin.doSpin = true;
 		
-		StartCoroutine(DelayParticles(discardedCardParticles, myTweenScale.duration*0.7f*GameSpeedController.speedModifier));
+		StartCoroutine(DelayParticles(discardedCardParticles, myTweenScaleDur*0.7f*GameSpeedController.speedModifier));
 		
-		return myTweenScale.duration;
+		return myTweenScaleDur*GameSpeedController.speedModifier;
 	}
 	
 	IEnumerator DelayParticles(MenuParticles particle, float waitTime) {
 		yield return new WaitForSeconds(waitTime);
 		
 		SoundManager.GetInstance.PlaySoundFromResources("Sounds/Arcomage/sacrifice", SoundManager.SoundType.GameSounds);
-		if (discardedCardParticles != null) {
+		if (particle != null) {
 			Vector3 target = transform.position;
 			target.z -= 0.1f;
 			if (particle) {
