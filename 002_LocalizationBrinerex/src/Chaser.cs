@@ -298,6 +298,7 @@ public class Chaser : MonoBehaviour
         else if (gnomeHerd)
         {
             player.currentDeathType = GameOverScript.DeathType.GnomeInvasion;
+            player.GameOver(true);
         }
         else
         {
