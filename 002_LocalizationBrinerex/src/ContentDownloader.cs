@@ -191,6 +191,7 @@ public class ContentDownloader : IDisposable
 			string[] fields = line.Split((char[])null);
 			if(fields.Length < 3)
 			{
+				reader.Close();
 				return null;
 			}
 			
@@ -208,6 +209,7 @@ public class ContentDownloader : IDisposable
 			}
 			catch(FormatException)
 			{
+				reader.Close();
 				return null;
 			}
 			
