@@ -62,8 +62,8 @@ public class CounterObject : MonoBehaviour
         }
         else
         {
-            completeObject.SetActive(false);
-            incompleteObject.SetActive(true);
+            completeObject.SetActive(true);
+            incompleteObject.SetActive(false);
 
             countLabel.text = "6/6";
         }
