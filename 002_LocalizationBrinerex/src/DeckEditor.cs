@@ -24,8 +24,8 @@ public static class DeckEditor
 
     public static void LoadDeck(string deckName)
     {
-        bool encrypted = useEncryption && deckName == GameConstants.MainUserDeckName && userDeckEncrypted ||
-            deckName == GameConstants.MainUserCollectionName && userCollectionEncrypted;
+        bool encrypted = useEncryption && (deckName == GameConstants.MainUserDeckName && userDeckEncrypted ||
+            deckName == GameConstants.MainUserCollectionName && userCollectionEncrypted);
         try
         {
             loadedDeck = null;
@@ -59,7 +59,8 @@ public static class DeckEditor
             }
 
             Debug.LogError("[LoadDeck] - Failed to load deck " + deckName + ", error " + e.Message);
-            loadedDeck = (RawDeck)SerializationUtil.BinaryDeserializeTextFile("Decks/default");
+            if (loadedDeck == null)
+                loadedDeck = (RawDeck)SerializationUtil.BinaryDeserializeTextFile("Decks/default");
             currentDeckName = deckName;
         }
     }
@@ -84,8 +85,8 @@ public static class DeckEditor
         try
         {
             deck = null;
-            bool encrypted = useEncryption && deckName == GameConstants.MainUserDeckName && userDeckEncrypted ||
-                deckName == GameConstants.MainUserCollectionName && userCollectionEncrypted;
+            bool encrypted = useEncryption && (deckName == GameConstants.MainUserDeckName && userDeckEncrypted ||
+                deckName == GameConstants.MainUserCollectionName && userCollectionEncrypted);
             if (KeychainPrefs.HasKey(DataKeys.DECK_EDITED + deckName))
             {
                 Debug.Log("[DeckEditor] - FetchPersistantDeck, get players deck: " + deckName);
@@ -198,7 +199,7 @@ public static class DeckEditor
     {
         int AmountOfDiscoveredCards = KeychainPrefs.GetInt(DataKeys.Discovered_Cards_Key, 0);
         string DiscoveredCardNames = KeychainPrefs.GetString(DataKeys.Discovered_Cards_String_Key, " ");
-        if (!DiscoveredCardNames.Contains(CardName))
+        if (!(DiscoveredCardNames + " ").Contains(" " + CardName + " "))
         {
             AmountOfDiscoveredCards++;
             DiscoveredCardNames = DiscoveredCardNames + " " + CardName;
@@ -216,7 +217,7 @@ public static class DeckEditor
             return;
         foreach (RawDeckCard _card in loadedDeck.cardsInDeck)
         {
-            if (_card.countInDeck > 0 && !DiscoveredCardNames.Contains(_card.cardName))
+            if (_card.countInDeck > 0 && !(DiscoveredCardNames + " ").Contains(" " + _card.cardName + " "))
             {
                 UnDiscoveredCount++;
                 DiscoveredCardNames = DiscoveredCardNames + " " + _card.cardName;
@@ -263,6 +264,6 @@ public static class DeckEditor
             StorageConstants.SerializeAndStoreObject(deck, Application.persistentDataPath + "/" + deck.deckName + "_c", false);
         
         // save to preferences too, to check if a user deck was edited and needs saving
-        KeychainPrefs.SetInt(DataKeys.DECK_EDITED + currentDeckName, 1);
+        KeychainPrefs.SetInt(DataKeys.DECK_EDITED + deck.deckName, 1);
 	}
 }
