@@ -16,6 +16,7 @@ public class DynamicTextureHandler : MonoBehaviour
     private static Dictionary<string, int> textureRefCounts = new Dictionary<string, int>();
     private static Dictionary<string, Texture2D> pathToTexture = new Dictionary<string, Texture2D>();
     private static Texture2D dummyTex;
+    private bool holdsTexture;
     
     public static Texture2D GetTexture(string texPath)
     {
@@ -76,17 +77,22 @@ public class DynamicTextureHandler : MonoBehaviour
                 stretch = bgUiTexture.gameObject.GetComponent<UIStretch>();
             }
             bgUiTexture.mainTexture = GetTexture(bgTexturePath);
+            holdsTexture = true;
             StretchBgIfNecessary();
         }
     }
     
     void OnDisable()
     {
-        if (!string.IsNullOrEmpty(bgTexturePath))
+        if (holdsTexture && !string.IsNullOrEmpty(bgTexturePath))
         {
             // Cleared before the release so this UITexture does not keep the texture loaded.
-            bgUiTexture.mainTexture = null;
+            if (bgUiTexture != null)
+            {
+                bgUiTexture.mainTexture = null;
+            }
             RemoveTexture(bgTexturePath);
+            holdsTexture = false;
         }
     }
     
