@@ -77,11 +77,23 @@ public class EventPanel : NewPanelParent
 
     bool switchInvoked = false;
 
+    private string globalTitleTemplate = null;
+    private string fullPersonalTemplate = null;
+
     public static Dictionary<string, EventPanel> instancesSmall = new Dictionary<string, EventPanel>();
     public static Dictionary<string, EventPanel> instancesFull = new Dictionary<string, EventPanel>();
 
     void Awake()
     {
+        if (globalTitleLabel != null)
+        {
+            globalTitleTemplate = globalTitleLabel.text;
+        }
+        if (fullPersonalBody != null)
+        {
+            fullPersonalTemplate = fullPersonalBody.text;
+        }
+
         Dictionary<string, EventPanel> instances = instancesSmall;
         if (isFullScreen)
         {
@@ -356,6 +368,7 @@ public class EventPanel : NewPanelParent
         Debug.LogError("Show Event " + currEvent.eventUuid);
 
         currentEvent = currEvent;
+        switchInvoked = false;
 
         if (requiredToBeShowingPanel != null && !requiredToBeShowingPanel.isShowing && !requiredToBeShowingPanel.willShow)
         {
@@ -581,14 +594,14 @@ public class EventPanel : NewPanelParent
             
             if (fullPersonalBody != null)
             {
-                string fp = fullPersonalBody.text;
+                string fp = fullPersonalTemplate;
                 fp = fp.Replace("XXX", UtilScript.FormatNumber(currentEvent.target));
                 fullPersonalBody.text = fp;
             }
             
             if (globalTitleLabel != null)
             {
-                string gp = globalTitleLabel.text;
+                string gp = globalTitleTemplate;
                 gp = gp.Replace("XXX", UtilScript.FormatNumber(currentEvent.target));
                 globalTitleLabel.text = gp;
             }
