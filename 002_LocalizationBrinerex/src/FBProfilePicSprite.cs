@@ -5,6 +5,7 @@ using P31RestKit;
 public class FBProfilePicSprite : MonoBehaviour
 {
 	private SpriteSharesSheet sprite;
+	private WWW currentRequest;
 	private Texture2D _currentTexture;
 	private Texture2D currentTexture
 	{
@@ -28,12 +29,23 @@ public class FBProfilePicSprite : MonoBehaviour
 	
 	protected void OnDestroy()
 	{
+		DisposeRequest();
 		currentTexture = null;
+	}
+	
+	private void DisposeRequest()
+	{
+		if(currentRequest != null)
+		{
+			currentRequest.Dispose();
+			currentRequest = null;
+		}
 	}
 	
 	public void LoadImage(string url)
 	{
 		StopAllCoroutines();
+		DisposeRequest();
 		
 		if(url == null)
 		{
@@ -50,6 +62,7 @@ public class FBProfilePicSprite : MonoBehaviour
 		Debug.Log("Loading Image URL: " + url);
 		
 		WWW request = new WWW(url);
+		currentRequest = request;
 		yield return request;
 		
 		if(request.error == null)
@@ -61,5 +74,7 @@ public class FBProfilePicSprite : MonoBehaviour
 			Debug.Log("Loading Image URL: "+request.error);
 			currentTexture = null;
 		}
+		
+		DisposeRequest();
 	}
 }
