@@ -156,6 +156,7 @@ public class FacebookFetchFriendsService : MonoBehaviour {
 				    return new FacebookLocalUser(user, (string)rawEmail);
                 }
             }
+            return new FacebookLocalUser(user, null);
 		}
 		return null;
 	}
