@@ -275,6 +275,7 @@ public class FacebookOpponentsPanel : NewPanelParent {
 	
 	private void FetchFriendsFailedWithError(string error)
 	{
+		currentErrorMessage = error;
 		loadingFriends = false;
 		loadingPanel.SetActive(false);
 		RefreshView();
@@ -295,6 +296,8 @@ public class FacebookOpponentsPanel : NewPanelParent {
 	public void UpdateState(bool refreshingFriends, string errorMessage)
 	{		
 		bool changedLoading = refreshingFriends != loading;
+		
+		errorLabel.text = string.IsNullOrEmpty(errorMessage) ? string.Empty : errorMessage;
 		
 		loading = refreshingFriends;
 		
