@@ -23,6 +23,9 @@ public class FancyTextEffect : MonoBehaviour {
 	}
 	
 	public void ShowFancyText (string textToShow, float textSize, Color textColor, float timeToShow, bool doScaleTween, bool doFadeTween, bool doSpinTween) {
+		StopAllCoroutines();
+		mySpin.doSpin = false;
+		transform.localRotation = Quaternion.identity;
 		myLabel.text = string.Empty;
 		myLabel.transform.localScale = textSize * Vector3.one;
 		myLabel.color = textColor;
