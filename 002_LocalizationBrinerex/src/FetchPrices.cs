@@ -167,6 +167,7 @@ public class FetchPrices : FetchService {
 
             prodNameToPrice = new Dictionary<string, CloudProduct>();
             sectionsWithSales = new List<string>();
+            anySales = false;
             Dictionary<string, System.Object> dict = MiniJSON.Json.Deserialize(finalString) as Dictionary<string, System.Object>;
 
             if (dict == null) {
@@ -179,6 +180,7 @@ public class FetchPrices : FetchService {
                 foreach (string key in saleIconDict.Keys) {
                     if (Convert.ToInt32(saleIconDict[key]) == 1) {
                         sectionsWithSales.Add(key);
+                        anySales = true;
                     }
                 }
             }
@@ -268,6 +270,9 @@ public class FetchPrices : FetchService {
             }
             prod.productName = ParseJsonString(prodDict, "name");
             prod.isSaleActive = ParseJsonBool(prodDict, "saleActive");
+            if (prod.isSaleActive) {
+                anySales = true;
+            }
             prod.isFeatured = ParseJsonBool(prodDict, "isFeatured");
             prod.priceString = ParseJsonString(prodDict, "priceText");
             prod.saleDesc = ParseJsonString(prodDict, "saleDesc");
