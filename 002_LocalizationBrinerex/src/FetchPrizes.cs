@@ -82,10 +82,12 @@ public class FetchPrizes : FetchService {
         {
             del(contents);
         }
-        else
-        {
-            prizeDataDelegate = prizeDataDelegate + del;
-        }
+        prizeDataDelegate = prizeDataDelegate + del;
+    }
+
+    public void RemovePrizeDataDelegate(PrizeDataDelegate del)
+    {
+        prizeDataDelegate = prizeDataDelegate - del;
     }
 
 	private void Delegate(){

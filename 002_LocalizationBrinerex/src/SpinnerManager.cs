@@ -145,6 +145,10 @@ public class SpinnerManager : MonoBehaviour
 
     void OnDestroy()
     {
+        if (FetchPrizes.GetInstance != null)
+        {
+            FetchPrizes.GetInstance.RemovePrizeDataDelegate(ParsePrizes);
+        }
     }
 
     public void Connect()
