@@ -203,7 +203,11 @@ public abstract class FetchService : MonoBehaviour{
 			StartCoroutine(TimeOut(timeOut));
 			WWW www = new WWW(url);
 			StartCoroutine(WaitForRequest(www, !usedDefault));
-		} catch(Exception) {}
+		} catch(Exception e) {
+			downloadingVersion = null;
+			didTimeOut = true;
+			UtilScript.LogError(name + ": Error starting download: " + e.Message);
+		}
 	}
 	
 	private IEnumerator TimeOut(float timeout) {
