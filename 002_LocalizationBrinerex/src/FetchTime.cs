@@ -117,7 +117,7 @@ public class FetchTime : MonoBehaviour
 	
 	public DateTime GetNtpTime()
 	{
-		if (!ntpError.HasValue && gameObject.active)
+		if (!ntpError.HasValue)
 		{
 			return DateTime.MinValue;
 		}
@@ -126,7 +126,7 @@ public class FetchTime : MonoBehaviour
 
 	public bool NtpAvailable()
 	{
-		if (!ntpError.HasValue && gameObject.active)
+		if (!ntpError.HasValue)
 		{
 			return false;
 		}
@@ -135,7 +135,7 @@ public class FetchTime : MonoBehaviour
 
 	public DateTime GetNtpUtcTime()
 	{
-		if (!ntpError.HasValue && gameObject.active)
+		if (!ntpError.HasValue)
 		{
 			return DateTime.MinValue;
 		}
