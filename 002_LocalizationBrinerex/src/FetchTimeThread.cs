@@ -83,9 +83,7 @@ public class FetchTimeThread
 
 		IPEndPoint ipEndPoint = new IPEndPoint(addressList[0], ntpPort);
 
-		Socket s = new Socket (AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-
-		s.Connect (ipEndPoint);
+		Socket s = new Socket (ipEndPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
 
 		byte[] ntpData = new byte[48];
 		ntpData [0] = 0x1B;
@@ -96,6 +94,8 @@ public class FetchTimeThread
 
 		try
 		{
+			s.Connect (ipEndPoint);
+
 			s.Send (ntpData);
 
 			s.ReceiveTimeout=1500;
