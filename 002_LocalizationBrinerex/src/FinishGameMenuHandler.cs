@@ -83,8 +83,15 @@ public class FinishGameMenuHandler : MonoBehaviour, IMenuHandler
         deleteGameService.DeleteGame(BSUserManager.Instance.CurrentUser, currentGame);
     }
     
+    private void ReleaseServices()
+    {
+        if (updateGameService != null) Destroy(updateGameService);
+        if (deleteGameService != null) Destroy(deleteGameService);
+    }
+
     private void UpdateGameSuccess(BSGame game)
     {
+        ReleaseServices();
         updateGameService = null;
         deleteGameService = null;
         StartCoroutine(Finished("Submitted!", () => { finishedCallback(); }));
@@ -92,6 +99,7 @@ public class FinishGameMenuHandler : MonoBehaviour, IMenuHandler
 
     private void DeleteGameSuccess(string uuid)
     {
+        ReleaseServices();
         updateGameService = null;
         deleteGameService = null;
         StartCoroutine(Finished("Submitted!", () => { finishedCallback(); }));
@@ -100,6 +108,7 @@ public class FinishGameMenuHandler : MonoBehaviour, IMenuHandler
     private void UpdateGameFailure(BSError error)
     {
         Debug.LogError("Error updating game: " + error);
+        ReleaseServices();
         updateGameService = null;
         deleteGameService = null;
         StartCoroutine(Finished("Error: " + error.Message, () => { MenuManager.Instance.OpenGameList(); }));
