@@ -113,6 +113,9 @@ public class GUIMenuPowerUps : PowerUpMenuView {
 		
 		if(powerUp2Label)
 			powerUp2Label.text = showLabel ? boltIconText + powerUp2Cost : string.Empty;
+		
+		if(powerUp3Label)
+			powerUp3Label.text = showLabel ? boltIconText + powerUp3Cost : string.Empty;
 	}
 	
 	public PowerUps[] GetPickedPowerUps()
