@@ -86,14 +86,12 @@ public class GUIRoundDescription : MonoBehaviour {
 				string url = winnerPortrait.imageURL;
 				if(url != null && url.Length > 0) {
 					winnerTexture.LoadImageFromWeb(url);
-					gameObject.active = false;
 					yield break;
 				} else {
 					winnerTexture.LoadImageFromResources(winnerPortrait.imagePath);
 					yield return new WaitForSeconds(0.2f);
 				}
 			} else {
-				gameObject.active = false;
 				yield break;
 			}
 		}
