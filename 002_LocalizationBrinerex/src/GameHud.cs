@@ -584,7 +584,8 @@ public class GameHud : MonoBehaviour{
 		UtilScript.Log("  !InventoryManager.instance.IsNoAdsPurchased: " + !InventoryManager.instance.IsNoAdsPurchased());
 		UtilScript.Log("  HasPlayedRecently: " + HasPlayedRecently());
 		
-		return EnoughTimeBetweenAds() &&
+		return GameValues.adsPlacement == GameValues.GameOverAdsPlacement.Before &&
+				EnoughTimeBetweenAds() &&
 				EnoughSessionRunsForAds() &&
 				EnoughLaunchesForAds() &&
 				!InventoryManager.instance.IsNoAdsPurchased() && 
