@@ -13,6 +13,7 @@ public class GameListMenuHandler : MonoBehaviour, IMenuHandler
     private List<BSGame> currentGames;
 
     private bool waitingOnFacebook;
+    private int waitOnFacebookId;
 
     public enum SuggestedUsersType
     {
@@ -378,11 +379,13 @@ public class GameListMenuHandler : MonoBehaviour, IMenuHandler
     private IEnumerator WaitOnFacebook()
     {
         waitingOnFacebook = true;
+        int id = ++waitOnFacebookId;
         FacebookFriendsManager fbFriendsManager = MenuManager.Instance.fbFriendsManager;
         
         float startTime = Time.realtimeSinceStartup;
         while(Time.realtimeSinceStartup - startTime < FACEBOOK_TIMEOUT && fbFriendsManager.IsUpdating) yield return null;
         
+        if(id != waitOnFacebookId) yield break;
         waitingOnFacebook = false;
         RefreshView();
     }
