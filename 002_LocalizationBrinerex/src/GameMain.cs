@@ -239,7 +239,7 @@ public class GameMain : MonoBehaviour
 	private IEnumerator DoDiscard(int card)
 	{
         if (!currentGameMode.CanHumanPlay()) {
-            PreventPlay(card);
+            PreventPlay(card - 1);
             yield break;
         }
 
@@ -614,7 +614,7 @@ public class GameMain : MonoBehaviour
     }
 
 	public bool AcceptingMenuInput() {
-        if(IsAdventure() || IsArena() || IsChallenge() || IsPractice()) {
+        if(IsAdventure() || IsArena() || IsPractice()) {
             return true;
         }
 		
