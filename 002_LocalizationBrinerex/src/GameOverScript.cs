@@ -330,11 +330,12 @@ public class GameOverScript : MonoBehaviour {
             }
 
 
-            bool isPlayerOne = game.UuidOne == BSUserManager.Instance.CurrentUser.Uuid;
+            bool isPlayerOne = game != null && game.UuidOne == BSUserManager.Instance.CurrentUser.Uuid;
             if (finished)
             {
                 Debug.Log("GameOverScript. finished");
-                RecordStats(isPlayerOne, game);
+                if (game != null)
+                    RecordStats(isPlayerOne, game);
                 IncrementCrossAppEvent();
                 MenuManager.Instance.FinishGame(GameState.multiplayerSession.Game, GameState.instance, true, () =>
                 {
@@ -387,16 +388,17 @@ public class GameOverScript : MonoBehaviour {
         string friends = KeychainPrefs.GetString(GuiMenuStats.FRIENDS_LIST, string.Empty);
         string[] friendsArray = friends.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 		bool isFriends = false;
+		string opponentUuid = isPlayerOne ? currentGame.UuidTwo : currentGame.UuidOne;
 		
 		foreach (string s in friendsArray) {
-			if (s == currentGame.UuidTwo) {
+			if (s == opponentUuid) {
 				isFriends = true;
 			}
 		}
 
         if (!isFriends)
         {
-            friends = friends + "," + currentGame.UuidTwo;
+            friends = friends + "," + opponentUuid;
             KeychainPrefs.SetString(GuiMenuStats.FRIENDS_LIST, friends);
             KeychainPrefs.SetInt(GuiMenuStats.LIFE_FRIENDS_PLAYED_KEY, KeychainPrefs.GetInt(GuiMenuStats.LIFE_FRIENDS_PLAYED_KEY, 0) + 1);
         }
