@@ -112,6 +112,9 @@ public class GameServicesManager : MonoBehaviour {
 	}
 
 	void onAuthenticationSuccess(string source) {
+		if (!_waitingForAuth) {
+			return;
+		}
 		KeychainPrefs.DeleteKey(OPT_OUT);
 		trace(source, "Success");
 		_waitingForAuth = false;
@@ -277,7 +280,15 @@ public class GameServicesManager : MonoBehaviour {
 	private void OnSavedGameDataRead(SavedGameRequestStatus status, byte[] data) {
 		if (status == SavedGameRequestStatus.Success) {
 			Debug.LogError("[GameServicesManager] Success reading cloud save game");
-			GameSaveObject gso = GameSaveObject.fromBytes(data);
+			GameSaveObject gso;
+			try {
+				gso = GameSaveObject.fromBytes(data);
+			} catch (Exception e) {
+				Debug.LogError("[GameServicesManager] Could not read cloud save game: " + e.Message);
+				_waitingForAppRestart = false;
+				showPrimaryCloudPrompt(_openGame, true);
+				return;
+			}
 			DeckEditor.ReplaceDeck(gso.mainDeck);
 			DeckEditor.ReplaceDeck(gso.collectionDeck);
 			DeckEditor.userDeckEncrypted = true;
