@@ -140,7 +140,7 @@ public class GameState
 	}
 	
 	public Player GetTurn() {
-		int round = instance.GetCurrentRound() % 2;
+		int round = GetCurrentRound() % 2;
 		return round == 0 ? Player.One : Player.Two;
 	}
 	
@@ -156,7 +156,7 @@ public class GameState
 		
 		if (gameOver > 0) {
 			bool isFirst = (player == Player.One);
-			int round = instance.GetCurrentRound() % 2;
+			int round = GetCurrentRound() % 2;
 			
 			if (isFirst && round == 0) {
 				return WinState.Won;
