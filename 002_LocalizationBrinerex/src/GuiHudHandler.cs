@@ -44,6 +44,7 @@ public class GuiHudHandler : UIPanelHelper
 	void Start()
 	{
 		pauseHandler = PauseHandler.GetInstance;
+		lastUpdate = Time.time;
 		checkPointGroup.localPosition = new Vector3(checkPointGroup.localPosition.x, -200, checkPointGroup.localPosition.z);
 		if(animNeedle)
 		{
@@ -54,6 +55,7 @@ public class GuiHudHandler : UIPanelHelper
 	void Update()
 	{
 		RefreshSpeedOMeter();
+		lastUpdate = Time.time;
 	}
 	
 	public static string FormatDistance(float newDistance)
