@@ -78,6 +78,7 @@ public class GuiMainMenu : GameListMenuView
     private GameListMenuHandler.GameList currentGameList;
     private GameListMenuHandler gameListMenuHandler;
     private bool loading;
+    private Coroutine updateStateCoroutine;
 
     private bool openedMultiplayerMenuSinceLastPnP = false;
     private int rowIndex;
@@ -206,7 +207,9 @@ public class GuiMainMenu : GameListMenuView
     /// </param>
     public override void UpdateState(bool newLoading, bool isLoggedIn, string newErrorMessage, GameListMenuHandler.GameList gameList)
     {
-        StartCoroutine(UpdateStateRoutine(newLoading, isLoggedIn, newErrorMessage, gameList));
+        if (updateStateCoroutine != null)
+            StopCoroutine(updateStateCoroutine);
+        updateStateCoroutine = StartCoroutine(UpdateStateRoutine(newLoading, isLoggedIn, newErrorMessage, gameList));
     }
 
     /// <summary>

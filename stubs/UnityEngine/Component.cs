@@ -93,6 +93,7 @@ namespace UnityEngine
 			return null;
 		}
 		public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, methodName); }
+		public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutine(this, routine); }
 		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, null); }
 
 		public void Invoke(string methodName, float time) { EngineHost.Invoke(this, methodName, time, -1f); }

@@ -464,6 +464,11 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void StopCoroutine(MonoBehaviour owner, Coroutine co)
+		{
+			if (co != null && co.owner == owner) Finish(co);
+		}
+
 		internal static void Invoke(MonoBehaviour owner, string method, float delay, float repeat)
 		{
 			timers.Add(new Timer { owner = owner, method = method, at = Time.time + delay, repeat = repeat });
