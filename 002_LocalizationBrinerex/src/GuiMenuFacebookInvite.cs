@@ -118,6 +118,16 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 	}
 
 
+	void OnDestroy()
+	{
+		// the spacer lives outside the menu, so remove it with the menu
+		if ( spacer != null )
+		{
+			Destroy( spacer );
+		}
+	}
+
+
 	protected override void OnEnable()
 	{
 		searchGroup.SetActive( false );
@@ -198,6 +208,10 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 
 		loading = refreshingFriends;		
 
+		// show the error message, if any
+		this.errorMessage = errorMessage;
+		errorLabel.text = errorMessage;
+
 		// start off loading
 		if ( loading )
 		{
@@ -267,6 +281,7 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 		}
 		else if ( currentList == CurrentList.Invite )
 		{
+			StopCoroutine("ShowList");
 			searchGroup.SetActive( true );
 			searchInput.selected = true;
 		}
