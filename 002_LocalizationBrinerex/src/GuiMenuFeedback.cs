@@ -122,6 +122,8 @@ public class GuiMenuFeedback : UIPanelHelper
 	{
 		Debug.Log ("FeedbackHandler: Unable to send feedback: " + error);
 
+		UnobserveFeedbackService( );
+		Destroy( feedbackService );
 		feedbackService = null;
 		currentErrorMessage = error.Message;
 		RefreshView( );
