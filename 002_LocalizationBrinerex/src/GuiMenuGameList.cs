@@ -302,6 +302,7 @@ public class GuiMenuGameList : GameListMenuView
 	private void ClearList()
 	{
 		rowIndex = 0;
+		portraitsDrawn = 0;
 		
 		foreach( GameObject listItem in scrollListItems )
 		{
