@@ -111,6 +111,13 @@ public class GuiMenuLogin : LoginMenuView
 
 		if ( errorMessage != string.Empty )
 		{
+			if ( loading && !newLoading )
+			{ 
+				// end the loading state and hide the waiting screen
+				GameHud.GetInstance.HideLoadScreen ();
+			}
+
+			loading = newLoading;
 		}
 		else if ( newLoading || loading )
 		{
