@@ -33,6 +33,7 @@ public class GuiMenuNetworkFailure : UIPanelHelper
 	{
 		label.text = GetMessage();
 		retryClickDelegate = clickDelegate;
+		offlineClickDelegate = null;
 		
 		this.Show();
 	}
