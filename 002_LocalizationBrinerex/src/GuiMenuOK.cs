@@ -49,6 +49,7 @@ public class GuiMenuOK : GenericDialog
 	public void Show( string title, string message )
 	{
 		Debug.Log ("GuiMenuOK:Show");
+		yesDelegate = null;
 		if ( titleLabel )
 		{ titleLabel.text = title; }
 		
@@ -92,6 +93,7 @@ public class GuiMenuOK : GenericDialog
 
 	public override void ShowNoButtons( string title, string body )
 	{
+		yesDelegate = null;
 		if ( titleLabel )
 		{ titleLabel.text = title; }
 		
