@@ -48,6 +48,8 @@ public class GuiMenuOKCancel : GenericDialog
         otherDialogFollows = false;
 		target = newTarget;
         functionName = newFunctionName;
+        yesClickDelegate = null;
+        noClickDelegate = null;
 
         if(titleLabel)
             titleLabel.text = title;
@@ -74,6 +76,7 @@ public class GuiMenuOKCancel : GenericDialog
         otherDialogFollows = false;
         yesClickDelegate = yesDelegate;
         noClickDelegate = noDelegate;
+        target = null;
         if (titleLabel)
             titleLabel.text = title;
 
@@ -98,6 +101,7 @@ public class GuiMenuOKCancel : GenericDialog
         positionTween.ResetAsForward();
         positionTween.Play(true);
         otherDialogFollows = leaveUp;
+        target = null;
         timeoutTime = timeout;
         timeoutLabel.gameObject.SetActive(true);
         if (showCharacterSprites)
@@ -154,6 +158,7 @@ public class GuiMenuOKCancel : GenericDialog
     public override void ShowOk(string title, string body, string yes, OnYesClicked yesDelegate, bool showCharacterSprites = false, bool leaveUp = false, bool tween = false)
     {
         BackButtonManager.Instance.OnPopupBackButtonPressed(OnOkClicked);
+        shouldTween = tween;
         if (tween)
         {
             positionTween.ResetAsForward();
@@ -180,6 +185,7 @@ public class GuiMenuOKCancel : GenericDialog
 				rightCharacter.enabled = false;
         }
         yesClickDelegate = yesDelegate;
+        target = null;
         if (titleLabel)
             titleLabel.text = title;
 
