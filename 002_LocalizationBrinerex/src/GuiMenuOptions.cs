@@ -73,7 +73,7 @@ public class GuiMenuOptions : UIPanelHelper {
         Dictionary<string, string> options = new Dictionary<string, string>();
         options.Add("musicVolume", VolumeBucket(soundManager.GetMusicVol()));
         options.Add("sfxVolume", VolumeBucket(soundManager.GetGuiSoundVol()));
-        StatsTracking.logEvent("optionsScreen");
+        StatsTracking.logEvent("optionsScreen", options);
 
 		MenuManager.Instance.GoBack();
 	}
