@@ -43,6 +43,9 @@ public class GuiMenuPassword : PasswordMenuView
 
         if (errorMessage != string.Empty)
         {
+            if(loading)
+                GameHud.GetInstance.HideLoadScreen();
+            loading = false;
             okPanel.Show("Error!", errorMessage);
         }
 
