@@ -68,6 +68,7 @@ public class GuiMenuStats : UIPanelHelper
             getUserService.OnGetUserFailure -= OnGetUserFailure;
             getUserService.OnGetUserSuccess -= OnGetUserSuccess;
             getUserService.Cancel();
+            Destroy(getUserService);
             getUserService = null;
         }
     }
