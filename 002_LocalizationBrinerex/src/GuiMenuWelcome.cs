@@ -42,6 +42,10 @@ public class GuiMenuWelcome : WelcomeMenuView {
 		errorMessage = newErrorMessage == null ? string.Empty : newErrorMessage;
 		
 		if (errorMessage != string.Empty) {
+			if (loading) {
+				GameHud.GetInstance.HideLoadScreen();
+				loading = false;
+			}
 			// Very simple update Check
 			if (errorMessage.ToLower().Contains("update")){
 				okPanel.ShowOk("Error!", errorMessage, "Update", delegate() {
