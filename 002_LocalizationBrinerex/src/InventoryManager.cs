@@ -332,7 +332,7 @@ public class InventoryManager : MonoBehaviour {
 		if(!consumableDisplaysNGUI[cType].Contains(spriteText))
 		{
 			consumableDisplaysNGUI[cType].Add(spriteText);
-			spriteText.text = 1.ToString();
+			spriteText.text = GetCurrencyCount(cType).ToString();
 		}
 	}
 
