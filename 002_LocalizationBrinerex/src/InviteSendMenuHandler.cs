@@ -105,6 +105,10 @@ public class InviteSendMenuHandler : MonoBehaviour, IMenuHandler {
 		}
 		else {
 			StartCoroutine(Finished("Error: " + error.Message, delegate() {
+				if(cancelInterstitial) {
+					MenuManager.Instance.OpenGameList();
+					return;
+				}
 				MenuManager.Instance.ShowInterstitial(() => {
 					MenuManager.Instance.OpenGameList();
 				});				
