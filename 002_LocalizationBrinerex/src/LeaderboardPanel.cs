@@ -68,6 +68,7 @@ public class LeaderboardPanel : NewPanelParent
 	//In case we move this off the main menu panel
 	public void FetchLeaderboardAndRank()
 	{
+		showingTop = false;
 		leaderboardService.GetLeaderboardForUser(BSUserManager.Instance.CurrentUser);
 	}
 	
