@@ -34,7 +34,7 @@ public class LevelReward {
 	/// <summary>
 	/// Builds a one-line summary for logging. It leaves out cardRewardType and specificCardName.
 	/// </summary>
-	public string ToString(){
+	public override string ToString(){
 		return "lvl: " + this.level + 
 			", name: " + this.name + 
 			", texID: " + this.texID + 
