@@ -29,7 +29,8 @@ public class LevelUpEffects : MonoBehaviour {
 	}
 	
 	IEnumerator Disable(){
-		yield return new WaitForSeconds(alpha.duration + 1f);
+		float duration = alpha != null ? alpha.duration : (scale != null ? scale.duration : 0f);
+		yield return new WaitForSeconds(duration + 1f);
 		
 		if(scale != null){
 			scale.Play(false);
@@ -39,7 +40,7 @@ public class LevelUpEffects : MonoBehaviour {
 			alpha.Play(false);
 		}
 		
-		yield return new WaitForSeconds(leaveUpTime + alpha.duration/2);
+		yield return new WaitForSeconds(leaveUpTime + duration/2);
 		
 		if(scale != null){
 			scale.Reset();
