@@ -50,6 +50,7 @@ namespace LocalizationBrinerex {
         Dictionary<string, List<Table>> languages;
 
         private Translator() {
+            instance = this;
             Reload();
         }
 
