@@ -18,7 +18,7 @@ public class LoginMenuHandler : MonoBehaviour, IMenuHandler {
 	}
 
 	public bool CanUseBackButton {
-		get { return !loading; }
+		get { return !BSUserManager.Instance.IsWorking; }
 	}
 	
 	public bool AddToMenuStack {
