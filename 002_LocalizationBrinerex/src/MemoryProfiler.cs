@@ -105,12 +105,12 @@ public class MemoryProfiler : MonoBehaviour
 			if (!go2.active && activeOnly)
 				continue;
 			
-			if (go2.GetComponent<Renderer>() != null && go2.GetComponent<Renderer>().material != null && go2.GetComponent<Renderer>().material.GetTexture("_MainTex") != null)
+			if (go2.GetComponent<Renderer>() != null && go2.GetComponent<Renderer>().sharedMaterial != null && go2.GetComponent<Renderer>().sharedMaterial.GetTexture("_MainTex") != null)
 			{
 				// Texture names act as the dedupe key, so only the first renderer seen with a name
 				// is counted. With activeOnly, an invisible first renderer is not recorded, so a
 				// later visible one sharing the texture can still be listed.
-				if (sortedTextures.IndexOfKey(go2.GetComponent<Renderer>().material.GetTexture("_MainTex").name) < 0)
+				if (sortedTextures.IndexOfKey(go2.GetComponent<Renderer>().sharedMaterial.GetTexture("_MainTex").name) < 0)
 				{
 					// not already in our list
 					
@@ -122,13 +122,13 @@ public class MemoryProfiler : MonoBehaviour
 					{
 						float size = 0;
 						count++;
-						string desc = size + "kb, " + go2.GetComponent<Renderer>().material.mainTexture.width + "x" + go2.GetComponent<Renderer>().material.mainTexture.height + " - " + go2.GetComponent<Renderer>().material.GetTexture("_MainTex").name + ", mat = " + go2.GetComponent<Renderer>().material.name + " (visible=" + go2.GetComponent<Renderer>().isVisible + "), shader: " + go2.GetComponent<Renderer>().material.shader.name;
-						sortedTextures.Add(go2.GetComponent<Renderer>().material.GetTexture("_MainTex").name, go2.GetComponent<Renderer>().material.GetTexture("_MainTex").name);
+						string desc = size + "kb, " + go2.GetComponent<Renderer>().sharedMaterial.mainTexture.width + "x" + go2.GetComponent<Renderer>().sharedMaterial.mainTexture.height + " - " + go2.GetComponent<Renderer>().sharedMaterial.GetTexture("_MainTex").name + ", mat = " + go2.GetComponent<Renderer>().sharedMaterial.name + " (visible=" + go2.GetComponent<Renderer>().isVisible + "), shader: " + go2.GetComponent<Renderer>().sharedMaterial.shader.name;
+						sortedTextures.Add(go2.GetComponent<Renderer>().sharedMaterial.GetTexture("_MainTex").name, go2.GetComponent<Renderer>().sharedMaterial.GetTexture("_MainTex").name);
 		
 						sortedList.Add (new MemoryItem(size, desc));
 						
 						// Adds width times height; for example, a 512x256 texture adds 131072.
-						totalPixels += go2.GetComponent<Renderer>().material.mainTexture.width * go2.GetComponent<Renderer>().material.mainTexture.height;
+						totalPixels += go2.GetComponent<Renderer>().sharedMaterial.mainTexture.width * go2.GetComponent<Renderer>().sharedMaterial.mainTexture.height;
 						
 					}
 
