@@ -119,7 +119,7 @@ public class MenuManager : MonoBehaviour, ISocialManagerObserver
     }
 
     void Update() {
-        if (Input.GetKey(KeyCode.Escape)) {
+        if (Input.GetKeyDown(KeyCode.Escape)) {
             GoBack();
         }
     }
@@ -176,8 +176,6 @@ public class MenuManager : MonoBehaviour, ISocialManagerObserver
             return;
         }
 
-        currentMenu = gameListMenu;
-
         if (isLoggedIn && isRefresh) {
             return;
         }
@@ -186,7 +184,7 @@ public class MenuManager : MonoBehaviour, ISocialManagerObserver
             currentLoginType = LoginType.None;
             welcomeMenu.startLoginType = LoginType.None;
             currentMenu = welcomeMenu;            
-        } else if (isLoggedIn && currentMenu == gameListMenu) {
+        } else if (isLoggedIn) {
             
             int gamesPlayed = KeychainPrefs.GetInt("totalNumGamesPlayedForFlurryTracking");
             int[] ranges = new int[] {0,1,2,3,4,5,10,15,20,30,40,50};
