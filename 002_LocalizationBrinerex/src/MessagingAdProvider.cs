@@ -32,9 +32,9 @@ public class MessagingAdProvider : GameOverAdProvider {
 	public override bool RunAd() {
 		Debug.Log("RunAd called. Starting Yerdy Messaging.");
 		currentStatus = AdStatus.Running;
-		if (Yerdy.IsMessageAvailable(LAUNCH_PLACEMENT)) {
+		if (Yerdy.IsMessageAvailable(placement)) {
 			Debug.Log("Lauching yerdy ad");
-			Yerdy.ShowMessage(LAUNCH_PLACEMENT);
+			Yerdy.ShowMessage(placement);
 			return true;
 		} else if(Yerdy.IsMessageAvailable(PLACEMENT_LAUNCH_SINGLE)) {
 			Debug.Log("Lauch single yerdy ad");
