@@ -88,9 +88,9 @@ public class MovingText : MonoBehaviour
                 alpha.Play(true);
             }
         }       
-        // The caller always gets the position tween's duration, even when the object was inactive
-        // and nothing played.
-        return tweenAction.duration;
+        // The caller gets the longest tween duration, or the position tween's duration when the
+        // object was inactive and nothing played.
+        return delayTime;
     }
 
     IEnumerator DelayedMove()
