@@ -381,8 +381,9 @@ public abstract class NewAbstractGameHandler : MonoBehaviour
 		{
 			cardVisuals.freshlyDrawn = true;
 		}
-		bool gameWon = this.PlayerWon(currPlayer, opponentPlayer) == GameOverConditions.WIN;
-		bool gameOver = (this.PlayerWon(currPlayer, opponentPlayer) == GameOverConditions.WIN || this.PlayerWon(currPlayer, opponentPlayer) == GameOverConditions.LOSE);
+		GameOverConditions playResult = this.PlayerWon(currPlayer, opponentPlayer);
+		bool gameWon = playResult == GameOverConditions.WIN;
+		bool gameOver = (playResult == GameOverConditions.WIN || playResult == GameOverConditions.LOSE);
 		yield return this.StartCoroutine(this.visuals.CardPlayedVisuals(currPlayer, opponentPlayer, cardVisuals, playAgain, drawnCard, playedCard, this.gameState, gameWon));
 		Debug.LogError("Back to NewAbstractGameHandler CardPlayedVisuals");
 		((BoxCollider) cardVisuals.GetComponent<BoxCollider>()).enabled = true;
@@ -399,7 +400,7 @@ public abstract class NewAbstractGameHandler : MonoBehaviour
                 visuals.PlayGemAnimation(currPlayer);
 			}
 			visuals.UpdateCardVisualStates(this.cardHandler.playerHandCards, this.leftPlayer.playerDeck.handCards, this.leftPlayer, this.gameState);
-			if (this.PlayerWon(currPlayer, opponentPlayer) != GameOverConditions.NA)
+			if (playResult != GameOverConditions.NA)
 			{
 				GameMain.instance.gameFinished = true;
 			}
@@ -432,7 +433,10 @@ public abstract class NewAbstractGameHandler : MonoBehaviour
 			Debug.LogError("NOT Checking for full hand, play again");
 		}
 
-		this.EndTurn(currPlayer, opponentPlayer, playAgain);
+		if (!this.replayPlaying)
+		{
+			this.EndTurn(currPlayer, opponentPlayer, playAgain);
+		}
 		this.visuals.FinishPlaying(currPlayer.isLocalHuman, playAgain);
 	}
 
@@ -539,9 +543,13 @@ public abstract class NewAbstractGameHandler : MonoBehaviour
 			thisGuyWin.Log();
 			againstThisGuy.Log();
 			
-			if (AIHandler.instance != null)
+			if (thisGuyWin.isLocalHuman && AIHandler.instance != null)
 			{
 				AIHandler.instance.rightDestroyWins += 1;
+			}
+			else if (AIHandler.instance != null)
+			{
+				AIHandler.instance.leftDestroyWins += 1;
 			}
 			return GameOverConditions.LOSE;
         }
