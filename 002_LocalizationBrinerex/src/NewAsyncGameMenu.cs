@@ -55,6 +55,7 @@ public class NewAsyncGameMenu : NewPanelParent
 	
     private BSGame selectedGame;
     private bool isCont;
+	private Coroutine updateStateRoutine;
 
 	// Unity methods
 	private void Awake()
@@ -71,6 +72,11 @@ public class NewAsyncGameMenu : NewPanelParent
 		
 		LoginManager.OnUserLoggedIn += OnRefreshClicked;
     }
+	
+	private void OnDestroy()
+	{
+		LoginManager.OnUserLoggedIn -= OnRefreshClicked;
+	}
 	
     private void OnEnable()
     {
@@ -392,7 +398,8 @@ public class NewAsyncGameMenu : NewPanelParent
 	public void UpdateState(bool newLoading, bool isLoggedIn,
 						 string newErrorMessage, NewGameList gameList)
 	{
-        StartCoroutine( UpdateStateRoutine(newLoading, isLoggedIn, newErrorMessage, gameList) );
+        if (updateStateRoutine != null) StopCoroutine(updateStateRoutine);
+        updateStateRoutine = StartCoroutine( UpdateStateRoutine(newLoading, isLoggedIn, newErrorMessage, gameList) );
 	}
 
     private IEnumerator UpdateStateRoutine(bool newLoading, bool isLoggedIn,
@@ -537,7 +544,7 @@ public class NewAsyncGameMenu : NewPanelParent
 		go.transform.localPosition = new Vector3(
             go.transform.localPosition.x,
             go.transform.localPosition.y + yOffset,
-            go.transform.localPosition.x);
+            go.transform.localPosition.z);
 		
 		yOffset -= height;
 	}
@@ -926,6 +933,7 @@ public class NewAsyncGameMenu : NewPanelParent
 			Debug.LogError("[NewAyncGameMenu].StartChallenge - almost started duplicate game!");
 			yield break;
 		}
+		GameMain.instance.isPlaying = true;
 		
 		Debug.LogError("[NewAyncGameMenu].StartChallenge - Load the game!!");
 		//transferring params over because we have to wait for opponent data to leave menu
