@@ -106,6 +106,7 @@ public class NewDeckViewer : NewPanelParent
 		targetDeckGrid = collectionUIGrid;
 		viewingDeckName = MAIN_USER_DECKNAME;
 		viewingDeckGrid = deckUIGrid;
+		targetDeckHasCardLimit = false;
 
 		//Initialize card for one deck
 		SetupDeck(viewingDeckName, deckAddControl);
@@ -370,6 +371,7 @@ public class NewDeckViewer : NewPanelParent
 	IEnumerator RemoveLastCard(string cardName, Transform target)
 	{
 		Debug.LogError("RemoveLastCard - "+cardName);
+		UIGrid removedFromGrid = viewingDeckGrid;
 
 		UIDragPanelContents contents = target.gameObject.GetComponent<UIDragPanelContents>();
 		target.GetComponent<SimpleCardView>().quantity.SetActive(false);
@@ -410,7 +412,7 @@ public class NewDeckViewer : NewPanelParent
 		Debug.LogError("Reposition "+cardName);
 
 		Destroy(target.gameObject);
-		viewingDeckGrid.Reposition();
+		removedFromGrid.Reposition();
 		UpdateChildColliders();
 	}
 
