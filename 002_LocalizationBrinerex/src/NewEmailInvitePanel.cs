@@ -63,7 +63,7 @@ public class NewEmailInvitePanel : NewPanelParent
 			});
 			return;
 		}
-		string myEmail = BSUserManager.Instance.CurrentUser.UserUniq;
+		string myEmail = BSUserManager.Instance.CurrentUser != null ? BSUserManager.Instance.CurrentUser.UserUniq : null;
 		if (myEmail == userEmail)
 		{
 			NewGenericDialog.instance.ShowOk("Sorry", "Sorry, you cannot challenge yourself.", string.Empty, delegate
@@ -81,7 +81,7 @@ public class NewEmailInvitePanel : NewPanelParent
 			{
 				index = 13;
 			}
-			KeychainPrefs.SetString(DataKeys.CURRENT_OPPONENT_NAME, userEmail.Substring(0, index - 1));
+			KeychainPrefs.SetString(DataKeys.CURRENT_OPPONENT_NAME, userEmail.Substring(0, index));
 		}
 		GameState.ResetForInvite(user);
 		StartCoroutine(NewAsyncGameMenu.instance.StartChallenge(false));
