@@ -163,6 +163,7 @@ public class NewFacebookInvitePanel : NewPanelParent {
     }
     
     private void FetchFriendsFailedWithError(string error) {
+        currentErrorMessage = error;
         loadingFriends = false;
         RefreshView();
         Debug.LogError("Failed to load friends: " + error);
@@ -177,6 +178,7 @@ public class NewFacebookInvitePanel : NewPanelParent {
 
     public void UpdateState(bool refreshingFriends, string errorMessage) {
         bool stateChanged = (refreshingFriends != loading);
+        errorLabel.text = string.IsNullOrEmpty(errorMessage) ? string.Empty : errorMessage;
         loading = refreshingFriends;
         if (loading) {
             Debug.Log("NewFacebookInvitePanel - UpdateState() - still loading");
@@ -202,7 +204,7 @@ public class NewFacebookInvitePanel : NewPanelParent {
     }
     
     void RepositionOnList(GameObject go, float height) {
-        go.transform.localPosition = new Vector3(go.transform.localPosition.x, go.transform.localPosition.y + yOffset, go.transform.localPosition.x);
+        go.transform.localPosition = new Vector3(go.transform.localPosition.x, go.transform.localPosition.y + yOffset, go.transform.localPosition.z);
         yOffset -= height;
     }
 
