@@ -150,6 +150,8 @@ public class NewGenericDialog : NewPanelParent
 
     private Vector3 castleSize = new Vector3(318.2256f, 288.904f, 1f);
 
+    private Coroutine cancelButtonRoutine;
+
     private void Awake()
     {
         if (isStaticInstance)
@@ -217,6 +219,7 @@ public class NewGenericDialog : NewPanelParent
         }
         SetActivePanel(ACTIVE_PANEL.GENERIC);
         otherDialogFollows = false;
+        target = null;
         yesClickDelegate = yesDelegate;
         noClickDelegate = noDelegate;
         if ((bool)(Object)titleLabel)
@@ -259,6 +262,7 @@ public class NewGenericDialog : NewPanelParent
         BackButtonManager.Instance.OnPopupBackButtonPressed(OnOkClicked);
         SetActivePanel(ACTIVE_PANEL.GENERIC);
         otherDialogFollows = leaveUp;
+        target = null;
         if (showCharacterSprites)
         {
             if (leftCharacter != null)
@@ -330,7 +334,7 @@ public class NewGenericDialog : NewPanelParent
         positionTween.Reset();
         Show();
         positionTween.Play(true);
-        StartCoroutine(waitToProvideCancelButton(5f));
+        cancelButtonRoutine = StartCoroutine(waitToProvideCancelButton(5f));
         if ((bool)(Object)yesButton)
         {
             NGUITools.SetActive(yesButton.gameObject, false);
@@ -348,6 +352,8 @@ public class NewGenericDialog : NewPanelParent
     public void ShowCurrencyAward(string title, int amnt, CurrencyType type, OnYesClickedDel yesDelegate = null, string overrideText = null)
     {
         SetActivePanel(ACTIVE_PANEL.GENERIC);
+        otherDialogFollows = false;
+        target = null;
         yesClickDelegate = yesDelegate;
         titleLabel.text = title;
         bodyLabel.text = string.Empty;
@@ -496,6 +502,11 @@ public class NewGenericDialog : NewPanelParent
         {
             NGUITools.SetActive(rarepack.gameObject, false);
         }
+        if (cancelButtonRoutine != null)
+        {
+            StopCoroutine(cancelButtonRoutine);
+            cancelButtonRoutine = null;
+        }
         if (cancelBackgroundButton != null)
         {
             NGUITools.SetActive(cancelBackgroundButton, false);
@@ -517,6 +528,16 @@ public class NewGenericDialog : NewPanelParent
             Hide();
         }
         unlockNavigation = null;
+    }
+
+    public override void Hide()
+    {
+        if (cancelButtonRoutine != null)
+        {
+            StopCoroutine(cancelButtonRoutine);
+            cancelButtonRoutine = null;
+        }
+        base.Hide();
     }
 
     public void OnEnterName()
