@@ -436,6 +436,10 @@ public class NewLevelSelectPanel : NewPanelParent{
 				SoundManager.GetInstance.PlaySoundFromResources(ResourceKeys.Sound_LevelUp, SoundManager.SoundType.VO);
 				yield return StartCoroutine(WaitForReward(PopupRewardType.RandomCard));
 			}
+			else
+			{
+				queudRewardList.Remove(PopupRewardType.RandomCard);
+			}
 		}
 
 		//no more rewards
@@ -958,7 +962,7 @@ public class NewLevelSelectPanel : NewPanelParent{
 		int energyCost = 1;
 		if(currentInspectedLevel != -1)
 		{
-			int difficulty = GetInspectedOpponentDifficultyLevel();
+			int difficulty = chosenDifficulty;
 			int energyPerDifficulty = worldMarkers[currentInspectedWorld].levelMarkers[currentInspectedLevel].energyCostPerDifficultyLevel;
 			
 			energyCost = worldMarkers[currentInspectedWorld].levelMarkers[currentInspectedLevel].startingEnergyCost + (difficulty * energyPerDifficulty);
@@ -1206,6 +1210,7 @@ public class NewLevelSelectPanel : NewPanelParent{
 
 	private IEnumerator KillGlow(bool isUnlock)
 	{
+		GameObject glow = rayParticle;
 		if(isUnlock)
 		{
 			yield return new WaitForSeconds(2f);
@@ -1219,16 +1224,18 @@ public class NewLevelSelectPanel : NewPanelParent{
 
 		if(isShowing)
 		{
-			if(rayParticle != null)
-				TweenController.Instance.TweenTransToScale(rayParticle.gameObject.transform, Vector3.zero, 2f, 0f);
+			if(glow != null)
+				TweenController.Instance.TweenTransToScale(glow.transform, Vector3.zero, 2f, 0f);
 			
 			yield return new WaitForSeconds(2.5f);
 			
-			Destroy(rayParticle.gameObject);
+			if(glow != null)
+				Destroy(glow);
 		}
 		else
 		{
-			Destroy(rayParticle.gameObject);
+			if(glow != null)
+				Destroy(glow);
 		}
 	}
 
