@@ -154,6 +154,7 @@ public class NewLoginPanel : NewPanelParent
         NewLoadPanel.Off();
         this.errorMessage = error.Message;
 		this.UpdateState(BSUserManager.Instance.IsWorking, this.errorMessage);
+		this.errorMessage = null;
         if (error.Type == BSError.ErrorType.Application && error.ErrorCode == 400)
 		{
             NewGenericDialog.instance.ShowOk("Invalid Email", "Please enter a valid email address.", string.Empty, delegate
