@@ -158,7 +158,7 @@ public class NewOptionsPanel : NewPanelParent
         Dictionary<string, string> parameters = new Dictionary<string, string> ();
         parameters.Add("musicVolume", VolumeBucket(SoundManager.GetInstance.GetMusicVol()));
         parameters.Add("sfxVolume", VolumeBucket(SoundManager.GetInstance.GetGuiSoundVol()));
-        StatsTracking.logEvent ("optionsScreen");
+        StatsTracking.logEvent ("optionsScreen", parameters);
         NewMainMenu.instance.Show(false);
         this.Hide();
     }
