@@ -136,7 +136,7 @@ public class NewPackRewardPanel : NewPanelParent
         cardPackObject.SetActive(true);
         if (cards.Length > 1)
         {
-            for(int i = 0; i < cardViews.Length; ++i)
+            for(int i = 0; i < cardViews.Length && i < cards.Length; ++i)
             {
                 cardViews[i].transform.position = new Vector3(cardStartAnchor.position.x, cardStartAnchor.position.y, cardPackRewardFinalAnchors[i].position.z);
                 cardViews[i].SetupCard(cards[i].name);
@@ -190,6 +190,7 @@ Debug.LogError("Show card awarded");
             okButton.transform.parent.localPosition = Vector3.zero;
         titleLabel.text = title;
 
+        singlePackTexture.SetActive(false);
         basicPackTexture.SetActive(true);
         rarePackTexture.SetActive(false);
 
@@ -382,7 +383,7 @@ Debug.LogError("Show card awarded");
             {
                 counts[j] = 1;
             }
-            RewardPack("New Cards!", packToAward, counts, CardPackGenerator.PackType.RarePack_4);
+            RewardPack("New Cards!", packToAward, counts, packType);
             while(isRewardingPack)
             {
                 yield return null;
