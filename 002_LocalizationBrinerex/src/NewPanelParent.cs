@@ -111,7 +111,7 @@ public class NewPanelParent : MonoBehaviour {
 
     public virtual void Hide()
     {
-        if(!isShowing)
+        if(!isShowing && !willShow)
         {
             return;
         }
