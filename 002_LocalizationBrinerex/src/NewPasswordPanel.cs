@@ -89,7 +89,7 @@ public class NewPasswordPanel : NewPanelParent{
 		passwordResetService.OnResetPasswordSuccess += ResetPasswordSuccess;
 		passwordResetService.OnResetPasswordFailure += ResetPasswordFailure;
 		passwordResetService.ResetPassword(emailAddress);
-		UpdateState(emailAddress, BSUserManager.Instance.IsWorking || passwordResetService != null, errorMessage);
+		UpdateState(emailAddress, BSUserManager.Instance.IsWorking || passwordResetService != null, null);
 	}
 	void UserUpdated(bool isLoggedIn, BSUser user, bool isRefresh)
 	{
@@ -97,7 +97,7 @@ public class NewPasswordPanel : NewPanelParent{
 		if(!isLoggedIn)
 		{
 			Debug.Log("NewPasswordPanel - user not logged in, update state");
-			UpdateState(emailAddress, BSUserManager.Instance.IsWorking || passwordResetService != null, errorMessage);
+			UpdateState(emailAddress, BSUserManager.Instance.IsWorking || passwordResetService != null, null);
 		}
 		else
 		{
@@ -114,18 +114,18 @@ public class NewPasswordPanel : NewPanelParent{
 	}
 	void WorkingStatusChanged(bool isWorking)
 	{
-		UpdateState(emailAddress, BSUserManager.Instance.IsWorking || passwordResetService != null, errorMessage);
+		UpdateState(emailAddress, BSUserManager.Instance.IsWorking || passwordResetService != null, null);
 	}
 	void ResetPasswordSuccess()
 	{
 		NewGenericDialog.instance.ShowOk("Email Sent", "An email has been sent to "+emailAddress+" with instructions to reset your password.", string.Empty, delegate{return;});
 		passwordResetService = null;
-		UpdateState(emailAddress, BSUserManager.Instance.IsWorking || passwordResetService != null, errorMessage);
+		UpdateState(emailAddress, BSUserManager.Instance.IsWorking || passwordResetService != null, null);
 	}
 	void ResetPasswordFailure(BSError error)
 	{
 		NewGenericDialog.instance.ShowOk("Error", "Failed to reset password. Please check your internet connection and try again in a few minutes", string.Empty, delegate{return;});
 		passwordResetService = null;
-		UpdateState(emailAddress, BSUserManager.Instance.IsWorking || passwordResetService != null, errorMessage);
+		UpdateState(emailAddress, BSUserManager.Instance.IsWorking || passwordResetService != null, null);
 	}
 }
