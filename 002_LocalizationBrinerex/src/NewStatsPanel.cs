@@ -61,6 +61,7 @@ public class NewStatsPanel : NewPanelParent
 			getUserService.OnGetUserSuccess -= OnGetUserSuccess;
 			getUserService.Cancel();
 			getUserService = null;
+			NewLoadPanel.instance.Hide();
 		}
 		NewMainMenu.instance.Show(false);
 		
