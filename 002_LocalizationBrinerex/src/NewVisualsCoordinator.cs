@@ -483,7 +483,10 @@ public class NewVisualsCoordinator : MonoBehaviour
             yield return null;
         }
 
-        Destroy(activePS.gameObject);
+        if (activePS != null)
+        {
+            Destroy(activePS.gameObject);
+        }
     }
 
     public void PlayGemAnimation(PlayerEntity player)
