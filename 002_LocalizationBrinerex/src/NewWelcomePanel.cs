@@ -161,7 +161,7 @@ public class NewWelcomePanel : NewPanelParent {
 	{
 		if(!isLoggedIn)
 		{
-			UpdateState(BSUserManager.Instance.IsWorking, errorMessage);
+			UpdateState(BSUserManager.Instance.IsWorking, null);
 		}
 		else
 		{
@@ -179,7 +179,7 @@ public class NewWelcomePanel : NewPanelParent {
 
 	void WorkingStatusChanged(bool isWorking)
 	{
-		UpdateState(BSUserManager.Instance.IsWorking, errorMessage);
+		UpdateState(BSUserManager.Instance.IsWorking, null);
 	}
 	
 }
