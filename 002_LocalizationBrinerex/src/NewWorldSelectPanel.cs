@@ -69,6 +69,7 @@ public class NewWorldSelectPanel : NewPanelParent
 		EventPanel.HideEvent(DataKeys.EVENT_BATTLE_ID);
 		
 		StopAllCoroutines();
+		blocker.SetActive(false);
 		TweenController.Instance.StopAll();
 		base.Hide();
 				
