@@ -76,9 +76,9 @@ public static class NumberConverter
             
             /* Double -> xxx */
             IntDownConverter<double>(TypeCode.Double, TypeCode.Int64, Int64.MinValue, Int64.MaxValue,
-                input => System.Convert.ToInt64((double)input)),
+                input => (double)input >= (double)Int64.MaxValue ? null : (object)System.Convert.ToInt64((double)input)),
             IntDownConverter<double>(TypeCode.Double, TypeCode.UInt64, 0, UInt64.MaxValue,
-                input => System.Convert.ToUInt64((double)input)),
+                input => (double)input >= (double)UInt64.MaxValue ? null : (object)System.Convert.ToUInt64((double)input)),
             IntDownConverter<double>(TypeCode.Double, TypeCode.Int32, Int32.MinValue, Int32.MaxValue,
                 input => System.Convert.ToInt32((double)input)),
             IntDownConverter<double>(TypeCode.Double, TypeCode.UInt32, UInt32.MinValue, UInt32.MaxValue,
