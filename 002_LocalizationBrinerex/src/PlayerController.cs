@@ -617,7 +617,9 @@ public class PlayerController : MonoBehaviour
             AnimationEvent animEvent = new AnimationEvent();
             animEvent.time = 0.75f * _animation[introAnimationName].length;
             animEvent.functionName = "IntroLandSound";
-            _animation[introAnimationName].clip.AddEvent(animEvent);
+            if(!Array.Exists(_animation[introAnimationName].clip.events, e => e.functionName == "IntroLandSound")) {
+                _animation[introAnimationName].clip.AddEvent(animEvent);
+            }
         }
     }
 
@@ -1790,7 +1792,7 @@ public class PlayerController : MonoBehaviour
             int animNum = UnityEngine.Random.Range(1, numTrickAnimations + 1);
             if(!isThirdPerson) {
                 animNum = UnityEngine.Random.Range(1, 4);
-                animNum = Mathf.Clamp(animNum, 1, numTrickAnimations + 1);
+                animNum = Mathf.Clamp(animNum, 1, numTrickAnimations);
             }
             jumpAnim = "trick" + animNum;
         }
@@ -2157,6 +2159,9 @@ public class PlayerController : MonoBehaviour
         queuedAction = Action.None;
         HideParticles();
         ResetLoopingSounds();
+        skateboardLoop = soundManager.PlaySoundLoopingNoSource(skateboardLoopSound, SoundManager.SoundType.GameSounds);
+        airLoop = soundManager.PlaySoundLoopingNoSource(airLoopSound, SoundManager.SoundType.GameSounds);
+        airLoop.Stop();
 
         modelOffset.localPosition = Vector3.zero;
 
@@ -2221,7 +2226,7 @@ public class PlayerController : MonoBehaviour
         jumping = false;
         StopAllCoroutines();
 
-        modelOffset.transform.position = Vector3.zero;
+        modelOffset.transform.localPosition = Vector3.zero;
 
         myCam.StopShaking();
 

@@ -17,11 +17,13 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
-		List<AnimationEvent> events = new List<AnimationEvent>();
+		List<AnimationEvent> added = new List<AnimationEvent>();
 
 		public float length { get; internal set; }
 
-		public void AddEvent(AnimationEvent evt) { events.Add(evt); }
+		public AnimationEvent[] events { get { return added.ToArray(); } }
+
+		public void AddEvent(AnimationEvent evt) { added.Add(evt); }
 	}
 
 	[Serializable]
