@@ -171,11 +171,11 @@ public class PlayerLevelManager : MonoBehaviour
 						}
 						Card randomCard = CardUtil.GetRandomCard(rarity);
 						DeckEditor.LoadDeck(GameConstants.MainUserCollectionName);
-						DeckEditor.AddCardToDeck(randomCard.name, 1, true);
+						DeckEditor.AddCardToDeck(randomCard.name, ((levelReward.rewardAmount == 0) ? 1 : levelReward.rewardAmount), true);
 						UnityEngine.Debug.Log("REWARDED CARD ");
 						this.lastCardRewardedName = randomCard.name;
-						// A reward amount of 0 shows as a count of 1. The deck itself always gets
-						// exactly one copy.
+						// A reward amount of 0 shows as a count of 1. The deck gets the same number
+						// of copies as the count shown.
 						this.lastCardRewardedCount = ((levelReward.rewardAmount == 0) ? 1 : levelReward.rewardAmount);
 						NewPackRewardPanel.Instance.newCardAddedPref(randomCard.name);
 						DeckEditor.SaveDeckChanges();
@@ -185,7 +185,7 @@ public class PlayerLevelManager : MonoBehaviour
 					{
 						Card randomCard2 = CardUtil.GetRandomCard(levelReward.rewardCardRarity);
 						DeckEditor.LoadDeck(GameConstants.MainUserCollectionName);
-						DeckEditor.AddCardToDeck(randomCard2.name, 1, true);
+						DeckEditor.AddCardToDeck(randomCard2.name, ((levelReward.rewardAmount == 0) ? 1 : levelReward.rewardAmount), true);
 						UnityEngine.Debug.Log("REWARDED CARD ");
 						this.lastCardRewardedName = randomCard2.name;
 						this.lastCardRewardedCount = ((levelReward.rewardAmount == 0) ? 1 : levelReward.rewardAmount);
@@ -197,7 +197,7 @@ public class PlayerLevelManager : MonoBehaviour
 					{
 						Card cardForName = CardUtil.GetCardForName(levelReward.specificCardName);
 						DeckEditor.LoadDeck(GameConstants.MainUserCollectionName);
-						DeckEditor.AddCardToDeck(cardForName.name, 1, true);
+						DeckEditor.AddCardToDeck(cardForName.name, ((levelReward.rewardAmount == 0) ? 1 : levelReward.rewardAmount), true);
 						UnityEngine.Debug.Log("REWARDED CARD ");
 						this.lastCardRewardedName = cardForName.name;
 						this.lastCardRewardedCount = ((levelReward.rewardAmount == 0) ? 1 : levelReward.rewardAmount);
