@@ -189,7 +189,9 @@ public class PowerupManager : MonoBehaviour {
 		}
 		else if(currentMount)
 		{
-			Destroy(currentMount.gameObject);
+			UnloadMount();
+			currentMount = null;
+			player.skateboardControl = null;
 		}
 	}
 	
