@@ -22,9 +22,15 @@ public static class PrefsSerializer
             Debug.LogError("Saving prefs to " + prefsPath);
         }
 
-        Stream stream = GetFileStream(prefsPath);
-        SerializePrefs(prefsDic, stream);
-        stream.Close();
+        if (prefsDic == null)
+        {
+            ReadPrefs();
+        }
+
+        using (Stream stream = GetFileStream(prefsPath))
+        {
+            SerializePrefs(prefsDic, stream);
+        }
     }
 
     /// <summary>
@@ -49,9 +55,10 @@ public static class PrefsSerializer
                 Debug.LogError("prefs file does exist, read it ");
             }
 
-            Stream stream = GetFileStream(prefsPath);
-            prefsDic = DeserializePrefs(stream);
-            stream.Close();
+            using (Stream stream = GetFileStream(prefsPath))
+            {
+                prefsDic = DeserializePrefs(stream);
+            }
         }
     }
 
