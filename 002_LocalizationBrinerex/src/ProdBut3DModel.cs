@@ -89,7 +89,7 @@ public class ProdBut3DModel : ProductButtonBehavior {
 	void IdleAnimations() {
 		if(animCounter++ > animRandom && anim.IsPlaying("storeIdle" + streakerName)) {
 			animCounter = 0;
-			animRandom = UnityEngine.Random.Range(1,2);
+			animRandom = UnityEngine.Random.Range(1,3);
 			if(UnityEngine.Random.value < .5f) {
 				StartCoroutine(PlayStoreAnimation("storeSmall" + streakerName));
 			} else {
