@@ -35,7 +35,7 @@ public class ProdButUnlockBehavior : ProductButtonBehavior {
 				unlockLabel.text = productButton.product.unlockWithAchievement.unlockButtonText + "\n" + progressCount;
 		}
 		
-		if(productButton.product.isOwned()) lockedSprite.gameObject.SetActiveRecursively(false);
+		if(productButton.product.isOwned() && lockedSprite) lockedSprite.gameObject.SetActiveRecursively(false);
 	}
 	
 	public void HandleLockClicked() {
