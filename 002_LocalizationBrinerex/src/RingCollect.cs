@@ -61,7 +61,7 @@ public class RingCollect : MonoBehaviour
 		}
 		set
 		{
-			this.earnedRings = value;
+			this.earnedRings = value + this.spentRings;
 		}
 	}
 	
@@ -262,6 +262,7 @@ public class RingCollect : MonoBehaviour
 	
 	public void Init()
 	{
+		this.spentRings = 0f;
 		this.currRings = 0f;
 		this.currentTotal = 0f;
 		this.totalCollected = 0f;
