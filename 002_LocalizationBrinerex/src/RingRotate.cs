@@ -28,7 +28,7 @@ public class RingRotate : MonoBehaviour {
             Vector3 up = Vector3.up * (Time.deltaTime * 100);
             Quaternion rot = Quaternion.Euler(up);
 
-            for (int i = 0; i < ringCount; i++)
+            for (int i = 0; rings != null && i < ringCount && i < rings.Count; i++)
             {
                 rings[i].localRotation = rings[i].localRotation * rot;
             }
