@@ -69,12 +69,12 @@ public class S3CloudSave : MonoBehaviour
 				form.AddField ("X-Amz-Credential", s3AmzCredential);
 				form.AddField ("Policy", s3Policy);
 				form.AddField ("X-Amz-Signature", s3AmzSignature);
-				form.AddField ("file", Encoding.UTF8.GetString (gameSaveData));
+				form.AddBinaryData ("file", gameSaveData);
 
 				HTTP.Request uploadRequest = new HTTP.Request (s3PolicyUrl, form);
 				uploadRequest.useCache = false;
 				uploadRequest.headers.Set ("Accept", "*/*");
-				uploadRequest.headers.Set ("Content-Type", "multipart/form-data");
+				uploadRequest.headers.Set ("Content-Type", (string)form.headers ["Content-Type"]);
 				uploadRequest.headers.Set ("Content-Length", uploadRequest.Bytes.Length.ToString ());
 				Execute (uploadRequest);
 		}
@@ -147,7 +147,7 @@ public class S3CloudSave : MonoBehaviour
 				}
 
 				if (!didTimeOut) {
-						Debug.LogError ("S3CloudSave - request DID NOT time out, status code: " + request.response.status);
+						Debug.LogError ("S3CloudSave - request DID NOT time out, status code: " + (request.response != null ? request.response.status.ToString () : "none"));
 						running = false;
 						HandleOutcome (GetRequestError ());
 				}

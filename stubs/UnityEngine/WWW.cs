@@ -87,17 +87,34 @@ namespace UnityEngine
 	public sealed class WWWForm
 	{
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+		readonly List<KeyValuePair<string, byte[]>> files = new List<KeyValuePair<string, byte[]>>();
+		readonly string boundary = Guid.NewGuid().ToString("N");
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+		public void AddBinaryData(string fieldName, byte[] contents) { files.Add(new KeyValuePair<string, byte[]>(fieldName, contents)); }
 
 		public Dictionary<string, string> headers
 		{
-			get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
+			get { return new Dictionary<string, string> { { "Content-Type", files.Count == 0 ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=" + boundary } }; }
 		}
 		public byte[] data
 		{
-			get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value)))); }
+			get
+			{
+				if (files.Count == 0) return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value))));
+				MemoryStream body = new MemoryStream();
+				Action<string> text = t => { byte[] b = Encoding.UTF8.GetBytes(t); body.Write(b, 0, b.Length); };
+				foreach (KeyValuePair<string, string> f in fields) text("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n");
+				foreach (KeyValuePair<string, byte[]> f in files)
+				{
+					text("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"; filename=\"file.dat\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+					body.Write(f.Value, 0, f.Value.Length);
+					text("\r\n");
+				}
+				text("--" + boundary + "--\r\n");
+				return body.ToArray();
+			}
 		}
 	}
 }
