@@ -15,25 +15,38 @@ using UnityEngine;
 		{
 			FileStream writer = new FileStream(path, FileMode.Create, FileAccess.Write,
 				FileShare.Write);
+			try
+			{
 			
 			BinaryFormatter bf = new BinaryFormatter();
 			bf.Serialize(writer, o);
 			
-			writer.Flush();
-			writer.Close();
+				writer.Flush();
+			}
+			finally
+			{
+				writer.Close();
+			}
 		}
 		
 		public static object BinaryDeserialize(string path)
 		{
 			FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read,
 				FileShare.Read);
+			object o;
+			try
+			{
 			
 			BinaryFormatter bf = new BinaryFormatter();
 			
-			object o = bf.Deserialize(reader);
+			o = bf.Deserialize(reader);
 			
-			reader.Flush();
-			reader.Close();
+				reader.Flush();
+			}
+			finally
+			{
+				reader.Close();
+			}
 			
 			return o;
 		}
