@@ -166,6 +166,7 @@ public class SimpleCardView : MonoBehaviour
 								diamond.spriteName = "mana_icon";
 								costText.alpha = 1f;
 								cardRarity.alpha = 1f;
+								cardFront.alpha = 1f;
 								
 								availableShader.SetActive (false);
 								insufficientShader.SetActive (false);
