@@ -88,10 +88,14 @@ public class SimpleTar {
 
         foreach (var entry in files) {
             fileRepresentation += separator + entry.Key + "\n";
-            fileRepresentation += entry.Value + "\n";
+            fileRepresentation += entry.Value;
+            if (!string.IsNullOrEmpty(entry.Value) && !entry.Value.EndsWith("\n")) {
+                fileRepresentation += "\n";
+            }
         }
 
-        return fileRepresentation;
+        // The parser reads a final "\n" as one more empty content line, so the text ends without one.
+        return fileRepresentation.Substring(0, fileRepresentation.Length - 1);
     }
 
     /** Get the names of all files in the archive */
