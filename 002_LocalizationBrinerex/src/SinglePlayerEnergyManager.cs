@@ -60,7 +60,6 @@ public class SinglePlayerEnergyManager:MonoBehaviour{
 	
 	public void EarnEnergy(float energyNum){
 		totalEarnedEnergy+=energyNum;
-		AddEnergy(energyNum);
 		
 		if(currentEnergy + energyNum < MaxEnergy)
 		{
@@ -70,6 +69,7 @@ public class SinglePlayerEnergyManager:MonoBehaviour{
 		{
 			Yerdy.EarnedCurrency("Energy", (int)Mathf.Floor(MaxEnergy - currentEnergy));
 		}
+		AddEnergy(energyNum);
 	}
 	public void AddEnergy(float energyNum){
 		CurrentEnergy+=energyNum;
@@ -253,6 +253,7 @@ public class SinglePlayerEnergyManager:MonoBehaviour{
 			{
 				nowTime = System.DateTime.Now;
 				
+				if(CurrentEnergy >= MaxEnergy) lastFillTime = nowTime;
 				System.TimeSpan timeSpan = nowTime.Subtract(LastFillTime);
 				if(CurrentEnergy >= MaxEnergy || (timeSpan.TotalSeconds < 0.9f))
 				{
@@ -267,6 +268,7 @@ public class SinglePlayerEnergyManager:MonoBehaviour{
 			}
 			else
 			{
+				if(CurrentEnergy >= MaxEnergy) lastFillTime = nowTime;
 				System.TimeSpan timeSpan = nowTime.Subtract(LastFillTime);
 				if(CurrentEnergy >= MaxEnergy || (timeSpan.TotalSeconds < 0.9f))
 				{
