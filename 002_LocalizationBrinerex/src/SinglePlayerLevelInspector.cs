@@ -34,6 +34,7 @@ public class SinglePlayerLevelInspector : MonoBehaviour {
 	}
 	
 	public void Hide (bool anim) {
+		StopAllCoroutines();
 		if(anchorControl != null) {
 			anchorControl.Hide(anim);
 			backBtn.gameObject.SetActive(false);
