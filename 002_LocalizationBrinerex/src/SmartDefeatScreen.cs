@@ -136,7 +136,7 @@ public class SmartDefeatScreen : MonoBehaviour
 
         if (res == DefeatMessage.Difficulty)
         {
-            if (!GameMain.instance.IsAdventure() && KeychainPrefs.GetInt(DataKeys.CURRENT_OPPONENT_DIFFICULTY, 0) <= 1)
+            if (!GameMain.instance.IsAdventure() || KeychainPrefs.GetInt(DataKeys.CURRENT_OPPONENT_DIFFICULTY, 0) <= 1)
                 res = CycleDefeatMessage(res);
         }
 
