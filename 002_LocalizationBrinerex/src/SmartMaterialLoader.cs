@@ -23,6 +23,7 @@ public class SmartMaterialLoader : MonoBehaviour
 		if (!BatchAssetUnloader.Instance.enabled)
 		{
 			BatchAssetUnloader.Instance.gameObject.SetActiveRecursively(true);		
+			BatchAssetUnloader.Instance.enabled = true;
 		}
 	}
 }
