@@ -62,7 +62,7 @@ public class SocialManager : MonoBehaviour
     private string useShareMessage;
     /// <summary>
     /// Held until the composer reports completion; facebookComposerCompleted runs it only on
-    /// success and then clears it.
+    /// success and clears it either way.
     /// </summary>
     private Action onShareSuccessAction;
     /// <summary>
@@ -342,6 +342,7 @@ public class SocialManager : MonoBehaviour
         if( error != null ) {
             Debug.Log("[SocialManager] - fetchFbDataHandler - log error");
 			Debug.LogError( error );
+			return;
 		} else {
             Debug.Log("[SocialManager] - fetchFbDataHandler - log result");
 			Prime31.Utils.logObject( result );
@@ -369,9 +370,10 @@ public class SocialManager : MonoBehaviour
 			var now = DateTime.Now;
 			var fbBirthday = UtilScript.ParseFBDate(bday);
 			if( fbBirthday != null ){
-				// Whole years from days divided by 365: a birthday 10,957 days ago gives 30.02,
-				// truncated to 30.
-				age = (int)((now-fbBirthday.Value).TotalDays / 365);
+				// Whole years: the year difference, less one if this year's birthday is still
+				// ahead.
+				age = now.Year - fbBirthday.Value.Year;
+				if( now < fbBirthday.Value.AddYears(age.Value) ) age--;
 				
 				// Just make sure the age is reasonable
 				if( age.Value <= 0 || age.Value > 150 ){
@@ -381,11 +383,11 @@ public class SocialManager : MonoBehaviour
 		}
 
         Debug.Log("[SocialManager] - fetchFbDataHandler - attach to bsuser");
-        Debug.Log("BS user ID = " + BSUserManager.Instance.CurrentUser.UserId);
         NewOptionsPanel.instance.RefreshLogin();
 
         if (BSUserManager.Instance.CurrentUser != null)
         {
+            Debug.Log("BS user ID = " + BSUserManager.Instance.CurrentUser.UserId);
             // Registration happens only for an account without a user id; an account that already
             // has one is left as it is.
             if (!BSUserManager.Instance.CurrentUser.UserId.HasValue)
@@ -603,14 +605,14 @@ public class SocialManager : MonoBehaviour
     
     /// <summary>
     /// The share callback runs only when success is true, while the invite callback runs on any
-    /// completion; each is cleared after it runs, so it fires at most once.
+    /// completion; each is cleared on any completion, so it fires at most once.
     /// </summary>
     private void facebookComposerCompleted(bool success)
     {
         Debug.Log("[SocialManager] - facebookComposerCompleted - success: " + success);
-        if (onShareSuccessAction != null && success)
+        if (onShareSuccessAction != null)
         {
-            onShareSuccessAction();
+            if (success) onShareSuccessAction();
             onShareSuccessAction = null;
         }
         if (onInviteSuccessAction != null)
