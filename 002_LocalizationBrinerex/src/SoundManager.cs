@@ -285,6 +285,7 @@ public sealed class SoundManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(wait);
 		playingSoundsPool.Remove(source);
+		musicPool.Remove(source);
 		soundPool.Add(source);
 	}
 
@@ -309,6 +310,7 @@ public sealed class SoundManager : MonoBehaviour
 		if (sound == null)
 		{
 			UnityEngine.Debug.LogError("Oh oh, some sound was null!");
+			return null;
 		}
 		AudioSource availableAudioSource = GetAvailableAudioSource();
 		availableAudioSource.pitch = pitch;
@@ -396,7 +398,7 @@ public sealed class SoundManager : MonoBehaviour
 	private void PlayWithTmpAudioSource(AudioClip clip, float volume)
 	{
 		AudioSource availableAudioSource = GetAvailableAudioSource();
-		availableAudioSource.volume = soundVolume;
+		availableAudioSource.volume = volume;
 		availableAudioSource.clip = clip;
 		availableAudioSource.Play();
 		GetInstance.StartCoroutine(ReturnToPool(availableAudioSource, availableAudioSource.clip.length));
@@ -426,6 +428,10 @@ public sealed class SoundManager : MonoBehaviour
 			foreach (AudioSource item in musicPool)
 			{
 				item.Stop();
+				if (item.loop)
+				{
+					UnityEngine.Object.Destroy(item);
+				}
 			}
 			musicPool.Clear();
 			musicPool = new List<AudioSource>();
@@ -447,7 +453,10 @@ public sealed class SoundManager : MonoBehaviour
 		{
 			returnedSourced = (currentMusicSource = PlaySoundNoSource(intro, musicVolume, SoundType.Music));
 		}
-		musicPool.Add(returnedSourced);
+		if (returnedSourced != null && !musicPool.Contains(returnedSourced))
+		{
+			musicPool.Add(returnedSourced);
+		}
 		musicLoopClip = loop;
 		yield return new WaitForSeconds(intro.length * Time.timeScale * 0.98f);
 		if (!PlayerController.GetInstance.dead && !PlayerController.GetInstance.isPlayingDeath && !PlayerController.GetInstance.dying && !IsPlaying(musicLoopClip))
