@@ -39,6 +39,10 @@ public class StarterBundleTimeTracker : MonoBehaviour
 		Refresh();
 	}
 	
+	void OnDestroy() {
+		FetchSettings.SettingsChangedEvent -= Refresh;
+	}
+	
 	private void Refresh() {
         if (FetchSettings.GetInstance == null) {
 			return;
