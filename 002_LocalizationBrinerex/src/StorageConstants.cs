@@ -199,9 +199,15 @@ public static class StorageConstants
 		FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Write);
 		BinaryFormatter formatter = new BinaryFormatter();
 	
-		formatter.Serialize(fs, o);
-		fs.Flush();
-        fs.Close();
+		try
+		{
+			formatter.Serialize(fs, o);
+			fs.Flush();
+		}
+		finally
+		{
+			fs.Close();
+		}
 	}
 	
 	public static object BinaryDeserialize(string path)
@@ -209,9 +215,16 @@ public static class StorageConstants
 		FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
 		BinaryFormatter formatter = new BinaryFormatter();
 	
-		object obj = formatter.Deserialize(fs);
-		fs.Flush();
-        fs.Close();
+		object obj;
+		try
+		{
+			obj = formatter.Deserialize(fs);
+			fs.Flush();
+		}
+		finally
+		{
+			fs.Close();
+		}
 		return obj;
 	}
 
