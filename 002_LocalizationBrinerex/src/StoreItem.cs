@@ -136,7 +136,7 @@ public class StoreItem : MonoBehaviour, IComparable {
 		// If defined, also make sure we have enough money.
 		if (currency > -1)
 		{
-			if ((isOnSale == false || salePrice >= currency) && regularPrice >= currency)
+			if ((isOnSale == false || salePrice > currency) && regularPrice > currency)
 			{
 				return false;
 			}
@@ -154,7 +154,7 @@ public class StoreItem : MonoBehaviour, IComparable {
 
 			if (currency > -1)
 			{
-				return (level < upgradeItem.levelBoosts.Length && upgradeItem.GetCurrentPrice(StoreManager.instance) < currency);
+				return (level < upgradeItem.levelBoosts.Length && upgradeItem.GetCurrentPrice(StoreManager.instance) <= currency);
 			}
 
 			return (level < upgradeItem.levelBoosts.Length);
