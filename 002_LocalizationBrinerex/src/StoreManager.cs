@@ -64,6 +64,7 @@ public abstract class StoreManager : MonoBehaviour {
 	
 	void LoadStoreItems()
 	{
+		storeItemList.Clear();
 		UnityEngine.Object[] storeItems = Resources.LoadAll("Products", typeof(StoreItem));
 		UnityEngine.Object[] storeBundles = Resources.LoadAll("ProductBundles", typeof(StoreItem));
 
