@@ -85,6 +85,8 @@ public class TileAccessory : MonoBehaviour {
             lightBridge.material =  Resources.Load( "ShadowBridge/rainbowRoad" ) as Material;
             lightBridge.enabled = false;
             InvokeRepeating( "ShadowBridge", 0.0f, 0.2f );
+        }
+        if( lightBridge != null || environmentSound != null ) {
             InvokeRepeating( "SlowUpdate", 0.0f, 0.2f );
         }
     }
