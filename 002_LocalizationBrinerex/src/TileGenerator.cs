@@ -160,9 +160,9 @@ public class TileGenerator : MonoBehaviour
 	
 	void Start()
 	{
-		Init();
 		poolMgr = TilePoolManager.GetInstance;
 		poolMgr.InitializePools(this);
+		Init();
 	}
 	
 	public void Init()
@@ -743,6 +743,7 @@ public class TileGenerator : MonoBehaviour
 			} else if(currTileToRead >= tilesToRead.Length) {
 				PrintTileArrayDebugInfo();
 				player.GameOver(true);
+				createdTile = GetTileFromPool(tileLocation, Tile.TileFormat.straight, string.Empty, false, true);
 			} else if(tilesToRead[currTileToRead] == 0 || !tileTags.ContainsKey(tilesToRead[currTileToRead].ToString())) {
 				currTileToRead++;
 				createdTile = GetTileFromPool(tileLocation, Tile.TileFormat.straight, string.Empty, false, true);
