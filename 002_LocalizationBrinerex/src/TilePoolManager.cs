@@ -244,7 +244,7 @@ public class TilePoolManager : MonoBehaviour {
         accessory.transform.position = poolPosition;
 
         if (accessory.physicsObjects) {
-            accessory.GetComponent<ResetPhysicsObject>().Reset();
+            accessory.GetComponentInChildren<ResetPhysicsObject>().Reset();
         }
         
         foreach(Rigidbody rb in accessory.rigidBodies) {
@@ -293,7 +293,7 @@ public class TilePoolManager : MonoBehaviour {
         }
 
         if (target.physicsObjects) {
-            target.GetComponent<ResetPhysicsObject>().Reset();
+            target.GetComponentInChildren<ResetPhysicsObject>().Reset();
         }
 
         foreach(Rigidbody rb in target.rigidBodies) {
@@ -499,7 +499,7 @@ public class TilePoolManager : MonoBehaviour {
 
         if (targetTile == null) {
             UtilScript.LogError("Oh oh, couldn't find a tile we needed (" + type + ", name = " + targetName + "), backfilling with anything we can finda");
-            Tile backupTile = GetTileFromPool(newLocation, currentTileSet, prevTileWasObstacle);
+            Tile backupTile = type == Tile.TileFormat.finish ? GetTileFromPool(newLocation, currentTileSet, prevTileWasObstacle) : null;
             UtilScript.LogError("Got backup tile: " + backupTile);
             if (backupTile) {
                 UtilScript.LogError("   backup tile is: " + backupTile.myType);
