@@ -172,7 +172,7 @@ public class TileWeightManager : MonoBehaviour
 				
 				// if we get to here, we have a good tile
 				TileGenerator.GetInstance.preventTruck = false;
-				if(tileType != Tile.TileType.StumbleCenter && tileType != Tile.TileType.StumbleSide && tileType != Tile.TileType.Straight )
+				if(tileType == Tile.TileType.StumbleCenter || tileType == Tile.TileType.StumbleSide || tileType == Tile.TileType.Straight )
 				{
 					float rand = UnityEngine.Random.value;
 					if(rand < .5f)
