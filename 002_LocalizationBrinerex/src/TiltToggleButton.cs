@@ -55,7 +55,7 @@ public class TiltToggleButton : MonoBehaviour
 			PlayerController.GetInstance.SetTiltControls (isActive);
 		}
 		
-		KeychainPrefs.SetInt(TILT_KEY, ((isActive == inverse) ? DEFAULT_TILT : 1));
+		KeychainPrefs.SetInt(TILT_KEY, (isActive ? 1 : DEFAULT_TILT));
 		KeychainPrefs.Save();
 	}
 	
