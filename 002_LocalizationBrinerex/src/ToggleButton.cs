@@ -10,7 +10,7 @@ public class ToggleButton : MonoBehaviour
 
     public bool Toggle()
     {
-        if (onSprite.gameObject.activeSelf)
+        if (onSprite != null ? onSprite.gameObject.activeSelf : (onGameObject != null ? onGameObject.activeSelf : (offSprite != null && !offSprite.gameObject.activeSelf)))
         {
             if (onSprite != null)
             {
