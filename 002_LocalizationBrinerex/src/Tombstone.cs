@@ -42,6 +42,7 @@ public class Tombstone : MonoBehaviour
 			bestRunText.enabled = false;
 		}
 		base.transform.LookAt(player.transform);
+		StopAllCoroutines();
 		StartCoroutine("Cleanup");
 	}
 
