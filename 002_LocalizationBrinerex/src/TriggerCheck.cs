@@ -171,8 +171,8 @@ public class TriggerCheck : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts drag calls for OnClick's long-hold test. ScaleDragEffect starts here only if
-    /// isDragging is still false.
+    /// Counts drag calls for OnClick's long-hold test. ScaleDragEffect starts here on the first
+    /// drag call after a press.
     /// </summary>
     private void OnDrag()
     {
@@ -181,7 +181,7 @@ public class TriggerCheck : MonoBehaviour
 
         draggedFrames++;
 
-        if (!isDragging)
+        if (draggedFrames == 1)
             StartCoroutine(ScaleDragEffect());
 
         isDragging = true;
