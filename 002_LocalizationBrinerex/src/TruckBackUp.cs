@@ -80,7 +80,7 @@ public class TruckBackUp : MonoBehaviour
 		else if(paused)
 		{
 			paused = false;
-			GetComponent<AudioSource>().Play();
+			GetComponent<AudioSource>().UnPause();
 		}
 	}
 }

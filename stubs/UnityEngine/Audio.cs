@@ -50,6 +50,7 @@ namespace UnityEngine
 		}
 		public void Stop() { Advance(); playing = false; paused = false; position = 0f; }
 		public void Pause() { Advance(); if (playing) paused = true; }
+		public void UnPause() { Advance(); paused = false; }
 		public void PlayOneShot(AudioClip shot, float volumeScale) { }
 	}
 }
