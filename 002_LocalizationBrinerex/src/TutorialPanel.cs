@@ -104,6 +104,10 @@ public class TutorialPanel : NewPanelParent {
         else if (!KeychainPrefs.HasKey(DataKeys.TUTORIAL_MAIN_FINISHED))
         {
             currentTutorialSequence = TutorialSequence.Main;
+            MessageClosed -= Increment;
+            MessageClosed -= NextMessage;
+            MessageClosed += Increment;
+            MessageClosed += NextMessage;
             Show();
         }
     }
