@@ -71,7 +71,7 @@ public class TweenController : MonoBehaviour
         {
             targetQuat = (dir == 1) ? leftRot : rightRot;
             tweenTime = 0;
-            distance = Vector3.Distance(trans.rotation.eulerAngles,targetQuat.eulerAngles);
+            distance = Quaternion.Angle(trans.rotation,targetQuat);
             tweenTime = distance / rotSpeed;
 
             TweenTransToRot(trans,targetQuat,tweenTime);
@@ -82,7 +82,7 @@ public class TweenController : MonoBehaviour
 
         targetQuat = (dir == 1) ? leftRot : rightRot;
         tweenTime = 0;
-        distance = Vector3.Distance(baseRotation.eulerAngles,targetQuat.eulerAngles);
+        distance = Quaternion.Angle(baseRotation,targetQuat);
         tweenTime = distance / rotSpeed;
 
         TweenTransToRot(trans,baseRotation,tweenTime);
@@ -152,6 +152,7 @@ public class TweenController : MonoBehaviour
             float tweenStartTime = Time.time;
             Texture2D startTex = (Texture2D)tex.mainTexture;
             Texture2D endTex = tweenTarget;
+            Texture2D lerpTex = null;
 
             bool shouldTween = startTex != endTex;
 
@@ -160,12 +161,22 @@ public class TweenController : MonoBehaviour
                 if(shouldTween)
                 {
                     float T = (Time.time - tweenStartTime) / tweenTime;
-                    tex.mainTexture = LerpTexture(startTex, endTex ,T);
+                    Texture2D prevTex = lerpTex;
+                    lerpTex = LerpTexture(startTex, endTex ,T);
+                    tex.mainTexture = lerpTex;
                     tex.Update();
+                    if (prevTex != null)
+                    {
+                        Destroy(prevTex);
+                    }
                 }
                 yield return null;
             }
             tex.mainTexture = endTex;
+            if (lerpTex != null)
+            {
+                Destroy(lerpTex);
+            }
         }
     }
 
