@@ -45,8 +45,9 @@ public class UIEnableImageButton : MonoBehaviour
     
 	void OnEnable()
 	{
+		Collider col = GetComponent<Collider>();
 		if (target != null)
-			target.spriteName = UICamera.IsHighlighted(gameObject) ? hoverSprite : normalSprite;
+			target.spriteName = (col && !col.enabled) ? disabledSprite : (UICamera.IsHighlighted(gameObject) ? hoverSprite : normalSprite);
 	}
 
     
