@@ -114,7 +114,7 @@ public class UIFixedSpriteScrollBar : MonoBehaviour
 	
 						// We need to update the colliders as well
 						if (mBG.GetComponent<Collider>() != null) NGUITools.AddWidgetCollider(mBG.gameObject);
-						if (mFG.GetComponent<Collider>() != null) NGUITools.AddWidgetCollider(mFG.gameObject);
+						if (mFG != null && mFG.GetComponent<Collider>() != null) NGUITools.AddWidgetCollider(mFG.gameObject);
 					}
 				}
 			}
@@ -359,7 +359,7 @@ public class UIFixedSpriteScrollBar : MonoBehaviour
 				
 				mBG.cachedTransform.localPosition = Vector3.zero;
 
-				float fgPos = bgSize.y - fgSize.y + (bgPadding.y - fgPadding.y) * dValue;
+				float fgPos = -(bgSize.y - fgSize.y + (bgPadding.y - fgPadding.y) * dValue);
 				
 				mFG.cachedTransform.localPosition = new Vector3(mFG.cachedTransform.localPosition.x,fgPos,mFG.cachedTransform.localPosition.z);
 				if (dValue < 0.999f && dValue > 0.001f)
