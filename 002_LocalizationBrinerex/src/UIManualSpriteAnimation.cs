@@ -72,6 +72,7 @@ public class UIManualSpriteAnimation : MonoBehaviour
 
 	void Start ()
 	{
+		if (mSprite == null) mSprite = GetComponent<UISprite>();
 		if (null != mSprite)
 		{
 			namePrefix = mSprite.name.TrimStart("0123456789".ToCharArray());
