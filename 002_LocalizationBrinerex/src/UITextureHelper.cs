@@ -7,6 +7,8 @@ public class UITextureHelper : MonoBehaviour,NetworkPicCache.IObserver {
     public bool pixelPerfect = false;
     public string defaultTexture = string.Empty;
     private Texture2D _currentTexture;
+    private Texture2D _webTexture;
+    private Material _material;
 
     public string imageURL;
     public string imagePath;
@@ -17,6 +19,11 @@ public class UITextureHelper : MonoBehaviour,NetworkPicCache.IObserver {
         }
         set
         {
+            if (_webTexture != null && _webTexture != value)
+            {
+                Destroy(_webTexture);
+                _webTexture = null;
+            }
             _currentTexture = value;
             if (!texture)
             {
@@ -24,8 +31,14 @@ public class UITextureHelper : MonoBehaviour,NetworkPicCache.IObserver {
             }
             if (texture)
             {
-                texture.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+                Material oldMaterial = _material;
+                _material = new Material(Shader.Find("Unlit/Transparent Colored"));
+                texture.material = _material;
                 texture.material.mainTexture = _currentTexture;
+                if (oldMaterial != null)
+                {
+                    Destroy(oldMaterial);
+                }
                 if (pixelPerfect)
                 {
                     texture.MakePixelPerfect();
@@ -43,6 +56,11 @@ public class UITextureHelper : MonoBehaviour,NetworkPicCache.IObserver {
     {
         Reset();
         currentTexture = null;
+        if (_material != null)
+        {
+            Destroy(_material);
+            _material = null;
+        }
     }
     /// <summary>
     /// This is implementation of NetworkPicCache.IObserver
@@ -52,6 +70,7 @@ public class UITextureHelper : MonoBehaviour,NetworkPicCache.IObserver {
         Texture2D image = new Texture2D(4, 4, TextureFormat.ARGB32, false);
         image.LoadImage(jpgData);
         currentTexture = image;
+        _webTexture = image;
     }
     /// <summary>
     /// This is helper function used for cleaning up all references from the web
