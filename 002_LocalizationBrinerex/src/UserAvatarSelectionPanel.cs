@@ -112,9 +112,9 @@ public class UserAvatarSelectionPanel : NewPanelParent
 					if(buttonControls[i].GetComponent<UIButton>()!=null)
 					{
 						
-						// This is a substring test on the texture name, not an equality test, so
-						// any texture whose name contains the stored id counts as selected.
-						if(buttonControls[i].avatar.GetTexture().name.Contains(avatarID))
+						// This is an equality test on the texture name, so only the texture whose
+						// name is the stored id counts as selected.
+						if(buttonControls[i].avatar.GetTexture().name == avatarID)
 						{
 							selectedAvatarTex.mainTexture = buttonControls[i].avatar.GetTexture();
 							// Deactivating and then reactivating the object makes Unity run its
@@ -136,7 +136,7 @@ public class UserAvatarSelectionPanel : NewPanelParent
 	
 	/// <summary>
 	/// Saves slot btn's texture name as the avatar id. It then walks every button, clears each
-	/// selection mark, re-marks the buttons whose texture name contains that id and hides their new
+	/// selection mark, re-marks the buttons whose texture name equals that id and hides their new
 	/// marker, and finally flushes KeychainPrefs.
 	/// </summary>
 	private void AvatarButtonHit(int btn)
@@ -149,7 +149,7 @@ public class UserAvatarSelectionPanel : NewPanelParent
 			string avatarID = KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY,GameConstants.defaultPlayerAvatar);
 			if(buttonControls[i].GetComponent<UIButton>()!=null){
 			
-			if(selectableTextures[i].name.Contains(avatarID))	
+			if(selectableTextures[i].name == avatarID)	
 			{
 				// The preview always shows the clicked slot's texture, even when a different slot
 				// passes the match.
