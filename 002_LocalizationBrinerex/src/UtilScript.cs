@@ -25,8 +25,9 @@ public class UtilScript : MonoBehaviour
     {
         // Combines only the second and millisecond parts of the local time, so the value runs from
         // 0 to 59999 and wraps every minute: at 12:00:07.250 it gives 7250. DateTime.Now is read
-        // twice, so the two parts can come from different instants.
-        return DateTime.Now.Millisecond + (DateTime.Now.Second*1000);
+        // once, so both parts come from the same instant.
+        DateTime now = DateTime.Now;
+        return now.Millisecond + (now.Second*1000);
     }
 
     /// <summary>
@@ -77,7 +78,7 @@ public class UtilScript : MonoBehaviour
     {
         if (GameConstants.VERBOSE_DEBUGGING)
         {
-            UnityEngine.Debug.LogWarning(s);
+            UnityEngine.Debug.LogError(s);
         }
         return;
     }
