@@ -24,6 +24,7 @@ public class VersusFinishGameHandler : MonoBehaviour {
 
 		currentErrorMessage = null;
 		updateGameService = gameObject.AddComponent<BSUpdateGameService>();
+		updateGameService.destroyWhenFinished = true;
 		
 		updateGameService.OnUpdateGameSuccess += UpdateGameSuccess;
 		updateGameService.OnUpdateGameFailure += UpdateGameFailure;
@@ -55,6 +56,7 @@ public class VersusFinishGameHandler : MonoBehaviour {
 
 		currentErrorMessage = null;
 		deleteGameService = gameObject.AddComponent<BSDeleteGameService>();
+		deleteGameService.destroyWhenFinished = true;
 		
 		deleteGameService.OnDeleteGameSuccess += DeleteGameSuccess;
 		deleteGameService.OnDeleteGameFailure += UpdateGameFailure;
