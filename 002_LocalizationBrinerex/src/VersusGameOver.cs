@@ -79,7 +79,7 @@ public class VersusGameOver : MonoBehaviour
 			int[] ranges = new int[8] { 5, 10, 15, 30, 60, 120, 360, 600 };
 			StatsTracking.logEvent("responseTime", "time (mins)", StatsTracking.ToRange((int)minutes, ranges));
 		}
-		bool isPlayerOne = game.UuidOne == BSUserManager.Instance.CurrentUser.Uuid;
+		bool isPlayerOne = game != null && game.UuidOne == BSUserManager.Instance.CurrentUser.Uuid;
 		if (gameFinished)
 		{
 			Debug.LogError("HandleExistingGameSubmission - Game is finished and lost, submit as finish game");
@@ -191,9 +191,10 @@ public class VersusGameOver : MonoBehaviour
 		string friendsList = KeychainPrefs.GetString(GuiMenuStats.FRIENDS_LIST, string.Empty);
 		string[] friendUuids = friendsList.Split(new string[1] { "," }, StringSplitOptions.RemoveEmptyEntries);
 		bool alreadyPlayed = false;
+		string opponentUuid = (currentGame.UuidOne == BSUserManager.Instance.CurrentUser.Uuid) ? currentGame.UuidTwo : currentGame.UuidOne;
 		foreach (string uuid in friendUuids)
 		{
-			if (uuid == currentGame.UuidTwo)
+			if (uuid == opponentUuid)
 			{
 				alreadyPlayed = true;
 			}
@@ -201,7 +202,7 @@ public class VersusGameOver : MonoBehaviour
 		if (!alreadyPlayed)
 		{
 			friendsList += ",";
-			friendsList += currentGame.UuidTwo;
+			friendsList += opponentUuid;
 			KeychainPrefs.SetString(GuiMenuStats.FRIENDS_LIST, friendsList);
 			KeychainPrefs.SetInt(GuiMenuStats.LIFE_FRIENDS_PLAYED_KEY, KeychainPrefs.GetInt(GuiMenuStats.LIFE_FRIENDS_PLAYED_KEY) + 1);
 		}
