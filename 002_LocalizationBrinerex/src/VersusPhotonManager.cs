@@ -341,6 +341,11 @@ public class VersusPhotonManager : Photon.MonoBehaviour
 
 	public void OnRefreshFailed()
 	{
+		if (debugMode)
+		{
+			Debug.LogError("[VersusPhotonManager] - OnRefreshFailed: waiting panel shown again, its refresh button retries");
+		}
+		GameMain.ShowWaiting();
 	}
 
 	private void CheckConnectState()
