@@ -455,7 +455,7 @@ public class VictoryDefeat : NewPanelParent
                 experienceSound.Play();
                 yield return new WaitForSeconds(nextDuration);
                 experienceSound.Pause();
-                if (gainedXP < neededXP || playerLevel == GameConstants.levelCap)
+                if (gainedXP < neededXP || (!addedExp.didLevel && playerLevel == GameConstants.levelCap))
                 {
                     plusIconXP.gameObject.SetActive(false);
                     xpEarnedLabel.gameObject.SetActive(false);
