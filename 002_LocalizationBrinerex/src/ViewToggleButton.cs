@@ -51,7 +51,7 @@ public class ViewToggleButton : MonoBehaviour
 			PlayerController.GetInstance.SetFirstPersonView( isActive );
 		}
 
-		KeychainPrefs.SetInt( VIEW_KEY, isActive == inverse ? 0 : 1 );
+		KeychainPrefs.SetInt( VIEW_KEY, isActive ? 1 : 0 );
 		KeychainPrefs.Save( false );
 	}
 	
@@ -61,6 +61,7 @@ public class ViewToggleButton : MonoBehaviour
 		
 		if (cb != null)
 		{
+			cb.onStateChange -= OnActivate;
 			cb.onStateChange += OnActivate;
 			cb.isChecked = (1 == KeychainPrefs.GetInt( VIEW_KEY, 0 ));
 			OnActivate( cb.isChecked, false );
