@@ -203,5 +203,6 @@ public class WeightingProfiler : MonoBehaviour
 
             reportString += "\n";
         }
+        Debug.Log(reportString);
     }
 }
