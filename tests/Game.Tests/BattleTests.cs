@@ -202,4 +202,22 @@ public class BattleTests : System.IDisposable
 		Assert.Equal(GameOverConditions.WIN, game.PlayerWon(me, foe));
 		Assert.Equal(GameOverConditions.LOSE, game.PlayerWon(foe, me));
 	}
+
+	// With nothing affordable the AI sacrifices its rarest card among those it doesn't keep (a play-again card it keeps).
+	[Fact]
+	public void TheAiSacrificesItsRarestCardThatItDoesNotKeep()
+	{
+		ProgressionTests.Boot();
+		GameMain.instance.StartAdventureGame(false);
+		PlayerEntity me = GameMain.instance.currentGameMode.leftPlayer, ai = GameMain.instance.currentGameMode.rightPlayer;
+		me.tower = 30; me.wall = 20; me.gems = 0; me.magic = 0;
+		ai.tower = 20; ai.wall = 10; ai.gems = 0; ai.magic = 10;
+		Card again = Make(5, CardRarity.Epic), rare = Make(5, CardRarity.Rare);
+		again.playAgain = true;
+		ai.playerDeck.cardsInHand = new System.Collections.Generic.List<Card> { again, Make(5, CardRarity.Common), rare, Make(5, CardRarity.Common), Make(5, CardRarity.Common) };
+		AiAction action = new AiDiscardForMagic().ChooseCard(ai, me, null);
+		Assert.True(action.isDiscarding);
+		Assert.Same(rare, action.cardChosen);
+		NoExceptions();
+	}
 }
