@@ -220,4 +220,34 @@ public class BattleTests : System.IDisposable
 		Assert.Same(rare, action.cardChosen);
 		NoExceptions();
 	}
+
+	// The AI's play that takes its own tower down (two self-hits, each short of its tower) loses it the match:
+	// the human's win, with the level's star.
+	[Fact]
+	public void AnAdventureMatchTheAiLosesOnItsOwnTurnCountsAsTheHumansWin()
+	{
+		ProgressionTests.Boot();
+		OpponentDifficultyLevel easy = NewLevelSelectPanel.instance.worldMarkers[0].levelMarkers[0].difficultyLevels[0];
+		easy.startingCastle = 2;
+		easy.startingWall = 0;
+		StartFirstLevel();
+		Assert.True(GameMain.instance.IsAdventure());
+		PlayerEntity human = GameMain.instance.currentGameMode.leftPlayer, ai = GameMain.instance.currentGameMode.rightPlayer;
+		human.tower = 30; human.wall = 20;
+		ai.magic = 9;
+		for (int slot = 0; slot < 5; slot++)
+		{
+			Card c = Make(0, CardRarity.Common, Fx(Party.enemy, ActionType.Subtract, ResourceType.Tower, 1),
+				Fx(Party.Player, ActionType.Subtract, ResourceType.Tower, 1), Fx(Party.Player, ActionType.Subtract, ResourceType.Tower, 1));
+			c.name = ai.playerDeck.cardsInHand[slot].name;
+			c.texID = ai.playerDeck.cardsInHand[slot].texID;
+			ai.playerDeck.handCards[slot] = ai.playerDeck.cardsInHand[slot] = c;
+		}
+		Discard(1);
+		for (int i = 0; i < 2000 && !GameMain.instance.gameFinished; i++) EngineHost.Frame();
+		EngineHost.Frames(600);
+		Assert.Equal(0, ai.tower);
+		Assert.Equal(1, Stars(0, 0));
+		NoExceptions();
+	}
 }
