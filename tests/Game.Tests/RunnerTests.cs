@@ -181,6 +181,26 @@ public class RunnerTests : System.IDisposable
 		Assert.Equal((int)rider.Distance, KeychainPrefs.GetInt("lastrundistance"));
 	}
 
+	// With the gnome herd for chaser, its catch ends the run too, as a gnome invasion.
+	[Fact]
+	public void TheGnomeHerdsCatchEndsTheRun()
+	{
+		PlayerController rider = Run(100000);
+		Chaser chaser = Chaser.instance;
+		chaser.funType = "gnomeHerd";
+		chaser.gnomeHerd = true;
+		chaser.stumbleEnabled = true;
+		chaser.targetStep = 5;
+		for (int trips = 0; trips < 3; trips++)
+		{
+			Until(() => rider.lastTripTile == null, 60);
+			chaser.Trip(true);
+		}
+		Until(() => rider.dead, 300);
+		Assert.Equal(GameOverScript.DeathType.GnomeInvasion, rider.currentDeathType);
+		Assert.Equal((int)rider.Distance, KeychainPrefs.GetInt("lastrundistance"));
+	}
+
 	[Fact]
 	public void ARunFromTheVersusScreenEndsAfterARunLeftWithoutInputAndTheRecordsCountBoth()
 	{
