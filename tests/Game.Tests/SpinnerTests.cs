@@ -102,4 +102,37 @@ public class SpinnerTests
 		Assert.NotEqual(20, KeychainPrefs.GetInt("SpinPrize.Nothing"));
 		TestSetup.NoExceptions();
 	}
+
+	[Fact]
+	public void PrizeDataDownloadedAfterTheFirstSceneIsBuiltAgainReachesTheNewSpinner()
+	{
+		Boot();
+		// The game builds its first scene again (as after a cloud restore): a new spinner beside the prize data already read.
+		EngineHost.LoadScene("LoadGame");
+		SpinnerManager spinner = null;
+		Assert.True(ContentStandIn.FramesUntil(() => (spinner = SpinnerManager.GetInstance) != null && GameObject.Find("SpinnerMenu") != null));
+		string prizes = ((TextAsset)Resources.Load("JSON/prizes", typeof(TextAsset))).text;
+		string settings = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "content", "cardgame", "google", "1.0", "default", "settings.txt"));
+		try
+		{
+			// The server gets a new prize table (a new version in its settings) with a free spin every 48 hours, and the player comes back an hour later.
+			ContentStandIn.Serve("prizes.txt", prizes.Replace("\"freeSpinRate\": 24", "\"freeSpinRate\": 48"));
+			ContentStandIn.Serve("settings.txt", settings.Replace("\"FetchPrizes\": 1", "\"FetchPrizes\": 2"));
+			PlayerPrefs.SetFloat("FetchSettingsLastDownload", UtilScript.CurrentUnixTime() - 3600);
+			EngineHost.Pause(true);
+			EngineHost.Frame();
+			EngineHost.Pause(false);
+			Assert.True(ContentStandIn.FramesUntil(() => FetchPrizes.GetInstance.GetContents().Contains("\"freeSpinRate\": 48")));
+			// The last free spin was 25 hours ago: none is due yet.
+			KeychainPrefs.SetString("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-25).ToString("u"));
+			Open();
+			Assert.Equal(0, spinner.GetSpinCount());
+			TestSetup.NoExceptions();
+		}
+		finally
+		{
+			ContentStandIn.Clear();
+			foreach (string f in new[] { "settings.txt", "prizes.txt" }) System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, f));
+		}
+	}
 }
