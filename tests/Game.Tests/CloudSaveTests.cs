@@ -128,4 +128,25 @@ public class CloudSaveTests : IDisposable
 		Assert.Equal(77, KeychainPrefs.GetInt("cloudGems"));
 		TestSetup.NoExceptions();
 	}
+
+	[Fact]
+	public void AnUnreadableServerSaveAsksAgainAndTheLocalDataGoOn()
+	{
+		PlayOnFirstPhone();
+		OnPhone(OtherPhone);
+		KeychainPrefs.SetInt("cloudGems", 5);
+		KeychainPrefs.Save();
+		File.WriteAllBytes(Path.Combine(OtherPhone, "SavedGames", "CastleWarsGameSave.bin"), new byte[] { 1, 2, 3, 4 });
+		EngineHost.LoadScene("LoadGame");
+		EngineHost.Frames(60);
+		Answer("OnYesClicked");
+		// The server's copy can't be read: the question comes again, and "Use Local" twice goes on to the game.
+		Assert.Equal("Failed to update", GameObject.Find("CloudSaveDialog").GetComponent<NewGenericDialog>().bodyLabel.text);
+		Answer("OnCancelClicked");
+		Answer("OnCancelClicked");
+		EngineHost.Frames(150);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MenuManager)));
+		Assert.Equal(5, KeychainPrefs.GetInt("cloudGems"));
+		TestSetup.NoExceptions();
+	}
 }
