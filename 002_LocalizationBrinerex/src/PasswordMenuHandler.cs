@@ -23,7 +23,7 @@ public class PasswordMenuHandler : MonoBehaviour, IMenuHandler {
     
     public bool CanUseBackButton {
         get {
-            return ! loading;
+            return ! BSUserManager.Instance.IsWorking;
         }
     }
 
