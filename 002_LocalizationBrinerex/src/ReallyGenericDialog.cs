@@ -63,7 +63,7 @@ public class ReallyGenericDialog : NewPanelParent {
 	}
 	
 	void Update () {
-		if(Input.GetKey (KeyCode.Escape))
+		if(Input.GetKeyDown (KeyCode.Escape))
 		{
 			OnNoClicked();
 		}
