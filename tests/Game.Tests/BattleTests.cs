@@ -114,6 +114,20 @@ public class BattleTests : System.IDisposable
 		NoExceptions();
 	}
 
+	// Four stars on the beaten first opponent unlock its hard difficulty; easy, picked all the same, costs easy's energy.
+	[Fact]
+	public void AnEasyMatchTakesEasysEnergyWhateverTheStarsOnTheOpponent()
+	{
+		ProgressionTests.Boot();
+		KeychainPrefs.SetInt(SinglePlayerConstants.SINGLEPLAYER_WORLD + 0 + SinglePlayerConstants._MAXLEVEL, 1);
+		KeychainPrefs.SetInt(SinglePlayerConstants.SINGLEPLAYER_WORLD + 0 + SinglePlayerConstants._STARS_APPEND_LEVEL + 0, 4);
+		float energy = SinglePlayerEnergyManager.Instance.CurrentEnergy;
+		StartFirstLevel();
+		Assert.True(GameMain.instance.IsAdventure());
+		Assert.Equal(energy - 1, SinglePlayerEnergyManager.Instance.CurrentEnergy, 1);
+		NoExceptions();
+	}
+
 	[Fact]
 	public void APracticeMatchStartsTheHumanWithTheOpponentsGemsAndMagicAndTheOpponentWithItsCastle()
 	{
