@@ -94,6 +94,23 @@ public class CollectionTests : System.IDisposable
 		Assert.Equal(2, Count("collection", "Pickpocket"));
 	}
 
+	// Closed in the collection view, the editor opens on the deck again: a card tapped there is still held to thirty.
+	[Fact]
+	public void ClosedInTheCollectionViewAndOpenedAgainTheDeckStillKeepsThirty()
+	{
+		NewUser(3);
+		OpenDeckViewer();
+		NewDeckViewer.Instance.SendMessage("SwitchViewCollection");
+		EngineHost.Frames(40);
+		NewDeckViewer.Instance.SendMessage("OnCloseClicked");
+		EngineHost.Frames(40);
+		OpenDeckViewer();
+		Tap(NewDeckViewer.Instance.deckAddControl, "Stone Block");
+		Assert.Equal("Deck Size", NewGenericDialog.instance.titleLabel.text);
+		Assert.Equal(30, Count("default", null));
+		Assert.Equal(3, Count("default", "Stone Block"));
+	}
+
 	static int Dust { get { return InventoryManager.Instance.GetCurrencyCount(CurrencyType.EnchantDust); } }
 
 	static void OpenForgeOn(string card)
