@@ -100,6 +100,20 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(new[] { 50, 0, 0 }, new[] { p.GetCurrentLevel(), p.GetCurrentXP(), p.GetRequiredXPtoLevelUp() });
 	}
 
+	[Fact]
+	public void ACardRewardOfSeveralCopiesPutsThatManyIntoTheCollection()
+	{
+		Boot();
+		EngineHost.Frames(40);
+		PlayerLevelManager p = PlayerLevelManager.Instance;
+		LevelReward reward = p.GetLevelupRewardData(2);
+		reward.rewardAmount = 2;
+		int had = CollectionCount(reward.specificCardName);
+		p.GainExperience(p.GetRequiredXPtoLevelUp());
+		Assert.Equal(2, p.GetCurrentLevel());
+		Assert.Equal(Math.Min(had + 2, DeckEditor.maxSingleCardInDeck), CollectionCount(reward.specificCardName));
+	}
+
 	// The panel reads the last collection time when it starts, as on the next launch.
 	static int DailyAfter(double hours, int streak)
 	{
