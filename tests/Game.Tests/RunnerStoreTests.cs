@@ -85,4 +85,18 @@ public class RunnerStoreTests : System.IDisposable
 		Assert.Equal(spins.product.unaffordablePriceColor, spins.GetComponent<ProductButtonPrice>().priceText.color);
 		TestSetup.NoExceptions();
 	}
+
+	[Fact]
+	public void ANewStartListsEachProductOnce()
+	{
+		NewUser();
+		int products = StoreManager.instance.GetStoreItems().Count;
+		// The next start (same process, the list not cleared by hand) loads the products again: the panel shows each once.
+		CollectionTests.NewUser(1);
+		Assert.Equal(products, StoreManager.instance.GetStoreItems().Count);
+		MenuManager.Instance.OpenStorePanel();
+		EngineHost.Frames(5);
+		Assert.Equal(new[] { "Coins1000", "Spins5", "Resurrects3", "Bucks20", "BeginnerBundle" }, MenuManager.Instance.storeMenu.GetComponentsInChildren<ProductButton>().Select(b => b.product.productKey).ToArray());
+		TestSetup.NoExceptions();
+	}
 }
