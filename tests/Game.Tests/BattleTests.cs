@@ -129,6 +129,24 @@ public class BattleTests : System.IDisposable
 	}
 
 	[Fact]
+	public void AMatchThatReachesTheLevelCapShowsTheLevelUp()
+	{
+		ProgressionTests.Boot();
+		// One XP short of the cap: this match's XP reaches it.
+		KeychainPrefs.SetInt(DataKeys.LEVEL_KEY, GameConstants.levelCap - 1);
+		PlayerLevelManager.Instance.GainExperience(PlayerLevelManager.Instance.GetRequiredXPtoLevelUp() - 1);
+		StartFirstLevel();
+		GameMain.instance.currentGameMode.rightPlayer.tower = 0;
+		Discard(1);
+		EngineHost.Frames(900);
+		Assert.True(GameMain.instance.gameFinished);
+		Assert.Equal(GameConstants.levelCap, PlayerLevelManager.Instance.GetCurrentLevel());
+		Assert.Equal("LEVEL " + GameConstants.levelCap + "!", VictoryDefeat.instance.currentLevelLabel.text);
+		Assert.Equal("MAX", VictoryDefeat.instance.xpSliderLabel.text);
+		NoExceptions();
+	}
+
+	[Fact]
 	public void APracticeMatchStartsTheHumanWithTheOpponentsGemsAndMagicAndTheOpponentWithItsCastle()
 	{
 		ProgressionTests.Boot();
