@@ -74,7 +74,7 @@ public class S3CloudSave : MonoBehaviour
 				HTTP.Request uploadRequest = new HTTP.Request (s3PolicyUrl, form);
 				uploadRequest.useCache = false;
 				uploadRequest.headers.Set ("Accept", "*/*");
-				uploadRequest.headers.Set ("Content-Type", (string)form.headers ["Content-Type"]);
+				uploadRequest.headers.Set ("Content-Type", form.headers ["Content-Type"]);
 				uploadRequest.headers.Set ("Content-Length", uploadRequest.Bytes.Length.ToString ());
 				Execute (uploadRequest);
 		}
