@@ -149,6 +149,9 @@ public class VersusTests
 		VersusGameOver.instance.OnRoundOver(true, true);
 		AccountTests.Until(() => Games().Single().IsGameOver());
 		Assert.True(Games().Single().IsGameOver());
+		// Her stats list Bob, player one, as the friend played, not herself.
+		Assert.Equal(new[] { bob.Uuid }, KeychainPrefs.GetString(GuiMenuStats.FRIENDS_LIST, string.Empty).Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries));
+		Assert.Equal(1, KeychainPrefs.GetInt(GuiMenuStats.LIFE_FRIENDS_PLAYED_KEY));
 		// A restart starts a new process: the earlier phones' game lists no longer listen.
 		VersusGameOver.OnGameSubmitted = delegate { };
 		BSGamesManager.OnGetGamesSuccess = delegate { };
@@ -169,34 +172,6 @@ public class VersusTests
 		BSGame rematch = Games().Single(g => g.Uuid != old);
 		Assert.Equal(bob.Uuid, rematch.OtherUuid);
 		Assert.Equal(BSGameExtensions.Sublist.TheirTurn, rematch.GetSublist());
-		TestSetup.NoExceptions();
-	}
-
-	[Fact]
-	public void PlayerTwoFinishingAGameCountsTheOpponentAsAFriendPlayed()
-	{
-		string email = "eve" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
-		BSUser bob = NewPhone();
-		FirstTurn(email);
-		AccountTests.Until(() => GameState.multiplayerSession.Game != null);
-		VersusGameOver.OnGameSubmitted = delegate { };
-
-		// Eve, player two of Bob's invite, ends the game with her turn.
-		NewPhone();
-		NewLoginPanel.instance.Show();
-		AccountTests.Type("emailInput", email);
-		NewLoginPanel.instance.OnLoginClicked();
-		AccountTests.Until(() => BSUserManager.Instance.LoggedIn && BSUserManager.Instance.CurrentUser.Email == email);
-		NewAsyncGameMenu.instance.GameSelected(Games().Single());
-		AccountTests.Until(() => GameState.multiplayerSession != null && GameState.multiplayerSession.SessionState == MultiplayerSession.State.Invited);
-		EngineHost.Frames(60);
-		GameState.instance.SetCurrentRound(2);
-		VersusGameOver.instance.OnRoundOver(true, true);
-		AccountTests.Until(() => Games().Single().IsGameOver());
-		// Her stats list Bob as the friend played, not herself.
-		Assert.Equal(new[] { bob.Uuid }, KeychainPrefs.GetString(GuiMenuStats.FRIENDS_LIST, string.Empty).Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries));
-		Assert.Equal(1, KeychainPrefs.GetInt(GuiMenuStats.LIFE_FRIENDS_PLAYED_KEY));
-		VersusGameOver.OnGameSubmitted = delegate { };
 		TestSetup.NoExceptions();
 	}
 }
