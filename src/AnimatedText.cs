@@ -21,9 +21,9 @@ public class AnimatedText : MonoBehaviour {
 
     private void Awake()
     {
-        Hide();
         if (label == null)
             label = GetComponent<UILabel>();
+        Hide();
     }
 
 	public void ShowHelp()
