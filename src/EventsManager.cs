@@ -228,7 +228,7 @@ public class EventsManager : MonoBehaviour
 		if (activeEvent == null)
 		{
 			BSEvent bSEvent = this.lastCompletedEvent;
-			if (bSEvent != null && (key == null || bSEvent.eventKey == key) && (bSEvent.endDate - DateTime.Now).TotalDays < 8)
+			if (bSEvent != null && (key == null || bSEvent.eventKey == key) && (DateTime.Now - bSEvent.endDate).TotalDays < 8)
 			{
 				activeEvent = bSEvent;
 			}

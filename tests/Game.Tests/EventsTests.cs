@@ -103,5 +103,9 @@ public class EventsTests : IDisposable
 		Assert.Equal("Global Event Failed", NewGenericDialog.instance.titleLabel.text);
 		Assert.Equal(gems, Gems);
 		Assert.Equal(2, KeychainPrefs.GetInt(uuid + "dOne"));
+		// The ended event is shown for a week after its end, and not once that week is over.
+		Assert.Equal(uuid, EventsManager.instance.GetRelevantEvent("dust").eventUuid);
+		EventsManager.instance.eventDict[uuid].endDate = DateTime.Now.AddDays(-9);
+		Assert.Null(EventsManager.instance.GetRelevantEvent("dust"));
 	}
 }
