@@ -56,7 +56,7 @@ public class SessionMHandler : MonoBehaviour, ISessionMCallback {
 		}
 	}
 
-	private static bool IsCloudEnabled()
+	public static bool IsCloudEnabled()
 	{
 		FetchSettings fs = FetchSettings.GetInstance;
 		if (fs == null) {

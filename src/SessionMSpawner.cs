@@ -1,6 +1,6 @@
 /*
- * Keeps one persistent object that listens for settings changes. The first time SessionMHandler
- * reports it is active, it instantiates the SessionMHandler prefab from Resources, and hasSpawned
+ * Keeps one persistent object that listens for settings changes. The first time the settings
+ * switch the SessionM cloud on, it instantiates the SessionMHandler prefab from Resources, and hasSpawned
  * stops later settings events from spawning another copy.
  */
 using UnityEngine;
@@ -32,8 +32,8 @@ public class SessionMSpawner : MonoBehaviour
 
     void Init()
     {
-        Debug.LogError("SessionM cloud enabled? " + SessionMHandler.SessionMActive);
-        if (SessionMHandler.SessionMActive && !hasSpawned)
+        Debug.LogError("SessionM cloud enabled? " + SessionMHandler.IsCloudEnabled());
+        if (SessionMHandler.IsCloudEnabled() && !hasSpawned)
         {
             Debug.LogError("Spawning session M object");
             hasSpawned = true;
