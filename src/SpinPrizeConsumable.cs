@@ -16,6 +16,7 @@ class SpinPrizeConsumable : SpinPrize
 
 		if(null != consumableStoreItem)
 		{
+			InventoryManager.Instance.PurchaseItem(consumableStoreItem, InventoryManager.PurchaseType.SpinnerReward);
 			SoundManager soundInstance = SoundManager.GetInstance;
 			soundInstance.PlaySoundNoSource(prizeSound, soundInstance.GetGuiSoundVol(), SoundManager.SoundType.GUISounds, 1.0f, 0.0f);
 		}
