@@ -304,7 +304,7 @@ public class TileWeightManager : MonoBehaviour
 				#region probabilityCheckFormerlyCalledloadDictionary
 			if(!road)
 			{
-				Dictionary<string, int> vars = GetVariables(dictionaryNum);
+				Dictionary<string, int> vars = variables;
 				Dictionary<Tile.TileType, int> weights1 = GetWeights(dictionaryNum);
 				
 							minStraight = vars["MinStraight"];
