@@ -198,8 +198,8 @@ public class TruckAdCampaign
 	{
 		if( HasKey( LastInterstitialShowKey ) )
 		{
-			float curTime = UtilScript.CurrentUnixTime();
-			float last = GetFloat( LastInterstitialShowKey, 0 );
+			int curTime = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+			int last = GetInt( LastInterstitialShowKey, 0 );
 			if( Mathf.Abs( curTime - last ) < interstitialInterval )
 			{
 				return false;
@@ -280,7 +280,7 @@ public class TruckAdCampaign
 	{
 		SetInt( TrucksPassedKey, 0 );
 		SetInt( InterstitialShowCountKey, GetInt( InterstitialShowCountKey, 0 )+1 );
-		SetFloat( LastInterstitialShowKey, UtilScript.CurrentUnixTime() );
+		SetInt( LastInterstitialShowKey, (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds );
 		KeychainPrefs.Save( false );
 	}
 }
