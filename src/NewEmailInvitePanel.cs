@@ -18,7 +18,7 @@ public class NewEmailInvitePanel : NewPanelParent
 		instance = this;
 	}
 
-	protected void Show(NewPanelParent fromPanel)
+	public void Show(NewPanelParent fromPanel)
 	{
 		base.Show(fromPanel);
 		string playerName = "Player 1";

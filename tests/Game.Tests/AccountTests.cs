@@ -74,6 +74,9 @@ public class AccountTests
 		Assert.Equal(email, BSUserManager.Instance.CurrentUser.Email);
 		Assert.Equal("Ada", BSUserManager.Instance.CurrentUser.Name);
 		Assert.True(LoginManager.instance.IsLoggedInEmail());
+		// The choose-game menu's email game opens the invite panel under the player's name.
+		TestSetup.Tap("NewChooseGameTypePanel", "OnEmailGameClicked");
+		Assert.Equal("Ada", NewEmailInvitePanel.instance.playerLabel.text);
 
 		GuiMenuFeedback feedback = new GameObject("Feedback").AddComponent<GuiMenuFeedback>();
 		EngineHost.FillReferences(feedback);
