@@ -516,7 +516,7 @@ public class SocialManager : MonoBehaviour
         {
             requestDictionary["to"] = ((ulong)friendId).ToString();
         }
-        FacebookCombo.showFacebookShareDialog(requestDictionary);
+        FacebookCombo.showDialog(title, requestDictionary);
     }
 
     /// <summary>
@@ -542,7 +542,7 @@ public class SocialManager : MonoBehaviour
         {
             requestDictionary["to"] = friendInviteToken;
         }
-        FacebookCombo.showFacebookShareDialog(requestDictionary);
+        FacebookCombo.showDialog(title, requestDictionary);
     }
 
     

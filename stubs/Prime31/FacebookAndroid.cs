@@ -52,9 +52,9 @@ namespace Prime31
 
 	public static class FacebookCombo
 	{
-		public static void showFacebookShareDialog(Dictionary<string, object> parameters)
+		public static void showDialog(string dialogType, Dictionary<string, object> parameters)
 		{
-			FacebookGraph.Compose("request", parameters);
+			FacebookGraph.Compose(dialogType, parameters);
 		}
 	}
 

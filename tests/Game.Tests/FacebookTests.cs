@@ -108,7 +108,7 @@ public class FacebookTests : IDisposable
 		NewChooseGameTypePanel.instance.OnFbGameClicked();
 		FacebookOpponentsPanel.instance.OnInviteClicked();
 		EngineHost.Frames(3);
-		Assert.Equal(FetchSettings.GetInstance.GetSetting<string>("You've been challenged to a game in Mines & Magic!", "InviteMessage"), Posts().Find(p => p["kind"] == "request")["message"]);
+		Assert.Equal(FetchSettings.GetInstance.GetSetting<string>("You've been challenged to a game in Mines & Magic!", "InviteMessage"), Posts().Find(p => p["kind"] == "apprequests")["message"]);
 		// The like button (shown once logged in to Facebook) likes the page for good; the game reads the like back.
 		FbLikeButton.Instance.SendMessage("OnClick");
 		EngineHost.Frames(3);
