@@ -470,8 +470,8 @@ public sealed class SoundManager : MonoBehaviour
 		if (GetMusicOn())
 		{
 			StopMusic();
+			GetInstance.StartCoroutine(StartMusic(intro, loop));
 		}
-		GetInstance.StartCoroutine(StartMusic(intro, loop));
 	}
 
 	public void StopMusic()
